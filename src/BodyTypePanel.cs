@@ -1,0 +1,7 @@
+/// <summary>
+/// For selecting body types.
+/// </summary>
+public class BodyTypePanel : TilePanel<BodyTypeTile>
+{
+
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses only the base behaviour, so with no input it can only end in a loss.
+/// </summary>
+public class CombatMinigameTest2 : CombatMinigame
+{
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace LanbeTia.Unity.Mmaf {
+    /// <summary>
+    /// Head option; everything it holds comes from GameData.
+    /// </summary>
+    [Serializable]
+    public class HeadType : GameData {
+        
+    }
+}

@@ -1,0 +1,9 @@
+namespace LanbeTia.Unity.Mmaf
+{
+    /// <summary>
+    /// Scrolling list of LeaderboardTile rows.
+    /// </summary>
+    public class LeaderboardTilePanel : TilePanel<LeaderboardTile>
+    {
+    }
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace LanbeTia.Unity.Mmaf
+{
+  public class LevelItem : MonoBehaviour
+  {
+    [SerializeField] private Sprite m_SpriteOff;
+    [SerializeField] private Sprite m_SpriteOn;
+    private Image m_ImgLine;
+    private Image m_ImgBg;
+    private Text m_Txt;
+
+    private void Awake()
+    {
+      m_ImgLine = transform.FindComponent<Image>("ImgLine");
+      m_ImgBg = transform.FindComponent<Image>("ImgBg");
+      m_Txt = transform.FindComponent<Text>("Txt");
+    }
+
+    /// <summary>
+    /// On uses full text alpha; off dims the text to 0.2 and shows the off sprite.
+    /// </summary>
+    public void Toggle(bool state)
+    {
+      Sprite sprite = state ? m_SpriteOn : m_SpriteOff;
+      m_ImgLine.sprite = sprite;
+      m_ImgBg.sprite = sprite;
+      m_Txt.SetAlpha(state ? 1f : 0.2f);
+    }
+  }
+}

@@ -1,0 +1,17 @@
+namespace LanbeTia.Unity.Mmaf
+{
+    using UnityEngine;
+    using UnityEngine.UI;
+    using P31Sdk;
+    using P31RestKit;
+    using LanbeTia.Unity.Bundles;
+    using LanbeTia.Unity.Json;
+
+    /// <summary>
+    /// Typed tile panel with nothing added; it exists so it can be found with
+    /// GetComponentInChildren&lt;MatchHistoryTilePanel&gt;.
+    /// </summary>
+    public class MatchHistoryTilePanel : TilePanel<MatchHistoryTile>
+    {
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using UnityEngine;
+
+namespace LanbeTia.Unity.Mmaf
+{
+	[Serializable]
+	public class MinigameSprites
+	{
+		[SerializeField] private Sprite m_TapToFill;
+		[SerializeField] private Sprite m_DotToDot;
+		[SerializeField] private Sprite m_SwingBar;
+		[SerializeField] private Sprite m_GolfBar;
+		[SerializeField] private Sprite m_MatchColours;
+
+		/// <summary>
+		/// A minigame type without a case here returns null, so a new type needs both a field and a
+		/// case.
+		/// </summary>
+		public Sprite GetImage(MinigameType minigame)
+		{
+			switch (minigame)
+			{
+				case MinigameType.TapToFill: return m_TapToFill;
+				case MinigameType.DotToDot: return m_DotToDot;
+				case MinigameType.SwingBar: return m_SwingBar;
+				case MinigameType.GolfBar: return m_GolfBar;
+				case MinigameType.MatchColours: return m_MatchColours;
+			}
+
+			return null;
+		}
+	}
+}

@@ -1,0 +1,28 @@
+namespace LanbeTia.Unity.Mmaf
+{
+	public class RequirementStatus
+	{
+		/// <summary>
+		/// Leaves Set false; the base location check uses this form.
+		/// </summary>
+		public RequirementStatus(bool success, double count)
+		{
+			this.Success = success;
+			this.Count = count;
+			this.Set = false;
+		}
+
+		public RequirementStatus(bool success, double count, bool set)
+		{
+			this.Success = success;
+			this.Count = count;
+			this.Set = set;
+		}
+
+		public bool Success { get; set; }
+
+		public double Count { get; set; }
+
+		public bool Set { get; set; }
+	}
+}

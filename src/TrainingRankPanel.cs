@@ -1,0 +1,6 @@
+/// <summary>
+/// Belt rank panel; all behaviour comes from the tile panel base.
+/// </summary>
+public class TrainingRankPanel : TilePanel<TrainingRankTile>
+{
+}

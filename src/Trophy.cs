@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class Trophy : GameData
+{
+    public string Path { get { return m_Path; } }
+
+    [SerializeField] private string m_Path;
+}
