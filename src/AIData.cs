@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 public class AIData : ScriptableObject
 {
@@ -31,6 +32,7 @@ public class AIWeights : GameData
     public Values Values { get { return m_Values; } }
 }
 
+#if TWINS // from another version; the LanbeTia.Unity.Mmaf copy is built
 [Serializable]
 public class SkillWeight
 {
@@ -46,3 +48,4 @@ public class Values : Map< SecondaryType, SkillWeight >
 {
 
 }
+#endif

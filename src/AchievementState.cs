@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using LanbeTia.Unity.Json;
+using LanbeTia.Unity.Mmaf;
 using System.Linq;
 
 /// <summary>

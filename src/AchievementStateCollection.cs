@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using LanbeTia.Unity.Json;
 using System.Linq;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Holds one state per achievement id, added in chain order: an achievement listed in another's

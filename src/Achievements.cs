@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
+using LanbeTia.Unity.Mmaf;
 
+#if TWINS // from another version; the LanbeTia.Unity.Mmaf copy is built
 [Serializable]
 public class AchievementData : ScriptableObject
 {
@@ -198,6 +200,7 @@ public class AchievementData : ScriptableObject
 
     }
 }
+#endif
 
 
 [Serializable]
@@ -206,7 +209,11 @@ public class Achievement : GameData
     public Requirement Requirement { get; private set; }
     public List< string > Linked { get { return m_Linked; } }
     public bool Increment { get { return m_Increment; } }
+    public string GoogleId { get { return m_GoogleId; } }
+    public string AppleId { get { return m_AppleId; } }
     [ SerializeField ] private bool m_Increment;
+    [ SerializeField ] private string m_GoogleId;
+    [ SerializeField ] private string m_AppleId;
     [ SerializeField ] private List< string > m_Linked;
     [ SerializeField ] private string m_Requirement;
     

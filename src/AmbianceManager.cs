@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
-using P31RestKit;
-using P31.LanbeTia.Json;
-using UniExtensions;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Plays ambience per menu screen and arena size on three mixer groups, index 0 for the gym or
@@ -154,6 +152,11 @@ public class AmbianceManager : PrefabSingleton<AmbianceManager>
 		DestroyOldAmbiance(oldAmbiance);
 	}
 
+	public void CleanUp()
+	{
+		Audio.Instance.DeleteAllSounds(Audio.Type.Ambiance);
+	}
+
 	void SetChannelVolume(int index, float end, float duration)
 	{
 		string channel = Audio.Type.Ambiance.ToString() + GroupNames[index];
@@ -290,12 +293,10 @@ public class AmbianceManager : PrefabSingleton<AmbianceManager>
 
 	void Arena(Action callback)
 	{
-		// ArenaType.None and other values play no crowd and only run the callback.
+		// ArenaType.None plays no crowd and only runs the callback.
 		switch (m_CurrentArea)
 		{
-			case ArenaType.Small:
-			case ArenaType.Medium:
-			case ArenaType.Large:
+			case not ArenaType.None:
 				LoadArea(true, callback, "crowd_loop");
 				break;
 			default:
@@ -374,6 +375,26 @@ public class AmbianceManager : PrefabSingleton<AmbianceManager>
 					SetChannelVolume(0, Max, 0.25f);
 					Cheer();
 				}
+			});
+	}
+
+	/// <summary>
+	/// The arena crowd cheers; there is one cheer clip, so the type and loop flag pick nothing
+	/// here.
+	/// </summary>
+	public void LargeCheer(int type = 0, bool loop = false)
+	{
+		Arena(() =>
+			{
+				Cheer();
+			});
+	}
+
+	public void MediumCheer(int type, bool loop)
+	{
+		Arena(() =>
+			{
+				Cheer();
 			});
 	}
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
-using P31RestKit;
 
 /// <summary>
 /// Owns one child transform per category; each playing sound is a child GameObject named after its
@@ -50,6 +49,26 @@ public class Audio : PrefabSingleton<Audio>
 	{
 		// Muted means exactly -80, so any other low level counts as audible.
 		return GetVolume(type) == MinVolume;
+	}
+
+	public bool IsMusicMuted()
+	{
+		return IsMuted(Type.Music);
+	}
+
+	public bool IsSfxMuted()
+	{
+		return IsMuted(Type.SFX);
+	}
+
+	public void ToggleMusic(bool mute)
+	{
+		SetMute(Type.Music, mute);
+	}
+
+	public void ToggleSfx(bool mute)
+	{
+		SetMute(Type.SFX, mute);
 	}
 
 	public void ToggleMute(Type type)

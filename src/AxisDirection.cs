@@ -1,4 +1,5 @@
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Direction where each axis is either fixed or randomised per call.

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
+using LanbeTia.Unity.Mmaf;
 
 public class BrowseableProductTile : IconTile<BrowseableProduct>
 {

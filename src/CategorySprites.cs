@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 [Serializable]
 public class CategorySprites

@@ -1,12 +1,13 @@
 using System.Collections.Generic;
 using LanbeTia.Unity.Json;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Challenge request or reply, sent with the "Challenge" type.
 /// </summary>
-public class ChallengeMessage : ServerMessage {
+public class ChallengeMessage : ServerMessage, IDeserialisable {
 	public ChallengeMessage() {
-		this.Type = ServerMessage.State.Challenge;
+		this.Type = ServerMessageType.Challenge;
 	}
 
 	/// <summary>
@@ -14,7 +15,7 @@ public class ChallengeMessage : ServerMessage {
 	/// session.
 	/// </summary>
 	public ChallengeMessage (string userId, string username, string fighterId, string fighterName, ChallengeState state, string opponentId, string opponentFighterId, string sessionId = "")
-	: base(ServerMessage.State.Challenge) {
+	: base(ServerMessageType.Challenge) {
 		this.UserId = userId;
 		this.Username = username;
 		this.FighterId = fighterId;
@@ -23,6 +24,7 @@ public class ChallengeMessage : ServerMessage {
 		this.SessionId = sessionId;
         this.OpponentId = opponentId;
         this.OpponentFighterId = opponentFighterId;
+        this.Version = Game.VersionInt;
 	}
 	
 	public string UserId {
@@ -65,6 +67,14 @@ public class ChallengeMessage : ServerMessage {
         private set;
     }
 
+    /// <summary>
+    /// The sender's build version; a challenge from another version is turned down.
+    /// </summary>
+    public int Version {
+        get;
+        private set;
+    }
+
 	/// <summary>
 	/// Key names must match Deserialise, including the short "oppId" and "oppFigId" keys.
 	/// </summary>
@@ -81,6 +91,7 @@ public class ChallengeMessage : ServerMessage {
 		json.Add("sessionId", this.SessionId.ToJson());
         json.Add("oppId", this.OpponentId.ToJson());
         json.Add("oppFigId", this.OpponentFighterId.ToJson());
+        json.Add("version", this.Version.ToJson());
         
 		return json.ToJson();
 	}
@@ -98,5 +109,6 @@ public class ChallengeMessage : ServerMessage {
 		this.SessionId = json["sessionId"].String;
         this.OpponentId = json["oppId"].String;
         this.OpponentFighterId = json["oppFigId"].String;
+        this.Version = json["version"].Int;
 	}
 }

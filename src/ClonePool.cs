@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 //-----------------------------------------------//
 /// Pools clones of a given object.

@@ -1,3 +1,5 @@
+using LanbeTia.Unity.Mmaf;
+
 /// <summary>
 /// Data object holding the coach commentary
 /// </summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Collects metric data for the current session.
@@ -44,7 +45,7 @@ public class CollectedMetric
 		m_Losses = 0;
 	}
 
-	public void EquipmentBought(BrowseableVariant item)
+	public void EquipmentBought(EquippableVariant item)
 	{
 		m_EquipmentBought.Add(item.Id);
 	}
@@ -151,7 +152,7 @@ public class CollectedMetric
 		if (GameState.IsAlive && GameState.User != null && GameState.Fighter != null)
 		{
 			dict.Add("hardWalletSize", GameState.User.Hard.Current);
-			dict.Add("softWalletSize", GameState.Fighter.Soft.Current);
+			dict.Add("softWalletSize", GameState.User.Soft.Current);
 			dict.Add("energyLeft", GameState.Fighter.Energy.Current);
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 /// <summary>
 /// One colour button; its GameObject name is its 1-based index, read by VariationInfoPanel.
 /// </summary>
@@ -16,7 +17,7 @@ public class ColourSwatch : MonoBehaviour
 		m_Secondary = transform.FindComponent<Image>("ImgSecondary");
 		m_Primary = transform.FindComponent<Image>("ImgPrimary");
 	}
-	public void SetColour(BrowseableVariation variation)
+	public void SetColour(EquippableVariation variation)
 	{
 		// The secondary image is hidden for single-colour variations.
 		m_Secondary.SetActive(variation.SecondaryColour != EquipmentColour.None);
@@ -34,7 +35,7 @@ public class ColourSwatch : MonoBehaviour
 	public void OnBtnSwatch(Interaction eventData)
 	{
 		// Fires only when the interaction ends on the button.
-		if(eventData.OnButton)
+		if(eventData.IsOnButton)
 		{
 			Selected(this);
 		}

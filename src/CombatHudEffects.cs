@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Spawns HUD banners for each turn: hits, blocks, combos, perks, results and damage numbers.
@@ -69,6 +70,7 @@ public class CombatHudEffects : MonoBehaviour
 
     Dictionary<string, int> m_ComboCount;
     RectTransform m_Parent;
+    List<UiEffect> m_Spawned = new List<UiEffect>();
 
     private void Awake()
     {
@@ -87,14 +89,14 @@ public class CombatHudEffects : MonoBehaviour
     /// Precedence: an active secondary first, then praise for a strong left attack, then a plain
     /// hit or block banner.
     /// </summary>
-    public void PlayFxForTurn(OffenceHolder holder, MoveWinnerInfo result)
+    public void PlayFxForTurn(ExchangeHolder holder, MoveWinnerInfo result)
     {
-        var damage = holder.CurrentResult.GetDefenseDamage();
+        var damage = holder.Result.GetDefenseDamage();
         if (result.Winner.HasActiveSecondary())
         {
 
             SecondaryType secondaryType = result.Winner.Secondary.Attribute;
-            GameObject fxLocation = result.LeftWon ? m_FxSecondaryLeft : m_FxSecondaryRight;
+            GameObject fxLocation = result.PlayerHasWon ? m_FxSecondaryLeft : m_FxSecondaryRight;
 
 
             if (!DealWithCombos(fxLocation, result.Winner))
@@ -107,7 +109,7 @@ public class CombatHudEffects : MonoBehaviour
                 PlayFxWithSprite(fxLocation, m_SecondaryImages.GetImage(secondaryType));
             }
         }
-        else if (result.LeftWon && result.LeftOffense && damage >= 5)
+        else if (result.PlayerHasWon && result.PlayerOffence && damage >= 5)
         {
             var message = m_PositiveMessages.GetRandom();
             PlayFxWithSprite(m_FxMessage, message);
@@ -115,10 +117,10 @@ public class CombatHudEffects : MonoBehaviour
         else
         {
             // The attacker winning counts as a hit; the defender winning counts as a block.
-            Sprite hitsImage = result.LeftWon == result.LeftOffense
+            Sprite hitsImage = result.PlayerHasWon == result.PlayerOffence
                 ? m_HitImage
                 : m_BlockedImage;
-            GameObject fxLocation = result.LeftWon ? m_FxMessageLeft : m_FxMessageRight;
+            GameObject fxLocation = result.PlayerHasWon ? m_FxMessageLeft : m_FxMessageRight;
             PlayFxWithSprite(fxLocation, hitsImage);
         }
     }
@@ -171,6 +173,26 @@ public class CombatHudEffects : MonoBehaviour
         var spawned = this.SpawnEffect<ComboEffect>(m_FxLarge);
         spawned.ReplaceSprite(m_FightImage);
         spawned.Play();
+    }
+
+    /// <summary>
+    /// Shows the number of turns left in a limited match on the message banner.
+    /// </summary>
+    public void PlayFxTurns(int turnsLeft)
+    {
+        var spawned = this.SpawnEffect<UiEffect>(m_FxMessage);
+        var texts = spawned.GetComponentsInChildren<Text>().ToList();
+        texts.ForEach(txt => txt.text = turnsLeft.ToString());
+        spawned.Play();
+    }
+
+    /// <summary>
+    /// Destroys every effect spawned so far that still exists.
+    /// </summary>
+    public void MurderAllFx()
+    {
+        m_Spawned.FindAll(fx => fx != null).ForEach(fx => Destroy(fx.gameObject));
+        m_Spawned.Clear();
     }
 
     public void PlayFxForWinner(bool isWinner)
@@ -229,6 +251,7 @@ public class CombatHudEffects : MonoBehaviour
     {
         var spawned = prefab.Clone<T>();
         spawned.GetRect().SetParent(m_Parent, false);
+        m_Spawned.Add(spawned);
         return spawned;
 
     }

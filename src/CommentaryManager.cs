@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using P31RestKit;
-using P31.LanbeTia.Json;
 using UnityEngine.Audio;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Picks an unused commentary line for the current commentator and plays it on the "Main" group.

@@ -2,6 +2,7 @@ using LanbeTia.Unity.Json;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Pairs a cooldown with its callback. Id forwards to the cooldown, so FindById matches on cooldown

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Top bar for the creation screens. It shows breadcrumbs or an info toast in the same area and

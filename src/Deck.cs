@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using LanbeTia.Unity.Mmaf;
 
 
 /// <summary>
@@ -12,7 +13,11 @@ public class Deck : IGameData
     /// A deck is valid only with exactly Limit skills, never fewer.
     /// </summary>
     public bool IsValid { get { return Skills.Count == Limit; } }
+    public bool IsFull { get { return Skills.Count >= Limit; } }
+    public int Count { get { return Skills.Count; } }
     public string Id { get { return State.Id; } }
+    public string Name { get { return State.Name; } }
+    public DeckTitle Title { get; private set; }
 
     public List<Skill> Skills { get; private set; }
     public DeckState State { get; private set; }
@@ -20,13 +25,42 @@ public class Deck : IGameData
     public SortedList<SecondaryType, int> SecondaryBreakdown { get; private set; }
     public Dictionary<BodyPart, int> TargetBreakdown { get; private set; }
     public Dictionary<int, int> StaminaCurve { get; private set; }
-    public const int Limit = 30;
+    public const int Limit = 40;
 
     public Deck()
     {
         State = new DeckState();
         Skills = new List<Skill>();
         CalculateBreakdown();
+    }
+
+    public Deck( List<Skill> skills ) : this()
+    {
+        CreateDeck( skills );
+    }
+
+    public Deck( DeckState state ) : this()
+    {
+        CreateDeck( state );
+    }
+
+    /// <summary>
+    /// Copies of one skill allowed in a deck: one more for each level of the skill.
+    /// </summary>
+    public static int GetMaxCards( int level )
+    {
+        return level + 1;
+    }
+
+    /// <summary>
+    /// Disciplines whose skills may go in a deck: every one but None and Misc.
+    /// </summary>
+    public static List<Discipline> GetValidDeckDisciplines()
+    {
+        var disciplines = Utilities.GetValues<Discipline>();
+        disciplines.Remove( Discipline.None );
+        disciplines.Remove( Discipline.Misc );
+        return disciplines;
     }
     
     public void CreateDeck( List<Skill> skills )
@@ -38,13 +72,14 @@ public class Deck : IGameData
     public void CreateDeck( DeckState state )
     {
         State = DeckState.Clone( state );
+        Title = state.GetDeckTitle();
         
         //Create the deck object
         List<Skill> skillList = new List<Skill>();
         
         for ( int i = 0; i < state.Skills.Count; i++ )
         {
-            var skill = Singleton<Data>.Instance.Skills.GetSkill( state.Skills[ i ].Id );
+            var skill = Singleton<Data>.Instance.Skills.GetSkill( state.Skills[ i ] );
             // Each skill is cloned so changes to the deck never reach the shared skill data.
             skillList.Add( Skill.Clone( skill ) );
         }
@@ -66,9 +101,10 @@ public class Deck : IGameData
             state.SetId(State.Id);
         }
 
-        if (copyName)
+        // A deck that no title matches keeps the default name.
+        if (copyName && Title != null)
         {
-            state.SetName( State.Name );
+            state.SetName( Title, State.Name );
         }
 
         return state;
@@ -139,12 +175,11 @@ public class Deck : IGameData
 
     }
 
-    public void AddSkill( Skill skill )
+    public void AddSkill( Skill skill, FighterProfile fighter )
     {
-        Skill existingCard = Skills.FindById( skill.Id );
-
-        // The same skill id is never added twice; new skills go to the front of the list.
-        if (existingCard == null)
+        // Copies of a skill are added up to the card limit for the fighter's level of it; new
+        // skills go to the front of the list.
+        if ( GetSkillCount( skill.Id ) < GetMaxCards( fighter.Skills.GetLevel( skill.Id ) ) )
         {
             Skills.Insert(0, Skill.Clone(skill));
             CalculateBreakdown();
@@ -165,6 +200,45 @@ public class Deck : IGameData
     public bool HasSkill( Skill skill )
     {
         return Skills.FindById( skill.Id ) != null;
+    }
+
+    public int GetSkillCount( string id )
+    {
+        return Skills.FindAll( s => s.Id == id ).Count;
+    }
+
+    /// <summary>
+    /// Fills the free places with the fighter's learnt skills, highest level first, each up to
+    /// its card limit, then takes the title that matches.
+    /// </summary>
+    public void Autofill( FighterProfile fighter )
+    {
+        var states = fighter.Skills.States.OrderByDescending( s => s.Level ).ToList();
+
+        for ( int i = 0; i < states.Count && !IsFull; i++ )
+        {
+            var skill = Singleton<Data>.Instance.Skills.GetSkill( states[ i ].Id );
+
+            // A learnt skill no longer in the data adds nothing.
+            while ( skill != null && !IsFull && GetSkillCount( skill.Id ) < states[ i ].GetMaxCards() )
+            {
+                Skills.Add( Skill.Clone( skill ) );
+            }
+        }
+
+        CalculateBreakdown();
+        UpdateDeckTitle();
+    }
+
+    public void UpdateDeckTitle()
+    {
+        var title = Singleton<Data>.Instance.Combat.GetMatchingDeckTitle( this );
+
+        if ( title != null )
+        {
+            Title = title;
+            State.SetName( title, title.Name );
+        }
     }
 
     //Remove all skills

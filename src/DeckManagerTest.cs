@@ -1,6 +1,5 @@
 using UnityEngine;
 using LanbeTia.Unity.Mmaf;
-using UniExtensions;
 using System.Collections.Generic;
 using System.Linq;
 using System;

@@ -2,17 +2,62 @@ using System;
 using System.Collections.Generic;
 using Prime31;
 using Helpshift;
+using LanbeTia.Unity.Mmaf;
+using UnityEngine;
 
-public class Device : Singleton<Device>
+public static class Device
 {
-    public Device() { }
+    /// <summary>
+    /// The id the server knows this device by: a guest's user id, and the name a device login
+    /// goes under.
+    /// </summary>
+    public static string DeviceId
+    {
+        get { return SystemInfo.deviceUniqueIdentifier; }
+    }
 
-    public void ShowShareSheet(string imagePath)
+    public static string UnityId
+    {
+        get { return SystemInfo.deviceUniqueIdentifier; }
+    }
+
+    /// <summary>
+    /// Sets up the device's services at start: the support SDK is installed before anything logs
+    /// in to it.
+    /// </summary>
+    public static void Initialise()
+    {
+        Singleton<HelpshiftHandler>.Instance.Install();
+    }
+
+    /// <summary>
+    /// Once a login is settled, crash reports name the user.
+    /// </summary>
+    public static void OnUserCreated()
+    {
+        BugsnagWrapper.SetUserId(GameState.User.Id);
+    }
+
+    public static void ShowWebpage(string url, System.Action callback)
+    {
+        Application.OpenURL(url);
+        callback.AttemptInvoke();
+    }
+
+    public static void SendEmail(string subject, string body)
+    {
+        Application.OpenURL("mailto:?subject=" + Uri.EscapeDataString(subject) + "&body=" + Uri.EscapeDataString(body));
+    }
+
+    public static void ShowShareSheet(string imagePath)
     {
         EtceteraAndroid.shareImageWithNativeShareIntent(imagePath, "Choose an app to share via");
     }
 
-    public void CheckForReview()
+    /// <summary>
+    /// Shown is told whether the review prompt came up.
+    /// </summary>
+    public static void CheckForReview(System.Action<bool> shown)
     {
         var conds = new List<bool>()
         {
@@ -26,11 +71,15 @@ public class Device : Singleton<Device>
         Singleton<CombatInfo>.Instance.JustWon = false;
 
         if (conds.Contains(false))
+        {
+            shown.AttemptInvoke(false);
             return;
+        }
 
         Singleton<MMAFAnalytics>.Instance.RateApp();
         GameState.User.FirstTime.FinishLeftReview();
         CheckForEnjoying(CheckForFeedback);
+        shown.AttemptInvoke(true);
     }
     
     private static void CheckForEnjoying(System.Action onDecline)

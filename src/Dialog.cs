@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using LanbeTia.Unity.Mmaf;
 
 public class Dialog : MonoBehaviour, ITransitionable
 {
@@ -26,6 +27,11 @@ public class Dialog : MonoBehaviour, ITransitionable
 
     public event Action Closed = delegate { };
 
+    /// <summary>
+    /// Raised when Close begins, before the exit transition; Closed follows once it has played.
+    /// </summary>
+    public event Action Closing = delegate { };
+
     #endregion
 
     #region Fields
@@ -34,6 +40,13 @@ public class Dialog : MonoBehaviour, ITransitionable
 
     protected RectTransform m_Transform;
     protected RectTransform m_Root;
+    protected RectTransform m_RectRoot;
+    protected RectTransform m_RectContent;
+
+    /// <summary>
+    /// The direction the dialog last transitioned in; dialogs that track it set it.
+    /// </summary>
+    protected TransitionDirection m_Direction;
 
     protected RectButton m_BtnPrimary;
     protected RectButton m_BtnClose;
@@ -64,10 +77,10 @@ public class Dialog : MonoBehaviour, ITransitionable
 
     protected virtual void Awake()
     {
-        m_Root = transform.ToRect();
+        m_RectRoot = m_Root = transform.ToRect();
         m_Animation = GetComponent<AnimationPlayer>();
 
-        m_Transform = m_Root.FindRect("Dialog/Main");
+        m_RectContent = m_Transform = m_Root.FindRect("Dialog/Main");
 
         m_BtnPrimary = m_Transform.FindComponent<RectButton>("BtnPrimary");
         m_BtnClose = m_Transform.FindComponent<RectButton>("Title/BtnClose");
@@ -86,6 +99,15 @@ public class Dialog : MonoBehaviour, ITransitionable
     public virtual void Begin()
     {
         Opened();
+    }
+
+    /// <summary>
+    /// Enters from the given direction and begins once in. Dialogger shows AutoPlay dialogs
+    /// itself; the others call this when their content is ready.
+    /// </summary>
+    public void Show(TransitionDirection direction)
+    {
+        Transition(TransitionType.Enter, direction, Begin);
     }
 
     public void SetTitle(string titleKey, string subtitleKey = null)
@@ -109,6 +131,16 @@ public class Dialog : MonoBehaviour, ITransitionable
             var title = string.Format("dialog-{0}-title", titleKey);
             m_TxtTitle.LocaliseText(title);
 
+            m_TxtTitle.ToUpper();
+        }
+    }
+
+    public void ForceTitle(string text, bool upper = true)
+    {
+        m_TxtTitle.text = text;
+
+        if (upper)
+        {
             m_TxtTitle.ToUpper();
         }
     }
@@ -140,7 +172,7 @@ public class Dialog : MonoBehaviour, ITransitionable
         m_TxtBtnPrimary.LocaliseText(str);
     }
 
-    public void Transition(TransitionType type, TransitionDirection direction, Action callback = null)
+    public virtual void Transition(TransitionType type, TransitionDirection direction, Action callback = null)
     {
         m_Animation.Play(type, direction, callback);
     }
@@ -157,6 +189,7 @@ public class Dialog : MonoBehaviour, ITransitionable
 
     public virtual void Close()
     {
+        Closing();
         Transition(TransitionType.Exit, TransitionDirection.Forward, OnClosed);
     }
 
@@ -189,7 +222,7 @@ public class Dialog : MonoBehaviour, ITransitionable
         }
     }
 
-    protected void OnClosed()
+    public void OnClosed()
     {
         // The dialog is handed back to Dialogger for destruction before listeners hear Closed.
         Dialogger.Instance.DestroyDialog(this);
@@ -204,5 +237,23 @@ public class Dialog : MonoBehaviour, ITransitionable
     public void ToggleCloseButton(bool state)
     {
         m_BtnClose.Toggle(state);
+    }
+
+    public void ToggleBtnPrimary(bool state)
+    {
+        TogglePrimaryButton(state);
+    }
+
+    public void ToggleBtnClose(bool state)
+    {
+        ToggleCloseButton(state);
+    }
+
+    /// <summary>
+    /// Drops every Closed listener, so closing after this tells no one.
+    /// </summary>
+    public void ClearClosed()
+    {
+        Closed = delegate { };
     }
 }

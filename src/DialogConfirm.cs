@@ -1,5 +1,8 @@
+using UnityEngine;
 using UnityEngine.UI;
 using System;
+using System.Collections.Generic;
+using LanbeTia.Unity.Mmaf;
 
 public class DialogConfirm : Dialog
 {
@@ -7,6 +10,9 @@ public class DialogConfirm : Dialog
 
     protected RectButton m_BtnSecondary;
     protected Text m_TxtBtnSecondary;
+
+    // One button sprite per ButtonColour, in the enum's order
+    [SerializeField] private List<Sprite> m_BtnColours;
 
     protected override void Awake()
     {
@@ -34,6 +40,19 @@ public class DialogConfirm : Dialog
         else
         {
             BtnSecondary();
+        }
+    }
+
+    /// <summary>
+    /// Gives the secondary button the sprite of the colour; a dialog without colour sprites keeps
+    /// its own.
+    /// </summary>
+    public void ChangeBtnSecondaryColour(ButtonColour colour)
+    {
+        var image = m_BtnSecondary.GetComponent<Image>();
+        if (image != null && m_BtnColours != null && (int)colour < m_BtnColours.Count)
+        {
+            image.sprite = m_BtnColours[(int)colour];
         }
     }
 

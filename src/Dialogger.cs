@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 
 public partial class Dialogger : PrefabSingleton<Dialogger>
 {
@@ -33,6 +34,28 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 	[SerializeField] private GameObject m_QuestDialog;
 	[SerializeField] GameObject m_StoryFight;
 	[SerializeField] GameObject m_SessionOverview;
+	[SerializeField] GameObject m_SponsorDialog;
+	[SerializeField] GameObject m_MatchHistoryDialog;
+	[SerializeField] GameObject m_SalePackDialog;
+	[SerializeField] GameObject m_MagazineDialog;
+	[SerializeField] GameObject m_SkillLevelDialog;
+	
+	#endregion
+	#region Story
+	
+	[Header("Story")]
+	[SerializeField] GameObject m_NarrativeDialog;
+	[SerializeField] GameObject m_GatekeeperDialog;
+	[SerializeField] GameObject m_GateOverviewDialog;
+	[SerializeField] GameObject m_GateRewardDialog;
+	
+	#endregion
+	#region Rankings
+	
+	[Header("Rankings")]
+	[SerializeField] GameObject m_RankingLeagueDialog;
+	[SerializeField] GameObject m_RankingProvingDialog;
+	[SerializeField] GameObject m_RankingPointsDialog;
 	
 	#endregion
 	#region Rewards
@@ -41,6 +64,7 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 	[SerializeField] private GameObject m_RewardDialog;
 	[SerializeField] GameObject m_PlayerExpDialog;
 	[SerializeField] GameObject m_TrainingExpDialog;
+	[SerializeField] GameObject m_VipRewardDialog;
 	
 	#endregion
 	#region Sharing
@@ -55,6 +79,11 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 	[SerializeField] private GameObject m_TutorialStandaloneDialog;
 	[SerializeField] private GameObject m_TutorialEventDialog;
 	[SerializeField] private GameObject m_OnboardingEventDialog;
+	[SerializeField] private GameObject m_TutorialDialog;
+	[SerializeField] private GameObject m_TutorialCombatDialog;
+	[SerializeField] private GameObject m_TutorialSettingsDialog;
+	[SerializeField] private GameObject m_TutorialCardDialog;
+	[SerializeField] private GameObject m_TutorialCollideDialog;
 	
 	#endregion
 	#region Account
@@ -62,6 +91,8 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 	[Header("Account")]
 	[SerializeField] private GameObject m_LoginDialog;
 	[SerializeField] private GameObject m_FriendDialog;
+	[SerializeField] private GameObject m_AccountMergeDialog;
+	[SerializeField] private GameObject m_ChallengeDialog;
 	
 	#endregion
 	
@@ -104,6 +135,11 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 		Canvas.ForceUpdateCanvases();
 	}
 	
+	/// <summary>
+	/// Touching Instance makes the dialogger; Awake sets up its canvas.
+	/// </summary>
+	public void Initialise() { }
+	
 	#endregion
 	#region Standard dialogs
 	
@@ -134,7 +170,7 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 		return dialog;
 	}
 	
-	public Dialog Waiting()
+	public Dialog InfoSpinner()
 	{
 		return SpawnDialog<Dialog>(m_WaitingDialog);
 	}
@@ -178,9 +214,9 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 		return SpawnDialog<SettingsDialog>(m_SettingsDialog);
 	}
 	
-	public SettingsDialog Pause()
+	public PauseDialog Pause()
 	{
-		return SpawnDialog<SettingsDialog>(m_PauseDialog);
+		return SpawnDialog<PauseDialog>(m_PauseDialog);
 	}
 	
 	public CreditsDialog Credits()
@@ -193,9 +229,14 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 		return SpawnDialog<HelpDialog>(m_HelpDialog);
 	}
 	
-	public SponsorDialog Quest()
+	public QuestDialog Quest()
 	{
-		return SpawnDialog<SponsorDialog>(m_QuestDialog);
+		return SpawnDialog<QuestDialog>(m_QuestDialog);
+	}
+	
+	public SponsorDialog Sponsors()
+	{
+		return SpawnDialog<SponsorDialog>(m_SponsorDialog);
 	}
 	
 	public StoryFightDialog StoryFight()
@@ -206,6 +247,67 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 	public SessionOverviewDialog SessionOverview()
 	{
 		return SpawnDialog<SessionOverviewDialog>(m_SessionOverview);
+	}
+	
+	public MatchHistoryDialog MatchHistory()
+	{
+		return SpawnDialog<MatchHistoryDialog>(m_MatchHistoryDialog);
+	}
+	
+	public SalePackDialog SalePackDialog()
+	{
+		return SpawnDialog<SalePackDialog>(m_SalePackDialog);
+	}
+	
+	public MagazineDialog Magazine()
+	{
+		return SpawnDialog<MagazineDialog>(m_MagazineDialog);
+	}
+	
+	public SkillLevelDialog SkillLevel()
+	{
+		return SpawnDialog<SkillLevelDialog>(m_SkillLevelDialog);
+	}
+	
+	#endregion
+	#region Story
+	
+	public NarrativeDialog Narrative()
+	{
+		return SpawnDialog<NarrativeDialog>(m_NarrativeDialog);
+	}
+	
+	public GatekeeperDialog LockedGatekeeper()
+	{
+		return SpawnDialog<GatekeeperDialog>(m_GatekeeperDialog);
+	}
+	
+	public GateOverviewDialog GateOverview()
+	{
+		return SpawnDialog<GateOverviewDialog>(m_GateOverviewDialog);
+	}
+	
+	public GateRewardDialog GateReward()
+	{
+		return SpawnDialog<GateRewardDialog>(m_GateRewardDialog);
+	}
+	
+	#endregion
+	#region Rankings
+	
+	public RankingLeagueDialog RankingLeague()
+	{
+		return SpawnDialog<RankingLeagueDialog>(m_RankingLeagueDialog);
+	}
+	
+	public RankingProvingDialog RankingProving()
+	{
+		return SpawnDialog<RankingProvingDialog>(m_RankingProvingDialog);
+	}
+	
+	public RankingPointsDialog RankingPoints()
+	{
+		return SpawnDialog<RankingPointsDialog>(m_RankingPointsDialog);
 	}
 	
 	#endregion
@@ -226,6 +328,11 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 		return SpawnDialog<TrainingExpDialog>(m_TrainingExpDialog);
 	}
 	
+	public RewardDialog VipReward()
+	{
+		return SpawnDialog<RewardDialog>(m_VipRewardDialog);
+	}
+	
 	#endregion
 	#region Tutorial
 	
@@ -235,7 +342,7 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 		{
 			var dialog = SpawnDialog<TutorialStandaloneDialog>(m_TutorialStandaloneDialog);
 			
-			dialog.Initialise(GameState.User.Tutorial.GetCurrentStandalone(area));
+			dialog.Initialise(GameState.User.Tutorial.GetCurrentStandalone(area), null);
 			
 			return dialog;
 		}
@@ -271,7 +378,7 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 				var dialog = SpawnDialog<OnboardingEventDialog>(m_OnboardingEventDialog);
 				var onboarding = Data.Instance.Tutorial.FindOnboarding(onboardingId);
 				
-				dialog.Initialise(onboarding);
+				dialog.Initialise(onboarding, null);
 				
 				return dialog;
 			}
@@ -280,12 +387,32 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 		return null;
 	}
 	
+	public TutorialDialog Tutorial(bool isCombat)
+	{
+		return SpawnDialog<TutorialDialog>(isCombat ? m_TutorialCombatDialog : m_TutorialDialog);
+	}
+	
+	public OptionsDialog TutorialSettings()
+	{
+		return SpawnDialog<OptionsDialog>(m_TutorialSettingsDialog);
+	}
+	
+	public TutorialCardDialog TutorialCard()
+	{
+		return SpawnDialog<TutorialCardDialog>(m_TutorialCardDialog);
+	}
+	
+	public TutorialCollideDialog TutorialCollide()
+	{
+		return SpawnDialog<TutorialCollideDialog>(m_TutorialCollideDialog);
+	}
+	
 	#endregion
 	#region Messages
 	
-	public MessageCentre Message()
+	public MessageDialog Message()
 	{
-		return SpawnDialog<MessageCentre>(m_MessageDialog);
+		return SpawnDialog<MessageDialog>(m_MessageDialog);
 	}
 	
 	#endregion
@@ -305,10 +432,20 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 		return SpawnDialog<DialogFriend>(m_FriendDialog);
 	}
 	
+	public AccountMergeDialog AccountMerge()
+	{
+		return SpawnDialog<AccountMergeDialog>(m_AccountMergeDialog);
+	}
+	
+	public ChallengeDialog ChallengeDialog()
+	{
+		return SpawnDialog<ChallengeDialog>(m_ChallengeDialog);
+	}
+	
 	#endregion
 	#region Not enough funds
 	
-	public Dialog NotEnoughFunds(BrowseableVariant variant, OpenCurrencyHandler onBuyMore)
+	public Dialog NotEnoughFunds(EquippableVariant variant, OpenCurrencyHandler onBuyMore)
 	{
 		return NotEnoughFunds(variant.Product.Name, variant.Variation.Cost.Type, onBuyMore);
 	}
@@ -318,14 +455,39 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 		return NotEnoughFunds(nickname.Name, nickname.Cost.Type, onBuyMore);
 	}
 	
+#if TWINS // from another version: the built Tournament has no Cost
 	public Dialog NotEnoughFunds(Tournament tournament, OpenCurrencyHandler onBuyMore)
 	{
 		return NotEnoughFunds(tournament.Name, tournament.Cost.Type, onBuyMore);
 	}
+#endif
 	
 	public Dialog NotEnoughFunds(TrainingSession session, OpenCurrencyHandler onBuyMore)
 	{
 		return NotEnoughFunds(session.Name, session.Cost.Type, onBuyMore);
+	}
+	
+	public Dialog NotEnoughFunds(EquippableVariant variant, TopBar topBar)
+	{
+		return NotEnoughFunds(variant, t => topBar.ShowCurrencyDialog(t));
+	}
+	
+	public Dialog NotEnoughFunds(Product product, TopBar topBar)
+	{
+		return NotEnoughFunds(product.Name, product.Cost.Type, topBar);
+	}
+	
+	public Dialog NotEnoughFunds(TrainingSession session, TopBar topBar)
+	{
+		return NotEnoughFunds(session, t => topBar.ShowCurrencyDialog(t));
+	}
+	
+	/// <summary>
+	/// Buying more opens the top bar's currency dialog.
+	/// </summary>
+	public Dialog NotEnoughFunds(string name, CurrencyType type, TopBar topBar)
+	{
+		return NotEnoughFunds(name, type, t => topBar.ShowCurrencyDialog(t));
 	}
 	
 	public Dialog NotEnoughFunds(string name, CurrencyType type, OpenCurrencyHandler onBuyMore)
@@ -397,8 +559,37 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 		}
 	}
 	
+	/// <summary>
+	/// Destroys every dialog, the waiting ones and the one showing.
+	/// </summary>
+	public void PurgeDialogs()
+	{
+		m_Dialogs.ForEach(d => d.Destroy());
+		m_Dialogs.Clear();
+		
+		DestroyDialog();
+	}
+	
 	#endregion
 	#region New
+	
+	/// <summary>
+	/// Clones the prefab under this canvas as the showing dialog; an AutoPlay dialog enters at
+	/// once, the others show themselves.
+	/// </summary>
+	private T SpawnDialog<T>(GameObject prefab) where T : Dialog
+	{
+		var dialog = prefab.Clone<T>(m_Parent);
+		
+		ShowNewDialog(dialog);
+		
+		if(dialog.AutoPlay)
+		{
+			dialog.Show(TransitionDirection.Forward);
+		}
+		
+		return dialog;
+	}
 	
 	private void ShowNewDialog(Dialog dialog)
 	{

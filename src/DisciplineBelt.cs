@@ -3,5 +3,5 @@
 /// </summary>
 public enum DisciplineBelt
 {
-	None, White, Red, Orange, Yellow, Green, Blue, Purple, Brown, Black
+	None, White, Red, Orange, Yellow, Green, Blue, Purple, Brown, Black, DanTwo
 }

@@ -5,6 +5,7 @@ public enum AccountState
 	Active
 }
 
+#if TWINS // from another version; the LanbeTia.Unity.Mmaf copy is built
 public enum AiType
 {
 	Hardest,
@@ -58,6 +59,7 @@ public enum AnimatorType
     GroundPleb,
     EquipmentReward
 }
+#endif
 
 public enum Announcer
 {
@@ -75,6 +77,7 @@ public enum Area
 	Strategy,
 }
 
+#if TWINS // from another version; the LanbeTia.Unity.Mmaf copy is built
 /// <summary>
 /// Here None comes last, so its underlying value is 3, unlike the other enums where it is 0.
 /// </summary>
@@ -85,6 +88,7 @@ public enum ArenaType
 	Large,
 	None
 }
+#endif
 
 
 public enum BodyPart
@@ -101,6 +105,7 @@ public enum BoostType
 	Exp
 }
 
+#if TWINS // from another version; the LanbeTia.Unity.Mmaf copy is built
 public enum Brand
 {
 	None,
@@ -131,6 +136,7 @@ public enum Brand
 	Tristar,
 	Samurai
 }
+#endif
 
 /// <summary>
 /// Flags, so single gestures combine by bitwise OR; there is no zero value.
@@ -167,7 +173,17 @@ public enum CagePosition
 	HalfGuardBottom,
 	SideMountBottom,
 	FullMountBottom,
-	BackMountBottom
+	BackMountBottom,
+	DropDown,
+	Takedown,
+	Ground,
+	Modifier1,
+	Modifier2,
+	Modifier3,
+	Modifier4,
+	Modifier5,
+	Modifier6,
+	ModifierF
 }
 
 public enum CardFx
@@ -188,6 +204,7 @@ public enum Category
 	Defence
 }
 
+#if TWINS // from another version; the LanbeTia.Unity.Mmaf copy is built
 public enum ChallengeState
 {
 	None,
@@ -204,3 +221,4 @@ public enum ChallengeState
 	Joining,
 	Join
 }
+#endif

@@ -1,4 +1,5 @@
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Animations for an exchange during a fight

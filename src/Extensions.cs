@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using System;
-using WhiteLabel;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Extensions for all the things.
@@ -102,6 +102,13 @@ public static class Extensions {
     /// <typeparam name="T">The 1st type parameter.</typeparam>
     public static void AttemptInvoke (this Action action) {
         if(action != null) action.Invoke();
+    }
+
+    /// <summary>
+    /// Invoke the specified action if it is not null.
+    /// </summary>
+    public static void AttemptInvoke <T1, T2> (this Action<T1, T2> action, T1 arg1, T2 arg2) {
+        if(action != null) action.Invoke(arg1, arg2);
     }
 
     /// <summary>
@@ -323,6 +330,17 @@ public static class Extensions {
         return (T)instance[name];
     }
 
+    /// <summary>
+    /// True when type is, or derives at any depth from, a closed form of the open generic type
+    /// given: both TilePanel&lt;SkillTile&gt; and CurrencyTilePanel match TilePanel&lt;&gt;.
+    /// </summary>
+    public static bool IsSubclassOfRawGeneric(this Type type, Type generic) {
+        for(var current = type; current != null; current = current.BaseType) {
+            if(current.IsGenericType && current.GetGenericTypeDefinition() == generic) return true;
+        }
+        return false;
+    }
+
     public static string EnumToLower<T>(this T obj) {
         return obj.ToString().ToLower();
     }
@@ -337,6 +355,14 @@ public static class Extensions {
         // Negative once endTime has passed. Compared against local time.
         var timeUntil = endTime - now;
         return timeUntil;
+    }
+
+    /// <summary>
+    /// The time left until endTime as its two largest units, such as "2D 5H" (the "high" format
+    /// of StringExtensions).
+    /// </summary>
+    public static string GetHighestValue(this DateTime endTime) {
+        return StringExtensions.ToString(endTime.TimeRemaining(), "high");
     }
 
     public static string GetIdOrDefault(this IGameData data)
@@ -425,9 +451,9 @@ public static class Extensions {
     /// <summary>
     /// Changes the passed list in place and returns that same list.
     /// </summary>
-    public static List<BrowseableVariant> FilterOutBundles(this List<BrowseableVariant> variants)
+    public static List<EquippableVariant> FilterOutBundles(this List<EquippableVariant> variants)
     {
-        var bundles = new List<BrowseableVariant>();
+        var bundles = new List<EquippableVariant>();
 
         // Filter out all the variants that are in a bundle, adding them to the bundles list
         for (int i = 0; i < variants.Count; i++)

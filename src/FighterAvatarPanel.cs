@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Shows the active fighter's level progress, name and mugshot, and reloads the image whenever a
@@ -63,7 +64,7 @@ public class FighterAvatarPanel : HudPanel
         OnLoadNewScreenshot();
     }
 
-    private void OnLoadNewScreenshot()
+    private void OnLoadNewScreenshot(string fighterId = null)
     {
         Screenshotter.Instance.LoadMugshot(delegate(Sprite sprite) {
             m_ImgAvatar.sprite = sprite;

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// A nickname the player can buy or start with. Ownership lives in the fighter's state and not in

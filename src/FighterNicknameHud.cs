@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Lists the nicknames the user owns, so they can inspect, buy or equip them.
@@ -97,14 +98,14 @@ public class FighterNicknameHud : HudController
     protected override void ToScreen(string screen, string camera, TransitionDirection direction)
     {
         // Set before the base ToScreen so the fighter models stay active during the screen change.
-        MonoSingleton<SceneManager>.Instance.DisableMenOnLoad = false;
+        MonoSingleton<SceneController>.Instance.Environment.DisableMenOnLoad = false;
 
         base.ToScreen(screen, camera, direction);
     }
 
     private void RefreshNicknamePanel(TransitionDirection direction, Action callback)
     {
-        var all = Data.Instance.Fighter.AllNicknames;
+        var all = Data.Instance.Stock.Nicknames;
         var id = GameState.Fighter.Nickname.CurrentId;
         // Looked up in the full list before the owned filter runs, so the equipped nickname still
         // shows in the info panel.
@@ -140,9 +141,9 @@ public class FighterNicknameHud : HudController
         }
     }
 
-    private void OnPurchaseNickname(FighterNickname nickname)
+    private void OnPurchaseNickname(NicknameProduct nickname)
     {
-        if (nickname.CanAfford()) {
+        if (nickname.CanPurchase()) {
             nickname.Purchase();
             m_TopBar.UpdateFields();
             // Buying a nickname also equips it at once.
@@ -151,13 +152,11 @@ public class FighterNicknameHud : HudController
             m_InfoPanel.PlayFxPurchase();
         }
         else {
-            Dialogger.Instance.NotEnoughFunds(nickname, delegate (CurrencyType t) {
-                m_TopBar.ShowCurrencyDialog(t);
-            });
+            Dialogger.Instance.NotEnoughFunds(nickname, m_TopBar);
         }
     }
 
-    private void OnEquipNickname(FighterNickname nickname)
+    private void OnEquipNickname(NicknameProduct nickname)
     {
         GameState.Fighter.Nickname.SetCurrent(nickname);
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Shows one nickname's name, cost and lock state, and raises buy and equip events for the screen
@@ -14,8 +15,8 @@ public class FighterNicknameInfoPanel : HudPanel
     // ----------------------------------------
 
     // Events
-    public event Action<FighterNickname> PurchaseNickname = delegate { };
-    public event Action<FighterNickname> EquipNickname = delegate { };
+    public event Action<NicknameProduct> PurchaseNickname = delegate { };
+    public event Action<NicknameProduct> EquipNickname = delegate { };
 
     // Serialized
     [SerializeField]
@@ -41,7 +42,7 @@ public class FighterNicknameInfoPanel : HudPanel
     private Text m_TxtName;
     private Text m_TxtCost;
 
-    private FighterNickname m_Nickname;
+    private NicknameProduct m_Nickname;
 
     // ----------------------------------------
     // Unity Methods
@@ -85,7 +86,7 @@ public class FighterNicknameInfoPanel : HudPanel
         m_ToggleObjs.ForEach(obj => obj.SetActive(state));
     }
 
-    public void Initialise(FighterNickname nickname)
+    public void Initialise(NicknameProduct nickname)
     {
         // Panel state
         Toggle(nickname != null);

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Shows the current team's icon, location and name, and raises SwitchTeam when the switch button

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Top bar for fighter screens. It adds profile level, experience, names, avatar mugshot and a
@@ -173,7 +174,7 @@ public class FighterTopBar : StandardTopBar
     /// <summary>
     ///     Load a new screenshot to display as the fighter mugshot
     /// </summary>
-    private void OnLoadNewScreenshot()
+    private void OnLoadNewScreenshot(string fighterId = null)
     {
         // Display the pre-loaded mugshot instantly (otherwise it'll be empty)
         UpdateMugshotFromStatic();

@@ -1,5 +1,6 @@
 using LanbeTia.Unity.Json;
 using System.Collections.Generic;
+using LanbeTia.Unity.Mmaf;
 
 public class FirstTimeState : ISerialisable, IDeserialisable
 {
@@ -39,6 +40,19 @@ public class FirstTimeState : ISerialisable, IDeserialisable
 	// Have entered create fighter screen
 	private bool m_CreateFighterScreen;
 
+	// Play sessions counted when the review was asked
+	private int m_ReviewSessions;
+
+	// Other first time flags that are finished
+	private List<FirstTime> m_Finished;
+
+	// Sale packs seen and bought
+	private List<string> m_SeenSalePacks;
+	private List<string> m_BoughtSalePacks;
+
+	// Equipment layers the user has been warned cannot be left empty
+	private List<EquipmentLayer> m_UnequipWarned;
+
 	public FirstTimeState()
 	{
 		// Screens
@@ -55,6 +69,11 @@ public class FirstTimeState : ISerialisable, IDeserialisable
 		m_ShareReward = false;
 		m_LeftReview = false;
 		m_FreeEnergy = false;
+
+		m_Finished = new List<FirstTime>();
+		m_SeenSalePacks = new List<string>();
+		m_BoughtSalePacks = new List<string>();
+		m_UnequipWarned = new List<EquipmentLayer>();
 	}
 
 	public bool HadShareReward
@@ -72,6 +91,62 @@ public class FirstTimeState : ISerialisable, IDeserialisable
 		get { return m_LeftReview; }
 	}
 
+	public int SessionsSinceReview
+	{
+		get { return PlaySessions - m_ReviewSessions; }
+	}
+
+	public bool Has(FirstTime flag)
+	{
+		if (flag == FirstTime.ReviewAsked) return m_LeftReview;
+		if (flag == FirstTime.FreeEnergy) return m_FreeEnergy;
+		return m_Finished.Contains(flag);
+	}
+
+	public void Finish(FirstTime flag)
+	{
+		if (flag == FirstTime.FreeEnergy) {
+			FinishFreeEnergy();
+			return;
+		}
+		if (!m_Finished.Contains(flag)) {
+			m_Finished.Add(flag);
+		}
+		Save();
+	}
+
+	public void SeenSalePack(string id)
+	{
+		if (!m_SeenSalePacks.Contains(id)) {
+			m_SeenSalePacks.Add(id);
+			Save();
+		}
+	}
+
+	public void BoughtSalePack(string id)
+	{
+		if (!m_BoughtSalePacks.Contains(id)) {
+			m_BoughtSalePacks.Add(id);
+			Save();
+		}
+	}
+
+	public bool HasBoughtSalePack(string id)
+	{
+		return m_BoughtSalePacks.Contains(id);
+	}
+
+	/// <summary>
+	/// True the first time for each layer only; the layer is then marked warned and saved.
+	/// </summary>
+	public bool WarnAboutUnequipping(EquipmentLayer layer)
+	{
+		if (m_UnequipWarned.Contains(layer)) return false;
+		m_UnequipWarned.Add(layer);
+		Save();
+		return true;
+	}
+
 	public void FinishShareReward()
 	{
 		m_ShareReward = true;
@@ -87,6 +162,7 @@ public class FirstTimeState : ISerialisable, IDeserialisable
 	public void FinishLeftReview()
 	{
 		m_LeftReview = true;
+		m_ReviewSessions = PlaySessions;
 		Save();
 	}
 
@@ -157,6 +233,11 @@ public class FirstTimeState : ISerialisable, IDeserialisable
 		dict = AddBool(dict, "share", m_ShareReward);
 		dict = AddBool(dict, "review", m_LeftReview);
 		dict = AddBool(dict, "energy", m_FreeEnergy);
+		dict.Add("reviewed", m_ReviewSessions.ToJson());
+		dict.Add("done", m_Finished.Extract(f => (int)f).ToJson());
+		dict.Add("packs-seen", m_SeenSalePacks.ToJson());
+		dict.Add("packs-bought", m_BoughtSalePacks.ToJson());
+		dict.Add("unequip", m_UnequipWarned.Extract(l => (int)l).ToJson());
 
 		return dict.ToJson();
 	}
@@ -212,6 +293,26 @@ public class FirstTimeState : ISerialisable, IDeserialisable
 
 		json.Try("sessions", obj => {
 			PlaySessions = obj.Int;
+		});
+
+		json.Try("reviewed", obj => {
+			m_ReviewSessions = obj.Int;
+		});
+
+		json.Try("done", obj => {
+			m_Finished = obj.ToListEnum<FirstTime>();
+		});
+
+		json.Try("packs-seen", obj => {
+			m_SeenSalePacks = obj.ToListString();
+		});
+
+		json.Try("packs-bought", obj => {
+			m_BoughtSalePacks = obj.ToListString();
+		});
+
+		json.Try("unequip", obj => {
+			m_UnequipWarned = obj.ToListEnum<EquipmentLayer>();
 		});
 	}
 

@@ -1,16 +1,17 @@
 using System.Collections.Generic;
 using LanbeTia.Unity.Json;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Friend request or status change, sent with the "Friend" type.
 /// </summary>
-public class FriendMessage : ServerMessage {
+public class FriendMessage : ServerMessage, IDeserialisable {
 	public FriendMessage() {
-		this.Type = ServerMessage.State.Friend;
+		this.Type = ServerMessageType.Friend;
 	}
 
-	public FriendMessage (string userId, string username, string friendId, FriendStatus state)
-	: base(ServerMessage.State.Friend) {
+	public FriendMessage (string userId, string username, string friendId, FriendRequestState state)
+	: base(ServerMessageType.Friend) {
 		this.UserId = userId;
 		this.Username = username;
 		this.FriendId = friendId;
@@ -32,7 +33,7 @@ public class FriendMessage : ServerMessage {
 		private set;
 	}
 	
-	public FriendStatus MessageState {
+	public FriendRequestState MessageState {
 		get;
 		private set;
 	}
@@ -45,7 +46,7 @@ public class FriendMessage : ServerMessage {
 		json.Add("type", this.Type.ToString().ToJson());
 		json.Add("userId", this.UserId.ToJson());
 		json.Add("username", this.Username.ToJson());
-		// The state is written as the FriendStatus name and read back with ParseEnum.
+		// The state is written as the FriendRequestState name and read back with ParseEnum.
 		json.Add("state", this.MessageState.ToString().ToJson());
 		json.Add("friendId", this.FriendId.ToJson());
 		
@@ -59,6 +60,6 @@ public class FriendMessage : ServerMessage {
 		this.Username = json["username"].String;
 		this.FriendId = json["friendId"].String;
 		// Parsed by name, so renaming an enum member breaks messages already in flight.
-		this.MessageState = json["state"].String.ParseEnum<FriendStatus>();
+		this.MessageState = json["state"].String.ParseEnum<FriendRequestState>();
 	}
 }

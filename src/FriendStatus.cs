@@ -1,3 +1,4 @@
+#if TWINS // from another version; the LanbeTia.Unity.Mmaf copy is built
 /// <summary>
 /// None is 0, so an unset friend status reads as None.
 /// </summary>
@@ -13,6 +14,7 @@ public enum FriendStatus
 	Request,
 	Remove
 }
+#endif
 /// <summary>
 /// Both arguments are strings, so swapping user and fighter ids still compiles.
 /// </summary>

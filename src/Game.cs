@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
@@ -21,6 +22,27 @@ public class Game : MonoSingleton<Game> {
     public double Height { get; private set; }
     public double Width { get; private set; }
 
+    /// <summary>
+    /// The time all game timers are measured against.
+    /// </summary>
+    public static DateTime Time { get { return DateTime.Now; } }
+
+    public static string Version { get { return Application.version; } }
+    public static int VersionInt { get { return Version.GetVersionInt(); } }
+
+    /// <summary>
+    /// The app version the server last reported; null and 0 until it has.
+    /// </summary>
+    public static string ServerVersion { get; set; }
+    public static int ServerVersionInt { get; set; }
+
+    /// <summary>
+    /// When the server's day next resets; year 1 (MinValue) until the server has said.
+    /// </summary>
+    public static DateTime ServerReset { get; set; }
+
+    GameObject m_EventSystem;
+
     void OnApplicationQuit() {
         Bugsnag.LeaveBreadcrumb("Application Quit");
     }
@@ -38,6 +60,7 @@ public class Game : MonoSingleton<Game> {
         eventSystem.AddComponent<TouchInputModule>();
         // Made a child with worldPositionStays false, so it is destroyed along with this object.
         eventSystem.transform.SetParent(transform, false);
+        m_EventSystem = eventSystem;
     }
 
     void Update() {
@@ -48,8 +71,13 @@ public class Game : MonoSingleton<Game> {
         }
     }
 
-    public void Quit() {
+    public static void Quit() {
         Application.Quit();
+    }
+
+    public void ToggleEventSystem(bool state)
+    {
+        m_EventSystem.SetActive(state);
     }
 
     public void ToggleBatteryMode(bool state)

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using P31RestKit;
 using System.Collections.Generic;
 
 using UnityEngine;

@@ -5,7 +5,6 @@ using LanbeTia.Unity.Json;
 using LanbeTia.Unity.Mmaf;
 using UnityEngine;
 using UnityEngine.UI;
-using Discipline = LanbeTia.Unity.Mmaf.Discipline;
 using Random = LanbeTia.Unity.Mmaf.Utilities;
 // ReSharper disable MemberCanBePrivate.Global
 // ReSharper disable InconsistentNaming

@@ -1,4 +1,5 @@
 using System;
+using LanbeTia.Unity.Mmaf;
 
 public interface ITransitionable
 {

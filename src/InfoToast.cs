@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// A toast with text.
@@ -39,10 +40,10 @@ public class InfoToast : Toast
 		base.OnBtnTap(eventData);
 		// Disables the button so repeated taps cannot open the message centre again.
 		eventData.Button.ToggleInteractable(false);
-		GymHud hud = MonoSingleton<SceneManager>.Instance.Hud as GymHud;
+		GymHud hud = MonoSingleton<SceneController>.Instance.Hud as GymHud;
 		if(hud != null)
 		{
-			hud.ShowMessageCentre();
+			hud.OnBtnMessages(eventData);
 		}
 	}
 }

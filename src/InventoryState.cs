@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using LanbeTia.Unity.Json;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Owned equipment variant ids plus ids from earlier loads that stock did not recognise. The hash

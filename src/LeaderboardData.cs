@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Leaderboard reward zones, each covering a range of rank values.

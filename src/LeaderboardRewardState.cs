@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using LanbeTia.Unity.Json;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// A timed leaderboard reward zone. The first timer runs the zone's time; when it ends, a cooldown

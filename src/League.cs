@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// A league made of a starting tournament and every tournament reachable from it through links.

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Holds all leagues, tournaments and tournament fighters. The public lists are copies, but the

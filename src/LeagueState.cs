@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using LanbeTia.Unity.Json;
+using LanbeTia.Unity.Mmaf;
 
 public class LeagueState : ISerialisable, IDeserialisable, IGameData
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using LanbeTia.Unity.Json;
+using LanbeTia.Unity.Mmaf;
 
 public class LeagueStateCollection : ISerialisable, IDeserialisable
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Prime31;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 public class LocalNotificationManager
 {
@@ -24,10 +25,14 @@ public class LocalNotificationManager
         Debug.Log("Scheduling notification for: " + type + " in " + duration + "seconds");
     }
 
-    public void CancelNotifications(NotificationType type)
+    public void CancelNotifications(NotificationType type, bool forget = false)
     {
-        // Ids stay in the map after cancelling, so later calls cancel them again.
+        // Unless forgotten, ids stay in the map after cancelling, so later calls cancel them again.
         GetIds(type).ForEach(id => EtceteraAndroid.cancelNotification(id));
+        if (forget)
+        {
+            m_IdMap.Remove(type);
+        }
 
         Debug.Log("Cancelled notifications for: " + type.ToString());
     }

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using GooglePlayGames;
 using GooglePlayGames.OurUtils;
+using LanbeTia.Unity.Mmaf;
 
 
 

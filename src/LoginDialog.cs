@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using GooglePlayGames;
 using GooglePlayGames.OurUtils;
+using LanbeTia.Unity.Mmaf;
 
 
 public class LoginDialog : Dialog
@@ -18,6 +19,11 @@ public class LoginDialog : Dialog
     }
 
     public Action OnLoggedIn = () => Debug.Log("Logged In");
+
+    /// <summary>
+    /// Closing the dialog without logging in.
+    /// </summary>
+    public Action OnManualClose = () => { };
 
     LoginDialog.State m_CurrentState;
 	LoginDialog.State m_PreviousState;
@@ -107,15 +113,13 @@ public class LoginDialog : Dialog
 
     private void Login(string email, string password, Action fail)
     {
-        MonoSingleton<Kimura>.Instance.Login(email, password.HashToMD5(), () =>
+        MonoSingleton<Kimura>.Instance.Login(email, password.HashToMD5(), user =>
         {
             if (this != null)
             {
-                MonoSingleton<Kimura>.Instance.CheckOnline();
-				
-                GameState.SaveToCache();
-
-                OnLoggedIn.AttemptInvoke();
+                // The account downloaded is checked against the local one (kept, merged or
+                // replaced); completing the login saves it and starts the online checks.
+                MonoSingleton<Kimura>.Instance.CheckLogin(user, () => OnLoggedIn.AttemptInvoke(), () => SetState(LoginDialog.State.Login));
             }
         },
 		() =>
@@ -198,11 +202,12 @@ public class LoginDialog : Dialog
             {
                                           if (GameState.User != null && !GameState.User.Network.LoggedIn)
                                           {
-                                              GameState.User.Network.SetState(AccountState.Guest, false);
+                                              GameState.User.Network.SetState(AccountState.Guest);
                                               GameState.User.SetName("Guest", false);
                                               GameState.User.Email = string.Empty;
                                           }
                                           Close();
+                                          OnManualClose.AttemptInvoke();
                                       });
 
         PlayGamesHelperObject.RunOnGameThread(() =>

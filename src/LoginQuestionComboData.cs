@@ -1,6 +1,8 @@
+using LanbeTia.Unity.Mmaf;
+
 public class LoginQuestionComboData : ComboData
 {
-	public LoginQuestionComboData(string title, string selected) : base("root", title)
+	public LoginQuestionComboData(string title, string selected) : base("root", title, false)
 	{
 		AddQuestion("lcd1", "What is the name of your favourite pet?", selected);
         AddQuestion("lcd2", "What is your mothers maiden name?", selected);

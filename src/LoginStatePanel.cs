@@ -2,6 +2,7 @@ using GooglePlayGames.OurUtils;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 
 using LocalUser = GooglePlayGames.PlayGamesLocalUser;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Match class to hold the data for the current fight
@@ -39,6 +40,9 @@ public class Match
 	public GameLocation Location { get; private set; }
 	
 	public float WinTime { get; set; }
+
+	//Have this match's leaderboard points been posted?
+	private bool m_PointsSent;
 	
 	//Returns true if either knocked out ect, or time ran out
 	public bool MatchOver
@@ -116,25 +120,25 @@ public class Match
 		//Initialise the fighters in the match with the skills
 		if ( pSkills.Count > 0 )
 		{
-			// Skills supplied by combat info replace the filtered pool, and the false flag passed
-			// with them differs from the fallback below.
+			// Skills supplied by combat info replace the filtered pool and keep their order, unlike
+			// the shuffled fallback below.
 			skills = pSkills;
-			Player.Initialise( skills, false );
+			Player.InitialiseFixed( skills );
 		}
 		else
 		{
-			Player.Initialise( skills, true );
+			Player.Initialise( skills );
 		}
 
 		var oSkills = combatInfo.GetOpponentSkills();
 
 		if ( oSkills.Count > 0 )
 		{
-			Opponent.Initialise( oSkills, false );
+			Opponent.InitialiseFixed( oSkills );
 		}
 		else
 		{
-			Opponent.Initialise( opponent.Decks.Active, true );
+			Opponent.Initialise( opponent.Decks.Active );
 		}
 
 		// Zero or below means no override, so a fighter keeps the health its profile gives; the
@@ -168,7 +172,7 @@ public class Match
 	}
     private List<Skill> FilterByLearned(List<Skill> skills)
     {
-		return skills.FindAll(s => s.IsLearned());
+		return skills.FindAll(s => !s.IsLocked());
     }
 
     public void SetLocation(GameLocation location)
@@ -223,20 +227,45 @@ public class Match
                 }
 			}
 
-			if ( Type == MatchType.PvP )
+			// Ranked fights post their leaderboard points here; a quit (NoContest) is posted by the
+			// combat screen, which knows the points of a quit.
+			if ( Result.WinMethod != WinType.NoContest )
 			{
-				if ( winner == Player )
-				{
-					// PvP gives 10 points for a player win and takes 5 for any other result,
-					// including a NoContest win by the player.
-					MonoSingleton<Kimura>.Instance.SendPoints(10);
-				}
-				else
-				{
-					MonoSingleton<Kimura>.Instance.SendPoints(-5);
-				}
+				AttemptSendPvpPoints( false );
 			}
 		}
+	}
+
+	/// <summary>
+	/// Ranked fights count for the leaderboard: the lobby and the quick fight against another
+	/// player's fighter.
+	/// </summary>
+	public bool IsLeaderboardLegal()
+	{
+		return Location == GameLocation.Ranked || Location == GameLocation.RankedQuick;
+	}
+
+	/// <summary>
+	/// Posts the player's points for a decided ranked fight, once per match. The standing before
+	/// and the points are kept for the points dialog of the rewards screen.
+	/// </summary>
+	public void AttemptSendPvpPoints( bool quit )
+	{
+		Tuple<int, int> points = IsLeaderboardLegal() && !m_PointsSent ? RewardFormula.GetLeaderboardPoints( this, quit ) : null;
+		if ( points == null )
+		{
+			return;
+		}
+
+		m_PointsSent = true;
+		bool won = Result.Winner == Player;
+		LeaderboardState leaderboard = GameState.User.Leaderboard;
+		int score = leaderboard.GetAdjustedScore( won ? points.A : points.B );
+		leaderboard.UpdateWinStreak( won );
+
+		RewardFormula.OldScore = leaderboard.Points;
+		RewardFormula.PendingScore = score;
+		MonoSingleton<Kimura>.Instance.PostLeaderboardScore( score );
 	}
 	
 	public Fighter CheckForTechnicalKnockout( bool allowLoss = true )
@@ -325,7 +354,7 @@ public class Match
 
 	public void ClearStaminaEffects()
 	{
-		Player.ActiveEffects.ClearStamina();
-		Opponent.ActiveEffects.ClearStamina();
+		Player.ActiveEffects.ClearStaminaModifier();
+		Opponent.ActiveEffects.ClearStaminaModifier();
 	}
 }

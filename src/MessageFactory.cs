@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
-using norraRa;
+using LanbeTia.Unity.Json;
+using LanbeTia.Unity.Mmaf;
 
 public static class MessageFactory
 {
@@ -11,7 +12,7 @@ public static class MessageFactory
         // Username is used for both summaries.
         message.SetShortSummary(username);
         message.SetLongSummary(username);
-        message.SetState(state);
+        message.SetStatus(state);
         // Item order is user id first, then username; readers of the item rely on that order.
         message.SetItem(new List<string>{userId, username});
 
@@ -50,9 +51,50 @@ public static class MessageFactory
     {
         var message = new MessageState(MessageAreaType.Reward);
 
-        message.SetState(state);
+        message.SetStatus(state);
         // The reward JSON is stored as a single-element list.
         message.SetItem(new List<string> {json});
+
+        return message;
+    }
+
+    /// <summary>
+    /// A reward as the server sent it; the same message is made again from its JSON text.
+    /// </summary>
+    public static MessageState Reward(JsonObject json, MessageStatus state = MessageStatus.Unclaimed)
+    {
+        return Reward(json.ToString(), state);
+    }
+
+    /// <summary>
+    /// A reward this version cannot read: the JSON is kept as the only item, so it can be read
+    /// again once the game is updated.
+    /// </summary>
+    public static MessageState BrokenReward(JsonObject json)
+    {
+        return BrokenReward(json.ToString());
+    }
+
+    public static MessageState BrokenReward(string json)
+    {
+        var message = new MessageState(MessageAreaType.BrokenReward);
+
+        message.SetItem(new List<string> {json});
+
+        return message;
+    }
+
+    /// <summary>
+    /// A message the server sent as text: the text is shown as the summary and kept as the item,
+    /// from which the message is made again.
+    /// </summary>
+    public static MessageState Info(string text)
+    {
+        var message = new MessageState(MessageAreaType.Info);
+
+        message.ForceShortSummary(text);
+        message.ForceLongSummary(text);
+        message.SetItem(text);
 
         return message;
     }

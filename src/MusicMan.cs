@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Owns background music, holding three mixer groups and at most one loaded area at a time; music
@@ -235,6 +236,30 @@ public class MusicMan : PrefabSingleton<MusicMan>
         }
     }
 
+    public void CleanUp()
+    {
+        Audio.Instance.DeleteAllSounds(Audio.Type.Music);
+        m_CurrentArea = string.Empty;
+    }
+
+    public void FighterCreationHud()
+    {
+        SingleArea(StorePath, "store_createfighter", null);
+    }
+
+    /// <summary>
+    /// The team and discipline steps of fighter creation play the training select music.
+    /// </summary>
+    public void FighterCreationHudOther()
+    {
+        TrainingSelect();
+    }
+
+    public void Quests()
+    {
+        SingleArea(MiscPath, "quests_001", null);
+    }
+
     public void Loading()
     {
         SingleArea(LoadingPath, "loading_001", null);
@@ -243,6 +268,11 @@ public class MusicMan : PrefabSingleton<MusicMan>
     public void Credits()
     {
         SingleArea(MiscPath, "credits_001", null);
+    }
+
+    public void Sponsor()
+    {
+        SingleArea(MiscPath, "sponsor_001", null);
     }
 
     public void TrainingSelect(Action callback = null)

@@ -1,8 +1,6 @@
 using System.Linq;
 using LanbeTia.Unity.Mmaf;
-using LanbeTia.Unity.Json;
 using UnityEngine;
-using UniExtensions;
 using UnityEngine.UI;
 
 /// <summary>
@@ -66,15 +64,15 @@ public class NetworkTest : MonoBehaviour {
 
         GUILayout.Space(10);
 
-        // Sign-up and account buttons are mutually exclusive, selected by HasSignedUp.
-        if (!GameState.User.HasSignedUp) {
+        // Sign-up and account buttons are mutually exclusive, selected by the account state.
+        if (GameState.User.Network.State == AccountState.None) {
 			if(GUILayout.Button("Sign Up User", Width, Height)) {
                 // Starts the timer with no request, so nothing ever stops it.
                 OnStart();
 			}
         }
 
-        if (GameState.User.HasSignedUp) {
+        if (GameState.User.Network.State != AccountState.None) {
 			if(GUILayout.Button("First Login", Width, Height)) {
                 OnStart();
             }
@@ -93,7 +91,7 @@ public class NetworkTest : MonoBehaviour {
             if (GUILayout.Button("# Create Fighter #", Width, Height)) {
                 OnStart();
                 // The fighter is made locally first, and the save then sends it to the server.
-                GameState.Instance.MakeFighter();
+                GameState.User.AddFighter(new FighterProfile(Data.Instance.Fighter.PresetFighters.GetRandom()));
                 GameState.SaveToServer(() => {
                     Debug.Log("Added Fighter callback");
                     OnStop();
@@ -130,7 +128,7 @@ public class NetworkTest : MonoBehaviour {
 		DrawPair("Email", GameState.User.Email);
 		DrawPair("Username", GameState.User.Name);
         GUILayout.Space(10);
-		DrawPair("Signed Up", GameState.User.HasSignedUp.ToString());
+		DrawPair("Signed Up", (GameState.User.Network.State != AccountState.None).ToString());
         GUILayout.Space(10);
 		DrawPair("Access Token", GameState.User.Network.AccessToken);
 		DrawPair("Account State", GameState.User.Network.State.ToString());

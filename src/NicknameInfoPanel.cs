@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Shows the chosen nickname's name.

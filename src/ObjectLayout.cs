@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 [RequireComponent(typeof(RectTransform))]
 /// <summary>

@@ -70,6 +70,8 @@ public class ObjectPool : Pool
 
 	private List<PoolObject> m_Pool;
 
+	public int Count { get { return m_Pool.Count; } }
+
 	/// <summary>
 	/// Init
 	/// </summary>

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Example of simple screen shaking effect.

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 
 
 /// <summary>
@@ -14,6 +15,12 @@ public class OnOffToggle : MonoBehaviour
 	{
 		m_Off = transform.FindGameObject("Off");
 		m_On = transform.FindGameObject("On");
+	}
+
+	public void SetState(bool state)
+	{
+		m_Off.SetActive(!state);
+		m_On.SetActive(state);
 	}
 
 	public void OnBtnToggle(Interaction eventData)

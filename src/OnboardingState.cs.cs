@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using LanbeTia.Unity.Json;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Tutorial progress for one area: dismissed event ids and a counter that marks completion.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Value over normalised time t, either a single curve or random between two curves.

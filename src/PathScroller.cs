@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Moves the scene camera along a named path: drag sets a velocity that decays by friction each
@@ -29,7 +30,7 @@ public class PathScroller : MonoBehaviour
     private void Awake()
     {
         m_Target = MonoSingleton<CameraMan>.Instance.SceneCam;
-        Path = MonoSingleton<SceneManager>.Instance.Environment.Paths.Get<ScrollerPath>(m_PathName);
+        Path = MonoSingleton<SceneController>.Instance.Environment.GetPath(m_PathName) as ScrollerPath;
         m_Duration = Path.GetDuration();
     }
 

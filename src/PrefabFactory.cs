@@ -1,5 +1,5 @@
-using norraRa;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 public static class PrefabFactory
 {

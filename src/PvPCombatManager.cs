@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using P31RestKit;
 using LanbeTia.Unity.Json;
 using UnityEngine;
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Pointer target that classifies a press as tap, drag or long press from its mask, movement and
@@ -6,7 +7,7 @@ using UnityEngine;
 /// </summary>
 [DisallowMultipleComponent]
 [RequireComponent(typeof(BoxCollider), typeof(CanvasGroup))]
-public class RectButton : MonoBehaviour
+public class RectButton : ForceAwakeMono
 {
     /// <summary>
     /// Compared against squared distance, so 2500 means 50 units from the start position.
@@ -29,12 +30,18 @@ public class RectButton : MonoBehaviour
     private UiEffect m_FxValid;
     [SerializeField]
     private ButtonSfx m_Sfx;
+    /// <summary>
+    /// How the button shrinks while pressed; this button plays no shrink, whatever the style.
+    /// </summary>
+    [SerializeField]
+    protected ButtonShrink m_ShrinkStyle;
     
     private bool m_WasClicked;
     private bool m_IsDrag;
     private bool m_IsLong;
     
     private CanvasGroup m_CanvasGroup;
+    private string m_PreviousTag;
     
     private Vector3 m_StartPos;
     private Vector3 m_LastPos;
@@ -67,8 +74,12 @@ public class RectButton : MonoBehaviour
 
     public RectTransform Transform { get; private set; }
     public BoxCollider HitBox { get; private set; }
+    /// <summary>
+    /// The one interaction of this button, updated on every press, hold and release.
+    /// </summary>
+    public Interaction EventData { get; private set; }
     
-    protected virtual void Awake()
+    protected override void Awaken()
     {
         // Kinematic, so physics never moves the button.
         gameObject.AddComponent<Rigidbody>().isKinematic = true;
@@ -83,6 +94,7 @@ public class RectButton : MonoBehaviour
         Transform = GetComponent<RectTransform>();
         HitBox = GetComponent<BoxCollider>();
         HitBox.isTrigger = true;
+        EventData = new Interaction(Transform, this);
     }
 
     protected virtual void Start()
@@ -96,6 +108,23 @@ public class RectButton : MonoBehaviour
     protected virtual void Reset()
     {
         ResizeToRect();
+    }
+
+    /// <summary>
+    /// Tags the button so it stays pressable while the button manager filters by that tag.
+    /// </summary>
+    public void SetTag(string tag)
+    {
+        if (gameObject.tag != tag)
+            m_PreviousTag = gameObject.tag;
+
+        gameObject.tag = tag;
+    }
+
+    public void ClearTag()
+    {
+        if (m_PreviousTag != null)
+            gameObject.tag = m_PreviousTag;
     }
 
     public void SetMask(ButtonMask mask)
@@ -139,6 +168,7 @@ public class RectButton : MonoBehaviour
         m_LastPos = m_StartPos;
 
         m_WasClicked = true;
+        EventData.OnPointerDown();
         
         TriggerEffect(ButtonTrigger.Pressed);
 
@@ -154,6 +184,8 @@ public class RectButton : MonoBehaviour
     {
         if(m_WasClicked)
         {
+            EventData.OnPointerHold(hit);
+
             if(m_IsDrag)
             {
                 m_OnDrag.Hold.Invoke(GetInteraction(hit));
@@ -189,6 +221,8 @@ public class RectButton : MonoBehaviour
     {
         if(m_WasClicked)
         {
+            EventData.OnPointerUp(hit);
+
             if(m_IsDrag)
             {
                 TriggerEffect(ButtonTrigger.InvalidInput);
@@ -212,12 +246,13 @@ public class RectButton : MonoBehaviour
             }
             
             m_WasClicked = false;
+            EventData.OnRelease();
         }
     }
 
     protected Interaction GetInteraction(bool hit = true)
     {
-        return new Interaction(Transform, this, m_StartPos, m_LastPos, m_StartTime, hit);
+        return EventData;
     }
 
     private void TriggerEffect(ButtonTrigger trigger)

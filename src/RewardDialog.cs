@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Shows a reward, granting it as soon as the dialog is initialised.
@@ -8,6 +9,11 @@ public class RewardDialog : Dialog
 {
     private AnimationEffect m_FxTitle;
     private RewardPanel m_RewardPanel;
+
+    /// <summary>
+    /// Whether the shown reward may be doubled; set by the caller before Initialise.
+    /// </summary>
+    public bool IsDoubleable { get; private set; }
 
     protected override void Awake()
     {
@@ -30,12 +36,31 @@ public class RewardDialog : Dialog
         Singleton<Data>.Instance.Achievements.SendAchievements();
     }
 
+    /// <summary>
+    /// Shows the quest's first reward; any further rewards are granted with it, then the quest is
+    /// claimed.
+    /// </summary>
+    public void Initialise(Quest quest)
+    {
+        Initialise(quest.Rewards[0]);
+        for (int i = 1; i < quest.Rewards.Count; i++)
+        {
+            quest.Rewards[i].Award();
+        }
+        quest.Claim();
+    }
+
+    public void ToggleDoubleable(bool state)
+    {
+        IsDoubleable = state;
+    }
+
     public override void Begin()
     {
         base.Begin();
 
-        MonoSingleton<SceneManager>.Instance.Environment.SetActive(false);
-        MonoSingleton<SceneManager>.Instance.Hud.SetActive(false);
+        MonoSingleton<SceneController>.Instance.Environment.SetActive(false);
+        MonoSingleton<SceneController>.Instance.Hud.SetActive(false);
     }
 
     /// <summary>
@@ -47,8 +72,8 @@ public class RewardDialog : Dialog
         MonoSingleton<ButtonManager>.Instance.ToggleInput(false);
         m_Animation.Play("PreExit", delegate
                                     {
-                                        MonoSingleton<SceneManager>.Instance.Environment.SetActive(true);
-                                        MonoSingleton<SceneManager>.Instance.Hud.SetActive(true);
+                                        MonoSingleton<SceneController>.Instance.Environment.SetActive(true);
+                                        MonoSingleton<SceneController>.Instance.Hud.SetActive(true);
                                         MonoSingleton<ButtonManager>.Instance.ToggleInput(true);
                                         base.OnBtnPrimary(eventData);
                                     });

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// One leaderboard band, from Min to Max inclusive, with its timing values and its reward ids.
@@ -101,9 +102,9 @@ public class RewardZone : GameData {
             }
 
             if (info.Type == RewardType.Equipment) {
-                var product = info.GetReward<EquipmentProduct>();
+                var product = info.GetEquipment();
 
-                if(GameState.Fighter.Inventory.HasEquipment(product.Id))
+                if(GameState.Fighter.Equipment.Has(product.Id))
                 {
                     list.Remove(info);
                 }

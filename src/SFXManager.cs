@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Plays one-shot and looping effects through the "Main" mixer group; clips are loaded by folder
@@ -28,6 +29,7 @@ public class SFXManager : PrefabSingleton<SFXManager>
     private const string MinigameInteractPath = "interact";
     private const string TapFillPath = "tapfill2";
     private const string CircleTimerPath = "circletimer";
+    private const string KoHeartbeatPath = "heartbeat_001";
 
     private const string GroupName = "Main";
     private AudioClip m_LastImpact;
@@ -258,6 +260,10 @@ public class SFXManager : PrefabSingleton<SFXManager>
 
     public void Lock() { GetClip(CombatFolder, "lock05"); }
 
+    public void KoHeartbeat() { GetClip(CombatFolder, KoHeartbeatPath, true); }
+
+    public void StopKoHeartbeat() { Audio.Instance.DeleteSound(Audio.Type.SFX, KoHeartbeatPath); }
+
     private bool m_AllowBeep = true;
     public void TimerBeep()
     {
@@ -327,6 +333,11 @@ public class SFXManager : PrefabSingleton<SFXManager>
     public void StopTicker()
     {
         Audio.Instance.DeleteAllSounds(Audio.Type.SFX, "ticker");
+    }
+
+    public void StopCounter()
+    {
+        Audio.Instance.DeleteAllSounds(Audio.Type.SFX, "counter");
     }
 
     public void StopXpCounter()

@@ -1,3 +1,5 @@
+using LanbeTia.Unity.Mmaf;
+
 /// <summary>
 /// User is 0 and the default; Area is value 17.
 /// </summary>

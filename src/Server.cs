@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using LanbeTia.Unity.Json;
 
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// This singleton sends every game request through SendMessage. It also watches reachability and
@@ -44,6 +45,27 @@ public class Server : PrefabSingleton<Server>
 
     private float m_RetryTime = 1f;
 
+    /// <summary>
+    /// The calls on their way, by type, so that RemoveAllNuggets can drop those of one type.
+    /// </summary>
+    private readonly List<Nugget> m_Nuggets = new List<Nugget>();
+
+    /// <summary>
+    /// A screen can keep the busy icon hidden; ToggleIconAllowed sets this as each screen begins.
+    /// </summary>
+    private bool m_IconAllowed = true;
+
+    /// <summary>
+    /// One call waiting for its reply: its type, whether it holds the lock, and whether it was
+    /// dropped, in which case its reply runs no callback.
+    /// </summary>
+    private class Nugget
+    {
+        public CallType Type;
+        public bool Locked;
+        public bool Removed;
+    }
+
     public void Awake()
     {
         MasterLock = false;
@@ -78,6 +100,54 @@ public class Server : PrefabSingleton<Server>
     {
         m_AllowConnectionTimer = false;
         ToggleConnectionTimer(false);
+    }
+
+    /// <summary>
+    /// Touching Instance makes the server from its prefab at start; Awake finds the icon.
+    /// </summary>
+    public void Initialise()
+    {
+    }
+
+    public void ToggleIconAllowed(bool allowed)
+    {
+        m_IconAllowed = allowed;
+        if (!allowed)
+        {
+            NetworkIcon.SetActive(false);
+        }
+    }
+
+    /// <summary>
+    /// The icon has a look for the screens and one for combat, a child each; only the chosen one
+    /// shows.
+    /// </summary>
+    public void ToggleIconStyle(bool combat)
+    {
+        NetworkIcon.FindChild("Combat").SetActive(combat);
+        NetworkIcon.FindChild("Hud").SetActive(!combat);
+    }
+
+    public void ToggleNetworkIcon(bool state)
+    {
+        NetworkIcon.SetActive(state && m_IconAllowed);
+    }
+
+    /// <summary>
+    /// Drops the calls of one type still waiting for their reply: the reply runs no callback. With
+    /// unlock, a lock one of them holds is let go at once, so the next call need not wait for it.
+    /// </summary>
+    public void RemoveAllNuggets(CallType type, bool unlock = false)
+    {
+        foreach (Nugget nugget in m_Nuggets.FindAll(n => n.Type == type))
+        {
+            nugget.Removed = true;
+            if (unlock && nugget.Locked)
+            {
+                nugget.Locked = false;
+                MasterLock = false;
+            }
+        }
     }
 
     private void ToggleConnectionTimer(bool state)
@@ -226,7 +296,7 @@ public class Server : PrefabSingleton<Server>
     /// With showIcon false, the icon is neither shown nor hidden, so a background poll leaves the
     /// icon of another request alone.
     /// </summary>
-    private IEnumerator SendMessage(HTTP.Request request, Action<HTTP.Response> success, Action fail, bool ignoreLock = false, bool showIcon = true)
+    private IEnumerator SendMessage(HTTP.Request request, Action<HTTP.Response> success, Action fail, bool ignoreLock = false, bool showIcon = true, CallType type = CallType.None)
     {
         // Only one locked request runs at a time. A request sent with ignoreLock neither waits for
         // the lock nor takes it, so polls and posts during a match can overlap a locked call. A
@@ -241,14 +311,34 @@ public class Server : PrefabSingleton<Server>
 
             if (showIcon)
             {
-                NetworkIcon.SetActive(true);
+                ToggleNetworkIcon(true);
             }
+
+            Nugget nugget = new Nugget { Type = type, Locked = !ignoreLock };
+            m_Nuggets.Add(nugget);
 
             // The coroutine waits here until the send completes, succeeds or throws. Only then are
             // the lock and the icon released.
             yield return request.Send();
 
-            HandleOutput(request, success, fail, showIcon);
+            m_Nuggets.Remove(nugget);
+            if (nugget.Removed)
+            {
+                // A dropped call lets go of the lock (unless RemoveAllNuggets already did) and the
+                // icon, and runs no callback.
+                if (nugget.Locked)
+                {
+                    MasterLock = false;
+                }
+                if (showIcon)
+                {
+                    NetworkIcon.SetActive(false);
+                }
+            }
+            else
+            {
+                HandleOutput(request, success, fail, showIcon);
+            }
         }
         else
         {
@@ -651,7 +741,7 @@ public class Server : PrefabSingleton<Server>
         StartCoroutine(SendMessage(request, success, fail, false));
     }
 
-    public void CreateAccount(JsonObject data, string username, string email, string password, string question, string answer, Action<HTTP.Response> success, Action fail)
+    public void CreateAccount(JsonObject data, string username, string email, string password, string question, string answer, Action<HTTP.Response> success, Action fail, bool ignoreLock = false)
     {
         string platform = "editor";
 
@@ -671,7 +761,7 @@ public class Server : PrefabSingleton<Server>
 
         HTTP.Request request = Post("https://kimura-app.example/v2/account/create", KeyForm(form), 30f, false);
 
-        StartCoroutine(SendMessage(request, success, fail, false));
+        StartCoroutine(SendMessage(request, success, fail, ignoreLock));
     }
 
     public void MergeAccount(string id, string password, string answer, Action<HTTP.Response> success, Action fail)
@@ -756,7 +846,7 @@ public class Server : PrefabSingleton<Server>
 
         // Message polling ignores the lock and hides the icon, so it can run in the background at
         // any time.
-        StartCoroutine(SendMessage(request, success, fail, true, false));
+        StartCoroutine(SendMessage(request, success, fail, true, false, CallType.Messages));
     }
 
     public void PostInit(string userId, string matchId, int round, int turn, JsonObject data, Action<HTTP.Response> success, Action fail)
@@ -895,7 +985,15 @@ public class Server : PrefabSingleton<Server>
 
         HTTP.Request request = Get(Protocol.KimuraProtocol.GetUser(userId), keys);
 
-        StartCoroutine(SendMessage(request, success, fail, true));
+        StartCoroutine(SendMessage(request, success, fail, true, true, CallType.FriendsFighters));
+    }
+
+    /// <summary>
+    /// Several friends at once: their ids joined with commas ("a,b,c") in one user path.
+    /// </summary>
+    public void GetFriendInfo(string userId, string friendIds, Action<HTTP.Response> success, Action fail)
+    {
+        GetFriendInfo(friendIds, success, fail);
     }
 
     public void GetFBFriendInfo(string userId, Action<HTTP.Response> success, Action fail)
@@ -913,7 +1011,25 @@ public class Server : PrefabSingleton<Server>
 
         HTTP.Request request = Get(Protocol.KimuraProtocol.GetUser(userId), keys);
 
-        StartCoroutine(SendMessage(request, success, fail, true));
+        StartCoroutine(SendMessage(request, success, fail, true, true, CallType.FriendsFighters));
+    }
+
+    /// <summary>
+    /// The fighters of several users at once: the users' ids joined with commas, and the same
+    /// keys for each fighter.
+    /// </summary>
+    public void GetFighterInfo(string userId, List<string> fighterIds, string userIds, Action<HTTP.Response> success, Action fail)
+    {
+        List<string> keys = new List<string>();
+        for (int i = 0; i < fighterIds.Count; i++)
+        {
+            keys.Add("fighters." + fighterIds[i] + ".nickname.name");
+            keys.Add("fighters." + fighterIds[i] + ".state.lvl");
+        }
+
+        HTTP.Request request = Get(Protocol.KimuraProtocol.GetUser(userIds), keys);
+
+        StartCoroutine(SendMessage(request, success, fail, true, true, CallType.FriendsFighters));
     }
 
     public void SearchUsers(string userId, string search, Action<HTTP.Response> success, Action fail)
@@ -992,21 +1108,21 @@ public class Server : PrefabSingleton<Server>
         {
             update.Add("pvp", pvpPoints.ToJson());
         }
-        HTTP.Request request = Post(Protocol.KimuraProtocol.SendPoints(userId, fighterId, teamId), DataForm(update.ToJson()));
+        HTTP.Request request = Post(Protocol.KimuraProtocol.Points(userId, fighterId, teamId), DataForm(update.ToJson()));
 
         StartCoroutine(SendMessage(request, success, fail, true));
     }
 
     public void GetTopFighters(string userId, string fighterId, string teamId, Action<HTTP.Response> success, Action fail)
     {
-        HTTP.Request request = Get(Protocol.KimuraProtocol.GetTopFighters(userId, fighterId, teamId));
+        HTTP.Request request = Get(Protocol.KimuraProtocol.Points(userId, fighterId, teamId));
 
         StartCoroutine(SendMessage(request, success, fail, true));
     }
 
     public void GetTeamsFighters(string userId, string fighterId, string teamId, Action<HTTP.Response> success, Action fail)
     {
-        HTTP.Request request = Get(Protocol.KimuraProtocol.GetTeamsFighters(userId, fighterId, teamId), "X-Team", "true");
+        HTTP.Request request = Get(Protocol.KimuraProtocol.Points(userId, fighterId, teamId), "X-Team", "true");
 
         StartCoroutine(SendMessage(request, success, fail, true));
     }
@@ -1030,24 +1146,208 @@ public class Server : PrefabSingleton<Server>
         StartCoroutine(SendMessage(request, success, fail, true));
     }
 
-    public void JoinLobby(string userId, string fighterId, Action<HTTP.Response> success, Action fail)
+    /// <summary>
+    /// The score is added to the player's points in the league (or tournament) named. A forced
+    /// post goes past the lock.
+    /// </summary>
+    public void PostLeaderboardScore(string userId, string username, string leagueId, int rank, int score, bool force, Action<HTTP.Response> success, Action fail)
     {
-        // Lobby calls send no API key and use a 30-second timeout.
-        HTTP.Request request = Post(Protocol.KimuraProtocol.JoinLobby(userId, fighterId), DataForm(string.Empty), 30f, false);
+        List<Tuple<string, string>> form = new List<Tuple<string, string>>()
+          { new Tuple<string, string> ("score", score.ToString()),
+            new Tuple<string, string> ("rank", rank.ToString()) };
+
+        HTTP.Request request = Post(Protocol.KimuraProtocol.PostLeaderboard(userId, username, leagueId), KeyForm(form));
+
+        StartCoroutine(SendMessage(request, success, fail, force));
+    }
+
+    public void GetLeaderboardUsers(string userId, string username, string leagueId, Action<HTTP.Response> success, Action fail)
+    {
+        HTTP.Request request = Get(Protocol.KimuraProtocol.GetLeaderboard(userId, username, leagueId));
 
         StartCoroutine(SendMessage(request, success, fail, false));
     }
 
-    public void PollLobby(string lobbyId, Action<HTTP.Response> success, Action fail)
+    /// <summary>
+    /// The league's rows for the friends only: "id.username" entries joined with commas.
+    /// </summary>
+    public void GetLeaderboardFriends(string userId, string username, string leagueId, string friends, Action<HTTP.Response> success, Action fail)
     {
-        HTTP.Request request = Get(Protocol.KimuraProtocol.PollLobby(lobbyId), 30f, false);
+        HTTP.Request request = Get(Protocol.KimuraProtocol.GetLeaderboard(userId, username, leagueId), "X-Search", friends);
 
         StartCoroutine(SendMessage(request, success, fail, false));
+    }
+
+    /// <summary>
+    /// The names of several users at once, their ids joined with commas.
+    /// </summary>
+    public void GetLeaderboardFriendInfos(string userId, string friendIds, Action<HTTP.Response> success, Action fail)
+    {
+        List<string> keys = new List<string> { "user.username" };
+
+        HTTP.Request request = Get(Protocol.KimuraProtocol.GetUser(friendIds), keys);
+
+        StartCoroutine(SendMessage(request, success, fail, true));
+    }
+
+    public void GetLeaderboardLeagues(Action<HTTP.Response> success, Action fail)
+    {
+        HTTP.Request request = Get(Protocol.KimuraProtocol.GetLeaderboardLeagues);
+
+        StartCoroutine(SendMessage(request, success, fail, false));
+    }
+
+    /// <summary>
+    /// A player's fighter to fight offline: the user's name, state and active fighter id, and the
+    /// whole fighter.
+    /// </summary>
+    public void GetOfflineFighter(string userId, string fighterId, Action<HTTP.Response> success, Action fail)
+    {
+        List<string> keys = new List<string> { "user.username", "user.active", "user.status", "user.visibility", "fighters." + fighterId };
+
+        HTTP.Request request = Get(Protocol.KimuraProtocol.GetUser(userId), keys);
+
+        StartCoroutine(SendMessage(request, success, fail, false));
+    }
+
+    public void GetFighterStory(string userId, string fighterId, Action<HTTP.Response> success, Action fail)
+    {
+        List<string> keys = new List<string> { "fighters." + fighterId };
+
+        HTTP.Request request = Get(Protocol.KimuraProtocol.GetUser(userId), keys);
+
+        StartCoroutine(SendMessage(request, success, fail, true));
+    }
+
+    public void GetRandomAccount(string leagueId, Action<HTTP.Response> success, Action fail)
+    {
+        HTTP.Request request = Get(Protocol.KimuraProtocol.GetRandAccount(leagueId));
+
+        StartCoroutine(SendMessage(request, success, fail, false));
+    }
+
+    public void GetTournaments(Action<HTTP.Response> success, Action fail)
+    {
+        HTTP.Request request = Get(Protocol.KimuraProtocol.GetTournaments);
+
+        StartCoroutine(SendMessage(request, success, fail, false));
+    }
+
+    public void JoinTournament(string userId, string username, string tournamentId, Action<HTTP.Response> success, Action fail)
+    {
+        HTTP.Request request = Post(Protocol.KimuraProtocol.JoinTournament(userId, username, tournamentId), new WWWForm());
+
+        StartCoroutine(SendMessage(request, success, fail, false));
+    }
+
+    /// <summary>
+    /// Keeps the player's best score of the day in the minigame of that type.
+    /// </summary>
+    public void PostMinigameScore(string userId, int minigameType, string username, int score, Action<HTTP.Response> success, Action fail)
+    {
+        List<Tuple<string, string>> form = new List<Tuple<string, string>>()
+          { new Tuple<string, string> ("score", score.ToString()),
+            new Tuple<string, string> ("username", username) };
+
+        HTTP.Request request = Post(Protocol.KimuraProtocol.PostMinigameScore(userId, minigameType), KeyForm(form));
+
+        StartCoroutine(SendMessage(request, success, fail, false));
+    }
+
+    public void GetMinigameLeaderboard(string userId, int minigameType, Action<HTTP.Response> success, Action fail)
+    {
+        HTTP.Request request = Get(Protocol.KimuraProtocol.GetMinigameLeaderboard(userId, minigameType));
+
+        StartCoroutine(SendMessage(request, success, fail, false));
+    }
+
+    public void GetMinigamePrizes(Action<HTTP.Response> success, Action fail)
+    {
+        HTTP.Request request = Get(Protocol.KimuraProtocol.GetMinigamePrizes);
+
+        StartCoroutine(SendMessage(request, success, fail, true));
+    }
+
+    public void JoinLobby(string userId, string fighterId, string lobby, Action<HTTP.Response> success, Action fail)
+    {
+        // Lobby calls send no API key and use a 30-second timeout. Players are paired only with
+        // the same version.
+        HTTP.Request request = Post(Protocol.KimuraProtocol.JoinLobby(userId, fighterId, Game.VersionInt, lobby), DataForm(string.Empty), 30f, false);
+
+        StartCoroutine(SendMessage(request, success, fail, false, true, CallType.Lobby));
+    }
+
+    public void PollLobby(string lobbyId, string time, Action<HTTP.Response> success, Action fail)
+    {
+        HTTP.Request request = Get(Protocol.KimuraProtocol.PollLobby(lobbyId, time), 30f, false);
+
+        StartCoroutine(SendMessage(request, success, fail, false, true, CallType.Lobby));
+    }
+
+    public void LeaveAllLobbies(string userId, Action<HTTP.Response> success, Action fail)
+    {
+        // Leaving goes past the lock: it is sent just before other locked calls (switching
+        // fighter, logging out).
+        HTTP.Request request = Post(Protocol.KimuraProtocol.LeaveAllLobbies(userId), new WWWForm(), 30f, false);
+
+        StartCoroutine(SendMessage(request, success, fail, true));
     }
 
     public void GetDay(Action<HTTP.Response> success, Action fail)
     {
         HTTP.Request request = Get("https://kimura-app.example/v2/day");
+
+        StartCoroutine(SendMessage(request, success, fail, true));
+    }
+
+    /// <summary>
+    /// The server's settings for this platform, as base64 of a JSON object.
+    /// </summary>
+    public void GetConfig(Action<HTTP.Response> success, Action fail)
+    {
+        HTTP.Request request = Get(Protocol.KimuraProtocol.Config("google"));
+
+        StartCoroutine(SendMessage(request, success, fail, true));
+    }
+
+    public void GetRandomNames(string amount, Action<HTTP.Response> success, Action fail)
+    {
+        HTTP.Request request = Get(Protocol.KimuraProtocol.GetRandomNames(amount));
+
+        StartCoroutine(SendMessage(request, success, fail, true));
+    }
+
+    public void GetServerCampaigns(string userId, string campaignId, Action<HTTP.Response> success, Action fail)
+    {
+        HTTP.Request request = Get(Protocol.KimuraProtocol.GetServerCampaigns(userId, campaignId));
+
+        StartCoroutine(SendMessage(request, success, fail, true));
+    }
+
+    /// <summary>
+    /// Tells a friend that the player has passed them; both names go with it for the notice.
+    /// </summary>
+    public void Overtake(string userId, string username, string friendId, string friendName, Action<HTTP.Response> success, Action fail)
+    {
+        List<Tuple<string, string>> form = new List<Tuple<string, string>>()
+          { new Tuple<string, string> ("username", username),
+            new Tuple<string, string> ("friend", friendName) };
+
+        HTTP.Request request = Post(Protocol.KimuraProtocol.Overtake(userId, friendId), KeyForm(form));
+
+        StartCoroutine(SendMessage(request, success, fail, true));
+    }
+
+    public void GetAllUnfinishedMatches(string userId, Action<HTTP.Response> success, Action fail)
+    {
+        HTTP.Request request = Get(Protocol.KimuraProtocol.GetAllUnfinishedMatches(userId));
+
+        StartCoroutine(SendMessage(request, success, fail, true));
+    }
+
+    public void ForceQuitMatch(string matchId, Action<HTTP.Response> success, Action fail)
+    {
+        HTTP.Request request = Post(Protocol.KimuraProtocol.ForceQuitMatch(matchId), new WWWForm());
 
         StartCoroutine(SendMessage(request, success, fail, true));
     }

@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
 using LanbeTia.Unity.Json;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Base for every message; the "type" key tells the receiver which subclass to build.
 /// </summary>
-public class ServerMessage
+public class ServerMessage : IDeserialisable
 {
     public enum State
     {
@@ -20,22 +21,31 @@ public class ServerMessage
     {
     }
 
-    public ServerMessage(State type)
+    public ServerMessage(ServerMessageType type)
     {
         this.Type = type;
     }
 
-    public ServerMessage.State Type
+    public ServerMessageType Type
     {
         get;
         protected set;
+    }
+
+    /// <summary>
+    /// The value a message carries with no fields of its own, such as the server's version.
+    /// </summary>
+    public string DefaultValue
+    {
+        get;
+        set;
     }
 #region Serialisation
 
     public virtual JsonObject Serialise()
     {
         var json = new Dictionary<string, JsonObject>();
-        // The type is sent as its enum name, so renaming a State member changes the protocol.
+        // The type is sent as its enum name, so renaming a ServerMessageType member changes the protocol.
         json.Add("type", this.Type.ToString().ToJson());
 
         return json.ToJson();
@@ -46,7 +56,7 @@ public class ServerMessage
     /// </summary>
     public virtual void Deserialise(JsonObject json)
     {
-        this.Type = json["type"].String.ParseEnum<ServerMessage.State>();
+        this.Type = json["type"].String.ParseEnum<ServerMessageType>();
     }
 #endregion
 }

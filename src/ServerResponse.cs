@@ -1,5 +1,6 @@
 using LanbeTia.Unity.Json;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Wraps one HTTP reply as a status, a message and an optional JSON payload.

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System;
+using LanbeTia.Unity.Mmaf;
 /// <summary>
 /// Product list for one sub-department of a department, with a filter strip and a sort combo; in
 /// Owned view the filter lists departments instead.

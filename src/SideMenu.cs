@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Slide-out options menu. It rebuilds pooled tiles each time it opens and reports the chosen
@@ -157,7 +158,7 @@ public class SideMenu : MonoBehaviour
         // each reuse.
         GameObject obj = m_Pool.GetNext(data.GetType());
         SideMenuTile tile = obj.GetComponent<SideMenuTile>();
-        tile.SetOnSelected(OnTileSelected);
+        tile.SetSelectedHandler(OnTileSelected);
         tile.SetParent(m_Content, position);
         tile.Initialise(data);
 

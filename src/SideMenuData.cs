@@ -1,3 +1,5 @@
+using LanbeTia.Unity.Mmaf;
+
 public class SideMenuData : GameData
 {
     public SideMenuData(SideMenuBtn btn)

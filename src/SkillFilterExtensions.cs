@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
+using LanbeTia.Unity.Mmaf;
 
 public static class SkillFilterExtensions
 {
@@ -25,6 +26,25 @@ public static class SkillFilterExtensions
 
         var pos = Extensions.ParseEnum<CagePosition>(str, false);
         return pos;
+    }
+
+    /// <summary>
+    /// True for the positions held on top: FullGuardTop, HalfGuardTop, SideMountTop, FullMountTop
+    /// and BackMountTop. Standing and every other position are not on top.
+    /// </summary>
+    public static bool IsTop(this CagePosition position)
+    {
+        switch (position)
+        {
+            case CagePosition.FullGuardTop:
+            case CagePosition.HalfGuardTop:
+            case CagePosition.SideMountTop:
+            case CagePosition.FullMountTop:
+            case CagePosition.BackMountTop:
+                return true;
+            default:
+                return false;
+        }
     }
 
     public static List<Skill> ByCategory(this List<Skill> list, Category category)
@@ -231,7 +251,7 @@ public static class SkillFilterExtensions
                         weight += effect.Value1 * value_a;
                         break;
                     // This overload lists no Knockout case, so a Knockout secondary adds nothing
-                    // to the weight here, unlike the AIWeights overload.
+                    // to the weight here, unlike the AiWeight overload.
                     case SecondaryType.Submission:
                         weight += skill.Value * value_a;
                         weight += value_b;
@@ -261,7 +281,7 @@ public static class SkillFilterExtensions
     /// Same formula as the balancer overload, but it reads numeric AI weights directly and also
     /// scores Knockout like Submission.
     /// </summary>
-    public static double CalculateWeight(this Skill skill, AIWeights info, bool includeBase = true, bool includeSecondary = true)
+    public static double CalculateWeight(this Skill skill, AiWeight info, bool includeBase = true, bool includeSecondary = true)
     {
         double weight = 0;
 

@@ -223,7 +223,8 @@ public class SkillTests
             List<CruncherResult> results = Cruncher.GetResults();
 
             // Results are recorded on the round before being applied.
-            m_Match.Stamp.CurrentRound.AddNewTurn(results);
+            m_Match.Stamp.CurrentRound.AddNewTurn();
+            results.ForEach(m_Match.Stamp.CurrentRound.AddResultToTurn);
 
             for (int k = 0; k < results.Count; k++)
             {
@@ -244,8 +245,8 @@ public class SkillTests
     private void ApplyResult(CruncherResult result)
     {
         // Take away the appropriate amount of stamina.
-        m_Match.Player.BurnStamina(result.BottomSkill);
-        m_Match.Opponent.BurnStamina(result.TopSkill);
+        m_Match.Player.BurnStamina(result.PlayerStartSkill);
+        m_Match.Opponent.BurnStamina(result.OpponentStartSkill);
 
         // ...and finally apply the damage done.
         MoveImpact(result);
@@ -258,7 +259,7 @@ public class SkillTests
         m_Match.Opponent.ActiveEffects.Combine(result.OpponentEffects);
 
         // Check for counter damage.
-        if (result.LeftOffence)
+        if (result.PlayerIsOffence)
         {
             // With the left side on offence, the player's own counter value is dealt to the
             // player; otherwise the opponent's is dealt to the opponent.

@@ -1,6 +1,7 @@
 using System;
 
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 public class SponsorPanel : HudPanel
 {

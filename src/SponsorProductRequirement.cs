@@ -1,4 +1,5 @@
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Checks what the fighter is wearing: a minimum count of one brand, or one specific item.

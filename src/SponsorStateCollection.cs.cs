@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using LanbeTia.Unity.Json;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Sponsor deals in three lists: active states, the last few completed or swapped-out ids, and

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Debug screen for getting, swapping and claiming sponsor deals.

@@ -1,3 +1,5 @@
+using LanbeTia.Unity.Mmaf;
+
 /// <summary>
 /// Snapshot of one event (fight, sparring or minigame) that is passed to sponsor requirements.
 /// </summary>

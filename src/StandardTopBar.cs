@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Top bar for the main menus. It adds soft currency, an energy bar and timer, a friend panel and
@@ -42,7 +43,7 @@ public class StandardTopBar : TopBar
         // Handle events
         if (m_FriendPanel != null)
         {
-            m_FriendPanel.FightFriend += OnFightFriend;
+            m_FriendPanel.FightFriend += friend => OnFightFriend(friend.UserId, friend.FighterId);
         }
         // The friend panel and side menu are optional children, so their events are wired only
         // when they exist.
@@ -57,7 +58,7 @@ public class StandardTopBar : TopBar
         if (GameState.Fighter != null)
         {
             // Energy regeneration is started only when a fighter exists.
-            GameState.Fighter.State.StartEnergy();
+            GameState.Fighter.State.OnEnergyChanged(GameState.Fighter.Energy.IsMax);
         }
 
         // Catch expiring cooldowns
@@ -107,7 +108,7 @@ public class StandardTopBar : TopBar
         if (GameState.Fighter != null)
         {
             // Sync text
-            m_TxtSoft.text = GameState.Fighter.Soft.Get().ToString("N0");
+            m_TxtSoft.text = GameState.User.Soft.Current.ToString("N0");
 
             // Stretch currency backing to the correct width
             m_RectSoft.StretchToFitWidth(m_TxtSoft);
@@ -121,6 +122,7 @@ public class StandardTopBar : TopBar
         CurrencyDialog dialog = PrefabSingleton<Dialogger>.Instance.Currency();
         dialog.InitialiseAsFighter(type);
         dialog.BtnClose += () => {
+            OnClosingCurrency();
             UpdateFields();
             dialog.Close();
             callback.AttemptInvoke();
@@ -173,8 +175,20 @@ public class StandardTopBar : TopBar
         }
     }
 
+    /// <summary>
+    ///     Show the user's currency only: the fighter's soft currency and energy are hidden
+    /// </summary>
+    public override void SetAsUser()
+    {
+        m_RectSoft.SetActive(false);
+        m_EnergyBar.SetActive(false);
+        m_TxtEnergyTimer.SetActive(false);
+    }
+
     public void OnBtnOptions(Interaction eventData)
     {
+        if (!m_SideMenuEnabled) return;
+
         // Input is blocked for the whole toggle animation and only turned back on in the
         // completion callback.
         ButtonManager.Instance.ToggleInput(false);

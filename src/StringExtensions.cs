@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 public static class StringExtensions
 {
@@ -63,6 +64,49 @@ public static class StringExtensions
             return value.Substring(0, maxLength);
         else
             return value;
+    }
+
+    /// <summary>
+    /// Prefixes the id unless it already starts with the prefix: "543" with "nn" gives "nn543".
+    /// </summary>
+    public static string AddPrefix(this string id, string prefix)
+    {
+        return id.StartsWith(prefix) ? id : prefix + id;
+    }
+
+    /// <summary>
+    /// Takes the prefix off the front of the id; an id without it comes back unchanged.
+    /// </summary>
+    public static string RemovePrefix(this string id, string prefix)
+    {
+        return id.StartsWith(prefix) ? id.Substring(prefix.Length) : id;
+    }
+
+    /// <summary>
+    /// Counts the non-overlapping places where value occurs: "a\nb\nc" holds "\n" twice.
+    /// </summary>
+    public static int CountOccurences(this string text, string value)
+    {
+        return text.Split(new[] { value }, StringSplitOptions.None).Length - 1;
+    }
+
+    /// <summary>
+    /// A dotted version as one number that orders as the versions do: major, minor and patch take
+    /// two digits each, a missing part counts 0, so "1.2.3" gives 10203 and "1.10" gives 11000.
+    /// </summary>
+    public static int GetVersionInt(this string version)
+    {
+        var parts = version.Split('.');
+        int value = 0;
+        for (int i = 0; i < 3; i++)
+            value = value * 100 + (i < parts.Length ? int.Parse(parts[i]) : 0);
+
+        return value;
+    }
+
+    public static string GetVersionCodeValue(this string version)
+    {
+        return version.GetVersionInt().ToString();
     }
 
     /// <summary> 

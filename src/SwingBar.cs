@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Slider swings sinusoidally along the bar; a press succeeds if either slider edge lies inside the
@@ -197,7 +198,7 @@ public class SwingBar : Minigame
         m_TargetImage.SetAlpha(1f);
         RandomiseTarget();
         m_PingPong = true;
-        m_CanPress = true;
+        Pressable = true;
     }
 
     /// <summary>
@@ -205,7 +206,7 @@ public class SwingBar : Minigame
     /// </summary>
     public override void OnBtnInput(Interaction eventData)
     {
-        if (m_CanPress)
+        if (Pressable)
         {
             var halfTargetHeight = m_Target.sizeDelta.y * 0.5f;
 
@@ -218,7 +219,7 @@ public class SwingBar : Minigame
             var sliderMin = m_Slider.anchoredPosition.y - halfSliderHeight;
 
             m_PingPong = false;
-            m_CanPress = false;
+            Pressable = false;
 
             // Overlap is tested by the slider's edges only, so a slider taller than the target
             // that covers it fully does not count.

@@ -1,4 +1,5 @@
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 public static class TabFactory
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Player taps the lit zone a rising number of times before its timer runs out; a miss or timeout
@@ -34,9 +35,9 @@ public class TapToFill : Minigame
         m_Targets.ForEach(t => t.Tapped += OnTargetTap);
     }
 
-    public override void Initialise()
+    public override void Initialise(MinigameHud hud, MinigameSession session)
     {
-        base.Initialise();
+        base.Initialise(hud, session);
 
         m_Targets.ForEach(t => t.Initialise(m_ZoneTime));
         m_Targets.ForEach(t => t.TimerComplete += OnZoneTimerComplete);
@@ -113,7 +114,7 @@ public class TapToFill : Minigame
             m_CurrentTargetIndex = random;
 
             m_CurrentTarget.Enable();
-            m_CanPress = true;
+            Pressable = true;
         }
     }
 
@@ -152,23 +153,23 @@ public class TapToFill : Minigame
         m_GoalTaps = m_MinTaps;
 
         m_CurrentTarget.Fail();
-        m_CanPress = false;
+        Pressable = false;
         m_CurrentTarget.StopAllCoroutines();
         // A new zone is shown only if more than a second remains, so none lights up as time ends.
         m_CurrentTarget.WaitFor(FailWaitTime, () =>
         {
-            if (GameTimer.GetTimeLeft() > 1)
+            if (m_Hud.GameTimer.GetTimeLeft() > 1)
             {
                 GetRandomTarget();
-                m_CanPress = true;
+                Pressable = true;
             }
         });
     }
 
     void DisableInput()
     {
-        InputActive = false;
-        this.WaitFor(FailWaitTime, () => InputActive = true);
+        // Input comes back with the next zone (GetRandomTarget sets Pressable).
+        Pressable = false;
     }
 
     /// <summary>
@@ -176,7 +177,7 @@ public class TapToFill : Minigame
     /// </summary>
     public override void OnBtnInput(Interaction eventData)
     {
-        if (GameTimer.IsEnabled && m_CanPress)
+        if (m_Hud.GameTimer.IsEnabled && Pressable)
         {
             SFXManager.Instance.IncorrectBig();
             LoseMultiplier();
@@ -187,7 +188,7 @@ public class TapToFill : Minigame
 
     void OnTargetTap(TargetZone zone)
     {
-        if (GameTimer.IsEnabled && m_CanPress)
+        if (m_Hud.GameTimer.IsEnabled && Pressable)
         {
             if (m_CurrentTaps < m_GoalTaps)
             {
@@ -201,7 +202,7 @@ public class TapToFill : Minigame
                 CompletePattern();
                 m_PlayerController.PlaySuccess(() =>
                 {
-                    if (GameTimer.GetTimeLeft() > 1)
+                    if (m_Hud.GameTimer.GetTimeLeft() > 1)
                     {
                         ResetTaps();
                         GetRandomTarget(true);

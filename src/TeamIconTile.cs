@@ -1,4 +1,5 @@
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Tile list of team icons.

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Team details with an optional buy banner showing the switch cost.
@@ -53,7 +54,7 @@ public class TeamInfoPanel : HudPanel
         }
         
         // The cost text and icon are filled even while the banner is hidden.
-        var cost = TeamHud.SwitchTeamCost;
+        var cost = TeamHud.SwitchCost;
         m_ImgCostIcon.sprite = m_CurrencyIcons.GetImage(cost.Type);
         // N0 groups thousands with no decimals, so 12500 shows as 12,500 in an English culture.
         m_TxtCost.text = cost.Price.ToString("N0");

@@ -14,7 +14,7 @@ public class TestRequirement : MonoBehaviour {
     void Start () {
         m_Stamp = MatchStamp.Temp();
         m_Stamp.AddNewRound();
-        m_Stamp.Rounds[0].AddNewTurn(new List<CruncherResult>());
+        m_Stamp.Rounds[0].AddNewTurn();
 
         var result = new CruncherResult();
         m_Stamp.Rounds[0].Turns[0].Results.Add(result);
@@ -23,8 +23,8 @@ public class TestRequirement : MonoBehaviour {
         // Waits two seconds after Initialise before writing stars, leaving the fighter time to
         // load.
         this.WaitFor(2f, () => {
-            GameState.Fighter.Training.SetSessionStars("sp1", 3);
-            GameState.Fighter.Training.SetSessionStars("mg1", 2);
+            GameState.Fighter.Training.SetStars("sp1", 3);
+            GameState.Fighter.Training.SetStars("mg1", 2);
         });
     }
 

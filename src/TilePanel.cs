@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Base class for all types of panels that display tile layouts.
@@ -14,12 +15,16 @@ public abstract class TilePanel<T> : HudPanel where T : MonoBehaviour, ITile
     /// </summary>
     public List<T> Tiles { get { return m_Tiles.Clone(); } }
     public string SelectedId { get { return m_SelectedId; } }
+    /// <summary>
+    /// The data last populated, without the empty padding; empty before the first populate.
+    /// </summary>
+    public List<IGameData> GameData { get { return m_Data == null ? new List<IGameData>() : m_Data.FindAll(d => d != null); } }
 
     protected RectTransform m_ContentInfo;
 
     private const float TileDuration = 0.35f;
     private AnimationPlayer m_InfoAnimation;
-    private RectTransform m_Content;
+    protected RectTransform m_Content;
     private ScrollArea m_Scroller;
     private Pool m_TilePool;
     private ObjectLayoutGrid m_Grid;
@@ -31,6 +36,12 @@ public abstract class TilePanel<T> : HudPanel where T : MonoBehaviour, ITile
     private int m_ScrollIncrement;
     private int m_ScrollOffset;
     private float m_TileSize;
+    private bool m_AutoScroll;
+
+    /// <summary>
+    /// The size of the laid-out grid, as last populated.
+    /// </summary>
+    protected Vector2 MaxSize { get { return m_Grid.MaxSize; } }
 
     protected override void Awake()
     {
@@ -64,7 +75,7 @@ public abstract class TilePanel<T> : HudPanel where T : MonoBehaviour, ITile
         StopAllCoroutines();
 
         if (m_Scroller != null)
-            m_Scroller.ResetScroll();
+            m_Scroller.ResetScroll(false);
 
         m_HighlightedIds = new List<string>();
         m_SelectedId = null;
@@ -74,19 +85,28 @@ public abstract class TilePanel<T> : HudPanel where T : MonoBehaviour, ITile
         m_Data = data.To<IGameData>();
         DestroyTiles();
         CreateTiles();
+        OnPopulated();
 
+        TransitionInternal(TransitionType.Enter, direction, callback);
+    }
+
+    protected virtual void OnPopulated()
+    {
         if (m_Scroller != null)
         {
             // The increment is the grid size across the scroll axis: on a vertical scroller with 4
             // columns, one tile of scroll moves the offset by 4 items.
-            ScrollDirection dir = m_Scroller.Direction * -1;
-            m_TileSize = m_Layout.PaddedCell.GetSize(m_Scroller.Direction);
+            ScrollDirection dir = (ScrollDirection)(-(int)m_Scroller.ScrollDirection);
+            m_TileSize = m_Layout.PaddedCell.GetSize(m_Scroller.ScrollDirection);
             m_ScrollIncrement = (int)m_Grid.GridSize.GetSize(dir);
             m_Content.sizeDelta = m_Grid.MaxSize;
-            m_Scroller.OnContentResized();
+            OnContentResized();
         }
+    }
 
-        TransitionInternal(TransitionType.Enter, direction, callback);
+    protected void OnContentResized()
+    {
+        m_Scroller.OnContentResized();
     }
 
     public override void Transition(TransitionType type, TransitionDirection direction, Action callback)
@@ -128,6 +148,22 @@ public abstract class TilePanel<T> : HudPanel where T : MonoBehaviour, ITile
             m_Scroller.ToggleInteractable(state);
             m_Scroller.enabled = state;
         }
+    }
+
+    /// <summary>
+    /// While on, a selected tile is scrolled to the middle of the panel.
+    /// </summary>
+    public void ToggleAutoScrolling(bool state)
+    {
+        m_AutoScroll = state;
+    }
+
+    /// <summary>
+    /// Every tile held by the tile pool, in use or not.
+    /// </summary>
+    protected List<T> GetPooledTiles()
+    {
+        return m_TilePool.GetComponentsInChildren<T>(true).ToList();
     }
 
     public T Find(string id)
@@ -185,7 +221,7 @@ public abstract class TilePanel<T> : HudPanel where T : MonoBehaviour, ITile
             // item i + offset.
             int idx = i + m_ScrollOffset;
             Rect pos = m_Grid.Positions[idx];
-            InitialiseTile(m_Tiles[i], m_Data[idx], pos);
+            InitialiseTile(m_Tiles[i], m_Data[idx], pos, idx);
         }
     }
 
@@ -208,7 +244,7 @@ public abstract class TilePanel<T> : HudPanel where T : MonoBehaviour, ITile
 
         // Scrolling 250 with a tile size of 100 gives 2 whole tiles; a negative overscroll counts
         // as 0.
-        int relativeScroll = (int)Mathf.Max(scroll.Absolute / m_TileSize, 0f);
+        int relativeScroll = (int)Mathf.Max(scroll.AbsoluteScroll / m_TileSize, 0f);
         int currentScroll = relativeScroll * m_ScrollIncrement;
         int maxOffset = m_Data.Count - m_Tiles.Count;
         // Clamps the offset so the window never runs past the end of the data.
@@ -245,16 +281,16 @@ public abstract class TilePanel<T> : HudPanel where T : MonoBehaviour, ITile
             // A null type asks the pool for its empty-tile prefab.
             GameObject go = m_TilePool.GetNext(prefabType);
             Rect pos = m_Grid.Positions[i];
-            CreateTile(go, m_Data[i], pos);
+            CreateTile(go, m_Data[i], pos, i);
         }
     }
 
-    private void CreateTile(GameObject go, IGameData data, Rect pos)
+    private void CreateTile(GameObject go, IGameData data, Rect pos, int index)
     {
         if (go != null)
         {
             T tile = go.GetComponent<T>();
-            InitialiseTile(tile, data, pos);
+            InitialiseTile(tile, data, pos, index);
             m_Tiles.Add(tile);
         }
     }
@@ -263,13 +299,13 @@ public abstract class TilePanel<T> : HudPanel where T : MonoBehaviour, ITile
     /// Initialise a tile. Gets called when tiles are created, and when the displayed
     /// tiles are refreshed as the content is scrolled.
     /// </summary>
-    protected virtual void InitialiseTile(T tile, IGameData data, Rect pos)
+    protected virtual void InitialiseTile(T tile, IGameData data, Rect pos, int index)
     {
         // We need to reset data because tiles are reused and may not initialise
         if (data != null)
         {
-            tile.SetOnSelected(OnTileSelected);
-            tile.Initialise(data);
+            tile.SetSelectedHandler(OnTileSelected);
+            tile.Initialise(data, index);
         }
         else
         {
@@ -334,7 +370,7 @@ public abstract class TilePanel<T> : HudPanel where T : MonoBehaviour, ITile
             float scroll = 0f;
             Rect pos = m_Grid.Positions[index];
 
-            if (m_Scroller.Direction == ScrollDirection.Horizontal)
+            if (m_Scroller.ScrollDirection == ScrollDirection.Horizontal)
             {
                 // Centres the cell in the panel: x 300, width 100 and panel width 500 give -300 +
                 // 200 = -100.
@@ -435,6 +471,9 @@ public abstract class TilePanel<T> : HudPanel where T : MonoBehaviour, ITile
 
     private void OnTileSelected(ITile tile)
     {
+        if (m_AutoScroll)
+            ScrollTo(tile.Id, null);
+
         Selected(tile as T);
     }
 }

@@ -10,6 +10,7 @@ public class Timer
 
     private float m_CurrentTime;
     private bool m_Paused;
+    private int m_ShownTime = -1;
 
     public Timer(float duration, Action callback)
         : this(callback)
@@ -98,6 +99,38 @@ public class Timer
             return 1f;
         
         return m_CurrentTime / Duration;
+    }
+
+    public float GetCurrentTime()
+    {
+        return m_CurrentTime;
+    }
+
+    /// <summary>
+    /// The time left as "hh:mm:ss". While the whole second shown is unchanged the caller's current
+    /// text is handed back, so the string is not rebuilt every frame.
+    /// </summary>
+    public string GetHourMinuteSecondString(string current)
+    {
+        return GetTimeLeftString(current, 1, "hh:mm:ss");
+    }
+
+    /// <summary>
+    /// The time left as seconds and hundredths, "ss:mm", rebuilt only when the hundredth changes.
+    /// </summary>
+    public string GetSecondMillisecondString(string current)
+    {
+        return GetTimeLeftString(current, 100, "ss:mm");
+    }
+
+    private string GetTimeLeftString(string current, int unitsPerSecond, string format)
+    {
+        var shown = (int)(GetTimeLeft() * unitsPerSecond);
+        if (shown == m_ShownTime && current != null)
+            return current;
+
+        m_ShownTime = shown;
+        return StringExtensions.ToString(TimeSpan.FromSeconds((double)shown / unitsPerSecond), format);
     }
 
     public float GetTimeLeft()

@@ -3,6 +3,7 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Diagnostics;
+using LanbeTia.Unity.Mmaf;
 
 public class TimerManager : MonoSingleton<TimerManager> {
 

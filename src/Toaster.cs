@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Provides foodservice toasting.
@@ -13,6 +14,7 @@ public class Toaster : PrefabSingleton<Toaster>
 	private GameObject m_ToastObj;
 
 	private List<Toast> m_Bread;
+	private List<MessageState> m_Slices;
 	private Toast m_Toast;
 	private RectTransform m_Parent;
 	private Canvas m_Canvas;
@@ -24,13 +26,48 @@ public class Toaster : PrefabSingleton<Toaster>
 	void Awake()
 	{
 		m_Bread = new List<Toast>();
+		m_Slices = new List<MessageState>();
 		m_Parent = transform.ToRect();
 		m_Canvas = m_Parent.GetComponent<Canvas>();
 
 		m_Canvas.worldCamera = MonoSingleton<CameraMan>.Instance.HudCam;
 	}
 
+	/// <summary>
+	/// Touching Instance makes the toaster; Awake sets up its canvas.
+	/// </summary>
+	public void Initialise() { }
+
     #region Toasting
+	/// <summary>
+	/// Keeps a message for the next popup; with popup set it is toasted now.
+	/// </summary>
+	public void AddSlice(MessageState slice, bool popup = false)
+	{
+		m_Slices.Add(slice);
+
+		if (popup)
+		{
+			PopupToast();
+		}
+	}
+
+	/// <summary>
+	/// Toasts the kept messages; the ones Slice takes leave the list, the rest wait for the next
+	/// popup.
+	/// </summary>
+	public void PopupToast()
+	{
+		bool toasting = IsToasting || m_Toast != null;
+
+		Slice(m_Slices);
+
+		if (!toasting)
+		{
+			m_Slices.RemoveRange(0, Mathf.Min(m_Slices.Count, 3));
+		}
+	}
+
 	/// <summary>
 	/// At most the first three messages are toasted per call; a busy toaster shows the next queued
 	/// toast instead.

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Base header bar. It shows the title and hard currency and raises navigation events for the
@@ -18,6 +19,11 @@ public class TopBar : HudPanel
     private RectTransform     m_RectHard;
     private Text              m_TxtHard;
 
+    private bool              m_TutorialMode;
+    private bool              m_ButtonsEnabled = true;
+    private bool              m_EnergyPopout = true;
+    protected bool            m_SideMenuEnabled = true;
+
     #endregion
 
     //*****************************************************************************
@@ -29,6 +35,8 @@ public class TopBar : HudPanel
     public event Action<SideMenuBtn> SideMenu   = delegate { };
     public event Action GoToProfile = delegate { };
     public event Action GoBack      = delegate { };
+    public event Action TutorialOptions = delegate { };
+    public event Action ClosingCurrency = delegate { };
 
     #endregion
 
@@ -105,7 +113,7 @@ public class TopBar : HudPanel
     public virtual void UpdateFields()
     {
         // Sync text
-        m_TxtHard.text = GameState.User.Hard.Get().ToString("N0");
+        m_TxtHard.text = GameState.User.Hard.Current.ToString("N0");
 
         // Stretch currency backing to the correct width
         m_RectHard.StretchToFitWidth(m_TxtHard);
@@ -119,6 +127,56 @@ public class TopBar : HudPanel
     {
         // By default; no back button shown on creator
     }
+
+    /// <summary>
+    ///     Toggle the back button during the tutorial; there it opens the tutorial options
+    /// </summary>
+    /// <param name="state">TRUE to show the back button</param>
+    public void ToggleTutorialBtnBack(bool state)
+    {
+        EnableTutorialMode();
+        ToggleBackButton(state);
+    }
+
+    /// <summary>
+    ///     Switch to tutorial mode: the currency buttons and the side menu are off and back opens
+    ///     the tutorial options
+    /// </summary>
+    public void EnableTutorialMode()
+    {
+        m_TutorialMode = true;
+        ToggleButtons(false);
+        DisableSideMenu();
+    }
+
+    /// <summary>
+    ///     Allow or block the currency and energy buttons
+    /// </summary>
+    public void ToggleButtons(bool state)
+    {
+        m_ButtonsEnabled = state;
+    }
+
+    /// <summary>
+    ///     Allow or block the energy button opening the energy dialog
+    /// </summary>
+    public void ToggleEnergyPopout(bool state)
+    {
+        m_EnergyPopout = state;
+    }
+
+    /// <summary>
+    ///     Stop the side menu from opening
+    /// </summary>
+    public void DisableSideMenu()
+    {
+        m_SideMenuEnabled = false;
+    }
+
+    /// <summary>
+    ///     Show the user's currency only; the base bar has no fighter currency to hide
+    /// </summary>
+    public virtual void SetAsUser() { }
 
     /// <summary>
     ///     Show the friend list
@@ -140,6 +198,7 @@ public class TopBar : HudPanel
         CurrencyDialog dialog = PrefabSingleton<Dialogger>.Instance.Currency();
         dialog.InitialiseAsUser();
         dialog.BtnClose += () => {
+            ClosingCurrency();
             UpdateFields();
             dialog.Close();
             callback.AttemptInvoke();
@@ -187,6 +246,11 @@ public class TopBar : HudPanel
         FightFriend(userId, friendId);
     }
 
+    protected void OnClosingCurrency()
+    {
+        ClosingCurrency();
+    }
+
     protected void OnGoToProfile()
     {
         GoToProfile();
@@ -198,17 +262,22 @@ public class TopBar : HudPanel
 
     public void OnBtnCurrency(Interaction eventData)
     {
+        if (!m_ButtonsEnabled) return;
+
         // The header's currency button always opens the hard currency dialog.
         ShowCurrencyDialog(CurrencyType.Hard);
     }
 
     public void OnBtnEnergy(Interaction eventData)
     {
+        if (!m_ButtonsEnabled || !m_EnergyPopout) return;
+
         CurrencyDialog dialog = PrefabSingleton<Dialogger>.Instance.Currency();
         dialog.InitialiseAsFighter(CurrencyType.Energy);
         // Closing the dialog refreshes the fields, so any energy or currency change shows straight
         // away.
         dialog.BtnClose += () => {
+            ClosingCurrency();
             UpdateFields();
             dialog.Close();
         };
@@ -216,7 +285,10 @@ public class TopBar : HudPanel
 
     public void OnBtnBack(Interaction eventData)
     {
-        GoBack();
+        if (m_TutorialMode)
+            TutorialOptions();
+        else
+            GoBack();
     }
 
     #endregion

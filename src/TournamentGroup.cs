@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using LanbeTia.Unity.Json;
 using LanbeTia.Unity.Bundles;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// One bracket match between two contenders; it is saved to JSON without the user's own fighter,

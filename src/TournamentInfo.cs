@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Runs the player's tournament bracket on top of the saved TournamentState.

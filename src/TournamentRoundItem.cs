@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// One round of the bracket, mapping each group item onto the round's group with the same index.

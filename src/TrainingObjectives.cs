@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 using Text = UnityEngine.UI.Text;
 using Image = UnityEngine.UI.Image;
 
@@ -42,7 +43,7 @@ public class TrainingObjectives : MonoBehaviour
 
     public void Initialise()
     {
-        SetActive(Singleton<TrainingInfo>.Instance.InTraining);
+        this.SetActive(Singleton<TrainingInfo>.Instance.InTraining);
 
         var objectives = Singleton<TrainingInfo>.Instance.Session.Objectives;
         m_Summaries = objectives.Extract(o => o.Summary);

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using LanbeTia.Mobile.T92;
 using UnityEngine;
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Tutorial step that limits input to chosen buttons by tagging them, and can close when one is
@@ -37,6 +37,7 @@ public class TutorialEventDialog : TutorialDialog
     m_OriginalTags = new List<string>();
     m_Arrow = m_Root.FindRect("Arrow");
     m_TxtArrow = m_Arrow.GetComponentInChildren<Text>();
+    Opened += OnAnnouncerEntered;
     // All input stays blocked until SetButtonTags opens it again.
     ButtonManager.Instance.ToggleInput(false);
   }
@@ -57,11 +58,12 @@ public class TutorialEventDialog : TutorialDialog
 
 
 
-  public override void Initialise(Tutorial tutorial)
+  public void Initialise(Tutorial tutorial)
   {
-    base.Initialise(tutorial);
-    m_Data = m_TutorialData as TutorialEvent;
+    // The arrow is set before the base shows the dialog, as Opened may follow at once.
+    m_Data = tutorial as TutorialEvent;
     SetArrow();
+    base.Initialise(tutorial, null);
   }
 
 
@@ -145,17 +147,18 @@ public class TutorialEventDialog : TutorialDialog
 
 
 
-  protected override void ToggleTransitionAssets(bool state)
+  private void ToggleTransitionAssets(bool state)
   {
     bool enabled = true;
-    base.ToggleTransitionAssets(state);
     m_Arrow.SetActive(state && m_Data.ArrowEnabled == enabled);
   }
 
 
 
-  protected override void OnAnnouncerEntered()
+  private void OnAnnouncerEntered()
   {
+    ToggleTransitionAssets(true);
+
     if (TutorialState.AudioDialogs.Contains(m_Data.Id))
     {
       VoiceManager.Instance.TutorialEvent();

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using LanbeTia.Unity.Json;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Tutorial progress: main stage, per-area standalone and onboarding progress, and dialog event
@@ -13,9 +14,10 @@ public class TutorialState : ISerialisable, IDeserialisable
     {
         m_Standalones = new Dictionary<TutorialArea, int>(0);
         m_Onboardings = new List<OnboardingState>();
+        m_Minigames = new List<MinigameType>();
 
-        // Stage 1 is the start; -1 marks a legacy player whose progress is reset by ResetProgress.
-        m_Persistence = 1;
+        // Stage None is the start; -1 marks a legacy player whose progress is reset by ResetProgress.
+        m_Persistence = (int)TutorialStage.None;
         Complete = false;
         Replay = false;
 
@@ -36,6 +38,7 @@ public class TutorialState : ISerialisable, IDeserialisable
     private List<OnboardingState> m_Onboardings;
     private int m_Persistence;
     private int m_TempPersistence;
+    private List<MinigameType> m_Minigames;
 
     #endregion
 
@@ -46,6 +49,13 @@ public class TutorialState : ISerialisable, IDeserialisable
     public bool Complete { get; private set; }
     
     public bool Replay { get; set; }
+
+    public DeckStage DeckStage { get; private set; }
+
+    public bool IsDeckComplete
+    {
+        get { return DeckStage == DeckStage.Complete; }
+    }
 
     #endregion
 
@@ -70,7 +80,7 @@ public class TutorialState : ISerialisable, IDeserialisable
             BugsnagWrapper.SetTutorial((TutorialStage)m_Persistence);
 
             // End Tutorial
-            if (m_Persistence == 12 && Complete == false)
+            if (m_Persistence == (int)TutorialStage.Complete && Complete == false)
             {
                 Singleton<MMAFAnalytics>.Instance.TutorialComplete();
                 GameState.User.FirstTime.PlaySessions = 0;
@@ -105,14 +115,28 @@ public class TutorialState : ISerialisable, IDeserialisable
         }
     }
 
+    public void SetPersistence(UserProfile user, TutorialStage stage)
+    {
+        SetPersistence((int)stage);
+
+        // End Tutorial
+        if (Replay == false && stage == TutorialStage.Complete && Complete == false)
+        {
+            Singleton<MMAFAnalytics>.Instance.TutorialComplete();
+            user.FirstTime.PlaySessions = 0;
+            Complete = true;
+            Save();
+        }
+    }
+
     public void ResetProgress(UserProfile profile)
     {
-        // Only a player marked -1 loses all fighters and restarts at stage 1.
+        // Only a player marked -1 loses all fighters and restarts at stage None.
         if (m_Persistence == -1)
         {
             profile.Fighters.ForEach(f => profile.RemoveFighter(f.Id));
             profile.ResetActiveId();
-            profile.Tutorial.SetPersistence(1);
+            profile.Tutorial.SetPersistence((int)TutorialStage.None);
         }
     }
 
@@ -122,8 +146,7 @@ public class TutorialState : ISerialisable, IDeserialisable
 
     public TutorialStandalone GetCurrentStandalone(TutorialArea area)
     {
-        int index = GetStandaloneIndex(area);
-        return Data.Instance.Tutorial.Standalones[area][index];
+        return Data.Instance.Tutorial.Standalones[area];
     }
 
     //-----------------
@@ -182,6 +205,11 @@ public class TutorialState : ISerialisable, IDeserialisable
         Save();
     }
 
+    public bool HasOnboardingTriggered(TutorialArea area)
+    {
+        return m_Onboardings.Exists(o => o.Area == area);
+    }
+
     public OnboardingState GetOnboardingState(TutorialArea area)
     {
         OnboardingState state = m_Onboardings.Find(o => o.Area == area);
@@ -222,7 +250,15 @@ public class TutorialState : ISerialisable, IDeserialisable
         }
     }
 
-    public TutorialEvent GetSpecialEvent(string id)
+    public void SetEventIndex(int index)
+    {
+        EventIndex = index;
+
+        if(Replay == false)
+            Save();
+    }
+
+    public Tutorial GetSpecialEvent(string id)
     {
         return Data.Instance.Tutorial.SpecialEvents.FindById(id);
     }
@@ -240,13 +276,42 @@ public class TutorialState : ISerialisable, IDeserialisable
     }
 
     //-----------------
+    // Deck And Minigames
+    //-----------------
+
+    public void SetDeckStage(DeckStage stage)
+    {
+        DeckStage = stage;
+        Save();
+    }
+
+    public void CompleteDeck()
+    {
+        SetDeckStage(DeckStage.Complete);
+    }
+
+    public bool IsMinigameFinished(MinigameType type)
+    {
+        return m_Minigames.Contains(type);
+    }
+
+    public void MinigameFinished(MinigameType type)
+    {
+        if (m_Minigames.Contains(type) == false)
+        {
+            m_Minigames.Add(type);
+            Save();
+        }
+    }
+
+    //-----------------
     // Utilities
     //-----------------
 
     public bool IsStandaloneComplete(TutorialArea area)
     {
         int index = GetStandaloneIndex(area);
-        return index >= Data.Instance.Tutorial.Standalones[area].Count;
+        return index > 0;
     }
 
     public void IncreaseStandaloneIndex(TutorialArea area)
@@ -324,6 +389,8 @@ public class TutorialState : ISerialisable, IDeserialisable
         dict.Add("standalones", m_Standalones.ToJson());
         dict.Add("onboardings", m_Onboardings.ToJson());
         dict.Add("complete", Complete.ToJson());
+        dict.Add("deck", ((int)DeckStage).ToJson());
+        dict.Add("minigames", m_Minigames.Extract(m => (int)m).ToJson());
 
         return dict.ToJson();
     }
@@ -342,6 +409,12 @@ public class TutorialState : ISerialisable, IDeserialisable
         if (json.Contains("onboardings"))
             m_Onboardings = json["onboardings"].ToList<OnboardingState>();
 
+        if (json.Contains("deck"))
+            DeckStage = (DeckStage)json["deck"].Int;
+
+        if (json.Contains("minigames"))
+            m_Minigames = json["minigames"].ToListEnum<MinigameType>();
+
         if(json.Contains("complete"))
         {
             Complete = json["complete"].Boolean;
@@ -351,7 +424,7 @@ public class TutorialState : ISerialisable, IDeserialisable
             //Set Persistence Legacy Players That Have Competed Session One
             if (m_Persistence >= 3)
             {
-                m_Persistence = 12;
+                m_Persistence = (int)TutorialStage.Complete;
                 Complete = true;
             }
             else

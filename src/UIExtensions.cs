@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 public static class UiExtensions
 { 
@@ -27,11 +28,11 @@ public static class UiExtensions
         rect.anchoredPosition = pos;
     }
 
-    public static void StretchToFitWidth<T>(this RectTransform rect, T element) where T : MonoBehaviour, UnityEngine.UI.ILayoutElement
+    public static void StretchToFitWidth<T>(this RectTransform rect, T element, float padding = 0f) where T : MonoBehaviour, UnityEngine.UI.ILayoutElement
     {
         // Subtracts the element's own size delta from its preferred width, so the result depends
-        // on how that element is anchored.
-        rect.sizeDelta = new Vector2(element.preferredWidth - element.GetRect().sizeDelta.x, rect.sizeDelta.y);
+        // on how that element is anchored. The padding is added to the width once.
+        rect.sizeDelta = new Vector2(element.preferredWidth - element.GetRect().sizeDelta.x + padding, rect.sizeDelta.y);
     }
 
     public static void StretchToFitHeight<T>(this RectTransform rect, T element) where T : MonoBehaviour, UnityEngine.UI.ILayoutElement
@@ -69,6 +70,16 @@ public static class UiExtensions
     public static void ToUpper(this UnityEngine.UI.Text text)
     {
         text.text = text.text.ToUpper();
+    }
+
+    public static void Recolour(this UnityEngine.UI.Text text, string hexCode)
+    {
+        text.text = text.text.Recolour(hexCode);
+    }
+
+    public static void Recolour(this UnityEngine.UI.Text text, Color colour)
+    {
+        text.text = text.text.Recolour(colour);
     }
 
     public static void SetNativeSize(this UnityEngine.UI.Image image)

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Base class for menu effects. It provides optional auto-start behaviour, chosen in the inspector,

@@ -1,4 +1,3 @@
-using norraRa;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -6,7 +5,7 @@ public static class UiFactory
 {
     public static Image CreateImage(Transform parent, string name, Sprite sprite)
     {
-        var image = parent.CreateChild<Image>(name);
+        var image = UnityFactory.CreateChild<Image>(parent, name);
 
         image.sprite = sprite;
 

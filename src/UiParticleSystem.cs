@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Emits pooled UI particles at a fixed rate for a set duration, looping or stopping at the end.

@@ -11,7 +11,7 @@ public static class UnityExtensions {
     /// Joins each item's text with the separator between items, not after the last. For items
     /// "a","b" and separator ", " the result is "a, b". An empty list gives an empty string.
     /// </summary>
-    public static string Log<T>(this List<T> list, Func<T, string> log, string separator) {
+    public static string Stringify<T>(this List<T> list, Func<T, string> log, string separator = "") {
         var logged = string.Empty;
         if(list.Count > 0) {
             var removeLen = separator.Length;
@@ -23,11 +23,53 @@ public static class UnityExtensions {
     }
 
     public static string Log<T>(this List<T> list) {
-        return list.Log(i => i.ToString(), "\n");
+        return list.Stringify(i => i.ToString(), "\n");
+    }
+
+    /// <summary>
+    /// The item at index wrapped into the list's range, so any index, negative or past the end,
+    /// gives an item: for 3 items, index 4 gives item 1 and index -1 gives item 2.
+    /// </summary>
+    public static T WrapIndex<T>(this List<T> list, int index) {
+        return list[index.Wrap(list)];
+    }
+
+    /// <summary>
+    /// Keys each item by its id. Two items with one id make Add throw.
+    /// </summary>
+    public static Dictionary<string, T> ConvertToDict<T>(this List<T> list) where T : IGameData {
+        var dict = new Dictionary<string, T>();
+        list.ForEach(i => dict.Add(i.Id, i));
+        return dict;
+    }
+
+    public static HashSet<T> ToHash<T>(this List<T> list) {
+        return new HashSet<T>(list);
+    }
+
+    /// <summary>
+    /// Ids are saved without their type prefix to shrink the save; these put it back on load and
+    /// take it off again on save, one id at a time.
+    /// </summary>
+    public static List<string> AddPrefix(this List<string> ids, string prefix) {
+        return ids.ConvertAll(id => id.AddPrefix(prefix));
+    }
+
+    public static List<string> RemovePrefix(this List<string> ids, string prefix) {
+        return ids.ConvertAll(id => id.RemovePrefix(prefix));
     }
 
     public static float GetSize(this Vector2 v, ScrollDirection direction) {
         return direction == ScrollDirection.Horizontal ? v.x : v.y;
+    }
+
+    /// <summary>
+    /// Horizontal matches Left and Right, Vertical matches Up and Down; None matches neither.
+    /// </summary>
+    public static bool Matches(this ScrollDirection scroll, Direction direction) {
+        return scroll == ScrollDirection.Horizontal
+            ? direction == Direction.Left || direction == Direction.Right
+            : direction == Direction.Up || direction == Direction.Down;
     }
 
     #region Graphics
@@ -112,6 +154,22 @@ public static class UnityExtensions {
         rect.anchoredPosition = new Vector3(x ?? rect.anchoredPosition.x, y ?? rect.anchoredPosition.y);
     }
 
+    public static void SetScale(this Transform transform, float scale) {
+        transform.SetScale(scale, scale, scale);
+    }
+
+    public static void SetScale(this Transform transform, float x, float y, float z) {
+        transform.localScale = new Vector3(x, y, z);
+    }
+
+    /// <summary>
+    /// Parents without keeping the world position, so the local position, rotation and scale it
+    /// had stay as they are under the new parent.
+    /// </summary>
+    public static void ParentTo(this Transform transform, Transform parent) {
+        transform.SetParent(parent, false);
+    }
+
     #endregion
 
     #region AnimationCurve Extension Methods
@@ -173,6 +231,21 @@ public static class UnityExtensions {
         component.gameObject.SetActive(state);
     }
 
+    /// <summary>
+    /// Logs an error naming the object when it has no T, then returns null as GetComponent does.
+    /// </summary>
+    public static T GetSafeComponent<T>(this GameObject obj) where T : Component {
+        var component = obj.GetComponent<T>();
+        if(component == null) {
+            Debug.LogError("Expected a " + typeof(T).Name + " on " + obj.name + " but found none\n", obj);
+        }
+        return component;
+    }
+
+    public static T GetSafeComponent<T>(this Component component) where T : Component {
+        return component.gameObject.GetSafeComponent<T>();
+    }
+
     #endregion
 
     #region Hierarchy
@@ -196,6 +269,63 @@ public static class UnityExtensions {
             t.SetParent(null);
             UnityEngine.Object.Destroy(t.gameObject);
         });
+    }
+
+    /// <summary>
+    /// Paths are relative to transform, "A/B" being child B of child A, as Transform.Find takes
+    /// them. A path that leads nowhere, or an object without T, gives null.
+    /// </summary>
+    public static T FindComponent<T>(this Transform transform, string path) where T : Component {
+        var child = transform.Find(path);
+        return child != null ? child.GetComponent<T>() : null;
+    }
+
+    public static RectTransform FindRect(this Transform transform, string name) {
+        return transform.FindComponent<RectTransform>(name);
+    }
+
+    public static GameObject FindGameObject(this Transform transform, string path) {
+        var child = transform.Find(path);
+        return child != null ? child.gameObject : null;
+    }
+
+    /// <summary>
+    /// The T of each direct child of the object at path (of transform itself when no path is
+    /// given), in child order, inactive children included; children without T are skipped.
+    /// </summary>
+    public static List<T> FindComponents<T>(this Transform transform, string path = null) where T : Component {
+        var components = new List<T>();
+        var parent = path == null ? transform : transform.Find(path);
+        if(parent != null) {
+            foreach(Transform child in parent) {
+                var component = child.GetComponent<T>();
+                if(component != null) {
+                    components.Add(component);
+                }
+            }
+        }
+        return components;
+    }
+
+    /// <summary>
+    /// Every T on transform and all below it, inactive ones included.
+    /// </summary>
+    public static List<T> FindComponentsInChildren<T>(this Transform transform) where T : Component {
+        return new List<T>(transform.GetComponentsInChildren<T>(true));
+    }
+
+    /// <summary>
+    /// Depth-first search of everything below transform for the first object of that name, at any
+    /// depth; null when there is none.
+    /// </summary>
+    public static Transform Search(this Transform transform, string name) {
+        foreach(Transform child in transform) {
+            var found = child.name == name ? child : child.Search(name);
+            if(found != null) {
+                return found;
+            }
+        }
+        return null;
     }
 
     #endregion
@@ -238,6 +368,22 @@ public static class UnityExtensions {
 
     public static void WaitForWeb(this MonoBehaviour mono, WWW www, Action<WWW> callback) {
         mono.WaitUntil(() => www.isDone, () => Extensions.AttemptInvoke(callback, www));
+    }
+
+    /// <summary>
+    /// Calls back every frame while the request runs, and once more when it is done.
+    /// </summary>
+    public static void LoopForWeb(this MonoBehaviour mono, WWW www, Action<WWW> callback) {
+        mono.StartCoroutine(LoopForWeb(www, callback));
+    }
+
+    private static IEnumerator LoopForWeb(WWW www, Action<WWW> callback) {
+        while(!www.isDone) {
+            Extensions.AttemptInvoke(callback, www);
+            yield return null;
+        }
+
+        Extensions.AttemptInvoke(callback, www);
     }
 
     public static void WaitUntil(this MonoBehaviour mono, Func<bool> handler, Action callback) {
@@ -349,6 +495,16 @@ public static class UnityExtensions {
             shake = obj.gameObject.AddComponent<ObjectShake>();
         }
         shake.StartShake(magnitude, type, duration, speed);
+    }
+
+    /// <summary>
+    /// Puts a shaken object back at its rest position. An object never shaken is left as it is.
+    /// </summary>
+    public static void ResetShake(this GameObject obj) {
+        var shake = obj.GetComponent<ObjectShake>();
+        if(shake != null) {
+            shake.ResetPos();
+        }
     }
 
     #endregion

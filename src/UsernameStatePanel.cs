@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using LanbeTia.Unity.Mmaf;
 
 /// <summary>
 /// Username step: validates the typed name locally, then asks the server whether it is already

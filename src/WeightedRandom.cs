@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using LanbeTia.Unity.Mmaf;
 
 public class WeightedRandom<T> 
 {

@@ -305,6 +305,19 @@ namespace Protocol
 
         #endregion
 
+        #region // POINTS QUERIES //
+
+		/// <summary>
+		/// One path for the fighter's PvP points in its team: a post sends points, a get answers
+		/// the top fighters, or with the X-Team header the team's fighters.
+		/// </summary>
+		public static string Points(string userId, string fighterId, string teamId)
+		{
+			return Normal + "points/" + userId + Port + fighterId + Port + teamId;
+		}
+
+        #endregion
+
         #region // MINI GAME QUERIES // 
 
         public static string PostMinigameScore(string userId, int minigameType)

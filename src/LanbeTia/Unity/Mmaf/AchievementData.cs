@@ -65,7 +65,7 @@ namespace LanbeTia.Unity.Mmaf
             // list reflects current data.
             GameState.User.Achievements.Initialise();
 
-            List<Achievement> achieves = GameState.User.Achievements.GetActive();
+            List<Achievement> achieves = GameState.User.Achievements.States.Extract(s => GetAchievement(s.Id)).FindAll(a => a != null);
             // Each active achievement receives the same tracker object; each requirement type
             // ignores trackers it cannot cast.
             achieves.ForEach(c => { c.UpdateRequirement(obj); });

@@ -1,6 +1,5 @@
 using LanbeTia.Unity.Mmaf;
 using System;
-using LanbeTia.Core.Domain.Entities;
 using UnityEngine;
 
 namespace LanbeTia.Unity.Mmaf {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LanbeTia.Unity.Bundles;
 using LanbeTia.Unity.Json;
-using LanbeTia.Unity.Tools;
 using UnityEngine;
 
 namespace LanbeTia.Unity.Mmaf

@@ -108,7 +108,7 @@ namespace LanbeTia.Unity.Mmaf
 
 		private void SecurityPass()
 		{
-			SceneManager.LoadScene("Start");
+			UnityEngine.SceneManagement.SceneManager.LoadScene("Start");
 		}
 
 		private void SecurityFail(string message)

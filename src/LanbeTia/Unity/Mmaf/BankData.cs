@@ -88,7 +88,9 @@ namespace LanbeTia.Unity.Mmaf
     {
         None,
         Forward,
-        Backward
+        Backward,
+        Left,
+        Right
     }
 
     public enum TransitionType

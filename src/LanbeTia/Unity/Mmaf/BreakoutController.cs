@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LanbeTia.Unity.Mmaf.Cameras;
 using UnityEngine;
 
 namespace LanbeTia.Unity.Mmaf {

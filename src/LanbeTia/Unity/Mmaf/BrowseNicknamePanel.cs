@@ -33,7 +33,7 @@ namespace LanbeTia.Unity.Mmaf
     {
       // Callback fires once all three parts finish: the base show, the filter panel, and the tile
       // population.
-      Task task = new Task(3, callback, (ExceptionCallbackHandler) null, (Action) null);
+      Task task = new Task(3, callback);
       base.Show(direction, new Action(task.Increment));
       Department department = Singleton<Data>.Instance.Stock.GetDepartments().Find((Predicate<Department>) (d => !d.IsEquipment));
       // Always opens on the first sub-department; this throws if the department has no children.
@@ -46,7 +46,7 @@ namespace LanbeTia.Unity.Mmaf
 
     public override void Transition(TransitionType type, TransitionDirection direction, Action callback)
     {
-      Task task = new Task(3, callback, (ExceptionCallbackHandler) null, (Action) null);
+      Task task = new Task(3, callback);
       base.Transition(type, direction, (Action) (() => task.Increment()));
       this.m_FilterPanel.Transition(type, direction, new Action(task.Increment));
       this.m_NicknamePanel.Transition(type, direction, new Action(task.Increment));

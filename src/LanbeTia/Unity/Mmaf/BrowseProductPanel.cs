@@ -54,7 +54,7 @@ namespace LanbeTia.Unity.Mmaf
     public override void Show(TransitionDirection direction, Action callback)
     {
       // Callback fires once both the base show and the product repopulation finish.
-      Task task = new Task(2, callback, (ExceptionCallbackHandler) null, (Action) null);
+      Task task = new Task(2, callback);
       base.Show(direction, new Action(task.Increment));
       this.SetCurrentVariant((EquippableVariant) null);
       this.RefreshProductPanel(direction, new Action(task.Increment));
@@ -173,7 +173,7 @@ namespace LanbeTia.Unity.Mmaf
       // and the fighter's saved item is put back on.
       if (!FighterEquipper.ForcedLayers.Contains(layer))
         return;
-      User user = GameState.User;
+      UserProfile user = GameState.User;
       if (user.FirstTime.WarnAboutUnequipping(layer))
         CanvasSingleton<Toaster>.Instance.AddSlice(ToastFactory.CannotUnequip(), true);
       this.m_State.EquipItem(GameState.Fighter.Customisation.GetCurrentItem(layer));

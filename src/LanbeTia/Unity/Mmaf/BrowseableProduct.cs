@@ -103,6 +103,21 @@ namespace LanbeTia.Unity.Mmaf
         {
         }
 
+        /// <summary>
+        /// Orders products for the shop: by price either way, nicknames by name, and newest as the
+        /// highest id number first.
+        /// </summary>
+        public int BySortType(BrowseableProduct other, ShopSort sort)
+        {
+            switch (sort)
+            {
+                case ShopSort.PriceAscending: return Cost.Price.CompareTo(other.Cost.Price);
+                case ShopSort.PriceDescending: return other.Cost.Price.CompareTo(Cost.Price);
+                case ShopSort.Nicknames: return Comparisons.ByName(this, other);
+                default: return Comparisons.Alphanumeric(other.Id, Id);
+            }
+        }
+
         public bool IsInSubDepartment(string subDepartmentId)
         {
             return m_SubDepartments.Contains(subDepartmentId);

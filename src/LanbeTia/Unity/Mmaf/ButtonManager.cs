@@ -34,7 +34,7 @@ namespace LanbeTia.Unity.Mmaf
 				Tag = null;
 		}
 
-		public void ToggleInput(bool state)
+		public void ToggleInput(bool state = true)
 		{
 			enabled = state;
 		}

@@ -1,5 +1,4 @@
 using System;
-using LanbeTia.Unity.Network;
 using UnityEngine;
 namespace LanbeTia.Unity.Mmaf
 {

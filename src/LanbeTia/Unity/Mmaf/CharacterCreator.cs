@@ -1,5 +1,3 @@
-using LanbeTia.Unity.DataObjects;
-using LanbeTia.Unity.Mmaf.Minigames;
 using System.Collections.Generic;
 using UnityEngine;
 

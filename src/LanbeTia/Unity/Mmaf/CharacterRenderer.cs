@@ -1,4 +1,3 @@
-using LanbeTia.Unity.Minigames.Coroutines;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,7 +8,7 @@ namespace LanbeTia.Unity.Mmaf
 	/// UI effects spawned from prefabs keyed by prefab name; at most one instance per name is
 	/// active.
 	/// </summary>
-	public class CombatCardEffects : MonoBehaviour
+	public class PrefabEffectsContainer : MonoBehaviour
 	{
 		[SerializeField] private List<GameObject> m_Prefabs;
 		private Dictionary<string, GameObject> m_Effects;
@@ -27,16 +28,21 @@ namespace LanbeTia.Unity.Mmaf
 			m_ActiveEffects = new List<UiEffect>();
 		}
 		
-		public void Play(string name)
+		/// <summary>
+		/// The callback runs when the effect ends, or at once when there is none to play.
+		/// </summary>
+		public void Play(string name, Action callback)
 		{
 			if(m_Effects.ContainsKey(name))
 			{
 				var fx = SpawnEffect(m_Effects[name]);
 				if(fx != null)
 				{
-					fx.Play();
+					fx.Play(callback);
+					return;
 				}
 			}
+			callback.AttemptInvoke();
 		}
 		
 		public void Stop(string name)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using P31RestKit;
 
 namespace LanbeTia.Unity.Mmaf
 {
@@ -263,7 +262,7 @@ namespace LanbeTia.Unity.Mmaf
 
         public void CheckSkillAvailability(TurnTracker player, TurnTracker opponent)
         {
-            m_OpponentPanel.CheckSkillAvailability(opponent);
+            m_OpponentPanel.CheckSkillAvailability(opponent, false);
             m_PlayerPanel.CheckSkillAvailability(player, true);
         }
 
@@ -786,8 +785,8 @@ namespace LanbeTia.Unity.Mmaf
 
             // The exit animation plays and both skill sets are moved offscreen instantly.
             m_Animation.Play(TransitionType.Exit, TransitionDirection.Forward);
-            m_OpponentPanel.MoveSkillsOffscreen(true);
-            m_PlayerPanel.MoveSkillsOffscreen(true);
+            m_OpponentPanel.MoveSkillsOffscreen(true, false);
+            m_PlayerPanel.MoveSkillsOffscreen(true, false);
             
             ToggleObjectives(false);
         }

@@ -44,6 +44,30 @@ namespace LanbeTia.Unity.Mmaf
             Info = new MatchInfo();
         }
 
+        /// <summary>
+        /// Returns true only in a gatekeeper sparring session when a result in the current turn of the
+        /// current round carries a successful KO in its opponent effects.
+        /// </summary>
+        public bool PlayerKOSubGateKeeper()
+        {
+            // Check for a technical knockout
+            if (Singleton<TrainingInfo>.Instance.IsSparring && Singleton<TrainingInfo>.Instance.Session.IsGatekeeper)
+            {
+                RoundStamp roundStamp = Singleton<CombatInfo>.Instance.Match.Stamp.CurrentRound;
+                if (roundStamp != null)
+                {
+                    TurnStamp turnStamp = roundStamp.CurrentTurn;
+                    // Any single matching result is enough; an empty result list gives false.
+                    bool didPlayerLooseByTKO = turnStamp.Results.FindAll(r => r.OpponentEffects.KOSuccess == true).Count > 0 ? true : false;
+                    if (didPlayerLooseByTKO)
+                    {
+                        return true;
+                    }
+                }
+            }
+            return false;
+        }
+
         public void StartTutorialFight()
         {
             SkipBruce = true;
@@ -453,7 +477,7 @@ namespace LanbeTia.Unity.Mmaf
             }
             else
             {
-                deck.SetSkills(desired);
+                deck.CreateDeck(desired);
             }
             fighter.Decks.SetActive(deck.CreateDeckState());
 

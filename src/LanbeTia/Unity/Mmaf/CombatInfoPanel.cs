@@ -38,10 +38,10 @@ namespace LanbeTia.Unity.Mmaf
 
         // A missing debut is filled in as 7 to 20 days before the player's debut; this assumes the
         // player's debut is set.
-        if (!profile.State.Debut.HasValue && profile != GameState.Fighter)
+        if (profile.State.Debut == default(DateTime) && profile != GameState.Fighter)
         {
           Debug.LogError("Profile: " + profile.Id + " has a null debut.\n");
-          profile.State.SetDebut(GameState.Fighter.State.Debut.Value.Subtract(TimeSpan.FromDays(Utilities.GetRandom(7, 21))));
+          profile.State.SetDebut(GameState.Fighter.State.Debut.Subtract(TimeSpan.FromDays(Utilities.GetRandom(7, 21))));
         }
 
         string losses = profile.State.Losses.ToString();
@@ -51,7 +51,7 @@ namespace LanbeTia.Unity.Mmaf
         Location location = profile.State.Location ?? profile.Team.CurrentTeam.AllLocations.GetRandom();
         m_TxtLocation.text = location.Name;
         m_TxtRecord.text = wins + " - " + losses;
-        m_TxtDebut.text = profile.State.Debut.Value.ToShortDateString();
+        m_TxtDebut.text = profile.State.Debut.ToShortDateString();
         m_TxtStyle.text = profile.GetDisciplineStyle();
       }
     }

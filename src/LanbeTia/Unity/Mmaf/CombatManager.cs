@@ -5,13 +5,9 @@ using System.Linq;
 
 using UnityEngine;
 
-using Valteren.Reporting;
-
 using LanbeTia.Unity;
 using LanbeTia.Unity.Json;
 using LanbeTia.Unity.Mmaf;
-using LanbeTia.Unity.Mmaf.Data;
-using LanbeTia.Unity.Reporting;
 
 namespace LanbeTia.Unity.Mmaf
 {
@@ -965,7 +961,7 @@ namespace LanbeTia.Unity.Mmaf
                 FightNode curNode = Singleton<CombatInfo>.Instance.CurrentNode;
                 if (curNode != null)
                 {
-                    Singleton<MMAFAnalytics>.Instance.StoryProgress(Valteren.Reporting.ProgressStatus.Skipped,
+                    Singleton<MMAFAnalytics>.Instance.StoryProgress(3,
                     curNode.Id, -1);
                 }
                 else
@@ -1043,7 +1039,7 @@ namespace LanbeTia.Unity.Mmaf
             if (PrefabSingleton<TutorialManager>.Instance.IsComplete())
             {
                 bool isSparring = Singleton<TrainingInfo>.Instance.IsSparring;
-                stage = isSparring ? TutorialStage.Sparring : TutorialStage.Finished;
+                stage = isSparring ? TutorialStage.ChooseDisciplines : TutorialStage.Complete;
             }
 
             // Training

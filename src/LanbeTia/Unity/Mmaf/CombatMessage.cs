@@ -9,7 +9,7 @@ namespace LanbeTia.Unity.Mmaf
 		/// The constructor arguments are not stored; the properties are filled only by Deserialise.
 		/// </summary>
 		public CombatMessage(string message, string user, string status, string data = "", string session = "")
-			: base(State.Combat) {}
+			: base(ServerMessageType.Combat) {}
 
 		public string UserId { get; private set; }
 		public string Status { get; private set; }

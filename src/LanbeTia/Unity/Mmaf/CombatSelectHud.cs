@@ -23,16 +23,15 @@ namespace LanbeTia.Unity.Mmaf
         {
             base.BeginHud();
 
-            // The plebs are toggled when entering and toggled again in LeaveScreen, so the calls
-            // must stay paired.
-            MonoSingleton<SceneController>.Instance.Environment.ToggleAllPlebs();
+            // The plebs are shown when entering and again in LeaveScreen.
+            MonoSingleton<SceneController>.Instance.Environment.ToggleAllPlebs(true);
 
             BeginScreen(callback: () =>
             {
                 if (PrefabSingleton<TutorialManager>.Instance.GetStage() == TutorialStage.TrainingReward)
                 {
                     string id = m_TilePanel.Tiles[0].name;
-                    PrefabSingleton<TutorialManager>.Instance.Hand("hand11", tile:id);
+                    PrefabSingleton<TutorialManager>.Instance.Hand("hand11", null, id);
                 }
             });
         }
@@ -64,7 +63,7 @@ namespace LanbeTia.Unity.Mmaf
 
         protected override void LeaveScreen()
         {
-            MonoSingleton<SceneController>.Instance.Environment.ToggleAllPlebs();
+            MonoSingleton<SceneController>.Instance.Environment.ToggleAllPlebs(true);
             ToScreen<GymHud>();
         }
 

@@ -91,7 +91,7 @@ namespace LanbeTia.Unity.Mmaf
         }
 
         public void Initialise(Skill skill,
-                               Action callback)
+                               Action callback = null)
         {
             StopAllFx();
 
@@ -282,12 +282,12 @@ namespace LanbeTia.Unity.Mmaf
             m_BtnCard.ToggleInteractable(state);
         }
 
-        public void Vanish(bool instant)
+        public void Vanish(bool instant = false)
         {
             Fade(m_Canvas.alpha, 0, 0.2f, instant);
         }
 
-        public void Appear(bool instant)
+        public void Appear(bool instant = false)
         {
             Fade(m_Canvas.alpha, 1, 0.5f, instant);
         }

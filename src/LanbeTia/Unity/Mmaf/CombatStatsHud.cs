@@ -12,9 +12,9 @@ namespace LanbeTia.Unity.Mmaf
     private Match m_Match;
 
     /// <summary>
-    /// This HUD opts in to the base behaviour gated by this flag.
+    /// This HUD shows no toasts on entry.
     /// </summary>
-    protected override bool GlutenIntolerant { get { return true; } }
+    protected override bool AllowToast { get { return false; } }
 
     protected override void Awake()
     {
@@ -25,7 +25,7 @@ namespace LanbeTia.Unity.Mmaf
       m_MatchStamp = m_Match.Stamp;
       // Results are calculated in Awake so the stamps are ready before Start fills the stats
       // panel.
-      m_MatchStamp.CalculateResults();
+      m_MatchStamp.CalculateAllResults();
     }
 
     protected override void Start()
@@ -48,7 +48,7 @@ namespace LanbeTia.Unity.Mmaf
     {
       string hudType = typeof(CombatStatsHud).Name;
       var characters = new List<string>{ "Left", "Right" };
-      return MonoSingleton<SceneManager>.Instance.Environment.FindFighters(hudType, characters);
+      return MonoSingleton<SceneController>.Instance.Environment.FindFighters(hudType, characters);
     }
     
     protected override void HandleServerMessage()

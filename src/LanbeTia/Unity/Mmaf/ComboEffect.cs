@@ -84,8 +84,8 @@ namespace LanbeTia.Unity.Mmaf
     /// </summary>
     public override void Loop()
     {
-      // Each completed play calls the base Loop, which carries the effect on to its next cycle.
-      Play(base.Loop);
+      // Each completed play calls Loop again, which carries the effect on to its next cycle.
+      Play(Loop);
     }
 
     /// <summary>

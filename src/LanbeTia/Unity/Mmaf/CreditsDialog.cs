@@ -103,7 +103,7 @@ namespace LanbeTia.Unity.Mmaf
 
         private void SpawnFighter()
         {
-            RenderCharacter character = CharacterRenderer.Create(CharacterType.DancingMan, m_ImgRender, out m_Controller);
+            RenderCharacter character = CharacterRenderer.Create(CharacterType.DancingMan, m_ImgRender, ref m_Controller);
             Closed += () =>
             {
                 CharacterRenderer.DestroyCharacter(character);

@@ -153,12 +153,12 @@ namespace LanbeTia.Unity.Mmaf
             return m_Types.Contains(type);
         }
 
-        public Tuple<CurrencyType, int> GetReward(int i)
+        public global::Tuple<CurrencyType, int> GetReward(int i)
         {
             // The index wraps around, so with two types GetReward(3) returns entry 1. m_Values
             // must be at least as long as m_Types.
             i = i % m_Types.Count;
-            return Tuple.Create(m_Types[i], m_Values[i]);
+            return global::Tuple.Create(m_Types[i], m_Values[i]);
         }
 
         private CurrencyState GetState(CurrencyType type)

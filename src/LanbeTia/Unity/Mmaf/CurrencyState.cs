@@ -3,7 +3,6 @@ namespace LanbeTia.Unity.Mmaf
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using global::Unity;
     using LanbeTia.Unity.Json;
     using UnityEngine;
 

@@ -1,5 +1,4 @@
 using LanbeTia.Unity.Json;
-using LanbeTia.Unity.Services;
 using UnityEngine;
 
 namespace LanbeTia.Unity.Mmaf

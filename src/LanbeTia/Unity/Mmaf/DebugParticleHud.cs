@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using ReType = LanbeTia.Unity.Mmaf.Debugging.Options;
-using Colour = LanbeTia.Unity.Mmaf.RGB.Colour;
 
 namespace LanbeTia.Unity.Mmaf
 {
@@ -162,7 +160,7 @@ namespace LanbeTia.Unity.Mmaf
             // Three increments match the two SetEquipment calls and SpawnSkeleton.
             var task = new Task(3, () =>
             {
-                m_Fighters.ResetFighterPositions();
+                m_Fighters.ResetFighterPositions(CagePosition.Standing, CagePosition.Standing);
                 m_Fighters.SetAverageAvatar();
                 callback.AttemptInvoke();
             });
@@ -208,7 +206,7 @@ namespace LanbeTia.Unity.Mmaf
                 m_Fighters.Player.TimerCallback = () => m_TimerEnabled = true;
                 // Two seconds are added to the reported duration as a pause between repeats. For
                 // example, 3.5 becomes 5.5.
-                m_Fighters.PerformMove(skill, skill, true, condition: 4, callback: t => callback.AttemptInvoke(t + 2f));
+                m_Fighters.PerformMove(skill, skill, true, 4, null, t => callback.AttemptInvoke(t + 2f));
             }
             else if (skill.Move.Category == Category.Defence)
             {
@@ -264,7 +262,7 @@ namespace LanbeTia.Unity.Mmaf
             }
             else
             {
-                m_Fighters.ResetFighterPositions();
+                m_Fighters.ResetFighterPositions(CagePosition.Standing, CagePosition.Standing);
                 PrefabSingleton<EffectManager>.Instance.StopAllCoroutines();
                 m_SkillPanel.DeselectTile();
                 m_SelectedID = string.Empty;

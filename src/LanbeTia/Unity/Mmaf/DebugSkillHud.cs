@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using ReType = LanbeTia.Unity.Mmaf.Debugging.Options;
-using Colour = LanbeTia.Unity.Mmaf.RGB.Colour;
 
 namespace LanbeTia.Unity.Mmaf
 {
@@ -130,7 +128,7 @@ namespace LanbeTia.Unity.Mmaf
             // One increment each for the two equipment loads and the skeleton spawn.
             var task = new Task(3, () =>
             {
-                m_Fighters.ResetFighterPositions();
+                m_Fighters.ResetFighterPositions(CagePosition.Standing, CagePosition.Standing);
                 m_Fighters.SetAverageAvatar();
                 callback.AttemptInvoke();
             });
@@ -167,7 +165,7 @@ namespace LanbeTia.Unity.Mmaf
             {
                 m_Fighters.ResetSkillCounts();
                 // The extra 2 seconds is the gap before the move repeats.
-                m_Fighters.PerformMove(skill, skill, true, condition: 4, callback: t => callback.AttemptInvoke(t + 2f));
+                m_Fighters.PerformMove(skill, skill, true, 4, null, t => callback.AttemptInvoke(t + 2f));
             }
             else if (skill.Move.Category == Category.Defence)
             {
@@ -217,7 +215,7 @@ namespace LanbeTia.Unity.Mmaf
             }
             else
             {
-                m_Fighters.ResetFighterPositions();
+                m_Fighters.ResetFighterPositions(CagePosition.Standing, CagePosition.Standing);
                 PrefabSingleton<EffectManager>.Instance.StopAllCoroutines();
                 m_SkillPanel.DeselectTile();
             }

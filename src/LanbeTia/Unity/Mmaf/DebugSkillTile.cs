@@ -23,7 +23,7 @@ namespace LanbeTia.Unity.Mmaf
         {
             // The category colour is doubled to brighten it for the value text.
             var val = "Val: " + data.Value.ToString("N0").Recolour(RGB.Get(data.Move.Category) * 2f);
-            var sta = "Sta: " + data.Stamina.ToString("N0").Recolour(RGB.Get(RGB.Colour.CornflowerBlue));
+            var sta = "Sta: " + data.Stamina.ToString("N0").Recolour(RGB.Get(Colour.CornflowerBlue));
             var sec = "Sec: " + data.Secondary.Attribute.ToString().Recolour("#ffba08");
             m_TxtStats.text = val + ", " + sta + ", " + sec;
             m_TxtTitle.text = data.Id + " - " + data.Move.Name;

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -24,6 +26,23 @@ namespace LanbeTia.Unity.Mmaf
         protected abstract void ClearChart();
 
         protected abstract void InitialiseSegment(string name, int value);
+
+        /// <summary>
+        /// Sets the total and the largest value first, since clearing scales against them, then
+        /// adds one segment per entry, named by its key.
+        /// </summary>
+        public virtual void Initialise<T>(Dictionary<T, int> values)
+        {
+            m_Total = values.Values.Sum();
+            m_Max = values.Values.DefaultIfEmpty().Max();
+
+            ClearChart();
+
+            foreach (var kvp in values)
+            {
+                InitialiseSegment(kvp.Key.ToString(), kvp.Value);
+            }
+        }
 
         /// <summary>
         /// Overrides must call base.Awake(), otherwise m_Transform stays null for the subclass.

@@ -81,7 +81,7 @@ namespace LanbeTia.Unity.Mmaf
                 }
                 else if (m_CurrentPanel == m_DeckManagement)
                 {
-                    if (PrefabSingleton<TutorialManager>.Instance.GetDeckStage() != DeckStage.View)
+                    if (PrefabSingleton<TutorialManager>.Instance.GetDeckStage() != DeckStage.AddingMove)
                     {
                         PrefabSingleton<TutorialManager>.Instance.Special("tse6", false, false);
                         PrefabSingleton<TutorialManager>.Instance.CompleteDeck();
@@ -285,7 +285,7 @@ namespace LanbeTia.Unity.Mmaf
 
             public T MoveNext()
             {
-                Current = m_Allowed.GetNext(Current);
+                Current = m_Allowed.GetNext(Current, 1);
                 return Current;
             }
         }

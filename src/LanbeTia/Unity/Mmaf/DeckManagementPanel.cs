@@ -480,7 +480,7 @@ namespace LanbeTia.Unity.Mmaf
 				var fx = tse.FxInfo.Cycles[1].Fx[0];
 				fx.FormatPath(firstTile.Id);
 
-				var dialog = TutorialManager.Instance.Special(id, andIcon: false, freeze: false);
+				var dialog = TutorialManager.Instance.Special(id, false, false);
 				dialog.Closed += () => 
 				{
 					// Brings the tile to the front so the tutorial hand appears above the other
@@ -518,7 +518,7 @@ namespace LanbeTia.Unity.Mmaf
 
 		private bool IsOverDeckPanel()
 		{
-			List<RaycastHit> raycasts = PrefabSingleton<ButtonManager>.Instance.RaycastAtCurrentMousePosition();
+			List<RaycastHit> raycasts = PrefabSingleton<ButtonManager>.Instance.RaycastAtCurrentMousePosition(true);
 			for (int i = 0; i < raycasts.Count; i++)
 			{
 				// Each hit's parent must exist, and the panel is read from the parent, not from

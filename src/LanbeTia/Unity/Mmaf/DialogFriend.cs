@@ -35,7 +35,7 @@ namespace LanbeTia.Unity.Mmaf
                 return;
             }
 
-            MMAFAnalytics.OSPVP();
+            MMAFAnalytics.OsPvP();
             BtnFight();
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Immense;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -65,7 +64,7 @@ namespace LanbeTia.Unity.Mmaf
 
         protected override void LeaveScreen()
         {
-            ToScreen<GymHud>(forward: true);
+            ToScreen<GymHud>();
         }
 
         public override void Transition(TransitionType type, TransitionDirection direction, Action callback)
@@ -95,7 +94,7 @@ namespace LanbeTia.Unity.Mmaf
             }
             else if (stage == TutorialStage.TrainingReward)
             {
-                ToScreen<TutorialGymHud>(forward: true);
+                ToScreen<TutorialGymHud>();
             }
             else if (Data.Instance.Training.CanUnlockNewDiscipline())
             {
@@ -133,7 +132,7 @@ namespace LanbeTia.Unity.Mmaf
             // NOTE: Don't do anything if you're selecting the 'all disciplines' tile.
             TrainingDiscipline discipline = tile.Item;
             // The Unassigned type marks the 'all disciplines' tile, which has no action here.
-            if (discipline.Type == DisciplineType.Unassigned)
+            if (discipline.Type == Discipline.None)
                 return;
 
             if (discipline.IsLocked())
@@ -155,7 +154,7 @@ namespace LanbeTia.Unity.Mmaf
                         // changes nothing.
                         GameState.Fighter.Training.UnlockDiscipline(discipline.Type);
 
-                        DisciplineType type = discipline.Type;
+                        Discipline type = discipline.Type;
                         // Starting skills for the newly unlocked type are granted together with
                         // the unlock.
                         GameState.Fighter.Skills.AddSkills(Data.Instance.Skills.GetStarting(type));
@@ -181,7 +180,7 @@ namespace LanbeTia.Unity.Mmaf
                 Singleton<MMAFAnalytics>.Instance.Tutorial("trainingSelect:" + tile.Item.Id);
 
                 // Everything is set, proceed to the the next screen.
-                ToScreen<SessionSelectHud>(forward: true);
+                ToScreen<SessionSelectHud>();
             }
         }
 

@@ -50,6 +50,20 @@ namespace LanbeTia.Unity.Mmaf
             get;
             private set;
         }
+
+        /// <summary>
+        /// Exp within the current belt, capped at the rank's required exp
+        /// </summary>
+        public int Exp
+        {
+            get;
+            private set;
+        }
+
+        /// <summary>
+        /// Whether the exp has reached the rank's required exp
+        /// </summary>
+        public bool IsMax { get { return Exp == GetRank().ExpRequired; } }
         #endregion // Properties
 
         #region Constructor
@@ -58,7 +72,7 @@ namespace LanbeTia.Unity.Mmaf
         /// </summary>
         public DisciplineState()
         {
-            Discipline = Mmaf.Discipline.None;
+            Discipline = global::Discipline.None;
             Belt = DisciplineBelt.White;
             // -1 means no certification order has been set.
             Order = -1;
@@ -93,13 +107,28 @@ namespace LanbeTia.Unity.Mmaf
         public bool SetBelt(DisciplineBelt belt)
         {
             // Belts only go up; returns false for an equal or lower belt so callers can tell
-            // whether anything changed.
+            // whether anything changed. A higher belt starts its exp from zero.
             if (Belt < belt)
             {
+                Exp = 0;
                 Belt = belt;
                 return true;
             }
             return false;
+        }
+
+        /// <summary>
+        /// Adds exp, kept between 0 and the rank's required exp
+        /// </summary>
+        /// <param name="exp"></param>
+        public void AddExp(int exp)
+        {
+            Exp = (Exp + exp).Clamp(0, GetRank().ExpRequired);
+        }
+
+        private TrainingRank GetRank()
+        {
+            return Data.Instance.Training.GetDiscipline(Discipline).GetRank(Belt);
         }
         #endregion // Public Methods
 
@@ -116,6 +145,7 @@ namespace LanbeTia.Unity.Mmaf
             obj.Add("d", ((int)Discipline).ToJson());
             obj.Add("b", ((int)Belt).ToJson());
             obj.Add("o", Order.ToJson());
+            obj.Add("x", Exp.ToJson());
 
             return obj.ToJson();
         }
@@ -131,6 +161,7 @@ namespace LanbeTia.Unity.Mmaf
             json.Try("d", obj => Discipline = (Discipline)obj.Int, "discipline");
             json.Try("b", obj => Belt = (DisciplineBelt)obj.Int, "belt");
             json.Try("o", obj => Order = obj.Int, "order");
+            json.Try("x", obj => Exp = obj.Int, "exp");
         }
         #endregion // IDeserialisable Implementation
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Immense;
 using UnityEngine;
 
 namespace LanbeTia.Unity.Mmaf

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LanbeTia.Core.Domain.Entities;
 using UnityEngine;
 
 namespace LanbeTia.Unity.Mmaf {

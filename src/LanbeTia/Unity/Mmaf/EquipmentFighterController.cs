@@ -1,4 +1,3 @@
-using LanbeTia.Unity.Services.Commerce;
 using LanbeTia.Unity.Json;
 using System.Collections.Generic;
 

@@ -87,7 +87,7 @@ namespace LanbeTia.Unity.Mmaf
             if (results.Count == 0)
             {
                 var shakes = playerObj.Count > opponentObj.Count ? playerObj : opponentObj;
-                shakes.ForEach(s => s.Shake(60));
+                shakes.ForEach(s => s.Shake(60, ObjectShake.Type.All));
                 yield return new WaitForSeconds(ReadyTime);
             }
             else
@@ -235,7 +235,7 @@ namespace LanbeTia.Unity.Mmaf
             // empty.
             for (int i = 0; i < m_Holders.Count; i++)
             {
-                m_Holders[0].UpdateCardValues();
+                m_Holders[0].UpdateCardValues(true);
 
                 m_CardFinished = false;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
-using BodyPartsDictionary = System.Collections.Generic.Dictionary<LanbeTia.Unity.Mmaf.Locations, UnityEngine.Transform>;
-using BodyPartsDictionaryPair = System.Collections.Generic.KeyValuePair<LanbeTia.Unity.Mmaf.Locations, string>;
+using BodyPartsDictionary = System.Collections.Generic.Dictionary<Locations, UnityEngine.Transform>;
+using BodyPartsDictionaryPair = System.Collections.Generic.KeyValuePair<Locations, string>;
 
 namespace LanbeTia.Unity.Mmaf
 {
@@ -137,6 +137,7 @@ namespace LanbeTia.Unity.Mmaf
         /// </summary>
         protected virtual AnimatorType ForcedAnimator { get { return AnimatorType.None; } }
         public BodyPartsDictionary Attachments { get { return m_Attachments; } }
+        public Animator FighterAnimator { get { return m_Animator; } }
 
         protected virtual void Awake()
         {

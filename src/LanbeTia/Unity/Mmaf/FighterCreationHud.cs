@@ -76,7 +76,7 @@ namespace LanbeTia.Unity.Mmaf
             m_CreationPanels.ForEach(p => p.Initialise(m_Profile));
             m_CreationPanels.ForEach(p => p.SetFighter(m_Fighter));
 
-            m_CreationBar.ToggleHint(false);
+            m_CreationBar.ToggleBreadcrumbs(true);
             m_BtnContinue.SetActive(true);
             m_BtnFinish.SetActive(false);
 
@@ -160,11 +160,11 @@ namespace LanbeTia.Unity.Mmaf
             m_CreationBar.UpdateCrumbs(m_PanelIndex);
 
             if (m_Panels[m_PanelIndex] == m_DisciplinePanel) {
-                m_CreationBar.SetHintText("disciplines");
+                m_CreationBar.SetToastText("disciplines");
             } else if (m_Panels[m_PanelIndex] == m_TeamPanel) {
-                m_CreationBar.SetHintText("teams");
+                m_CreationBar.SetToastText("teams");
             } else {
-                m_CreationBar.ToggleHint(false);
+                m_CreationBar.ToggleBreadcrumbs(true);
             }
         }
 

@@ -148,7 +148,7 @@ namespace LanbeTia.Unity.Mmaf
 		{
 			// A fighter with no brand keeps everything; otherwise only other teams' brands are
 			// removed, unbranded items stay.
-			if (team.Brand != Brand.Unknown)
+			if (team.Brand != Brand.None)
 			{
 				var teamBrands = Data.Instance.Teams.GetTeamBrands();
 				items.RemoveAll(i => teamBrands.Contains(i.Brand) && i.Brand != team.Brand);

@@ -85,7 +85,7 @@ namespace LanbeTia.Unity.Mmaf {
         public override void BeginHud() {
             base.BeginHud();
 
-            m_TopBar.ToggleBtnBack(false);
+            m_TopBar.ToggleBackButton(false);
             Kimura.Instance.GetConfig(() => { }, () => { });
 
             BeginScreen(true, () => {

@@ -42,6 +42,17 @@ namespace LanbeTia.Unity.Mmaf
 		public int SubmissionsLanded { get; private set; }
 
 		/// <summary>
+		/// Returns the share of strikes, takedowns and submissions attempted as percentages; with no
+		/// attempts every share is 0.
+		/// </summary>
+		public List<float> GetChartData()
+		{
+			List<float> data = new List<float> { StrikesAttempted, TakedownsAttempted, SubmissionsAttempted };
+			float total = data.Sum();
+			return data.Extract(d => total == 0 ? 0f : d / total * 100f);
+		}
+
+		/// <summary>
 		/// Adds this match's player-side counts to the running totals; only the player's stamp is
 		/// read, never the opponent's.
 		/// </summary>

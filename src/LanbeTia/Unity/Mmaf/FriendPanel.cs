@@ -3,13 +3,11 @@ namespace LanbeTia.Unity.Mmaf {
   using System;
   using System.Collections.Generic;
   using System.Linq;
-  using LanbeTia.Unity.Facebook;
   using LanbeTia.Unity.Json;
 
   using UnityEngine;
   using UnityEngine.UI;
   using UnityEngine.SocialPlatforms;
-  using P31.RestKit;
 
   /// <summary>
   /// Friend panel.
@@ -108,8 +106,8 @@ namespace LanbeTia.Unity.Mmaf {
     #endregion
     #region Events
 
-      public event FightFriendHandler FightNpcFriend = delegate {};
-      public event FightFriendHandler FightFriend = delegate {};
+      public event Action<FriendTileInfo> FightNpcFriend = delegate {};
+      public event Action<ChallengeableUser> FightFriend = delegate {};
 
       public event Action AttemptLogin = delegate {};
       public event Action Opening = delegate {};

@@ -3,7 +3,6 @@ namespace LanbeTia.Unity.Mmaf
     using System;
     using System.Collections.Generic;
 
-    using global::Unity;
 
     using LanbeTia.Unity.Json;
 

@@ -35,7 +35,7 @@ namespace LanbeTia.Unity.Mmaf {
       switch(m_Type) {
         case GateType.Discipline:
           List<Discipline> disciplines = fighter.Training.GetUnlockedDisciplines();
-          if(m_Discipline != Discipline.Any) {
+          if(m_Discipline != Discipline.None) {
             // A specific discipline narrows the count to that one, so at most one match is
             // possible.
             disciplines.RemoveAll(d => d != m_Discipline);

@@ -72,8 +72,8 @@ namespace LanbeTia.Unity.Mmaf
 		public void Initialise(GateNode gate)
 		{
 			GateNodeRequirement requirement = gate.Requirement;
-			// Status comes from UpdateDummy, and its Success decides which buttons are shown.
-			RequirementStatus requirementStatus = requirement.UpdateDummy();
+			// Status comes from Update, and its Success decides which buttons are shown.
+			RequirementStatus requirementStatus = requirement.Update(null);
 			GateType type = requirement.Type;
 			foreach (KeyValuePair<GateType, RectTransform> typeRoot in this.m_TypeRoots)
 			{

@@ -1,6 +1,5 @@
 namespace LanbeTia.Unity.Mmaf
 {
-	using P31RestKit.Models;
 
 	using UnityEngine;
 

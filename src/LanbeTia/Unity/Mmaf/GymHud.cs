@@ -71,7 +71,7 @@ namespace LanbeTia.Unity.Mmaf
 
 			m_Scroller.Initialise(m_GymController.GymScroll);
 
-			m_TopBar.ToggleBtnBack(false);
+			m_TopBar.ToggleBackButton(false);
 
 			UnloadAndBeginScreen(OnBegunScreen);
 		}
@@ -266,7 +266,7 @@ namespace LanbeTia.Unity.Mmaf
 						? TransitionType.Enter
 						: TransitionType.Exit;
 
-					hotspot.Transition(type);
+					hotspot.Transition(type, TransitionDirection.None);
 				}
 			}
 
@@ -288,9 +288,9 @@ namespace LanbeTia.Unity.Mmaf
 
 			// Update the daily match count before showing the info:
 			DailyLeaderboardHud.SetupDailyMinigame(
-                showConnectingData: false,
-                onDataRetrieved: task.Increment,
-				onRetrievalFailed: () =>
+                false,
+                task.Increment,
+				() =>
 				{
 					Debug.Log("Failed to Set up daily minigame!");
 					eventData.Button.Toggle(true);

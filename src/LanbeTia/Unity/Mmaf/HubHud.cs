@@ -176,13 +176,13 @@ namespace LanbeTia.Unity.Mmaf
                             }
                             else
                             {
-                                OnboardingDialog newPlayerDialog = PrefabSingleton<OnboardingManager>.Instance.TrySpawnAny();
+                                Dialog newPlayerDialog = PrefabSingleton<OnboardingManager>.Instance.TrySpawnAny();
 
                                 // Onboarding falls back in order: any onboarding dialog, then
                                 // quick fight, then tournament fight.
                                 if (newPlayerDialog == null)
                                 {
-                                    OnboardingDialog skippedQuickFight = PrefabSingleton<TutorialManager>.Instance
+                                    Dialog skippedQuickFight = PrefabSingleton<TutorialManager>.Instance
                                                                                                          .Onboarding(TutorialArea.QuickFight);
 
                                     if (skippedQuickFight == null)
@@ -300,7 +300,7 @@ namespace LanbeTia.Unity.Mmaf
                 // Both buttons are disabled first so a second tap cannot start a second match
                 // while the scene changes.
                 dialog.ToggleBtnPrimary(false);
-                dialog.ToggleBtnSecondary(false);
+                dialog.ToggleSecondaryButton(false);
 
                 FighterProfile memphisVersus = new FighterProfile(memphisInfo);
                 UserProfile guest = new UserProfile();

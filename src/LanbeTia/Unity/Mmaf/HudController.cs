@@ -6,7 +6,6 @@ namespace LanbeTia.Unity.Mmaf
     using System.Linq;
     using LanbeTia.Unity.Json;
     using LanbeTia.Unity.Bundles;
-    using LanbeTia.Unity.Extensions.GameServices;
 
     /// <summary>
     /// Awake fetches the AnimationPlayer; without it Transition logs an error and runs its callback
@@ -41,6 +40,7 @@ namespace LanbeTia.Unity.Mmaf
         /// </summary>
         protected virtual string SubtitleKey { get { return GetType().Name.ToLower().Replace("hud", string.Empty); } }
         protected virtual string TitleKey { get { return GetType().Name.ToLower().Replace("hud", string.Empty); } }
+        protected virtual object[] TitleArgs { get { return null; } }
 
         protected virtual bool AutoLocaliseTitle { get { return false; } }
         protected virtual bool AllowNetworkIcon { get { return false; } }
@@ -182,6 +182,10 @@ namespace LanbeTia.Unity.Mmaf
             GameState.User.Leaderboard.CheckForBot();
         }
 
+        protected virtual void Start()
+        {
+        }
+
         protected virtual void Update()
         {
             if (HandleServerMessages)
@@ -240,7 +244,7 @@ namespace LanbeTia.Unity.Mmaf
         {
             if (m_TopBar != null)
             {
-                m_TopBar.SetTitle(TitleKey, SubtitleKey);
+                m_TopBar.SetTitle(TitleKey, SubtitleKey, TitleArgs);
             }
         }
 
@@ -271,7 +275,7 @@ namespace LanbeTia.Unity.Mmaf
                 MonoSingleton<SceneController>.Instance.LoadEnvironment(environment, callback);
                 // The environment change is only allowed after LoadingTime seconds, so the loading
                 // dialog stays up for at least two seconds even when the load is quick.
-                WaitFor(LoadingTime, MonoSingleton<SceneController>.Instance.AllowEnvironmentChange);
+                this.WaitFor(LoadingTime, MonoSingleton<SceneController>.Instance.AllowEnvironmentChange);
             });
 
             if (loadingDialog)
@@ -428,7 +432,7 @@ namespace LanbeTia.Unity.Mmaf
         {
             if (AllowToast)
             {
-                WaitFor(0.1f, CanvasSingleton<Toaster>.Instance.PopupToast);
+                this.WaitFor(0.1f, CanvasSingleton<Toaster>.Instance.PopupToast);
             }
         }
 
@@ -471,7 +475,7 @@ namespace LanbeTia.Unity.Mmaf
             }
             else if (m_FriendPanel != null && m_FriendPanel.IsActive)
             {
-                m_FriendPanel.OnBtnBack();
+                m_FriendPanel.OnBtnBack(null);
             }
             else
             {
@@ -540,7 +544,7 @@ namespace LanbeTia.Unity.Mmaf
 
         protected virtual void OnBackToTitle()
         {
-            SetActive(true);
+            this.SetActive(true);
             MonoSingleton<SceneController>.Instance.ResetLastPath();
 
             SnapTo<TitleHud, BreakoutController>();
@@ -611,7 +615,7 @@ namespace LanbeTia.Unity.Mmaf
                 SponsorDialog dialog = CanvasSingleton<Dialogger>.Instance.Sponsors();
 
                 dialog.Closing += UpdateTopBar;
-                dialog.Closed += () => PrefabSingleton<MusicMan>.Instance.ToScreen();
+                dialog.Closed += () => PrefabSingleton<MusicMan>.Instance.ToScreen(GetType().Name, null);
             }
             else
             {

@@ -72,6 +72,11 @@ namespace LanbeTia.Unity.Mmaf
             }
         }
 
+        public virtual void ToggleInteractable(bool state)
+        {
+            m_SubPanels.ForEach(obj => obj.ToggleInteractable(state));
+        }
+
         public virtual void Toggle(bool state)
         {
             m_Transform.SetActive(state);

@@ -55,7 +55,7 @@ namespace LanbeTia.Unity.Mmaf
 			while(Time.time < endTime)
 			{
 				TimeSpan delta = TimeSpan.FromSeconds(endTime - Time.time);
-				m_TxtTime.text = delta.ToString("ss:mm");
+				m_TxtTime.text = StringExtensions.ToString(delta, "ss:mm");
                 yield return null;
             }
 

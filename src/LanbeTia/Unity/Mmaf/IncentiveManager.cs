@@ -3,7 +3,6 @@ namespace LanbeTia.Unity.Mmaf
     using System;
     using UnityEngine;
     using UnityEngine.UI;
-    using P31Sdk;
     using LanbeTia.Unity;
     using LanbeTia.Unity.Bundles;
     using LanbeTia.Unity.Json;

@@ -115,7 +115,7 @@ namespace LanbeTia.Unity.Mmaf
 			MonoSingleton<CameraMan>.Instance.PlayPath("BlueCornerIntro", 0, 0.7f, Red);
 
 			// Small delay between michael idle and his normal idle
-			WaitFor(1f, m_Characters.CageIdleMisc);
+			this.WaitFor(1f, m_Characters.CageIdleMisc);
 		}
 
 		//---------------------------------------------------------------------
@@ -146,7 +146,7 @@ namespace LanbeTia.Unity.Mmaf
 				});
 
 				// Small delay between michael idle and his normal idle
-				WaitFor(1f, m_Characters.CageIdleMisc);
+				this.WaitFor(1f, m_Characters.CageIdleMisc);
 			});
 
 		}
@@ -177,7 +177,7 @@ namespace LanbeTia.Unity.Mmaf
 			Task ringGirlIntro = new Task(2, TauntBlue);
 
 			// wait for the ring girl to get into position
-			WaitFor(1f, () => { PrefabSingleton<VoiceManager>.Instance.RingGirl(m_Characters.RingGirl.RingGirlName, ringGirlIntro.Increment); });
+			this.WaitFor(1f, () => { PrefabSingleton<VoiceManager>.Instance.RingGirl(m_Characters.RingGirl.RingGirlName, ringGirlIntro.Increment); });
 			MonoSingleton<CameraMan>.Instance.PlayPath("RingGirl", 0, 0.7f, ringGirlIntro.Increment);
 		}
 

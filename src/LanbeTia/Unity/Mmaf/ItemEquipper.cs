@@ -234,7 +234,7 @@ namespace LanbeTia.Unity.Mmaf
 
                         // Models arrive in load-completion order, not request order. Each tuple
                         // therefore carries its own part and layer.
-                        List<Tuple<GameObject, BodyPart, EquipmentLayer>> models = new List<Tuple<GameObject, BodyPart, EquipmentLayer>>();
+                        List<global::Tuple<GameObject, BodyPart, EquipmentLayer>> models = new List<global::Tuple<GameObject, BodyPart, EquipmentLayer>>();
 
                         Task equipmentTask = new Task(grabbers.Count, () =>
                         {
@@ -258,7 +258,7 @@ namespace LanbeTia.Unity.Mmaf
 
                             SpawnBodySegment(model, typePart, item.Id, materialName[i], model, (GameObject arg) =>
                             {
-                                models.Add(Tuple.Create(arg, part, item.Layer));
+                                models.Add(global::Tuple.Create(arg, part, item.Layer));
                                 equipmentTask.Increment();
                             });
                         }
@@ -384,7 +384,7 @@ namespace LanbeTia.Unity.Mmaf
 
         private void SpawnModel(string fileName, string part, Action<GameObject> callback)
         {
-            Assets.LoadAsset(this, ModelRoot + part, ModelRoot + fileName + ".fbx", (loaded) =>
+            Assets.LoadAsset<GameObject>(this, ModelRoot + part, ModelRoot + fileName + ".fbx", (loaded) =>
             {
                 if(loaded != null)
                 {

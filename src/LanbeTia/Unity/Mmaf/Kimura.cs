@@ -1,4 +1,4 @@
-using BestHTTP;
+using HTTPResponse = HTTP.Response;
 using GooglePlayGames;
 using System;
 using System.Collections.Generic;
@@ -10,6 +10,17 @@ namespace LanbeTia.Unity.Mmaf
 {
   public class Kimura : MonoSingleton<Kimura>
   {
+    /// <summary>
+    /// The seriousness levels of Log by name; DIALOG also shows the text to the player.
+    /// </summary>
+    public enum LogType
+    {
+      INFO,
+      WARNING,
+      ERROR,
+      DIALOG,
+    }
+
     private string m_Token;
     private string m_State;
     private DateTime m_Expire;
@@ -145,11 +156,26 @@ namespace LanbeTia.Unity.Mmaf
       }
     }
 
+    /// <summary>
+    /// DIALOG logs as an error and shows the text in an info dialog, which either button closes.
+    /// </summary>
+    public void Log(Kimura.LogType type, string key, bool log = true, bool setMessage = true, bool localise = true, params object[] args)
+    {
+      this.Log(type == Kimura.LogType.DIALOG ? 2 : (int) type, key, log, setMessage, localise, args);
+      if (type != Kimura.LogType.DIALOG)
+        return;
+      Dialog dialog = CanvasSingleton<Dialogger>.Instance.Info();
+      if (localise)
+        dialog.SetText(key, args);
+      else
+        dialog.ForceText(key);
+    }
+
     public void UpdateUser(Action callback, Action fail)
     {
       // A blank account has nothing to save, so the caller is told the save finished without any
       // request.
-      if (GameState.User.Network.State == AccountState.Blank)
+      if (GameState.User.Network.State == AccountState.None)
       {
         this.Log(2, "User is set to a none account state", true, false, false);
         callback.AttemptInvoke();
@@ -344,7 +370,7 @@ namespace LanbeTia.Unity.Mmaf
     {
       // The warning appears only when the local profile has steps and a finished tutorial. Fresh
       // profiles are replaced without asking.
-      if (GameState.User.Steps > 0L && GameState.User.Tutorial.IsComplete)
+      if (GameState.User.Steps > 0L && GameState.User.Tutorial.Complete)
       {
         DialogConfirm dialog = CanvasSingleton<Dialogger>.Instance.Confirm();
         dialog.SetTitle("login-warning");
@@ -810,7 +836,7 @@ namespace LanbeTia.Unity.Mmaf
     public void GetLeaderboardUserInfo(string id, Action<ChallengeableUser> callback, Action fail)
     {
       if (Kimura.AllowSend)
-        CanvasSingleton<Server>.Instance.GetFriendInfo(id, (Action<HTTPResponse>) (userResp => this.OnGottenLeaderboardUserInfo(userResp, (Action<JsonObject>) (userJson =>
+        CanvasSingleton<Server>.Instance.GetFriendInfo(id, (Action<HTTPResponse>) (userResp => this.OnGottenFriendInfo(userResp, (Action<JsonObject>) (userJson =>
         {
           ChallengeableUser user1 = userJson.To<ChallengeableUser>();
           callback.AttemptInvoke(user1);
@@ -1114,6 +1140,117 @@ namespace LanbeTia.Unity.Mmaf
       }
       else
         fail.AttemptInvoke();
+    }
+
+    /// <summary>
+    /// The top fighters' PvP points; callback gets null when sending is blocked, so leaderboard
+    /// screens must accept a null payload.
+    /// </summary>
+    public void GetTopFighters(Action<JsonObject> callback, Action fail)
+    {
+      if (Kimura.AllowSend)
+      {
+        this.Log(0, "Retrieving top fighter data.", true, true, true);
+        CanvasSingleton<Server>.Instance.GetTopFighters(GameState.User.Id, GameState.Fighter.Id, GameState.Fighter.Team.CurrentTeam.Id, (Action<HTTPResponse>) (resp => this.GotPointsData(resp, "server-get-top-fighters", callback, fail)), (Action) (() =>
+        {
+          this.Log(2, "server-unreachable", true, true, true);
+          fail.AttemptInvoke();
+        }));
+      }
+      else
+      {
+        this.Log(0, "server-unreachable", true, true, true);
+        callback.Invoke((JsonObject) null);
+      }
+    }
+
+    /// <summary>
+    /// The PvP points of the player's team's fighters; null when sending is blocked, as above.
+    /// </summary>
+    public void GetTeamsFighters(Action<JsonObject> callback, Action fail)
+    {
+      if (Kimura.AllowSend)
+      {
+        this.Log(0, "server-get-team-fighters", true, true, true);
+        CanvasSingleton<Server>.Instance.GetTeamsFighters(GameState.User.Id, GameState.Fighter.Id, GameState.Fighter.Team.CurrentTeam.Id, (Action<HTTPResponse>) (resp => this.GotPointsData(resp, "server-get-team-fighters", callback, fail)), (Action) (() =>
+        {
+          this.Log(2, "server-unreachable", true, true, true);
+          fail.AttemptInvoke();
+        }));
+      }
+      else
+      {
+        this.Log(0, "server-unreachable", true, true, true);
+        callback.Invoke((JsonObject) null);
+      }
+    }
+
+    /// <summary>
+    /// The teams' board; null when sending is blocked, as above.
+    /// </summary>
+    public void GetTeamBoard(Action<JsonObject> callback, Action fail)
+    {
+      if (Kimura.AllowSend)
+      {
+        this.Log(0, "server-get-teamboard", true, true, true);
+        CanvasSingleton<Server>.Instance.GetTeamBoard((Action<HTTPResponse>) (resp => this.GotPointsData(resp, "server-get-teamboard", callback, fail)), (Action) (() =>
+        {
+          this.Log(2, "server-unreachable", true, true, true);
+          fail.AttemptInvoke();
+        }));
+      }
+      else
+      {
+        this.Log(0, "server-unreachable", true, true, true);
+        callback.Invoke((JsonObject) null);
+      }
+    }
+
+    /// <summary>
+    /// The three boards above answer their rows in "data"; the log keys take "-success" or
+    /// "-fail".
+    /// </summary>
+    private void GotPointsData(HTTPResponse response, string key, Action<JsonObject> callback, Action fail)
+    {
+      if (response.StatusCode.ToEnum<StatusCode>() == StatusCode.Ok)
+      {
+        this.Log(0, key + "-success", true, true, true);
+        JsonObject jsonObject = response.DataAsText.ParseJson();
+        callback.Invoke(jsonObject["data"]);
+      }
+      else
+      {
+        this.Log(2, key + "-fail", true, true, true);
+        fail.AttemptInvoke();
+      }
+    }
+
+    /// <summary>
+    /// A fighter on a board with its user's name; failure is given the reason, the reply's status
+    /// and body or the last message.
+    /// </summary>
+    public void GetLeaderboardFighter(string userId, string fighterId, Action<JsonObject> success, Action<string> failure)
+    {
+      if (Kimura.AllowSend)
+        CanvasSingleton<Server>.Instance.GetLeaderboardFighter(userId, fighterId, (Action<HTTPResponse>) (resp => this.GotLeaderboardFighter(resp, success, failure)), (Action) (() => failure.AttemptInvoke(Kimura.Message)));
+      else
+        failure.AttemptInvoke(Kimura.Message);
+    }
+
+    private void GotLeaderboardFighter(HTTPResponse response, Action<JsonObject> success, Action<string> failure)
+    {
+      if (response.StatusCode.ToEnum<StatusCode>() == StatusCode.Ok)
+      {
+        this.Log(0, "server-get-lb-fighter-success", true, true, true);
+        JsonObject jsonObject = response.DataAsText.ParseJson();
+        success.Invoke(jsonObject["data"]);
+      }
+      else
+      {
+        string reason = string.Concat((object) response.StatusCode, (object) " ", (object) response.DataAsText);
+        this.Log(2, reason, true, true, false);
+        failure.AttemptInvoke(reason);
+      }
     }
 
     /// <summary>
@@ -2415,7 +2552,7 @@ namespace LanbeTia.Unity.Mmaf
       }
     }
 
-    public void LeaveLobby(string lobbyId, Action callback, Action fail = null)
+    public void LeaveLobby(string lobbyId, Action callback = null, Action fail = null)
     {
       if (Kimura.AllowSend)
       {

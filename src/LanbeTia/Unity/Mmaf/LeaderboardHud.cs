@@ -61,7 +61,7 @@ namespace LanbeTia.Unity.Mmaf
 			base.Start();
 
 			// Toggle off NPCs during this
-			SceneManager.Instance.Environment.ToggleAllPlebs(false);
+			SceneController.Instance.Environment.ToggleAllPlebs(false);
 
 			// Show the tutorial
 			BeginScreen(callback: ()=> PrefabSingleton<Dialogger>.Instance.TutorialStandalone(TutorialArea.Rankings));
@@ -120,7 +120,7 @@ namespace LanbeTia.Unity.Mmaf
 			m_Closing = true;
 
 			// Toggle on NPCs during this, if we are going back to gym
-			SceneManager.Instance.Environment.ToggleAllPlebs(true);
+			SceneController.Instance.Environment.ToggleAllPlebs(true);
 
 			this.ToScreen<GymHud>(true, TransitionDirection.Backward);
 		}
@@ -420,13 +420,13 @@ namespace LanbeTia.Unity.Mmaf
 					ArenaType size = sizes.GetRandom();
 					PrefabSingleton<AmbianceManager>.Instance.SetArenaSize(size);
 
-					ToEnvironment(Environments.Arena.Scene(size), TransitionDirection.None, () => 
+					ToEnvironment(Environments.Arena.SceneName(size), TransitionDirection.None, () => 
 						ToScreen<CombatOverviewHud>(true, TransitionDirection.Forward));
 				});
 			Transition(TransitionType.Exit, TransitionDirection.Forward, task.Increment);
 
 			// Camera Slerp to the Arena
-			var path = SceneManager.Instance.GetPathTo("Arena");
+			var path = SceneController.Instance.GetPathTo("Arena");
 			CameraMan.Instance.PlayPath(path, callback: task.Increment);
 		}
 

@@ -108,14 +108,14 @@ namespace LanbeTia.Unity.Mmaf
 
             // Any running effect is destroyed first, so repeated calls leave one effect at most.
             m_FxRank = Utilities.Clone<UiEffect>(m_FxRanked, m_Transform);
-            m_FxRank.Play(m_FxRank.Destroy);
+            m_FxRank.Play(() => Destroy(m_FxRank.gameObject));
         }
 
         void CleanupFx()
         {
             if (m_FxRank != null)
             {
-                m_FxRank.Destroy();
+                Destroy(m_FxRank.gameObject);
             }
         }
         #endregion

@@ -46,7 +46,7 @@ namespace LanbeTia.Unity.Mmaf
         public void IncreaseExp(int exp, Action callback)
         {
             // The callback is passed to the bar tween.
-            m_ExpBar.IncreaseBy(exp, speed:IncreaseSpeed, action:callback);
+            m_ExpBar.IncreaseBy(exp, speed:IncreaseSpeed, callback:callback);
         }
 
         public void StopAnimating()

@@ -75,7 +75,7 @@ namespace LanbeTia.Unity.Mmaf
 
         protected override void LeaveScreen()
         {
-            SceneManager.LoadScene(typeof(StartHud).Name);
+            UnityEngine.SceneManagement.SceneManager.LoadScene(typeof(StartHud).Name);
         }
 
         private void OnObbProgress(ObbStatus status, float progress, WWW www)

@@ -14,7 +14,7 @@ namespace LanbeTia.Unity.Mmaf
         protected override void Start()
         {
             base.Start();
-            MMAFAnalytics.OSPVP();
+            MMAFAnalytics.OsPvP();
             JoinLobby();
         }
 
@@ -24,7 +24,7 @@ namespace LanbeTia.Unity.Mmaf
             if (MonoSingleton<Kimura>.Instance.Challenge == null)
             {
                 MonoSingleton<Kimura>.Instance.JoinLobby(
-                    PollLobby, () => ForceText(Kimura.Message));
+                    (id, botTime) => PollLobby(id), () => ForceText(Kimura.Message));
                 ForceText(Kimura.Message);
             }
             else
@@ -42,9 +42,10 @@ namespace LanbeTia.Unity.Mmaf
             }
 
             m_LobbyId = id;
+            // No wait time is sent, so the server offers no bot here.
             MonoSingleton<Kimura>.Instance.PollLobby(
-                m_LobbyId,
-                fighter =>
+                m_LobbyId, 0,
+                (fighter, username) =>
                 {
                     // Unity's overloaded == treats a destroyed dialog as null. m_HasQuit drops
                     // results that arrive after Close.
@@ -66,7 +67,7 @@ namespace LanbeTia.Unity.Mmaf
                         // gone, or it has quit.
                         PollLobby(m_LobbyId);
                     }
-                });
+                }, null);
             ForceText(Kimura.Message);
         }
 

@@ -30,7 +30,7 @@ namespace LanbeTia.Unity.Mmaf
     public void OnPlayPath(string name)
     {
       SplinePath toPath = m_Paths.FindComponent<SplinePath>(name);
-      toPath.Begin<SceneCam>(MonoSingleton<CameraMan>.Instance.SceneCam);
+      toPath.Begin<SceneCam>(MonoSingleton<CameraMan>.Instance.SceneCam, 0, 1, null);
 
       // Only the final path narrows the field of view, so the end framing matches what SnapToEnd
       // sets.

@@ -2,7 +2,6 @@ namespace LanbeTia.Unity.Mmaf {
 	using System.Collections.Generic;
     using com.adjust.sdk;
     using GameAnalyticsSDK;
-    using Products;
     using UnityEngine;
     using UnityEngine.UI;
 
@@ -689,7 +688,7 @@ namespace LanbeTia.Unity.Mmaf {
 		#endregion session
 		#region version
 		public static void OsVersion() {
-			SendOneSignal ("version", Game.Version.GetVersionCodeValue());
+			SendOneSignal ("version", global::Game.Version.GetVersionCodeValue());
 		}
 		#endregion version
 		#region Video

@@ -1,4 +1,3 @@
-using LanbeTia.Unity.Mmaf.Data;
 using UnityEngine;
 using UnityEngine.UI;
 

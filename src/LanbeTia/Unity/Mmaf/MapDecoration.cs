@@ -2,7 +2,6 @@ using System;
 
 using LanbeTia.Unity.Json;
 
-using MiniJSON;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using LanbeTia.Unity.Json;
 
-using MiniJSON;
 
 using UnityEngine;
 

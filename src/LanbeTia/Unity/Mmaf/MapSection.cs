@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using LanbeTia.Unity.Json;
 
-using MiniJSON;
 
 using UnityEngine;
 

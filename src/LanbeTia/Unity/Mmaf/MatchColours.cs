@@ -140,7 +140,7 @@ namespace LanbeTia.Unity.Mmaf
         private void GeneratePattern()
         {
             // 1) Select the colours at random to use in the pattern
-            var colours = Utilities.GetValues<TokenColour>().Shuffle();
+            var colours = Extensions.Shuffle(Utilities.GetValues<TokenColour>());
             var targetColours = new List<TokenColour>();
 
             for (int i = 0; i < m_ColourCount; i++)
@@ -151,7 +151,7 @@ namespace LanbeTia.Unity.Mmaf
 
             // The target is picked from the chosen colours, so at least one token always matches
             // it.
-            SetTargetColour(targetColours.GetRandomElement());
+            SetTargetColour(targetColours.GetRandom());
 
             // 2) Assign the tokens one of the selected colours
             m_TokenColours = new List<TokenColour>();
@@ -165,7 +165,7 @@ namespace LanbeTia.Unity.Mmaf
             // extra slots are filled.
             for (int i = m_TokenColours.Count; i < m_TokenCount; i++)
             {
-                m_TokenColours.Add(targetColours.GetRandomElement());
+                m_TokenColours.Add(targetColours.GetRandom());
             }
 
             // 3) Initialise the tokens
@@ -249,7 +249,7 @@ namespace LanbeTia.Unity.Mmaf
                 return;
             }
 
-            SetTargetColour(m_TokenColours.GetRandomElement());
+            SetTargetColour(m_TokenColours.GetRandom());
         }
 
         private void PulseTick(float t, RectTransform recTrans)

@@ -5,7 +5,6 @@ namespace LanbeTia.Unity.Mmaf
     using System.Linq;
     using UnityEngine;
     using UnityEngine.UI;
-    using P31Sdk;
     using LanbeTia.Unity;
     using LanbeTia.Unity.Bundles;
     using LanbeTia.Unity.Json;

@@ -2,8 +2,6 @@ namespace LanbeTia.Unity.Mmaf
 {
     using UnityEngine;
     using UnityEngine.UI;
-    using P31Sdk;
-    using P31RestKit;
     using LanbeTia.Unity.Bundles;
     using LanbeTia.Unity.Json;
 

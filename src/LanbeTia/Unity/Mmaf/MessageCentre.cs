@@ -23,9 +23,9 @@ namespace LanbeTia.Unity.Mmaf
       m_InfoPanel = GetComponentInChildren<MessageInfoPanel>();
       m_MessagePanel.Selected += OnMessageSelected;
       m_MessagePanel.Deleted += OnMessageDeleted;
-      m_InfoPanel.ToScreen += t =>
+      m_InfoPanel.ToScreen += (environment, screen) =>
       {
-        ToScreen(t);
+        ToScreen(environment, screen);
       };
       m_Empty = m_Transform.FindGameObject("Empty");
     }

@@ -3,8 +3,6 @@ namespace LanbeTia.Unity.Mmaf
     using System;
     using UnityEngine;
     using UnityEngine.UI;
-    using P31RestKit;
-    using P31Sdk;
     using LanbeTia.Unity.Bundles;
     using LanbeTia.Unity.Json;
 

@@ -6,7 +6,6 @@ namespace LanbeTia.Unity.Mmaf
     using UnityEngine;
     using UnityEngine.SceneManagement;
     using UnityEngine.UI;
-    using P31Sdk;
     using LanbeTia.Unity.Bundles;
     using LanbeTia.Unity.Json;
     using LanbeTia.Unity;

@@ -2,7 +2,6 @@ using System;
 using LanbeTia.Unity;
 using LanbeTia.Unity.Json;
 using LanbeTia.Unity.Mmaf;
-using LanbeTia.Unity.Mmaf.Data;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using System;
 using LanbeTia.Unity.Mmaf;
-using LanbeTia.Unity.Mmaf.Data;
 using UnityEngine;
 
 namespace LanbeTia.Unity.Mmaf

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using P31.Localization;
 
 namespace LanbeTia.Unity.Mmaf
 {

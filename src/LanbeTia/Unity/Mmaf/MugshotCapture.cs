@@ -122,7 +122,7 @@ namespace LanbeTia.Unity.Mmaf {
             Utilities.CreateFolder(FolderPath);
 
             // When no file exists, the load reports an error, and the callback gets null.
-            m_Host.LoadFullPath(FilePath(id), (www) => {
+            StreamLoader.LoadFullPath(m_Host, FilePath(id), (www) => {
                 if (www.error == null) {
                     Texture2D tex = www.texture;
                     tex.name = id;

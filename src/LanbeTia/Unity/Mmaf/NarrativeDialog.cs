@@ -1,5 +1,4 @@
 using System;
-using LanbeTia.Unity.Mmaf.Data;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -48,8 +48,8 @@ namespace LanbeTia.Unity.Mmaf
 			var offenseItem = Offense.GetComponent<CombatSkillItem>();
 			if(offenseItem != null)
 			{
-				var offenseSkill = CurrentResult.Offense();
-				var secondary = CurrentResult.Offense().Secondary;
+				var offenseSkill = CurrentResult.StartOffence();
+				var secondary = CurrentResult.StartOffence().Secondary;
 				
 				if(secondary.Attribute != SecondaryType.None)
 				{
@@ -62,7 +62,7 @@ namespace LanbeTia.Unity.Mmaf
 						// here.
 						if(offenseSkill.HasActiveSecondary() && offenseSkill.Secondary.Attribute != SecondaryType.Critical && offenseSkill.Secondary.Attribute != SecondaryType.Combo)
 						{
-							offenseItem.PlayFx(CardFx.PerkEffectShort);
+							offenseItem.PlayFx(CombatCardFx.PerkShort);
 						}
 					}
 				}
@@ -76,13 +76,13 @@ namespace LanbeTia.Unity.Mmaf
 			var defenceItem = CurrentTarget.GetComponent<CombatSkillItem>();
 			if(defenceItem != null)
 			{
-				var defenceSkill = CurrentResult.Defense();
+				var defenceSkill = CurrentResult.StartDefence();
 				if(defenceSkill != null)
 				{
 					defenceItem.Initialise(defenceSkill);
 					if(defenceSkill.HasActiveSecondary() && defenceSkill.Secondary.Attribute != SecondaryType.Critical && defenceSkill.Secondary.Attribute != SecondaryType.Combo)
 					{
-						defenceItem.PlayFx(CardFx.PerkEffectShort);
+						defenceItem.PlayFx(CombatCardFx.PerkShort);
 					}
 				}
 			}

@@ -1,4 +1,3 @@
-using LanbeTia.Json;
 using System;
 using UnityEngine;
 

@@ -91,7 +91,7 @@ namespace LanbeTia.Unity.Mmaf
         var suffix = type.ToString().ToLower();
         // The key is built from the lower-cased enum name, e.g. Nickname gives
         // "onboarding-nickname".
-        dialog.InitialiseCoach($"onboarding-{suffix}");
+        dialog.InitialiseCoach($"onboarding-{suffix}", null);
 
         m_AlreadyShown[type] = true;
         AddOnboarding(type);

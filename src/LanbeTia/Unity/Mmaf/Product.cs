@@ -1,6 +1,5 @@
 using LanbeTia.Unity.Json;
 
-using MiniJSON;
 
 using UnityEngine;
 

@@ -58,8 +58,8 @@ namespace LanbeTia.Unity.Mmaf
 
 			// Set the draw
 			var drawtype = Singleton<CombatInfo>.Instance.Info.PlayerDrawType;
-			// Draw type All is changed to Deck when the player's deck is full.
-			if(drawtype == DrawType.All && m_PlayerAi.Fighter.Deck.IsFull)
+			// Basic draws are changed to Deck when the player's deck is full.
+			if(drawtype == DrawType.Basic && m_PlayerAi.Fighter.Deck.IsFull)
 			{
 				drawtype = DrawType.Deck;
 			}
@@ -133,7 +133,7 @@ namespace LanbeTia.Unity.Mmaf
 						m_WaitTimer.Reset();
 						// With more than 2 seconds left, the AI waits half a second after the
 						// player so the lock does not look instant.
-						WaitFor(0.5f, UpdateAiLock);
+						this.WaitFor(0.5f, UpdateAiLock);
 					}
 					else
 					{
@@ -166,7 +166,7 @@ namespace LanbeTia.Unity.Mmaf
 			CanvasSingleton<Server>.Instance.ToggleNetworkIcon(true);
 
 			// The icon stays on for 0.1 to 0.3 seconds, then the one second cycle restarts.
-			WaitFor(Utilities.GetRandom(0.1f, 0.3f), () => {
+			this.WaitFor(Utilities.GetRandom(0.1f, 0.3f), () => {
 				CanvasSingleton<Server>.Instance.ToggleNetworkIcon(false);
 				m_FakeNetwork.Toggle(true);	
 			});
@@ -215,7 +215,7 @@ namespace LanbeTia.Unity.Mmaf
 			// wait for both fighters to be "ready" before starting the timer for the turn
 			System.Action callback = () =>
 			{
-				WaitFor(0.1f, () =>
+				this.WaitFor(0.1f, () =>
 				{
 					m_Hud.ShowSkills(true);
 					m_Hud.ToggleSkills(true);

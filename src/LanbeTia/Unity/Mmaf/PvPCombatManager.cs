@@ -208,7 +208,7 @@ namespace LanbeTia.Unity.Mmaf
             m_OpponentChosen = null;
             // The hand is drawn against the opponent's active effects, and the first list holds
             // skills, the second feints.
-            Tuple<List<Skill>,List<Skill>> hand = GetHand(m_PlayerAi, m_Match.Opponent.ActiveEffects);
+            global::Tuple<List<Skill>,List<Skill>> hand = GetHand(m_PlayerAi, m_Match.Opponent.ActiveEffects);
             m_PlayerSkills = hand.A;
             m_PlayerFeints = hand.B;
             PostInitialise(callback);
@@ -489,7 +489,7 @@ namespace LanbeTia.Unity.Mmaf
             // A voided or quit challenge skips history and the server end-of-match call.
             if(m_Match.MatchOver && MonoSingleton<Kimura>.Instance.Challenge.CurrentState != ChallengeState.Quit)
             {
-                if (m_Match.Result.WinMethod != WinType.NoMatch && m_Match.Result.WinMethod != WinType.NoContest)
+                if (m_Match.Result.WinMethod != WinType.None && m_Match.Result.WinMethod != WinType.NoContest)
                 {
                     GameState.User.History.AddMatch(m_Match, MonoSingleton<Kimura>.Instance.Challenge.SessionId);
                 }

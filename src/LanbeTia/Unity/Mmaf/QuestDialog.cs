@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LanbeTia.Unity;
 using LanbeTia.Unity.Mmaf;
-using LanbeTia.Unity.Mmaf.Data;
 using UnityEngine;
 
 namespace LanbeTia.Unity.Mmaf
@@ -50,7 +49,7 @@ namespace LanbeTia.Unity.Mmaf
 			// Fill in first quest slots if incomplete and refresh all quests..
 			GameState.User.Quests.AddFirsts(GameState.User);
 
-			List<Quest> allQuests     = Data.Instance.Quests.GetCurrent();
+			List<Quest> allQuests     = Data.Instance.Quests.GetCurrent(false);
 			List<QuestState>  states = allQuests.Extract(q => GameState.User.Quests.GetState(q.Id));
 			
 			// Completed quests are highlighted.

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
+using QuestTaskType = SponsorType;
 
 namespace LanbeTia.Unity.Mmaf
 {
@@ -84,19 +85,19 @@ namespace LanbeTia.Unity.Mmaf
                     case QuestTaskType.Damage:
                         if (questTracker.Stamp != null)
                         {
-                            return new RequirementStatus(true, questTracker.Stamp.StatsBySecondaries.GetStats(SecondaryInfoType.DamageDealt));
+                            return new RequirementStatus(true, questTracker.Stamp.StatsBySecondaries.GetStat(SecondaryInfoType.DamageDealt));
                         }
                         return defaultResult;
                     case QuestTaskType.Block:
                         if (questTracker.Stamp != null)
                         {
-                            return new RequirementStatus(true, questTracker.Stamp.StatsBySecondaries.GetStats(SecondaryInfoType.DamageDefended));
+                            return new RequirementStatus(true, questTracker.Stamp.StatsBySecondaries.GetStat(SecondaryInfoType.DamageDefended));
                         }
                         return defaultResult;
                     case QuestTaskType.Secondary:
                         if (questTracker.Stamp != null)
                         {
-                            return new RequirementStatus(true, questTracker.Stamp.StatsBySecondaries.GetStats(SecondaryInfoType.SecondaryTriggered));
+                            return new RequirementStatus(true, questTracker.Stamp.StatsBySecondaries.GetStat(SecondaryInfoType.SecondaryTriggered));
                         }
                         return defaultResult;
                     case QuestTaskType.Discipline:
@@ -136,7 +137,7 @@ namespace LanbeTia.Unity.Mmaf
                     case QuestTaskType.ItemsOwned:
                         // Like Belt and TrainingStars, this reads current fighter state and passes
                         // true as the third argument.
-                        var count2 = GameState.Fighter.Inventory.EquipmentCount;
+                        var count2 = GameState.Fighter.Equipment.Count;
                         return new RequirementStatus(true, count2, true);
                     case QuestTaskType.TrainingStars:
                         var count3 = GameState.Fighter.Training.GetStarCounts(3);

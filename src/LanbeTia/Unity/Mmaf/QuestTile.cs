@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LanbeTia.Unity.Mmaf.Data;
 using UnityEngine;
 using UnityEngine.UI;
 

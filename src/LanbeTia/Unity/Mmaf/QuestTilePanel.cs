@@ -1,5 +1,4 @@
 using System;
-using LanbeTia.Unity.Mmaf.Data;
 using UnityEngine;
 
 namespace LanbeTia.Unity.Mmaf

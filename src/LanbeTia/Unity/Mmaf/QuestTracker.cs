@@ -14,6 +14,16 @@ namespace LanbeTia.Unity.Mmaf
 
 		public FighterStamp Stamp { get; private set; }
 
+		/// <summary>
+		/// The current fighter's look, for quests on worn items.
+		/// </summary>
+		public CustomiseState Customise { get; private set; }
+
+		/// <summary>
+		/// The training session being finished, or null outside training.
+		/// </summary>
+		public TrainingSession Session { get; private set; }
+
 		#endregion
 		
 		#region Constructors
@@ -22,6 +32,8 @@ namespace LanbeTia.Unity.Mmaf
 		{
 			Location = GameLocation.None;
 			this.Stamp = null;
+			Customise = GameState.Fighter.Customisation;
+			Session = Singleton<TrainingInfo>.Instance.Session;
 		}
 		
 		#endregion

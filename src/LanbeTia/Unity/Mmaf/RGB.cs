@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LanbeTia.Unity.Tools;
 using LanbeTia.Unity.Json;
 
 namespace LanbeTia.Unity.Mmaf

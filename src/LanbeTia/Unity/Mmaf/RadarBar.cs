@@ -1,4 +1,3 @@
-using LanbeTia.Unity.Ext;
 using UnityEngine;
 
 namespace LanbeTia.Unity.Mmaf

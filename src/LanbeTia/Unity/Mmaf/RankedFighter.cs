@@ -37,8 +37,8 @@ namespace LanbeTia.Unity.Mmaf
 		public RankedFighter(FighterProfile profile)
 		{
 			this.Profile = profile;
-			this.UserId = profile.State.User.Id;
-			this.Username = profile.State.User.Name;
+			this.UserId = profile.User.Id;
+			this.Username = profile.User.Name;
 			this.IsOnline = false;
 			this.Points = 1;
 			this.Rank = 1;

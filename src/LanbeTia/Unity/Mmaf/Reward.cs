@@ -1,4 +1,3 @@
-using LanbeTia.Unity.Api;
 using LanbeTia.Unity.Json;
 using UnityEngine;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using LanbeTia.Unity.Api;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -167,7 +167,7 @@ namespace LanbeTia.Unity.Mmaf
 			}
 			else if ( m_Type == RewardType.DisciplineRank )
 			{
-				Tuple< Discipline, DisciplineBelt > belt = reward.GetBelt();
+				global::Tuple< Discipline, DisciplineBelt > belt = reward.GetBelt();
 				string disciplineString = belt.A.ToLocalisedString();
 				string beltString = belt.B.ToLocalisedString();
 				m_ImgBelt.sprite = m_BeltImages.GetImage( belt.B );

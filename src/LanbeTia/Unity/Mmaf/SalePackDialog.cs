@@ -2,7 +2,6 @@ namespace LanbeTia.Unity.Mmaf
 {
     using UnityEngine;
     using UnityEngine.UI;
-    using P31Sdk;
 
     using LanbeTia.Unity.Bundles;
     using LanbeTia.Unity.Json;
@@ -31,7 +30,7 @@ namespace LanbeTia.Unity.Mmaf
 
             // The spinner stays on if the image fails to load, because the sprite is still null
             // after the callback.
-            m_ImgBg.LoadAndApplyIcon(product.SpriteId, product.LoadImage, () => m_ImgSpinner.SetActive<Image>(m_ImgBg.sprite == null), folder: "SaleDialog");
+            m_ImgBg.LoadAndApplyIcon(product.SpriteId, product.LoadImage, () => m_ImgSpinner.SetActive<Image>(m_ImgBg.sprite == null), suffix: "SaleDialog");
 
             m_TxtBtnPrimary.text = product.GetRealPriceFormat();
             // Marked as seen on open, even if it is never bought.

@@ -3,8 +3,6 @@ namespace LanbeTia.Unity.Mmaf
     using System;
     using UnityEngine;
     using UnityEngine.UI;
-    using P31Sdk;
-    using P31RestKit;
 
     using LanbeTia.Unity.Bundles;
 
@@ -40,7 +38,7 @@ namespace LanbeTia.Unity.Mmaf
         protected override void PopulateWith(CurrencyProduct data)
         {
             m_TxtName.text = data.Name.ToUpper();
-            LoadIcon(data, folder: "SaleTile");
+            LoadIcon(data, suffix: "SaleTile");
         }
     }
 }

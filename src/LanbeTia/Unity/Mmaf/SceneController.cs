@@ -232,11 +232,11 @@ namespace LanbeTia.Unity.Mmaf {
         }
 
         public static int GetCurrentSceneIndex() {
-            return SceneManager.GetActiveScene().buildIndex;
+            return UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex;
         }
 
         public static string GetCurrentSceneName() {
-            return SceneManager.GetActiveScene().name;
+            return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
         }
     }
 }

@@ -42,7 +42,7 @@ namespace LanbeTia.Unity.Mmaf {
                 var last = m_CurrentScene;
                 var current = name;
 
-                m_Async = SceneManager.LoadSceneAsync(name, m_LoadMode);
+                m_Async = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(name, m_LoadMode);
                 // Holds activation so the scene stops at 90% progress until ChangeScene releases
                 // it.
                 m_Async.allowSceneActivation = false;
@@ -73,14 +73,14 @@ namespace LanbeTia.Unity.Mmaf {
 
             m_Async.allowSceneActivation = true;
 
-            var scene = SceneManager.GetSceneByName(to);
+            var scene = UnityEngine.SceneManagement.SceneManager.GetSceneByName(to);
             while (!scene.isLoaded) {
                 yield return null;
-                scene = SceneManager.GetSceneByName(to);
+                scene = UnityEngine.SceneManagement.SceneManager.GetSceneByName(to);
             }
 
             // On the first load, m_CurrentScene was null, so the unload receives a null name.
-            SceneManager.UnloadScene(from);
+            UnityEngine.SceneManagement.SceneManager.UnloadScene(from);
 
             m_Async = null;
             // Picks any loaded T other than the previous root. If several new ones exist, the one

@@ -116,7 +116,7 @@ namespace LanbeTia.Unity.Mmaf
 		
 		public void PreWarmCamera(string camera)
 		{
-			m_Camera.SnapCamera(camera, false);
+			m_Camera.PreWarmCamera(camera);
 		}
 		
 		/// <summary>
@@ -129,7 +129,8 @@ namespace LanbeTia.Unity.Mmaf
 			{
 				if(m_ScreenLoader.Load(screen))
 				{
-					m_Camera.SnapCamera(screen, true, m_ScreenLoader.CameraDone);
+					m_Camera.SnapCamera(screen);
+					m_ScreenLoader.CameraDone();
 					LoadingScreen();
 					AllowScreenChange();
 				}
@@ -157,7 +158,7 @@ namespace LanbeTia.Unity.Mmaf
 			this.WaitUntil(() => FindNew(Environment) != null, () =>
 			{
 				Environment = FindNew(Environment);
-				m_Camera.ResetPaths(Environment.Paths);
+				Environment.ResetCameraController(m_Camera);
 				Environment.Initialise(() =>
 				{
 					if(CloseDialogOnLoad) {
@@ -176,11 +177,11 @@ namespace LanbeTia.Unity.Mmaf
 			{
 				// The canvas is destroyed explicitly because it was moved under the persistent Gui
 				// object.
-				Destroy(Hud.Canvas.gameObject);
+				Destroy(Hud.GetComponentInParent<Canvas>().gameObject);
 			}
 			
 			Hud = FindNew(Hud);
-			Hud.Canvas.SetParent(m_Gui, false);
+			Hud.GetComponentInParent<Canvas>().transform.SetParent(m_Gui, false);
 			
 			this.WaitForFrame(callback);
 		}
@@ -189,7 +190,7 @@ namespace LanbeTia.Unity.Mmaf
 		{
 			if(Environment != null)
 			{
-				Environment.OnSwitchScreen();
+				Environment.OnScreenSwitched(Hud.GetType().Name, m_ScreenLoader.Current);
 			}
 		}
 		

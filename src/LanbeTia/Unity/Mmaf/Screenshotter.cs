@@ -62,6 +62,36 @@ namespace LanbeTia.Unity.Mmaf
             m_Mugshot.Capture(profile ?? GameState.Fighter);
         }
 
+        /// <summary>
+        /// Input stays off until the capture ends, on failure too; then the share dialog opens, or
+        /// the failure toast is queued.
+        /// </summary>
+        public void OnBtnScreenshot(Interaction eventData, Action onClosed, Action onFailed)
+        {
+            // Not immediately toggling the autoToggle causes a bug
+            var toggler = eventData.Button.GetComponent<ObjectToggler>();
+            toggler.SetState(false);
+            MonoSingleton<ButtonManager>.Instance.ToggleInput(false);
+
+            CaptureSavedScreenshot(() =>
+            {
+                MonoSingleton<ButtonManager>.Instance.ToggleInput(true);
+                toggler.SetState(true);
+
+                // HasBeenFailure also clears the flag, so read it only once per capture.
+                if (!HasBeenFailure())
+                {
+                    var dialog = PrefabSingleton<Dialogger>.Instance.Multishare();
+                    dialog.BtnClose += () => { onClosed.AttemptInvoke(); dialog.Close(); };
+                }
+                else
+                {
+                    AddScreenshotFailedMessage();
+                    onFailed.AttemptInvoke();
+                }
+            });
+        }
+
         public static void AddScreenshotFailedMessage()
         {
             CanvasSingleton<Toaster>.Instance.AddSlice(ToastFactory.ScreenshotFail(), true);

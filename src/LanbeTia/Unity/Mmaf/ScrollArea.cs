@@ -41,6 +41,7 @@ namespace LanbeTia.Unity.Mmaf {
         public ScrollDirection ScrollDirection { get { return m_Direction; } }
         public RectTransform Content { get { return m_Content; } }
         public ScrollData ScrollData { get { return m_ScrollData; } }
+        public bool ShouldBeScrollable { get { return m_Scroller.ShouldBeScrollable; } }
 
         protected override void Awaken() {
             base.Awaken();

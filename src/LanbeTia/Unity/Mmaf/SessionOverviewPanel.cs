@@ -23,7 +23,7 @@ namespace LanbeTia.Unity.Mmaf
         private Color m_IconColour;
         private List<SessionObjectiveItem> m_Objectives;
         private RectTransform m_RectContent;
-        private LayoutGrid m_LayoutGrid;
+        private ObjectLayoutGrid m_LayoutGrid;
         private ObjectLayout m_Layout;
         private ObjectPool m_Pool;
         private Image m_ImgTitleIcon;
@@ -94,7 +94,7 @@ namespace LanbeTia.Unity.Mmaf
         {
             // The grid slot index is the number of items already added, so the rows are placed in
             // the order in which the calls are made.
-            var gameObject = m_Pool.GetNext();
+            var gameObject = m_Pool.GetNext(null);
             gameObject.SetActive(true);
             var rect = gameObject.GetRect();
             int index = m_Objectives.Count;

@@ -1,4 +1,3 @@
-using LanbeTia.Unity.DataObjects;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

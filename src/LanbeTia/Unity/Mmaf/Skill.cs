@@ -250,6 +250,21 @@ namespace LanbeTia.Unity.Mmaf
 			return false;
 		}
 
+		public bool IsLearned()
+		{
+			return GameState.Fighter.Skills.IsLearned(Id);
+		}
+
+		/// <summary>
+		/// Whether the secondary is one of those that fire before the exchange, the same five that
+		/// CruncherHolder.HasPreCombatTriggered looks for.
+		/// </summary>
+		public bool IsPrecombat()
+		{
+			return HasSecondary(SecondaryType.Critical, SecondaryType.Feint, SecondaryType.CleanHit,
+				SecondaryType.Overload, SecondaryType.Reinforce);
+		}
+
 		public bool HasTarget(BodyPart target)
 		{
 			return m_Move.HasTarget(target);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LanbeTia.Unity.Ext;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -48,7 +48,7 @@ namespace LanbeTia.Unity.Mmaf
     {
       base.Awake();
       string hudType = GetType().Name;
-      m_Fighters = MonoSingleton<SceneManager>.Instance.Environment.GetCombatCharacters(hudType);
+      m_Fighters = MonoSingleton<SceneController>.Instance.Environment.GetCombatCharacters(hudType);
       m_Fighters.SetActive(true);
       m_SelectedCard = GetComponentInChildren<CombatSkillItem>();
       m_SkillPanel = GetComponentInChildren<SkillTilePanel>();
@@ -119,7 +119,7 @@ namespace LanbeTia.Unity.Mmaf
     {
       // Clears the selection so the info panel and card hide while the list changes.
       m_CurrentSkill = null;
-      List<Skill> skills = Singleton<Data>.Instance.Skills.GetSkills(m_Discipline, m_Category);
+      List<Skill> skills = Singleton<Data>.Instance.Skills.GetSkills(m_Discipline).FindAll(s => s.Move.Category == m_Category);
       m_SkillPanel.Populate(skills, direction, callback);
       RefreshFilterPanel();
       RefreshSkillInfo();
@@ -141,7 +141,7 @@ namespace LanbeTia.Unity.Mmaf
       {
         List<Skill> skills = skillData.GetSkills(discipline);
         // The tab count is how many skills in the discipline are still marked as changed.
-        skills = skills.FindAll(s => skillState.HasChanged(s.Id));
+        skills = skills.FindAll(s => skillState.GetState(s.Id) != null && skillState.GetState(s.Id).Changed);
         string lbl = discipline.ToString().ToLower();
         m_TabPanel.SetLabelCount(lbl, skills.Count);
       }
@@ -206,15 +206,15 @@ namespace LanbeTia.Unity.Mmaf
 
         if (skill.Move.Category == Category.Offence)
         {
-          m_Fighters.PerformMove(true, skill, skill, true, 5, null);
+          m_Fighters.PerformMove(skill, skill, true, 5, null);
         }
         else if (skill.Move.Category == Category.Defence)
         {
           Dictionary<BodyPart, string> parents = isStanding ? StandingOffence : GroundOffence;
           // Throws if the defence targets a body part missing from the map.
-          string offId = parents[skill.FirstTarget];
+          string offId = parents[skill.Move.Targets[0]];
           Skill off = Singleton<Data>.Instance.Skills.GetSkill(offId);
-          m_Fighters.PerformMove(false, skill, off, true, 5, skill);
+          m_Fighters.PerformMove(skill, off, true, 5, skill);
         }
 
         bool setStanding = isStanding;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LanbeTia.Unity.Ext;
 using UnityEngine;
 
 namespace LanbeTia.Unity.Mmaf

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LanbeTia.Unity.Ext;
 using UnityEngine.UI;
 
 namespace LanbeTia.Unity.Mmaf

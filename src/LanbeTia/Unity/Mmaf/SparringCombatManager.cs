@@ -36,13 +36,13 @@ namespace LanbeTia.Unity.Mmaf
         {
             // Attack and defence sessions fix the first attacker; other session types fall back to
             // a normal coin flip.
-            if (m_Session.Type != SparringType.Attack && m_Session.Type != SparringType.Defence)
+            if (m_Session.Type != SparringType.Offence && m_Session.Type != SparringType.Defence)
             {
                 base.FlipCoin(callback);
             }
             else
             {
-                if (m_Session.Type == SparringType.Attack)
+                if (m_Session.Type == SparringType.Offence)
                 {
                     LeftAttack();
                 }
@@ -59,7 +59,7 @@ namespace LanbeTia.Unity.Mmaf
         protected override void FlipTurns()
         {
             // Fixed-role sessions never swap attacker and defender between turns.
-            if (m_Session.Type != SparringType.Attack && m_Session.Type != SparringType.Defence)
+            if (m_Session.Type != SparringType.Offence && m_Session.Type != SparringType.Defence)
             {
                 base.FlipTurns();
             }

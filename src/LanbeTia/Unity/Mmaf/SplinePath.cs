@@ -57,6 +57,14 @@ namespace LanbeTia.Unity.Mmaf {
             });
         }
 
+        public void RegisterEvent(string name, Action callback) {
+            // Unknown event names are ignored silently.
+            var evt = m_Events.Find(e => e.Name == name);
+            if (evt != null) {
+                evt.AddHandler(callback);
+            }
+        }
+
         public PathSample Sample(float time) {
             return new PathSample(m_Position.Sample(time), m_LookAt.Sample(time));
         }

@@ -96,8 +96,8 @@ namespace LanbeTia.Unity.Mmaf
 
             yield return GetLoadDelay();
 
-            VideoAds.Instance.Initialise(task.Increment);
-            OfferWall.Instance.Initialise(task.Increment);
+            VideoAdManager.Instance.Initialise(task.Increment);
+            OfferWallManager.Instance.Initialise(task.Increment);
             ButtonManager.Instance.Initialise();
             // Input stays off until a later screen turns it back on.
             ButtonManager.Instance.ToggleInput(false);
@@ -127,7 +127,7 @@ namespace LanbeTia.Unity.Mmaf
         private void InitialisePlugins(System.Action callback)
         {
             Task pluginTask = new Task(1, callback);
-            Billing.Instance.Initialise(pluginTask.Increment);
+            BillingManager.Instance.Initialise(pluginTask.Increment);
         }
 
         private void LoadCommonAssets(System.Action callback)

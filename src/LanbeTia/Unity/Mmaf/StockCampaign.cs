@@ -1,4 +1,5 @@
 using System;
+using LanbeTia.Unity.Json;
 
 namespace LanbeTia.Unity.Mmaf {
     /// <summary>

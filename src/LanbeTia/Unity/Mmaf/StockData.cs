@@ -222,7 +222,7 @@ namespace LanbeTia.Unity.Mmaf
                 .Extract(d => d.Children)
                 .Flatten();
             var allHotSubDepartments = subDepartments.FindAll(s => s.HasLabel(ProductLabel.Hot));
-            var hotSubDepartments = allHotSubDepartments.Shuffle().GetRange(0, Mathf.Min(allHotSubDepartments.Count, 2));
+            var hotSubDepartments = Extensions.Shuffle(allHotSubDepartments).GetRange(0, Mathf.Min(allHotSubDepartments.Count, 2));
             var hotCurrency = m_Currency.FindAll(c => c.HasLabel(ProductLabel.Hot));
 
             hotSubDepartments.ForEach(s => adverts.Add(s));
@@ -441,7 +441,7 @@ namespace LanbeTia.Unity.Mmaf
                 {
                     m_BrandDictionary[campaign.Id].ForEach(b => campaign.Apply(b));
                 }
-                else if (campaign.Type == StockCampaignType.Stock)
+                else if (campaign.Type == StockCampaignType.Global)
                 {
                     m_BrowseableProducts.ForEach(b => campaign.Apply(b));
                 }

@@ -359,7 +359,7 @@ namespace LanbeTia.Unity.Mmaf
 			float padding = m_Transform.rect.width * 0.5f;
 			float xPos = GetCurrentMapNode().Root.anchoredPosition.x;
 
-			m_Scroller.ScrollTo(xPos - padding);
+			m_Scroller.ScrollTo(xPos - padding, false);
 
 			for(int i = 0; i < m_MapHolders.Count; i++)
 			{
@@ -458,7 +458,7 @@ namespace LanbeTia.Unity.Mmaf
 		{
 			Singleton<MMAFAnalytics>.Instance.Button("friendMap:" + (friend.Bobbles == BobblesType.Story ? "fake" : "real"));
 
-			FriendDialog dialog = CanvasSingleton<Dialogger>.Instance.Friend();
+			DialogFriend dialog = CanvasSingleton<Dialogger>.Instance.Friend();
 			dialog.ForceTitle(friend.Username);
 			dialog.SetText("friend-selected", friend.Username);
 			dialog.SetBtnPrimaryText("friend-selected-remove");

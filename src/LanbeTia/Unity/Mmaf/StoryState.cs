@@ -154,7 +154,7 @@ namespace LanbeTia.Unity.Mmaf
             {
                 // Analytics and moving Current run only the first time a node completes; later
                 // calls just update stars.
-                Singleton<MMAFAnalytics>.Instance.StoryProgress(MMAFAnalytics.AreaTransition.Win, id, stars);
+                Singleton<MMAFAnalytics>.Instance.StoryProgress(2, id, stars);
                 MapNode next = Data.Instance.Story.GetNextNode(id);
                 // Current only advances to a next node that is not already complete.
                 if (next != null && !IsNodeComplete(next.Id))

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using LanbeTia.Unity.Tools;
 using LanbeTia.Unity.Json;
 
 namespace LanbeTia.Unity.Mmaf
@@ -79,7 +78,7 @@ namespace LanbeTia.Unity.Mmaf
 			}
 			else
 			{
-				CanvasSingleton<Dialogger>.Instance.NotEnoughFunds(m_Node.Name, m_Node.Cost.Type, m_TopBar.ShowCurrencyDialog);
+				CanvasSingleton<Dialogger>.Instance.NotEnoughFunds(m_Node.Name, m_Node.Cost.Type, t => m_TopBar.ShowCurrencyDialog(t));
 			}
 		}
 	}

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using LanbeTia.Unity.Tools;
 using UnityEngine;
 
 namespace LanbeTia.Unity.Mmaf

@@ -9,5 +9,13 @@ namespace LanbeTia.Unity.Mmaf
 	/// </summary>
 	public class TabPanel : TilePanel<TabTile>
 	{
+		/// <summary>
+		/// An unknown id is ignored.
+		/// </summary>
+		public void SetLabelCount(string id, int count)
+		{
+			var tile = Find(id);
+			if (tile != null) tile.SetLabelCount(count);
+		}
 	}
 }

@@ -13,11 +13,15 @@ namespace LanbeTia.Unity.Mmaf
 
 		private Text m_TxtName;
 		private GameObject m_FxSelected;
+		private GameObject m_Label;
+		private Text m_TxtLabel;
 
 		protected override void Awaken()
 		{
 			base.Awaken();
 			m_TxtName = m_Transform.FindComponent<Text>("TxtName");
+			m_TxtLabel = m_Transform.FindComponent<Text>("Label/Txt");
+			m_Label = m_Transform.FindGameObject("Label");
 		}
 
 		/// <summary>
@@ -33,6 +37,16 @@ namespace LanbeTia.Unity.Mmaf
 				m_TxtName.text = data.Name;
 
 				if (m_Uppercase) m_TxtName.ToUpper();
+			}
+		}
+
+		public void SetLabelCount(int count)
+		{
+			if (m_Label != null)
+			{
+				// A count of zero or less hides the badge, though its text is still updated.
+				m_Label.SetActive(count > 0);
+				m_TxtLabel.text = count.ToString("N0");
 			}
 		}
 

@@ -348,7 +348,7 @@ namespace LanbeTia.Unity.Mmaf
 
         void LoadGymEnvironment(Action callback)
         {
-            ToEnvironment("GymEnvironment", callback: callback, discoverIndicators: true);
+            ToEnvironment("GymEnvironment", TransitionDirection.Forward, callback);
         }
 
         /// <summary>
@@ -408,7 +408,7 @@ namespace LanbeTia.Unity.Mmaf
         void GoToStoryHud()
         {
             MonoSingleton<SceneController>.Instance.CloseDialogOnLoad = false;
-            ToEnvironment("VoidEnvironment", callback: () => ToScreen<StoryHud>(false), discoverIndicators: true);
+            ToEnvironment("VoidEnvironment", TransitionDirection.Forward, () => ToScreen<StoryHud>(false));
         }
 
         void GoToCombatSelectHud()

@@ -36,6 +36,7 @@ namespace LanbeTia.Unity.Mmaf
 
         // Properties
         public List<TrainingDiscipline> Disciplines { get { return m_Disciplines.Clone(); } }
+        public List<MinigameSession> Minigames { get { return m_MinigameNodes.Clone(); } }
 
         private void OnEnable()
         {

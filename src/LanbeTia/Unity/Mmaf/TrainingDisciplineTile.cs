@@ -1,5 +1,4 @@
 using System;
-using Immense;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Immense;
 using UnityEngine;
 
 namespace LanbeTia.Unity.Mmaf
@@ -72,17 +71,17 @@ namespace LanbeTia.Unity.Mmaf
 
         public void OnBtnFight(Interaction eventData)
         {
-            ToScreen<CombatSelectHud>(forward: true);
+            ToScreen<CombatSelectHud>();
         }
 
         public void OnBtnDeck(Interaction eventData)
         {
-            ToScreen<DeckHud>(forward: true);
+            ToScreen<DeckHud>();
         }
 
         public void OnBtnShop(Interaction eventData)
         {
-            ToScreen<ShopHud>(forward: true);
+            ToScreen<ShopHud>();
         }
     }
 }

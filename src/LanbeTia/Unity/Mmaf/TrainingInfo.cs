@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace LanbeTia.Unity.Mmaf
@@ -55,6 +56,21 @@ namespace LanbeTia.Unity.Mmaf
             Debugger.SetLastSession(session.Id);
         }
 
+        /// <summary>
+        /// Minigames check objectives against the score; sparring checks against the match stamp, and
+        /// on the final check only after a win. Anything else yields an empty list.
+        /// </summary>
+        public List<TrainingObjective> GetCompletedObjectives(bool final)
+        {
+            if (IsMinigame)
+                return Session.Objectives.FindAll(o => o.Update(MinigameCurrentScore).Success);
+
+            if (IsSparring && (Singleton<CombatInfo>.Instance.JustWon || !final))
+                return Session.Objectives.FindAll(o => o.Update(Singleton<CombatInfo>.Instance.Match.Stamp).Success);
+
+            return new List<TrainingObjective>();
+        }
+
         public T GetSessionAs<T>() where T : TrainingSession
         {
             return Session as T;
@@ -63,7 +79,7 @@ namespace LanbeTia.Unity.Mmaf
         /// <summary>
         /// The minigame score resets along with the session.
         /// </summary>
-        public void Clear(bool andDiscipline)
+        public void Clear(bool andDiscipline = false)
         {
             if (andDiscipline)
             {

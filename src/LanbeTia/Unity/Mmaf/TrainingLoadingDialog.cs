@@ -23,7 +23,7 @@ namespace LanbeTia.Unity.Mmaf
       if(fade)
       {
         // With fade, the callback runs when the enter animation ends.
-        m_Animation.Play(TransitionType.Enter, callback);
+        m_Animation.Play(TransitionType.Enter, TransitionDirection.Forward, callback);
       }
       else
       {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using LanbeTia.Unity.Assets;
 
 namespace LanbeTia.Unity.Mmaf
 {

@@ -24,6 +24,9 @@ namespace LanbeTia.Unity.Mmaf
         [SerializeField]
         private int m_ExpIncrement;
 
+        [SerializeField]
+        private int m_ExpRequired;
+
         [NonSerialized]
         private TrainingDiscipline m_Discipline;
 
@@ -37,6 +40,7 @@ namespace LanbeTia.Unity.Mmaf
         public DisciplineBelt Belt          { get { return m_Belt;                           } }
         public int StarsRequired            { get { return m_StarsRequired;                  } }
         public int ExpIncrement             { get { return m_ExpIncrement;                   } }
+        public int ExpRequired              { get { return m_ExpRequired;                    } }
 
         public bool IsLocked() 
         { 
@@ -77,6 +81,11 @@ namespace LanbeTia.Unity.Mmaf
             List<TrainingNode> good = m_Nodes.FindAll(n => n is TrainingSession);
 
             return good.Sum(n => GameState.Fighter.Training.GetStars(n.Id));
+        }
+
+        public SparringSession GetGatekeeper()
+        {
+            return m_Nodes.Find(n => n.IsGatekeeper) as SparringSession;
         }
 
         public List<TrainingReward> GetRewardNodes()

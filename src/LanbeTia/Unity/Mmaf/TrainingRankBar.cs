@@ -129,7 +129,7 @@ namespace LanbeTia.Unity.Mmaf
                 }
             });
 
-            m_ExpBar.IncreaseTo(m_State.Exp, 1f, action: action);
+            m_ExpBar.IncreaseTo(m_State.Exp, 1f, callback: action);
             
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using LanbeTia.Unity.Assets;
 
 namespace LanbeTia.Unity.Mmaf
 {
@@ -27,6 +26,9 @@ namespace LanbeTia.Unity.Mmaf
 
         [SerializeField]
         private int m_ExpIncrement;
+
+        [SerializeField]
+        private List<int> m_ExpRewards;
 
         protected List<TrainingObjective> m_Objectives;
 
@@ -86,6 +88,19 @@ namespace LanbeTia.Unity.Mmaf
         public int GetStarsAwarded(object tracker)
         {
             return m_Objectives.FindAll(o => o.Update(tracker).Success == true).Count;
+        }
+
+        /// <summary>
+        /// Sums per-star rewards cumulatively. Example: rewards [10, 20, 30] with 2 stars gives 30.
+        /// </summary>
+        public int GetSessionExp(int stars)
+        {
+            int exp = 0;
+            for (int star = 0; star < stars; star++)
+            {
+                exp += m_ExpRewards[star];
+            }
+            return exp;
         }
 
         public int GetPlayerExp()

@@ -31,6 +31,8 @@ namespace LanbeTia.Unity.Mmaf
         private Image m_ImgBg;
         private Text m_TxtName;
 
+        public Sprite BeltSprite { get { return m_ImgBg.sprite; } }
+
         protected override void Awaken()
         {
             base.Awaken();
@@ -103,6 +105,11 @@ namespace LanbeTia.Unity.Mmaf
                 // loading.
                 OnLoaded();
             }
+        }
+
+        public void ToggleStars(bool state)
+        {
+            m_Stars.SetActive(state);
         }
 
         protected override GameObject GetSelectedPrefab()

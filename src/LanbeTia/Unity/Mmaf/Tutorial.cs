@@ -82,7 +82,7 @@ namespace LanbeTia.Unity.Mmaf
                 var fightNode = Singleton<Data>.Instance.Story.Maps[0].Nodes[0] as FightNode;
                 return fightNode.Opponent;
             }
-            else if (PrefabSingleton<TutorialManager>.Instance.GetStage() >= TutorialStage.EventTeamSetup)
+            else if (PrefabSingleton<TutorialManager>.Instance.GetStage() >= TutorialStage.CreateFighter)
             {
                 var profile = GameState.Fighter;
                 if (profile != null && profile.Team.CurrentTeam != null)

@@ -127,8 +127,8 @@ namespace LanbeTia.Unity.Mmaf
             // From here, a press moves on to the values step. Snapping the effects and animation
             // to the end has no callback, so it does not advance the flow by itself.
             m_OnSkip = ShowValues;
-            m_FxTextOffence.SnapToEnd();
-            m_FxTextDefence.SnapToEnd();
+            m_FxTextOffence.GetComponent<AnimationPlayer>().SnapToEnd();
+            m_FxTextDefence.GetComponent<AnimationPlayer>().SnapToEnd();
             m_Animation.SnapToEnd();
         }
 

@@ -37,7 +37,7 @@ namespace LanbeTia.Unity.Mmaf
         {
             PrefabSingleton<Dialogger>.Instance.CloseDialog();
 
-            var path = MonoSingleton<SceneManager>.Instance.Environment.Paths["TutorialCombatRules"];
+            var path = MonoSingleton<SceneController>.Instance.Environment.GetPath("TutorialCombatRules");
 
             path.RegisterEvent("CloseDialog", delegate // Close the dialog early
             {

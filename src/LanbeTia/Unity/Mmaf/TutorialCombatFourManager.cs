@@ -1,5 +1,4 @@
 using GameAnalyticsSDK;
-using LanbeTia.Json;
 
 namespace LanbeTia.Unity.Mmaf
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GameAnalyticsSDK;
-using LanbeTia.Json;
 
 namespace LanbeTia.Unity.Mmaf
 {

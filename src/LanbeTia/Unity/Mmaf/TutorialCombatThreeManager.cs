@@ -1,4 +1,3 @@
-using LanbeTia.Json;
 using GameAnalyticsSDK;
 
 namespace LanbeTia.Unity.Mmaf

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using LanbeTia.Json;
 using GameAnalyticsSDK;
 
 namespace LanbeTia.Unity.Mmaf

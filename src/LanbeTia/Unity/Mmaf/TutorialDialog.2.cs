@@ -46,28 +46,28 @@ namespace LanbeTia.Unity.Mmaf
     {
       base.Awake();
       m_BtnClose = transform.FindComponent<RectButton>("BtnClose");
+      Opened += OnAnnouncerEntered;
     }
 
     protected override void Start()
     {
       base.Start();
-      // Close stays disabled until the announcer has entered, so the dialog cannot be dismissed
-      // halfway through its entrance.
+      // Close stays disabled until the dialog has opened, so it cannot be dismissed halfway
+      // through its entrance.
       m_BtnClose.ToggleInteractable(false);
     }
 
-    protected override void OnAnnouncerEntered()
+    private void OnAnnouncerEntered()
     {
       m_BtnClose.ToggleInteractable(true);
     }
 
     protected virtual void DialogClosed()
     {
-      TutorialStandalone standalone = m_TutorialData as TutorialStandalone;
+      TutorialStandalone standalone = Data as TutorialStandalone;
 
-      // The standalone index for the area is advanced before the next tutorial dialog for that
-      // area is requested.
-      GameState.User.Tutorial.IncreaseStandaloneIndex(standalone.Area);
+      // TutorialDialog.OnBtnClose has already advanced the area's standalone index, so this
+      // requests the next tutorial dialog for that area.
       Dialogger.Instance.TutorialStandalone(standalone.Area);
     }
 

@@ -20,6 +20,8 @@ namespace LanbeTia.Unity.Mmaf
 
         #endregion Private Fields
 
+        public Tutorial Data { get { return m_Tutorial; } }
+
         #region Protected Methods
 
         /// <summary>

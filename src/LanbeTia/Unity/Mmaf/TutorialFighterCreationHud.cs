@@ -113,7 +113,7 @@ namespace LanbeTia.Unity.Mmaf
 
         protected override void LoadEnvironment()
         {
-            ToEnvironment(nameof(GymEnvironment), TransitionDirection.Forward, () =>
+            ToEnvironment("GymEnvironment", TransitionDirection.Forward, () =>
             {
                 PrefabSingleton<MusicMan>.Instance.StopAllMusic();
                 PrefabSingleton<VoiceManager>.Instance.TutorialFlyThrough();
@@ -226,7 +226,7 @@ namespace LanbeTia.Unity.Mmaf
                 PrefabSingleton<TutorialManager>.Instance.PlayFx(fxId);
             });
 
-            PrefabSingleton<TutorialManager>.Instance.Hand(m_HandIds[m_PanelIndex], enabled: ids.ToArray());
+            PrefabSingleton<TutorialManager>.Instance.Hand(m_HandIds[m_PanelIndex], null, ids.ToArray());
         }
 
         private void StopColourHighlight(EquippableVariant v, Action callback)

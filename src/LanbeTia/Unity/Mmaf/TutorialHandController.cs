@@ -91,7 +91,7 @@ namespace LanbeTia.Unity.Mmaf
 
         private void SetTabFx()
         {
-            if (m_Data.TabFx != TabFx.None)
+            if (m_Data.TabFx != TutorialFxType.None)
             {
                 foreach (string name in m_Data.ButtonPaths)
                 {
@@ -130,7 +130,7 @@ namespace LanbeTia.Unity.Mmaf
             if (button != null)
             {
                 PrefabSingleton<ButtonManager>.Instance.SetCurrentTag("Tutorial");
-                button.SetTag("Tutorial");
+                button.tag = "Tutorial";
                 // Drag hands close when a drag starts. Tap hands close when a tap ends, except on
                 // option buttons, which get no listener.
                 if (m_Data.Type == TutorialHandType.Swipe || m_Data.Type == TutorialHandType.DragDrop)
@@ -182,7 +182,7 @@ namespace LanbeTia.Unity.Mmaf
             StopFx();
             m_Buttons.ForEach(b =>
             {
-                b.ClearTag();
+                b.tag = "Untagged";
                 b.OnTap.End.RemoveListener(OnBtnEvent);
                 b.OnDrag.Begin.RemoveListener(OnBtnEvent);
             });

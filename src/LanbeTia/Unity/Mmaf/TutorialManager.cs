@@ -51,7 +51,7 @@ namespace LanbeTia.Unity.Mmaf
 
     public bool IsComplete(UserProfile user)
     {
-      return user != null && user.Tutorial != null && user.Tutorial.IsComplete;
+      return user != null && user.Tutorial != null && user.Tutorial.Complete;
     }
 
     public bool IsDeckComplete()
@@ -72,7 +72,7 @@ namespace LanbeTia.Unity.Mmaf
         return TutorialStage.Complete;
       }
 
-      return GameState.User.Tutorial.Persistence;
+      return GameState.User.Tutorial.GetPersistence();
     }
 
     public void SetStage(TutorialStage stage)
@@ -176,7 +176,7 @@ namespace LanbeTia.Unity.Mmaf
       return null;
     }
 
-    public TutorialDialog Event(bool isCombat, Tutorial data = null, Action callback = null)
+    public TutorialDialog Event(bool isCombat = false, Tutorial data = null, Action callback = null)
     {
       var dialog = Dialogger.Instance.Tutorial(isCombat);
       // Without explicit data the event at the stored index is used; the index is then advanced on
@@ -198,7 +198,7 @@ namespace LanbeTia.Unity.Mmaf
       return dialog;
     }
 
-    public TutorialDialog Special(string id, bool isCombat, bool pauseTime = false)
+    public TutorialDialog Special(string id, bool isCombat = false, bool pauseTime = false)
     {
       var data = GameState.User.Tutorial.GetSpecialEvent(id);
       var dialog = Event(isCombat, data, null);

@@ -380,7 +380,7 @@ namespace LanbeTia.Unity.Mmaf
 		/// <summary>
 		/// Attempts to parse this JSON object as an int. Returns default if fails.
 		/// </summary>
-		public static int ParseInt(this JsonObject json, int defaultValue)
+		public static int ParseInt(this JsonObject json, int defaultValue = 0)
 		{
 			int val = defaultValue;
 			if(!string.IsNullOrEmpty(json.String))

@@ -44,18 +44,18 @@ namespace LanbeTia.Unity.Mmaf {
 			return Clone<T>(Resources.Load<GameObject>(filePath));
 		}
 
-		public static GameObject Clone(GameObject original) {
+		public static GameObject Clone(this GameObject original) {
 			GameObject clone = Object.Instantiate(original);
 			// Instantiate appends "(Clone)" to the name; this restores the original's name.
 			clone.name = original.name;
 			return clone;
 		}
 
-		public static T Clone<T>(GameObject original) where T : Component {
+		public static T Clone<T>(this GameObject original) where T : Component {
 			return Clone(original).GetSafeComponent<T>();
 		}
 
-		public static GameObject Clone(GameObject original, RectTransform parent) {
+		public static GameObject Clone(this GameObject original, RectTransform parent) {
 			GameObject clone = Clone(original);
 			RectTransform originalRect = original.GetRect();
 			RectTransform cloneRect = clone.GetRect();
@@ -71,7 +71,7 @@ namespace LanbeTia.Unity.Mmaf {
 			return clone;
 		}
 
-		public static T Clone<T>(GameObject original, RectTransform parent) where T : Component {
+		public static T Clone<T>(this GameObject original, RectTransform parent) where T : Component {
 			return Clone(original, parent).GetSafeComponent<T>();
 		}
 

@@ -81,7 +81,7 @@ namespace LanbeTia.Unity.Mmaf {
             // If the swatches already hold exactly these variations, they are only replayed rather
             // than rebuilt, avoiding a repopulate.
             if (tiles.Count > 0 && tiles.Count == m_Variations.Count && m_Variations.TrueForAll(v => tiles.Contains(v))) {
-                m_ColourPanel.Tiles.ForEach(t => t.Transition(TransitionType.Enter, TransitionDirection.None));
+                m_ColourPanel.Tiles.ForEach(t => t.Transition(TransitionType.Enter, TransitionDirection.None, null));
                 m_ColourPanel.SetSelected(m_Variation);
                 OnVariationChanged();
             } else {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using LanbeTia.Unity.Tools;
 
 namespace LanbeTia.Unity.Mmaf
 {

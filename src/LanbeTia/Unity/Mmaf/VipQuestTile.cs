@@ -33,7 +33,7 @@ namespace LanbeTia.Unity.Mmaf {
         }
 
         protected override void PopulateWith(Quest data) {
-            List<Quest> quests = Data.Instance.Quests.GetVipQuests();
+            List<Quest> quests = Singleton<Data>.Instance.Quests.GetVipQuests();
             int index = quests.IndexOf(data);
 
             // The background sprite is chosen by the quest's position in the VIP list, so m_Images

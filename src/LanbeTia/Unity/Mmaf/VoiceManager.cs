@@ -454,6 +454,13 @@ namespace LanbeTia.Unity.Mmaf
 
         #region Tutorial
 
+        public void TutorialEvent()
+        {
+            // The line played is chosen from the user's current tutorial event index.
+            string id = Singleton<Data>.Instance.Tutorial.Events[GameState.User.Tutorial.EventIndex].Id;
+            GetClip("tutorial_event_" + id, TutorialPath);
+        }
+
         public void TutorialFlyThrough()
         {
             GetClip("tutorial-flythrough", TutorialPath);

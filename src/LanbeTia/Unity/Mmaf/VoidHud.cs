@@ -1,4 +1,3 @@
-using LanbeTia.Unity.Tools;
 using UnityEngine;
 
 #pragma warning disable 0429

@@ -145,7 +145,6 @@ namespace LanbeTia.Unity.Mmaf
             var dialog = CanvasSingleton<Dialogger>.Instance.Reward();
             dialog.SetTitle("reward-sponsors");
             dialog.Initialise(reward.GetReward());
-            dialog.AllowMusicReset = false;
             dialog.Closed += () => PrefabSingleton<MusicMan>.Instance.Sponsor();
             dialog.Opened += () =>
             {
@@ -173,7 +172,7 @@ namespace LanbeTia.Unity.Mmaf
         /// </summary>
         public void OnTitleEnter()
         {
-            m_FxTitle.Transition(TransitionType.Enter, TransitionDirection.Forward);
+            m_FxTitle.Transition(TransitionType.Enter, TransitionDirection.Forward, null);
         }
 
         /// <summary>
@@ -181,7 +180,7 @@ namespace LanbeTia.Unity.Mmaf
         /// </summary>
         public void OnTitleExit()
         {
-            m_FxTitle.Transition(TransitionType.Exit, TransitionDirection.Forward);
+            m_FxTitle.Transition(TransitionType.Exit, TransitionDirection.Forward, null);
         }
 
         private void SpawnFighter()

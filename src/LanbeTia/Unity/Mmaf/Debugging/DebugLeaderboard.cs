@@ -67,7 +67,7 @@ namespace LanbeTia.Unity.Mmaf.Debugging
                     // Predictions need a decided winner; A is the win value and B the loss value.
                     if (match.Result.Winner != null)
                     {
-                        Tuple<int, int> data = RewardFormula.GetLeaderboardPoints(match, forAi: false);
+                        Tuple<int, int> data = RewardFormula.GetLeaderboardPoints(match, false);
                         DrawInt("Predicted Win", data.A);
                         DrawInt("Predicted Loss", data.B);
                     }
