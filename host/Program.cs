@@ -1,9 +1,7 @@
-// The start: does what the engine does when the game is launched. It makes the first scene's
-// objects from the game's own classes (the singletons that StartHud reaches, the SDK objects that
-// StartHud moves under the singleton parent, and StartHud with its localisation and data read from
-// Resources), then runs frames in real time, printing the name of each screen as it opens, until
-// TitleHud is open (or for the seconds given with --seconds N). Exits 1 if TitleHud did not open or
-// an exception was logged.
+// The start: does what the engine does when the game is launched (see FirstScene), then runs
+// frames in real time, printing the name of each screen as it opens, until TitleHud is open (or
+// for the seconds given with --seconds N). Exits 1 if TitleHud did not open or an exception was
+// logged.
 //
 //   dotnet run --project host [-- --seconds N]      (host/start.sh also runs the server stand-in)
 //
@@ -11,8 +9,6 @@
 // MMAF_SERVER_PORT (default 5080).
 using System;
 using System.Diagnostics;
-using System.Reflection;
-using System.Threading;
 using LanbeTia.Unity.Mmaf;
 using UnityEngine;
 
@@ -20,10 +16,8 @@ namespace Mmaf.Host
 {
     public static class Program
     {
-        private const float FrameTime = 1f / 30f;
         private const double TitleTimeout = 120;
         private const double SettleTime = 1;
-        private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.NonPublic;
 
         public static int Main(string[] args)
         {
@@ -36,40 +30,25 @@ namespace Mmaf.Host
                 Environment.SetEnvironmentVariable("MMAF_HOST", "127.0.0.1:" + (string.IsNullOrEmpty(port) ? "5080" : port));
             }
 
-            EngineLoop.Reset(nameof(StartHud));
-            StartHud start = BuildFirstScene();
+            FirstScene.Build();
 
             var clock = Stopwatch.StartNew();
             string shown = null;
             double titleAt = -1;
-            for (long frame = 1; !EngineLoop.QuitRequested; frame++)
+            FirstScene.Run(() =>
             {
-                EngineLoop.Step(FrameTime);
-
-                HudController hud = SceneController.IsAlive && SceneController.Instance.Hud != null ? SceneController.Instance.Hud : start;
-                string open = hud != null ? hud.GetType().Name : null;
+                string open = FirstScene.Screen != null ? FirstScene.Screen.GetType().Name : null;
                 if (open != null && open != shown)
                 {
                     Console.WriteLine("Screen: " + open);
                     shown = open;
-                    if (open == nameof(TitleHud))
+                    if (open == nameof(TitleHud) && titleAt < 0)
                     {
                         titleAt = clock.Elapsed.TotalSeconds;
                     }
                 }
-
-                double now = clock.Elapsed.TotalSeconds;
-                if (seconds > 0 ? now >= seconds : (titleAt >= 0 && now >= titleAt + SettleTime) || now >= TitleTimeout)
-                {
-                    break;
-                }
-
-                double wait = frame * FrameTime - now;
-                if (wait > 0)
-                {
-                    Thread.Sleep(TimeSpan.FromSeconds(wait));
-                }
-            }
+                return seconds <= 0 && titleAt >= 0 && clock.Elapsed.TotalSeconds >= titleAt + SettleTime;
+            }, seconds > 0 ? seconds : TitleTimeout);
 
             if (seconds <= 0 && titleAt < 0)
             {
@@ -82,36 +61,6 @@ namespace Mmaf.Host
                 return 1;
             }
             return 0;
-        }
-
-        /// <summary>
-        /// The first scene: the singletons, the SDK objects, and StartHud on the scene's canvas with
-        /// its two serialized fields filled as the scene would fill them.
-        /// </summary>
-        private static StartHud BuildFirstScene()
-        {
-            Game game = Game.Instance;
-            CameraMan cameraMan = CameraMan.Instance;
-            SceneController sceneController = SceneController.Instance;
-
-            new GameObject("GameAnalytics").AddComponent<GameAnalyticsSDK.GameAnalytics>();
-            new GameObject("Adjust").AddComponent<com.adjust.sdk.Adjust>();
-            new GameObject("UnbiasedTime").AddComponent<UnbiasedTime>();
-            new GameObject("Bugsnag").AddComponent<Bugsnag>();
-
-            var canvas = new GameObject("Canvas");
-            StartHud start = Placeholder.Create(nameof(StartHud)).GetComponent<StartHud>();
-            start.transform.SetParent(canvas.transform, false);
-
-            var data = new DataHolder();
-            foreach (FieldInfo field in typeof(DataHolder).GetFields(Fields))
-            {
-                field.SetValue(data, Resources.Load("Data/" + field.FieldType.Name, field.FieldType));
-            }
-            typeof(StartHud).GetField("m_Localisation", Fields).SetValue(start, Resources.Load<LocalisationData>("Data/LocalisationData"));
-            typeof(StartHud).GetField("m_Data", Fields).SetValue(start, data);
-
-            return start;
         }
     }
 }

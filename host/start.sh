@@ -7,8 +7,8 @@ cd "$(dirname "$0")/.."
 export MMAF_SERVER_PORT="${MMAF_SERVER_PORT:-5080}"
 export MMAF_HOST="127.0.0.1:$MMAF_SERVER_PORT"
 
-dotnet build host/Host.csproj -nologo -v q -clp:ErrorsOnly
-dotnet build stubs/GameServer -nologo -v q -clp:ErrorsOnly
+dotnet build host/Host.csproj -nologo -v q "-clp:ErrorsOnly;NoSummary"
+dotnet build stubs/GameServer -nologo -v q "-clp:ErrorsOnly;NoSummary"
 
 dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll --port "$MMAF_SERVER_PORT" &
 server=$!

@@ -32,7 +32,9 @@ namespace UnityEngine
         public static void LogException(Exception exception, Object context)
         {
             EngineLoop.Exceptions.Add(exception);
-            Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, context, exception.StackTrace ?? "");
+            // As the engine's log does, an inner exception is shown first, then what rethrew it.
+            string inner = exception.InnerException != null ? exception.InnerException + "\nRethrow as " + exception.GetType().Name + "\n" : "";
+            Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, context, inner + (exception.StackTrace ?? ""));
         }
 
         /// <summary>Pauses the editor; there is none here.</summary>

@@ -1,12 +1,13 @@
 // Engine stand-in: scenes and prefabs have no files here, so loading one gives a blank placeholder.
 // A placeholder root is named after the scene or prefab and carries the game's MonoBehaviour of
-// that class name, if there is one. On a placeholder object and the objects made under it, a
-// child looked up by name or path (Transform.Find) and a component looked up (GetComponent,
-// GetComponentInChildren) are made blank when missing; a component added to it gets a blank
-// child for each empty Component or GameObject field that the engine would have filled from the
-// scene (named after the field), a blank placeholder for each empty art field (Sprite, Material...;
-// data assets are left to their files), and empty strings, arrays and lists, as the scene's
-// serializer would.
+// that class name, if there is one (for a scene: what the host's SceneContent says, a UI screen
+// under a canvas root), and, for a scene, the objects listed in Resources/Scenes/<scene>.json. On
+// a placeholder object and the objects made under it, a child looked up by name or path
+// (Transform.Find) and a component looked up (GetComponent, GetComponentInChildren) are made blank
+// when missing; a component added to it gets a blank child for each empty Component or GameObject
+// field that the engine would have filled from the scene (named after the field), a blank
+// placeholder for each empty art field (Sprite, Material...; data assets are left to their
+// files), and empty strings, arrays and lists, as the scene's serializer would.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,14 +24,44 @@ namespace UnityEngine
         static readonly List<Type> s_Filling = new List<Type>();
 
         /// <summary>
+        /// Set by the host, which knows the game's rules: the game component that a scene of that
+        /// name carries (null for none) and whether it is a UI screen, which the engine keeps under
+        /// its scene's own canvas. Unset, a scene carries the game's MonoBehaviour of its name.
+        /// </summary>
+        public static Func<string, (Type Component, bool Ui)> SceneContent;
+
+        /// <summary>
         /// A blank placeholder root named name, carrying the game's MonoBehaviour of that class name
-        /// if one exists. In the active scene (Awake and OnEnable run at once, Start on the next
-        /// frame), or, with asset, a prefab asset that gets no messages until it is instantiated.
+        /// if one exists (for a scene, what SceneContent says). In the active scene (Awake and
+        /// OnEnable run at once, Start on the next frame), or, with asset, a prefab asset that gets
+        /// no messages until it is instantiated. A scene's objects that the code counts are read
+        /// from Resources/Scenes/name.json: { "path/under/root": [ "ComponentClass", ... ] }.
         /// </summary>
         public static GameObject Create(string name, bool asset = false)
         {
+            (Type type, bool ui) = !asset && SceneContent != null ? SceneContent(name) : (FindGameType(name), false);
             var go = new GameObject(name, asset, true);
-            Type type = FindGameType(name);
+            if (ui)
+            {
+                var canvas = new GameObject("Canvas", asset, true);
+                canvas.AddComponent<Canvas>();
+                go.m_Transform.SetParent(canvas.m_Transform, false);
+            }
+            string scene = System.IO.Path.Combine(Resources.Root, "Scenes", name + ".json");
+            if (!asset && System.IO.File.Exists(scene))
+            {
+                using (var doc = System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(scene)))
+                {
+                    foreach (System.Text.Json.JsonProperty entry in doc.RootElement.EnumerateObject())
+                    {
+                        GameObject child = MakePath(go.m_Transform, entry.Name).m_GameObject;
+                        foreach (System.Text.Json.JsonElement c in entry.Value.EnumerateArray())
+                        {
+                            child.AddComponent(typeof(GameObject).Assembly.GetType("UnityEngine." + c.GetString()) ?? FindGameType(c.GetString()));
+                        }
+                    }
+                }
+            }
             if (type != null) go.AddComponent(type);
             return go;
         }

@@ -71,10 +71,11 @@ namespace UnityEngine
             var responseHeaders = new Dictionary<string, string>();
             try
             {
-                var uri = new Uri(url);
-                if (uri.IsFile)
+                if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
                 {
-                    body = File.ReadAllBytes(uri.LocalPath);
+                    // As the engine does, file:///path and file:////path name the same file.
+                    string path = Uri.UnescapeDataString(url.Substring(5)).TrimStart('/');
+                    body = File.ReadAllBytes(Path.IsPathRooted(path) ? path : "/" + path);
                 }
                 else
                 {

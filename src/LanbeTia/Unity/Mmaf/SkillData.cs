@@ -82,7 +82,7 @@ namespace LanbeTia.Unity.Mmaf
 				var disipline = Data.Instance.Training.Disciplines.Extract((d) => { return d.Type; });
                 disipline.Add(Discipline.Basic);
 
-				return disipline.Extract((d) => { return GetSkills(d); }).Flatten();
+				return disipline.Extract((d) => { return m_Disciplines[d].Clone(); }).Flatten();
             }
 
             if (!m_Disciplines.ContainsKey(discipline))

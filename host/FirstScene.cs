@@ -1,0 +1,124 @@
+// The start's scene work, shared by the start (Program) and the tests: makes the game's first scene
+// as the engine does when the game is launched (the singletons that StartHud reaches, the SDK
+// objects that StartHud moves under the singleton parent, and StartHud with its localisation and
+// data read from Resources), tells the engine stand-in what the game's scenes carry, and runs
+// frames in real time.
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using LanbeTia.Unity.Mmaf;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Mmaf.Host
+{
+    public static class FirstScene
+    {
+        /// <summary>The length of one frame, in seconds.</summary>
+        public const float FrameTime = 1f / 30f;
+
+        private const BindingFlags Fields = BindingFlags.Instance | BindingFlags.NonPublic;
+
+        private static StartHud s_Start;
+
+        /// <summary>The open screen: SceneController's HUD once StartHud has handed over to it, else StartHud.</summary>
+        public static HudController Screen
+        {
+            get { return SceneController.IsAlive && SceneController.Instance.Hud != null ? SceneController.Instance.Hud : s_Start; }
+        }
+
+        /// <summary>
+        /// Starts the engine afresh with the first scene, StartHud: the singletons, the SDK objects,
+        /// and StartHud (with the legal text it looks up) on the scene's canvas, its two serialized
+        /// fields filled as the scene would fill them. Sets what the game's scenes carry.
+        /// </summary>
+        public static StartHud Build()
+        {
+            EngineLoop.Reset(nameof(StartHud));
+            Placeholder.SceneContent = SceneContent;
+
+            _ = Game.Instance;
+            _ = CameraMan.Instance;
+            _ = SceneController.Instance;
+
+            // The platform's services: the device implementations that the managers name.
+            VideoAdManager.CreateInstance();
+            OfferWallManager.CreateInstance();
+            BillingManager.CreateInstance();
+            Facebook.SetInstance<Facebook>();
+
+            new GameObject("GameAnalytics").AddComponent<GameAnalyticsSDK.GameAnalytics>();
+            new GameObject("Adjust").AddComponent<com.adjust.sdk.Adjust>();
+            new GameObject("UnbiasedTime").AddComponent<UnbiasedTime>();
+            new GameObject("Bugsnag").AddComponent<Bugsnag>();
+
+            var canvas = new GameObject("Canvas", typeof(RectTransform));
+            var legal = new GameObject("TxtLegal");
+            legal.AddComponent<Text>();
+            var hud = new GameObject(nameof(StartHud), typeof(RectTransform));
+            legal.transform.SetParent(hud.transform, false);
+            hud.transform.SetParent(canvas.transform, false);
+            s_Start = hud.AddComponent<StartHud>();
+
+            var data = new DataHolder();
+            foreach (FieldInfo field in typeof(DataHolder).GetFields(Fields))
+            {
+                field.SetValue(data, Resources.Load("Data/" + field.FieldType.Name, field.FieldType));
+            }
+            typeof(StartHud).GetField("m_Localisation", Fields).SetValue(s_Start, Resources.Load<LocalisationData>("Data/LocalisationData"));
+            typeof(StartHud).GetField("m_Data", Fields).SetValue(s_Start, data);
+
+            return s_Start;
+        }
+
+        /// <summary>
+        /// What the game's scene of that name carries. An environment scene carries the
+        /// EnvironmentController subclass whose scene it is by the game's rule
+        /// (EnvironmentController.GetSceneName), else the game's class of the scene's name; an arena
+        /// scene (Environments.Arena.SceneName, one per ArenaType) carries the ArenaController; any
+        /// other "...Environment" scene, the plain EnvironmentController. A screen (HudController)
+        /// is a UI screen, under its scene's canvas.
+        /// </summary>
+        public static (Type Component, bool Ui) SceneContent(string scene)
+        {
+            Type type = typeof(EnvironmentController).Assembly.GetTypes().FirstOrDefault(t =>
+                typeof(EnvironmentController).IsAssignableFrom(t) && !t.IsAbstract && EnvironmentController.GetSceneName(t.Name) == scene)
+                ?? Placeholder.FindGameType(scene);
+            if (type == null && Enum.GetValues(typeof(ArenaType)).Cast<ArenaType>().Any(a => Environments.Arena.SceneName(a) == scene))
+            {
+                type = typeof(ArenaController);
+            }
+            if (type == null && scene.EndsWith("Environment", StringComparison.Ordinal))
+            {
+                type = typeof(EnvironmentController);
+            }
+            return (type, type != null && typeof(HudController).IsAssignableFrom(type));
+        }
+
+        /// <summary>
+        /// Runs frames of FrameTime in real time until stop() answers true (asked before each
+        /// frame), the seconds have passed, or the game quits. Answers whether stop() did.
+        /// </summary>
+        public static bool Run(Func<bool> stop, double seconds)
+        {
+            var clock = Stopwatch.StartNew();
+            for (long frame = 1; !EngineLoop.QuitRequested && clock.Elapsed.TotalSeconds < seconds; frame++)
+            {
+                if (stop())
+                {
+                    return true;
+                }
+                EngineLoop.Step(FrameTime);
+
+                double wait = frame * FrameTime - clock.Elapsed.TotalSeconds;
+                if (wait > 0)
+                {
+                    Thread.Sleep(TimeSpan.FromSeconds(wait));
+                }
+            }
+            return false;
+        }
+    }
+}
