@@ -38,6 +38,8 @@ namespace Mmaf.Host
         {
             EngineLoop.Reset(nameof(StartHud));
             Placeholder.SceneContent = SceneContent;
+            // A tile panel's pool: clones of its tile. A screen's effect: an animated one.
+            Placeholder.Concrete = t => t == typeof(Pool) ? typeof(ClonePool) : t == typeof(UiEffect) ? typeof(AnimationEffect) : null;
 
             _ = Game.Instance;
             _ = CameraMan.Instance;
@@ -97,8 +99,11 @@ namespace Mmaf.Host
             return (type, type != null && typeof(HudController).IsAssignableFrom(type));
         }
 
+        /// <summary>How many times faster than real time the frames are run (the tests run them faster).</summary>
+        public static double Speed = 1;
+
         /// <summary>
-        /// Runs frames of FrameTime in real time until stop() answers true (asked before each
+        /// Runs frames of FrameTime, Speed times faster than real time, until stop() answers true (asked before each
         /// frame), the seconds have passed, or the game quits. Answers whether stop() did.
         /// </summary>
         public static bool Run(Func<bool> stop, double seconds)
@@ -112,7 +117,7 @@ namespace Mmaf.Host
                 }
                 EngineLoop.Step(FrameTime);
 
-                double wait = frame * FrameTime - clock.Elapsed.TotalSeconds;
+                double wait = frame * FrameTime / Speed - clock.Elapsed.TotalSeconds;
                 if (wait > 0)
                 {
                     Thread.Sleep(TimeSpan.FromSeconds(wait));

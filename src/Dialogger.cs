@@ -583,9 +583,11 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 		
 		ShowNewDialog(dialog);
 		
+		// An AutoPlay dialog enters on its first frame, so the spawner's own set-up and handlers
+		// are in place before it opens.
 		if(dialog.AutoPlay)
 		{
-			dialog.Show(TransitionDirection.Forward);
+			dialog.WaitForFrame(() => dialog.Show(TransitionDirection.Forward));
 		}
 		
 		return dialog;

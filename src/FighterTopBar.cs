@@ -37,7 +37,7 @@ public class FighterTopBar : StandardTopBar
     protected override void Awake()
     {
         // Initialise the game state context
-        if (!Singleton<GameState>.IsAlive)
+        if (!MonoSingleton<GameState>.IsAlive)
         {
             // Game state is initialised before base.Awake, because the base Awake starts energy on
             // GameState.Fighter.

@@ -174,6 +174,7 @@ public class MinigameManager : PrefabSingleton<MinigameManager>
     private void LoadPlayer(Action callback) {
         var roomRoot = GetMinigameRoot();
         PlayerController = roomRoot.FindComponent<MinigameFighterController>("Player/Man");
+        PlayerController.SetSession(m_Session);
         PlayerController.SetEquipment(GameState.Fighter.Customisation, callback);
     }
 

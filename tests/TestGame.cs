@@ -33,6 +33,7 @@ namespace Mmaf.Tests
                 Thread.Sleep(100);
             }
             Environment.SetEnvironmentVariable("MMAF_HOST", "127.0.0.1:" + port);
+            FirstScene.Speed = 4;
         }
 
         private static bool Listening(int port)
@@ -74,10 +75,10 @@ namespace Mmaf.Tests
             return FirstScene.Run(done, seconds);
         }
 
-        /// <summary>Runs frames for a while.</summary>
+        /// <summary>Runs frames for a while of the game's time.</summary>
         public static void Wait(double seconds)
         {
-            FirstScene.Run(() => false, seconds);
+            FirstScene.Run(() => false, seconds / FirstScene.Speed);
         }
 
         /// <summary>Runs frames until the screen of type T is open, and answers it.</summary>

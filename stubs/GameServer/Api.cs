@@ -22,6 +22,8 @@ namespace GameServer
         /// <summary>League boards by league id, and the daily minigame boards by "day/type".</summary>
         private readonly Dictionary<string, Dictionary<string, ScoreEntry>> m_Boards = new Dictionary<string, Dictionary<string, ScoreEntry>>();
         private readonly Dictionary<string, Dictionary<string, ScoreEntry>> m_Minigames = new Dictionary<string, Dictionary<string, ScoreEntry>>();
+        /// <summary>The fighters' PvP points by fighter id, each with its user and team.</summary>
+        private readonly Dictionary<string, PointsEntry> m_Points = new Dictionary<string, PointsEntry>();
 
         public Answer Handle(Call c)
         {
@@ -63,6 +65,10 @@ namespace GameServer
                     return c.Count < 2 || c[1] == string.Empty ? Answer.Data(200, new JsonArray()) : Answer.Error(404, "no such tournament");
                 case "dmg":
                     return Minigame(c);
+                case "points":
+                    return c.Method == "GET" ? GetPoints(c) : PostPoints(c);
+                case "teamboard":
+                    return TeamBoard();
                 case "day":
                     return Day();
                 case "config":
@@ -195,10 +201,13 @@ namespace GameServer
         private Answer Login(Call c)
         {
             string name = c.Field("email") ?? string.Empty;
-            Account account = m_Accounts.Values.FirstOrDefault(a =>
+            // Of the accounts found (several may have been made on one device), the one the password opens.
+            Account account = m_Accounts.Values.Where(a =>
                 (string.Equals(a.Email, name, StringComparison.OrdinalIgnoreCase) && a.Email != string.Empty ||
                  string.Equals(a.Username, name, StringComparison.OrdinalIgnoreCase) ||
-                 a.Devices.Contains(name) || a.Id == name));
+                 a.Devices.Contains(name) || a.Id == name)).OrderBy(a => PasswordMatches(a, c.Field("password")) ? 0 : 1).FirstOrDefault() ??
+                // A platform sign-in that a merge linked to an account logs in to it by its credential.
+                m_Accounts.Values.FirstOrDefault(a => c.Field("password") != null && a.Socials.ContainsValue(c.Field("password")));
             if (account == null)
             {
                 return Answer.Error(404, "no such account");
@@ -235,12 +244,15 @@ namespace GameServer
             {
                 return Answer.Error(404, "no such account");
             }
+            // The answer proves the account is the player's: the answer to its question, or, for an
+            // account without one, its password. The platform sign-in sent is then linked to it.
             string answer = (c.Field("answer") ?? string.Empty).Trim();
-            if (!PasswordMatches(account, c.Field("password")) ||
-                account.AnswerText != string.Empty && !string.Equals(answer, account.AnswerText.Trim(), StringComparison.OrdinalIgnoreCase))
+            string expected = account.AnswerText != string.Empty ? account.AnswerText.Trim() : account.Password;
+            if (string.IsNullOrEmpty(c.Field("password")) || !string.Equals(answer, expected, StringComparison.OrdinalIgnoreCase))
             {
                 return Answer.Error(401, "wrong password or answer");
             }
+            account.Socials[c.Field("platform") ?? "google"] = c.Field("password");
             return Answer.Data(200, new JsonObject { ["_id"] = account.Id, ["username"] = account.Username });
         }
 
@@ -951,6 +963,54 @@ namespace GameServer
             entry.Points = Math.Max(entry.Points, score);
             // 202: the player already had a score today.
             return Answer.Data(created ? 201 : 202, new JsonObject { ["points"] = entry.Points });
+        }
+
+        /// <summary>points/{user}/{fighter}/{team}: adds the "pvp" points sent to the fighter's, in its team.</summary>
+        private Answer PostPoints(Call c)
+        {
+            var data = c.JsonField("data") as JsonObject;
+            if (data == null || c[3] == string.Empty)
+            {
+                return Answer.Error(400, "data, a user, a fighter and a team are needed");
+            }
+            PointsEntry entry;
+            bool created = !m_Points.TryGetValue(c[2], out entry);
+            if (created)
+            {
+                entry = new PointsEntry { FighterId = c[2] };
+                m_Points[c[2]] = entry;
+            }
+            entry.UserId = c[1];
+            entry.TeamId = c[3];
+            int pvp;
+            if (data["pvp"] != null && int.TryParse(Json.Str(data["pvp"]), out pvp))
+            {
+                entry.Points += pvp;
+            }
+            return Answer.Data(created ? 201 : 200, new JsonObject { ["pvpPoints"] = entry.Points });
+        }
+
+        /// <summary>points/{user}/{fighter}/{team}: the fighters by points, or with X-Team only those of the team.</summary>
+        private Answer GetPoints(Call c)
+        {
+            bool team = c.Header("X-Team") == "true";
+            var rows = new JsonArray();
+            foreach (PointsEntry entry in m_Points.Values.Where(e => !team || e.TeamId == c[3]).OrderByDescending(e => e.Points))
+            {
+                rows.Add(new JsonObject { ["userId"] = entry.UserId, ["fighterId"] = entry.FighterId, ["pvpPoints"] = entry.Points });
+            }
+            return Answer.Data(200, rows);
+        }
+
+        /// <summary>teamboard: each team's points, the sum of its fighters'.</summary>
+        private Answer TeamBoard()
+        {
+            var rows = new JsonArray();
+            foreach (var team in m_Points.Values.GroupBy(e => e.TeamId))
+            {
+                rows.Add(new JsonObject { ["teamId"] = team.Key, ["points"] = team.Sum(e => e.Points) });
+            }
+            return Answer.Data(200, rows);
         }
 
         private static int DayNumber()

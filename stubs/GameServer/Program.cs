@@ -4,7 +4,7 @@
 // Everything is kept in memory for as long as the process runs.
 //
 //   dotnet run --project stubs/GameServer -- --port 5080      (or MMAF_SERVER_PORT; default 5080)
-//   optional: --pin 1234 (or MMAF_PIN), the PIN that the PIN check lets through
+//   optional: --pin 1234 (or MMAF_PIN, read at each check), the PIN that the PIN check lets through
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -121,11 +121,13 @@ namespace GameServer
 
         private static Answer CheckPin(string pin)
         {
-            if (m_Pin == null)
+            // Without --pin, MMAF_PIN is read at each check, so a PIN set later applies.
+            string wanted = m_Pin ?? Setting(new string[0], "--pin", "MMAF_PIN");
+            if (wanted == null)
             {
                 return new Answer(200, "{\"return\":\"fail\",\"reason\":\"No PIN is set on this server\"}");
             }
-            if (pin != m_Pin)
+            if (pin != wanted)
             {
                 return new Answer(200, "{\"return\":\"fail\",\"reason\":\"Wrong PIN\"}");
             }

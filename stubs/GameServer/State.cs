@@ -1,6 +1,6 @@
 // Stand-in for the game's server: what it keeps in memory (accounts with their user data, matches,
-// lobby entries, score boards), the request and answer shapes, and the JSON helpers that read the
-// user data the client sends without depending on its exact layout.
+// lobby entries, score boards, fighters' points), the request and answer shapes, and the JSON
+// helpers that read the user data the client sends without depending on its exact layout.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -164,6 +164,14 @@ namespace GameServer
     {
         public string UserId;
         public string Username;
+        public int Points;
+    }
+
+    public class PointsEntry
+    {
+        public string UserId;
+        public string FighterId;
+        public string TeamId;
         public int Points;
     }
 

@@ -1,7 +1,8 @@
 // Stand-in for the GameAnalytics SDK's component and event calls (GameAnalyticsSDK.GameAnalytics,
 // with GAErrorSeverity, GAResourceFlowType and GAProgressionStatus). There is no analytics
-// service here: the events are sent nowhere. (Game and Studio in src/GameAnalyticsSDK/ are the
-// game's own files.)
+// service here: the events are sent nowhere; the design events are kept, in order, as the SDK
+// queues them. (Game and Studio in src/GameAnalyticsSDK/ are the game's own files.)
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace GameAnalyticsSDK
@@ -45,12 +46,17 @@ namespace GameAnalyticsSDK
         {
         }
 
+        /// <summary>The design events handed over: "name", or "name=value" for one with a value.</summary>
+        public static readonly List<string> DesignEvents = new List<string>();
+
         public static void NewDesignEvent(string eventName)
         {
+            DesignEvents.Add(eventName);
         }
 
         public static void NewDesignEvent(string eventName, float eventValue)
         {
+            DesignEvents.Add(eventName + "=" + eventValue);
         }
 
         public static void NewProgressionEvent(GAProgressionStatus progressionStatus, string progression01)

@@ -48,6 +48,9 @@ namespace UnityEngine
         private Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
         private Dictionary<string, Vector2> m_Scales = new Dictionary<string, Vector2>();
 
+        // A blank material asset, as Resources hands out for missing art: a blank shader's.
+        private Material() : this(Shader.Find("")) { }
+
         public Material(Shader shader)
         {
             m_Shader = shader;
@@ -118,6 +121,11 @@ namespace UnityEngine
     {
         private Color[] m_Pixels;
         private TextureFormat m_Format;
+
+        // A blank texture asset, as Resources hands out for missing art.
+        private Texture2D() : this(1, 1)
+        {
+        }
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true)
         {

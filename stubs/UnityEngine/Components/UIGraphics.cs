@@ -79,6 +79,7 @@ namespace UnityEngine.UI
 
     public class Text : MaskableGraphic, ILayoutElement
     {
+        [SerializeField]
         private string m_Text = "";
 
         public string text

@@ -86,12 +86,20 @@ namespace UnityEngine
         /// <summary>Queues an action to run on the loop at the start of the next frame; safe from any thread.</summary>
         public static void Post(Action action) => s_Posted.Enqueue(action);
 
-        /// <summary>Forgets every object, coroutine and pending action (no messages are sent) and starts time and the scenes again; for tests.</summary>
+        /// <summary>
+        /// Forgets every object, coroutine and pending action and starts time and the scenes again;
+        /// for tests. As when the game quits, the enabled behaviours get OnDisable first (so what
+        /// they hooked onto static events lets go); no other message is sent.
+        /// </summary>
         public static void Reset() => Reset("Main");
 
         /// <summary>As Reset(), naming the first scene (build index 0).</summary>
         public static void Reset(string firstScene)
         {
+            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+            {
+                if (!mb.m_Destroyed) DeactivateBehaviour(mb);
+            }
             foreach (GameObject go in s_Objects)
             {
                 go.m_Destroyed = true;
@@ -193,7 +201,7 @@ namespace UnityEngine
             go.m_Components.Add(c);
             Register(c);
             if (go.m_Placeholder) Placeholder.Fill(c);
-            if (c is MonoBehaviour mb && !go.m_IsAsset && go.activeInHierarchy && !c.m_Destroyed) ActivateBehaviour(mb);
+            if (c is MonoBehaviour mb && !go.m_IsAsset && go.activeInHierarchy && !c.m_Destroyed && !Placeholder.Defer(mb)) ActivateBehaviour(mb);
             return c;
         }
 

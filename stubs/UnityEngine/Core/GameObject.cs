@@ -115,7 +115,7 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             Component found = FindInChildren(m_Transform, type, includeInactive);
-            if (found == null && m_Placeholder && (includeInactive || activeInHierarchy)) found = Placeholder.AddMissing(this, type);
+            if (found == null && m_Placeholder && (includeInactive || activeInHierarchy)) found = Placeholder.AddMissingChild(this, type);
             return found;
         }
 

@@ -1,7 +1,7 @@
 // Engine stand-in (written from the game's calls): UnityEngine.SceneManagement. A scene has no file
 // here: loading one makes a placeholder root named after it (see Placeholder) in a new scene, on the
-// next frame as the engine does. Single mode first destroys the objects of every loaded scene
-// except those kept by DontDestroyOnLoad.
+// next frame as the engine does (loaded asynchronously, it counts as loaded a frame later). Single
+// mode first destroys the objects of every loaded scene except those kept by DontDestroyOnLoad.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -119,8 +119,15 @@ namespace UnityEngine.SceneManagement
                     EngineLoop.Post(tick);
                     return;
                 }
-                Load(sceneName, mode);
-                op.Finish();
+                // Activated now; loaded (and the operation done) from the next frame, once this
+                // frame's deferred destroys have run.
+                Entry e = Load(sceneName, mode);
+                e.Loaded = false;
+                EngineLoop.Post(() =>
+                {
+                    e.Loaded = true;
+                    op.Finish();
+                });
             };
             EngineLoop.Post(tick);
             return op;
@@ -135,7 +142,7 @@ namespace UnityEngine.SceneManagement
             return true;
         }
 
-        static void Load(string sceneName, LoadSceneMode mode)
+        static Entry Load(string sceneName, LoadSceneMode mode)
         {
             if (mode == LoadSceneMode.Single)
             {
@@ -152,6 +159,7 @@ namespace UnityEngine.SceneManagement
             {
                 s_Loading = 0;
             }
+            return e;
         }
 
         static void Unload(Entry e)

@@ -647,7 +647,7 @@ namespace LanbeTia.Unity.Mmaf
 
                     // Health lost is the attack total beyond our block, never negative: block 3
                     // against 5 costs 2, block 6 against 5 costs nothing.
-                    myHealth = Mathf.Abs(Mathf.Max(mySkill.Value - total, 0));
+                    myHealth = Mathf.Abs(Mathf.Min(mySkill.Value - total, 0));
                 }
 
                 m_Health = Mathf.Max(m_Health - myHealth, 0);

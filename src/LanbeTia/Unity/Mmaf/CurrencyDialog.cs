@@ -327,7 +327,7 @@ namespace LanbeTia.Unity.Mmaf
             // Reselecting the current tab does nothing.
             if (m_TabPanel.SelectedId != tile.Id)
             {
-                var type = tile.Item.Id.ParseEnum<CurrencyType>();
+                var type = tile.Item.Id.ParseEnum<CurrencyType>(true);
 
                 if (type != CurrencyType.Real)
                 {

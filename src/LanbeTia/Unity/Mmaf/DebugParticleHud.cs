@@ -114,9 +114,9 @@ namespace LanbeTia.Unity.Mmaf
 
         protected override void BeginScreen(bool enableInput = true, Action callback = null)
         {
-            // Five increments are needed: the base screen, the fighters, and the skill panel. The
+            // Three increments are needed: the base screen, the fighters, and the skill panel. The
             // count must match every Increment that will fire, or input is never re-enabled.
-            var task = new Task(5, () =>
+            var task = new Task(3, () =>
             {
                 ButtonManager.Instance.ToggleInput(true);
                 callback.AttemptInvoke();

@@ -84,9 +84,8 @@ namespace LanbeTia.Unity.Mmaf
 
         protected override void BeginScreen(bool enableInput = true, Action callback = null)
         {
-            // Completion needs five increments, but only three come from this method's calls;
-            // input comes back only when all five have fired.
-            var task = new Task(5, () =>
+            // Input comes back once the base screen, the fighters and the skill panel are done.
+            var task = new Task(3, () =>
             {
                 ButtonManager.Instance.ToggleInput(true);
                 callback.AttemptInvoke();

@@ -106,7 +106,7 @@ namespace LanbeTia.Unity.Mmaf
         /// </summary>
         public List<Skill> GetUnburntCards()
         {
-            List<Skill> cards = m_Deck.Skills;
+            List<Skill> cards = m_Deck.Skills.Clone();
             for (int i = 0; i < m_BurntCards.Count; i++)
             {
                 Skill skill = cards.Find(s => s.Id == m_BurntCards[i]);

@@ -777,7 +777,7 @@ namespace LanbeTia.Unity.Mmaf {
           if (data != null)
           {
               // Only 1 fighter returned, need to 'trick' it be an array
-              if (data.Count == 1 && data.Kind != JObjectKind.Array)
+              if (data.Kind != JObjectKind.Array)
               {
                   HandleFriendFighter(data, data["user"], infos);
               }

@@ -54,7 +54,7 @@ namespace LanbeTia.Unity.Mmaf
 			m_ObjArrows = m_Transform.FindGameObject("Arrows");
 
 		    var dailyTimer = m_GymController.FindHotspot(typeof(DailyLeaderboardHud));
-            m_DailyMinigame = dailyTimer.GetComponentInChildren<DailyMinigameTimer>();
+            m_DailyMinigame = dailyTimer.GetComponentInChildren<DailyMinigameTimer>(true);
 			// The daily minigame hotspot must exist and carry a timer, or this throws during
 			// Awake.
 			m_DailyMinigame.OnPressed = OnMinigamePressedSuccessful;

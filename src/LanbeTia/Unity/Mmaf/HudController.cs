@@ -875,6 +875,8 @@ namespace LanbeTia.Unity.Mmaf
                                                                           ChallengeState.Cancelled, challenge.UserId,
                                                                           challenge.FighterId, string.Empty);
                         m_Message = null;
+                        // The rejection is sent in the challenge's own session.
+                        MonoSingleton<Kimura>.Instance.HandleChallengeRequest(challenge);
                         RejectChallenge(rejection, false);
 
                         return;

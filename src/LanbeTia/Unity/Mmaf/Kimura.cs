@@ -405,8 +405,8 @@ namespace LanbeTia.Unity.Mmaf
 
     /// <summary>
     /// Order matters here: cooldowns and achievements are set up for the new user before leaving
-    /// any stale lobby and caching. CheckOnline then restarts polling and finally runs the
-    /// callback.
+    /// any stale lobby and caching. The server's connection watch starts, then CheckOnline
+    /// restarts polling and finally runs the callback, whether or not the connection answered.
     /// </summary>
     public void CompleteLogin(Action callback)
     {
@@ -418,7 +418,7 @@ namespace LanbeTia.Unity.Mmaf
       this.LeaveLobby(GameState.User.Id, (Action) null, (Action) null);
       MMAFAnalytics.OsRegister(true);
       GameState.SaveToCache(false);
-      this.CheckOnline(callback);
+      CanvasSingleton<Server>.Instance.EnableTimer(() => this.CheckOnline(callback), () => this.CheckOnline(callback));
     }
 
     public void CheckUsername(string username, Action<string, string> callback, Action notFound, Action fail)
@@ -607,10 +607,11 @@ namespace LanbeTia.Unity.Mmaf
         JsonObject jsonObject2 = jsonObject1["data"];
         UserProfile target = GameState.DeserialiseUser(jsonObject2);
         // The downloaded profile keeps the local account state and tokens, since the user data
-        // reply does not replace them.
+        // reply does not replace them, and is checked for being logged in with them.
         NetworkState network = GameState.User.Network;
         target.Network.SetState(network.State);
         target.Network.SetTokens(network);
+        target.Network.IsLoggedIn((Action) null);
         MonoSingleton<GameState>.Instance.SetUser(target);
         callback.AttemptInvoke();
       }

@@ -71,6 +71,22 @@ namespace LanbeTia.Unity.Mmaf
             m_Fx = GetComponentInChildren<MinigameTextEffects>();
         }
 
+        /// <summary>
+        /// The setup shared by every minigame screen, once the subclass has set m_Session: the
+        /// high score, the game timer for the session's length, and the screen's entrance, after
+        /// which the game is spawned. Input waits for the countdown.
+        /// </summary>
+        public override void BeginHud()
+        {
+            base.BeginHud();
+
+            SetHighscore();
+            m_BtnInput.ToggleInteractable(false);
+            GameTimer = new Timer(m_Session.TimerLength, OnGameTimerComplete);
+
+            BeginScreen(true, OnScreenBegun);
+        }
+
         protected virtual void SetHighscore()
         {
             m_TxtHighScore.text = GameState.Fighter.Training.GetHighScore(m_Session.Id).ToString("N0");

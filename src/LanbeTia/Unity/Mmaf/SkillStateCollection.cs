@@ -51,7 +51,8 @@ namespace LanbeTia.Unity.Mmaf
         /// </summary>
         private List<SkillState> m_StateList;
 
-        private int m_Bomb = 0;
+        // A new collection is current; a save without "b" predates the migration (DeserialiseState).
+        private int m_Bomb = BombVersion;
 
         #region Properties
 
@@ -402,6 +403,7 @@ namespace LanbeTia.Unity.Mmaf
         /// <param name="json"></param>
         override public void DeserialiseState(JsonObject json)
         {
+            m_Bomb = 0;
             json.Try("s", obj => m_StateList = obj.ToList<SkillState>(), "states");
             // Older format with a plain id array; every skill is rebuilt at level 0.
             json.Try("skills", obj => { Reset(); for (int i = 0; i < obj.Count; ++i) { m_StateList.Add(new SkillState(obj[i].String, 0)); } });

@@ -19,6 +19,12 @@ namespace LanbeTia.Unity.Mmaf
 			m_VersusPanel.GoBack += LeaveScreen;
 		}
 		
+		public override void BeginHud()
+		{
+			base.BeginHud();
+			BeginScreen(true, OnScreenBegun);
+		}
+
 		/// <summary>
 		/// The caller's callback fires only after all three steps finish: the base screen, the
 		/// player load and the panel show.

@@ -1,0 +1,158 @@
+// Job 6: combat (PvE, sparring, tutorial fights) as the game sets each fight up, with the AI
+// choosing the opponent's cards, through to the result screen.
+using System.Collections.Generic;
+using System.Linq;
+using LanbeTia.Unity.Mmaf;
+using Mmaf.Host;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Mmaf.Tests
+{
+    public class CombatTests
+    {
+        // A user whose tutorial is complete, with one fighter of team tm1.
+        private const string Save = "{\"user\":{\"id\":\"seed-user\",\"username\":\"Seeder\",\"active\":\"f1\",\"tutorial\":{\"persistence\":10,\"complete\":true}},"
+                                  + "\"fighters\":[{\"f1\":{\"state\":{\"id\":\"f1\",\"u\":\"seed-user\",\"loc\":\"loc1\",\"di\":[2]},\"team\":{\"id\":\"tm1\"}}}]}";
+
+        private readonly ITestOutputHelper m_Out;
+
+        public CombatTests(ITestOutputHelper output)
+        {
+            m_Out = output;
+        }
+
+        /// <summary>
+        /// Plays the player's side as a player would: once the lock button can be pressed, taps
+        /// each card in hand (a card the stamina left cannot pay for ignores the tap) and locks.
+        /// </summary>
+        internal static void PlayTurn(CombatHud hud)
+        {
+            var lockButton = hud.GetComponentInChildren<CombatLockButton>(true);
+            if (lockButton.gameObject.activeInHierarchy && lockButton.transform.Find("BtnLock").GetComponent<RectButton>().Interactable)
+            {
+                hud.GetPlayerSkills().ForEach(s => s.OnTapEnd(null));
+                hud.OnBtnLock(null);
+            }
+        }
+
+        /// <summary>The combat manager that the combat type handler added, or null before it has.</summary>
+        internal static CombatManager Manager(CombatHud hud)
+        {
+            return hud.transform.Find("CombatManager").GetComponents<CombatManager>().FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Plays the fight on the open combat screen until the game leaves it, closing the dialogs
+        /// (the tutorial's) a second after they open.
+        /// </summary>
+        internal static bool PlayFight(CombatHud hud, ITestOutputHelper output, double seconds = 240)
+        {
+            int last = -1;
+            Dialog open = null;
+            float openedAt = 0;
+            return TestGame.RunUntil(() =>
+            {
+                Dialog dialog = Dialogger.Instance.ActiveDialog;
+                if (dialog != open)
+                {
+                    open = dialog;
+                    openedAt = Time.time;
+                }
+                else if (dialog != null && Time.time - openedAt > 1)
+                {
+                    RectButton close = dialog.transform.FindComponent<RectButton>("BtnClose");
+                    dialog.OnBtnClose(new Interaction(close.Transform, close));
+                    open = null;
+                }
+                PlayTurn(hud);
+                Match m = CombatInfo.Instance.Match;
+                if (m != null && m.Rounds.Count * 100 + m.TurnCount != last)
+                {
+                    last = m.Rounds.Count * 100 + m.TurnCount;
+                    output.WriteLine($"t={Time.time:F0} round {m.Rounds.Count} turn {m.TurnCount}: health {m.Player.Health}/{m.Opponent.Health}, stamina {m.Player.Stamina}/{m.Opponent.Stamina}");
+                }
+                return !(FirstScene.Screen is CombatHud);
+            }, seconds);
+        }
+
+        [Fact]
+        public void APracticeFightFromTheFightMenuIsPlayedToAResult()
+        {
+            TitleHud title = TestGame.Start(save: Save);
+            title.OnBtnStart(null);
+            TestGame.Screen<FighterManagementHud>().GetComponentInChildren<FighterManagementPanel>().OnSelectFighter(null);
+            TestGame.Screen<GymHud>();
+            SceneController.Instance.GetEnvironment<GymController>().FindHotspot(typeof(CombatSelectHud)).OnBtnMarker(null);
+            var select = TestGame.Screen<CombatSelectHud>();
+            TestGame.RunUntil(() => select.GetComponentInChildren<ButtonTilePanel>().Tiles.Count == 5, 5);
+
+            // The fourth tile: a practice fight against a quick fighter, the AI calculating.
+            select.GetComponentInChildren<ButtonTilePanel>().Tiles[3].OnTapEnd(null);
+            var combat = TestGame.Screen<CombatHud>();
+            Match match = CombatInfo.Instance.Match;
+            Assert.Equal(MatchType.PvE, match.Type);
+            Assert.Equal(GameLocation.Quick, match.Location);
+            Assert.True(TestGame.RunUntil(() => Manager(combat)?.OpponentAi != null, 30), "the fight did not start");
+            Assert.IsType<PvECombatManager>(Manager(combat));
+            Assert.IsType<CalculatingAi>(Manager(combat).OpponentAi);
+
+            Assert.True(PlayFight(combat, m_Out), "the fight did not end");
+
+            m_Out.WriteLine($"{FirstScene.Screen}: {(match.Result.Winner == match.Player ? "won" : "lost")} by {match.Result.WinMethod}");
+            Assert.IsType<RewardsHud>(FirstScene.Screen);
+            Assert.NotEqual(WinType.None, match.Result.WinMethod);
+            Assert.True(match.Player.Health <= 0 || match.Opponent.Health <= 0 || match.Rounds.Count == 3);
+            FighterState record = GameState.Fighter.State;
+            Assert.Equal(match.Result.Winner == match.Player ? (1, 0) : (0, 1), (record.Wins, record.Losses));
+            Assert.Equal("", TestGame.Exceptions);
+        }
+
+        [Fact]
+        public void ASparringSessionIsFoughtAgainstItsCoachAndLeavesTheRecordAlone()
+        {
+            // Wrestling's first session (ms2) is done, so its sparring session (ss2) is open.
+            TitleHud title = TestGame.Start(save: Trainee.Save(10, true, "{\"ss1\":1,\"trw1\":0,\"ms2\":1}"));
+            var sessions = Trainee.ToSessions(Trainee.ToGym(title), "td2", new List<string>());
+            Trainee.Tap(Trainee.Node(sessions, "ss2"));
+            TestGame.Screen<SessionOverviewHud>().OnBtnTrain(null);
+
+            var combat = TestGame.Screen<CombatHud>(40);
+            Match match = CombatInfo.Instance.Match;
+            Assert.Equal(MatchType.Sparring, match.Type);
+            Assert.Equal("Coach", match.Opponent.Profile.Name);
+            Assert.Equal(20, match.Opponent.MaxHealth);
+            Assert.True(TestGame.RunUntil(() => Manager(combat) != null, 30), "the fight did not start");
+            Assert.IsType<SparringCombatManager>(Manager(combat));
+            Assert.True(PlayFight(combat, m_Out), "the fight did not end");
+
+            m_Out.WriteLine($"{FirstScene.Screen}: {(match.Result.Winner == match.Player ? "won" : "lost")} by {match.Result.WinMethod}");
+            Assert.IsType<RewardsHud>(FirstScene.Screen);
+            Assert.NotEqual(WinType.None, match.Result.WinMethod);
+            Assert.Equal((0, 0), (GameState.Fighter.State.Wins, GameState.Fighter.State.Losses));
+            Assert.Equal("", TestGame.Exceptions);
+        }
+
+        [Fact]
+        public void TheTutorialsIntroFightIsWonAgainstTheTeamsIntroCoachWithinTheFirstRound()
+        {
+            TestGame.Start(save: Trainee.Save((int)TutorialStage.CreateFighter, false)).OnBtnStart(null);
+            TestGame.Screen<TutorialGymHud>(60);
+            Assert.Equal(new[] { "tue5" }, Trainee.ReadTutorialDialogs(1));
+
+            var combat = TestGame.Screen<CombatHud>(40);
+            Match match = CombatInfo.Instance.Match;
+            Assert.Equal(MatchType.Tutorial, match.Type);
+            Assert.Equal(GameState.Fighter.Team.CurrentTeam.IntroCoach.Name, match.Opponent.Profile.Name);
+            Assert.True(TestGame.RunUntil(() => Manager(combat) != null, 30), "the fight did not start");
+            Assert.IsType<TutorialIntroCombatManager>(Manager(combat));
+            Assert.True(PlayFight(combat, m_Out), "the fight did not end");
+
+            Assert.IsType<RewardsHud>(FirstScene.Screen);
+            Assert.Equal((match.Player, WinType.TKO), (match.Result.Winner, match.Result.WinMethod));
+            Assert.Single(match.Rounds);
+            Assert.Equal("", TestGame.Exceptions);
+        }
+    }
+}

@@ -1,0 +1,57 @@
+// Job 14: the debug menu and the debug screens.
+using LanbeTia.Unity.Mmaf;
+using LanbeTia.Unity.Mmaf.Debugging;
+using Mmaf.Host;
+using Xunit;
+
+namespace Mmaf.Tests
+{
+    public class DebugTests
+    {
+        [Fact]
+        public void TheDebugMenuStaysShutOutsideADebugBuild()
+        {
+            TestGame.Start();
+
+            // The start hides the menu: outside a debug build it draws nothing, not even its Show button.
+            Assert.False(DebugMenu.Instance.enabled);
+            Assert.False(DebugMenu.Instance.Enable);
+            // Its skip options do nothing.
+            Options.SkipTrainingStars = 3;
+            Options.SkipStoryStars = 3;
+            Assert.False(Options.SkipTraining);
+            Assert.False(Options.SkipStory);
+            Options.SkipTrainingStars = 0;
+            Options.SkipStoryStars = 0;
+        }
+
+        // A player past the tutorial, with a fighter for the debug screens to show, who has had
+        // today's sponsor reward.
+        private const string Save = "{\"user\":{\"id\":\"seed-user\",\"username\":\"Seeder\",\"active\":\"f1\",\"tutorial\":{\"persistence\":10,\"complete\":true},"
+                                  + "\"sponsors\":{\"i\":\"sp1\",\"c\":{\"sp1\":1}}},"
+                                  + "\"fighters\":[{\"f1\":{\"state\":{\"id\":\"f1\",\"u\":\"seed-user\",\"loc\":\"loc1\",\"di\":[2]},\"team\":{\"id\":\"tm1\"}}}]}";
+
+        /// <summary>Opens the debug screen as the menu's Debug Hud window does, then goes back from it to the gym.</summary>
+        private static T OpenAndLeave<T>() where T : HudController
+        {
+            FirstScene.Screen.GoToDebugHud<T>();
+            T screen = TestGame.Screen<T>();
+            TestGame.Wait(1);
+            var bar = screen.GetComponentInChildren<TopBar>();
+            Taps.Tap(Taps.Button(bar, "Bar/BtnBack"), bar.OnBtnBack);
+            TestGame.Screen<GymHud>();
+            return screen;
+        }
+
+        [Fact]
+        public void EachDebugScreenOpensAndGoesBackToTheGym()
+        {
+            TestGame.Start(save: Save);
+
+            OpenAndLeave<DebugSkillHud>();
+            OpenAndLeave<DebugAnimHud>();
+            OpenAndLeave<DebugParticleHud>();
+            Assert.Equal("", TestGame.Exceptions);
+        }
+    }
+}

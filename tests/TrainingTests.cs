@@ -1,0 +1,199 @@
+// Job 5: training sessions and minigames. A player with a fighter goes from the gym to a
+// discipline and a session, spends the session's energy and plays its minigame.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LanbeTia.Unity.Mmaf;
+using Mmaf.Host;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Mmaf.Tests
+{
+    /// <summary>What a player does in the training and tutorial screens, shared by their tests.</summary>
+    internal static class Trainee
+    {
+        /// <summary>
+        /// A save with one fighter (Boxing and Wrestling unlocked, team tm1) at the tutorial stage
+        /// given; complete or not. stars are the fighter's session stars; the user has had every
+        /// sponsor already, so no sponsor offer waits in the gym.
+        /// </summary>
+        public static string Save(int stage, bool complete, string stars = "{}", string fighterState = "")
+        {
+            return "{\"user\":{\"id\":\"seed-user\",\"username\":\"Seeder\",\"active\":\"f1\","
+                 + "\"sponsors\":{\"i\":\"sp2\",\"c\":{\"sp1\":1,\"sp2\":1}},"
+                 + "\"tutorial\":{\"persistence\":" + stage + ",\"complete\":" + (complete ? "true" : "false") + "}},"
+                 + "\"fighters\":[{\"f1\":{\"state\":{\"id\":\"f1\",\"u\":\"seed-user\",\"loc\":\"loc1\",\"di\":[2,6]" + fighterState + "},"
+                 + "\"team\":{\"id\":\"tm1\"},"
+                 + "\"training\":{\"ver\":3,\"d\":[{\"d\":2,\"b\":1,\"o\":0},{\"d\":6,\"b\":1,\"o\":1}],\"s\":" + stars + "}}}]}";
+        }
+
+        /// <summary>A tap on the button: its listeners run, as the engine's input would run them.</summary>
+        public static Interaction Tap(RectButton button)
+        {
+            var tap = new Interaction(button.Transform, button);
+            button.OnTap.End.Invoke(tap);
+            return tap;
+        }
+
+        /// <summary>A tap on a tile: its button's listeners (a tutorial hand's) and the tile's own handler.</summary>
+        public static void Tap(ITile tile)
+        {
+            var component = (Component)tile;
+            RectButton button = component.transform.FindComponent<RectButton>("Button");
+            tile.GetType().GetMethod("OnTapEnd").Invoke(tile, new object[] { Tap(button) });
+        }
+
+        /// <summary>
+        /// Reads and closes the tutorial dialogs as they open, until count have been closed;
+        /// answers their ids in order.
+        /// </summary>
+        public static List<string> ReadTutorialDialogs(int count, double seconds = 20)
+        {
+            var read = new List<string>();
+            TutorialDialog open = null;
+            float openedAt = 0;
+            TestGame.RunUntil(() =>
+            {
+                var dialog = Dialogger.IsAlive ? Dialogger.Instance.ActiveDialog as TutorialDialog : null;
+                if (dialog != open)
+                {
+                    open = dialog;
+                    openedAt = Time.realtimeSinceStartup;
+                }
+                else if (dialog != null && Time.realtimeSinceStartup - openedAt > 1f)
+                {
+                    read.Add(dialog.Data.Id);
+                    Tap(dialog.transform.FindComponent<RectButton>("BtnClose"));
+                    open = null;
+                }
+                return read.Count >= count && Dialogger.Instance.ActiveDialog == null;
+            }, seconds);
+            return read;
+        }
+
+        /// <summary>From the title screen to the gym, choosing the save's fighter.</summary>
+        public static GymHud ToGym(TitleHud title)
+        {
+            title.OnBtnStart(null);
+            var management = TestGame.Screen<FighterManagementHud>();
+            management.GetComponentInChildren<FighterManagementPanel>().OnSelectFighter(null);
+            var gym = TestGame.Screen<GymHud>(40);
+            TestGame.Wait(2);
+            return gym;
+        }
+
+        /// <summary>From the gym to the discipline's sessions, reading the tips the screens show on the way.</summary>
+        public static SessionSelectHud ToSessions(GymHud gym, string disciplineId, List<string> tips)
+        {
+            SceneController.Instance.GetEnvironment<GymController>().FindHotspot(typeof(DisciplineSelectHud)).OnBtnMarker(null);
+            var disciplines = TestGame.Screen<DisciplineSelectHud>();
+            tips.AddRange(ReadTutorialDialogs(1, 4));
+            Tap(disciplines.GetComponentInChildren<TrainingDisciplinePanel>().Tiles.Find(t => t.Id == disciplineId));
+            var sessions = TestGame.Screen<SessionSelectHud>();
+            tips.AddRange(ReadTutorialDialogs(1, 4));
+            return sessions;
+        }
+
+        public static TrainingNodeTile Node(SessionSelectHud sessions, string id)
+        {
+            return sessions.GetComponentInChildren<TrainingNodePanel>().Tiles.Find(t => t.Id == id);
+        }
+    }
+
+    public class TrainingTests
+    {
+        /// <summary>The tutorial's sparring session and its reward are behind the player.</summary>
+        private const string TutorialDone = "{\"ss1\":1,\"trw1\":0}";
+
+        [Fact]
+        public void ATrainingSessionSpendsEnergyAndKeepsTheMinigameScore()
+        {
+            var tips = new List<string>();
+            var sessions = Trainee.ToSessions(Trainee.ToGym(TestGame.Start(save: Trainee.Save(10, true, TutorialDone))), "td1", tips);
+            Assert.Equal(new[] { "ss1", "trw1", "ms1" }, sessions.GetComponentInChildren<TrainingNodePanel>().Tiles.Select(t => t.Id));
+
+            Trainee.Tap(Trainee.Node(sessions, "ms1"));
+            var overview = TestGame.Screen<SessionOverviewHud>();
+            Assert.Equal(10, GameState.Fighter.Energy.Current);
+            overview.OnBtnTrain(null);
+            Assert.Equal(9, GameState.Fighter.Energy.Current);
+
+            var hud = TestGame.Screen<TrainingMinigameHud>(40);
+            // The engine sends the countdown clip's "Go" mark to its effect.
+            var countdown = hud.transform.Find("m_FxCountdown").GetComponent<AnimationEffect>();
+            Assert.True(TestGame.RunUntil(() =>
+            {
+                countdown.OnAnimationEvent("Go");
+                return hud.GameTimer != null && hud.GameTimer.IsEnabled;
+            }, 10), "the minigame did not start");
+
+            // A tap beside the lit zone costs the multiplier; taps on the lit zone fill it.
+            TapToFill game = Object.FindObjectsOfType<TapToFill>().First(g => g.Pressable);
+            Text multiplier = hud.transform.FindComponent<Text>("Title/Multiplier/TxtMultiplier");
+            float last = 0;
+            bool missed = false;
+            TestGame.RunUntil(() =>
+            {
+                if (Time.realtimeSinceStartup - last < 0.2f || !game.Pressable) return !hud.GameTimer.IsEnabled;
+                last = Time.realtimeSinceStartup;
+                if (!missed && game.Multiplier > 2)
+                {
+                    hud.OnBtnInput(Trainee.Tap(hud.transform.FindComponent<RectButton>("BtnInput")));
+                    Assert.Equal("x1", multiplier.text);
+                    missed = true;
+                }
+                foreach (TargetZone zone in game.GetComponentsInChildren<TargetZone>())
+                {
+                    RectButton button = zone.transform.FindComponent<RectButton>("Button");
+                    if (button.gameObject.activeSelf) zone.OnBtnTapped(Trainee.Tap(button));
+                }
+                return !hud.GameTimer.IsEnabled;
+            }, 20);
+
+            Assert.True(missed);
+            Assert.True(game.Score >= 120, "score " + game.Score);
+            Assert.Equal(game.Score.ToString("N0"), hud.transform.FindComponent<Text>("Title/Score/TxtScore").text);
+            Assert.Equal(game.Score, GameState.Fighter.Training.GetHighScore("ms1"));
+            Assert.Equal(3, Singleton<TrainingInfo>.Instance.GetStarsAwarded(false));
+            Assert.Equal(new[] { "tst2", "tst3" }, tips);
+        }
+
+        [Fact]
+        public void ALockedSessionDoesNotOpenAndCostsNothing()
+        {
+            // Without the tutorial's sparring session, the minigame after it is locked.
+            var sessions = Trainee.ToSessions(Trainee.ToGym(TestGame.Start(save: Trainee.Save(10, true))), "td1", new List<string>());
+
+            Trainee.Tap(Trainee.Node(sessions, "ms1"));
+            TestGame.Wait(2);
+
+            Dialog locked = Dialogger.Instance.ActiveDialog;
+            Assert.Equal(Singleton<Localiser>.Instance.Localise("dialog-locked-trainingnode"), locked.transform.FindComponent<Text>("Dialog/Main/Body/Txt").text);
+            Assert.Same(sessions, FirstScene.Screen);
+            Assert.Equal(10, GameState.Fighter.Energy.Current);
+        }
+
+        [Fact]
+        public void QuittingAMinigameReturnsToTheSessionsWithoutAScore()
+        {
+            var sessions = Trainee.ToSessions(Trainee.ToGym(TestGame.Start(save: Trainee.Save(10, true, TutorialDone))), "td1", new List<string>());
+            Trainee.Tap(Trainee.Node(sessions, "ms1"));
+            TestGame.Screen<SessionOverviewHud>().OnBtnTrain(null);
+            var hud = TestGame.Screen<TrainingMinigameHud>(40);
+            TestGame.Wait(3);
+
+            hud.OnBtnPause(null);
+            Dialog pause = Dialogger.Instance.ActiveDialog;
+            pause.OnBtnPrimary(Trainee.Tap(pause.transform.FindComponent<RectButton>("Dialog/Main/BtnPrimary")));
+
+            TestGame.Screen<SessionSelectHud>();
+            Assert.Equal(9, GameState.Fighter.Energy.Current);
+            Assert.Equal(0, GameState.Fighter.Training.GetHighScore("ms1"));
+            Assert.False(Singleton<TrainingInfo>.Instance.InTraining);
+            Assert.Equal(1f, Time.timeScale);
+        }
+    }
+}
