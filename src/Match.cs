@@ -227,6 +227,20 @@ public class Match
                 }
 			}
 
+			if ( Type == MatchType.PvP )
+			{
+				if ( winner == Player )
+				{
+					// PvP gives 10 points for a player win and takes 5 for any other result,
+					// including a NoContest win by the player.
+					MonoSingleton<Kimura>.Instance.SendPoints(10);
+				}
+				else
+				{
+					MonoSingleton<Kimura>.Instance.SendPoints(-5);
+				}
+			}
+
 			// Ranked fights post their leaderboard points here; a quit (NoContest) is posted by the
 			// combat screen, which knows the points of a quit.
 			if ( Result.WinMethod != WinType.NoContest )

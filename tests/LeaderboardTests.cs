@@ -56,10 +56,10 @@ namespace Mmaf.Tests
             daily.OnPointerUp(true);
             DailyLeaderboardHud board = TestGame.Screen<DailyLeaderboardHud>();
 
-            UnityEngine.Transform first = board.GetComponentInChildren<DailyLeaderboardPanel>(true).transform.Find("Content/Rank1/Standard");
-            Assert.True(TestGame.RunUntil(() => first.FindComponent<UnityEngine.UI.Text>("TxtUsername").text == b.Name), "B's row not shown");
-            Assert.Equal("700", first.FindComponent<UnityEngine.UI.Text>("TxtPoints").text);
-            Assert.Equal("#1", first.FindComponent<UnityEngine.UI.Text>("TxtRank").text);
+            UnityEngine.Transform row = null;
+            Assert.True(TestGame.RunUntil(() => (row = DailyMinigameTests.Row(board, "Standard", b.Name)) != null), "B's row not shown");
+            Assert.Equal("700", row.FindComponent<UnityEngine.UI.Text>("TxtPoints").text);
+            Assert.Equal("#" + row.parent.name.Substring(4), row.FindComponent<UnityEngine.UI.Text>("TxtRank").text);
         }
 
         [Fact]

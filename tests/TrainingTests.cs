@@ -15,6 +15,17 @@ namespace Mmaf.Tests
     /// <summary>What a player does in the training and tutorial screens, shared by their tests.</summary>
     internal static class Trainee
     {
+        /// <summary>Lets the minigame's countdown run out (the engine sends its clip's "Go" mark to its effect) until the game's timer runs.</summary>
+        public static void Begin(MinigameHud hud)
+        {
+            var countdown = hud.transform.Find("m_FxCountdown").GetComponent<AnimationEffect>();
+            Assert.True(TestGame.RunUntil(() =>
+            {
+                countdown.OnAnimationEvent("Go");
+                return hud.GameTimer != null && hud.GameTimer.IsEnabled;
+            }, 10), "the minigame did not start");
+        }
+
         /// <summary>
         /// A save with one fighter (Boxing and Wrestling unlocked, team tm1) at the tutorial stage
         /// given; complete or not. stars are the fighter's session stars; the user has had every
@@ -122,13 +133,7 @@ namespace Mmaf.Tests
             Assert.Equal(9, GameState.Fighter.Energy.Current);
 
             var hud = TestGame.Screen<TrainingMinigameHud>(40);
-            // The engine sends the countdown clip's "Go" mark to its effect.
-            var countdown = hud.transform.Find("m_FxCountdown").GetComponent<AnimationEffect>();
-            Assert.True(TestGame.RunUntil(() =>
-            {
-                countdown.OnAnimationEvent("Go");
-                return hud.GameTimer != null && hud.GameTimer.IsEnabled;
-            }, 10), "the minigame did not start");
+            Trainee.Begin(hud);
 
             // A tap beside the lit zone costs the multiplier; taps on the lit zone fill it.
             TapToFill game = Object.FindObjectsOfType<TapToFill>().First(g => g.Pressable);

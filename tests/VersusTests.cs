@@ -212,7 +212,7 @@ namespace Mmaf.Tests
         }
 
         [Fact]
-        public void AChallengeAcceptedStartsAFightWhoseTurnsAreExchanged()
+        public void AChallengeAcceptedIsFoughtTurnByTurnUntilTheOpponentQuitsAndTheWinIsScored()
         {
             Player a = NewPlayer(), b = NewPlayer();
             Create(b, "a", a);
@@ -253,6 +253,17 @@ namespace Mmaf.Tests
             var none = new Dictionary<string, JsonObject> { { "skills", new List<JsonObject>().ToJson() } };
             Call((ok, fail) => server.PostChosen(b.FighterId, match, round, turn, none.ToJson(), ok, fail));
             Assert.True(TestGame.RunUntil(() => fight.TurnCount != turn || fight.Rounds.Count != round, 60), "the turn did not end");
+
+            // B quits: A's device polls the quit and wins, the result screen opens and A's PvP
+            // points for the win reach the server.
+            var quit = new ChallengeMessage(b.Id, b.Name, b.FighterId, string.Empty, ChallengeState.Quit, a.Id, a.FighterId, match);
+            Call((ok, fail) => server.QuitMatch(match, quit.Serialise(), ok, fail));
+            TestGame.Screen<RewardsHud>(60);
+            Assert.Same(fight.Player, fight.Result.Winner);
+            List<JsonObject> top = Call((ok, fail) => server.GetTopFighters(a.Id, a.FighterId, "tm1", ok, fail)).DataAsText.ParseJson()["data"].Array;
+            JsonObject row = top.Find(f => f["fighterId"].String == a.FighterId);
+            Assert.True(row != null, "A's points not sent");
+            Assert.Equal(10, row["pvpPoints"].Int);
         }
 
         [Fact]

@@ -1,10 +1,13 @@
 // Stand-in for the game's server: the game API, the routes that src/Server.cs and
 // src/Protocol/KimuraProtocol.cs build (the same under /v2/ and /v3/), answering with the status
-// codes and JSON fields that Kimura's handlers read. Every answer is made from what was sent before.
+// codes and JSON fields that Kimura's handlers read. Every answer is made from what was sent before,
+// but the daily minigame's prize table, which the operator sets in MinigamePrizes.json.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -24,6 +27,9 @@ namespace GameServer
         private readonly Dictionary<string, Dictionary<string, ScoreEntry>> m_Minigames = new Dictionary<string, Dictionary<string, ScoreEntry>>();
         /// <summary>The fighters' PvP points by fighter id, each with its user and team.</summary>
         private readonly Dictionary<string, PointsEntry> m_Points = new Dictionary<string, PointsEntry>();
+        /// <summary>The daily minigame's prizes by rank, as the operator set them in MinigamePrizes.json.</summary>
+        private readonly JsonNode m_Prizes = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "MinigamePrizes.json")),
+            null, new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip });
 
         public Answer Handle(Call c)
         {
@@ -928,13 +934,12 @@ namespace GameServer
             return new Answer(200, leagues.ToJsonString());
         }
 
-        /// <summary>dmg/{user}/{type}: today's minigame board; a post keeps the player's best score.</summary>
+        /// <summary>dmg/prize: the prize table; dmg/{user}/{type}: today's minigame board; a post keeps the player's best score.</summary>
         private Answer Minigame(Call c)
         {
             if (c[1] == "prize")
             {
-                // No prizes are set on this server.
-                return Answer.Data(200, new JsonArray());
+                return Answer.Data(200, m_Prizes.DeepClone());
             }
             Dictionary<string, ScoreEntry> board = Board(m_Minigames, DayNumber() + "/" + c[2]);
             if (c.Method == "GET")

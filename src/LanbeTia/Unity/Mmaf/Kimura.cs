@@ -679,6 +679,38 @@ namespace LanbeTia.Unity.Mmaf
       this.PostLeaderboardScore(GameState.User, score);
     }
 
+    /// <summary>
+    /// Retries with no limit or delay. Both a transport failure and any status other than Ok or
+    /// Created send the same points again, so a server that keeps rejecting them loops forever.
+    /// </summary>
+    public void SendPoints(int pvpPoints)
+    {
+      if (Kimura.AllowSend)
+      {
+        this.Log(0, "server-send-points", true, true, false);
+        CanvasSingleton<Server>.Instance.SendPoints(GameState.User.Id, GameState.Fighter.Id, GameState.Fighter.Team.CurrentTeam.Id, pvpPoints, (Action<HTTPResponse>) (resp => this.SentPoints(resp, pvpPoints)), (Action) (() =>
+        {
+          this.Log(2, "Failed to send points", true, true, false);
+          this.SendPoints(pvpPoints);
+        }));
+      }
+      else
+        this.Log(2, "server-locked", true, true, false);
+    }
+
+    private void SentPoints(HTTPResponse response, int pvpPoints)
+    {
+      if (response.StatusCode.ToEnum<StatusCode>() == StatusCode.Ok || response.StatusCode.ToEnum<StatusCode>() == StatusCode.Created)
+      {
+        this.Log(0, "server-sent-points-success", true, false, false);
+      }
+      else
+      {
+        this.Log(2, "server-sent-points-fail", true, true, false);
+        this.SendPoints(pvpPoints);
+      }
+    }
+
     private void OnPostedLeaderboardScore(HTTPResponse response, UserProfile user, Action callback, Action fail)
     {
       if (response.StatusCode.ToEnum<StatusCode>() == StatusCode.Ok || response.StatusCode.ToEnum<StatusCode>() == StatusCode.Created)
