@@ -129,24 +129,36 @@ namespace Mmaf.Tests
         /// <summary>Runs a client call of the game's Server and answers the response.</summary>
         public static HTTP.Response Call(Action<Action<HTTP.Response>, Action> call)
         {
+            HTTP.Response response = TryCall(call);
+            Assert.False(response == null, "the call failed");
+            return response;
+        }
+
+        /// <summary>Runs a client call of the game's Server and answers the response, or null if the call failed.</summary>
+        private static HTTP.Response TryCall(Action<Action<HTTP.Response>, Action> call)
+        {
             HTTP.Response response = null;
             bool failed = false;
             call(r => response = r, () => failed = true);
             Assert.True(TestGame.RunUntil(() => response != null || failed), "no answer");
-            Assert.False(failed, "the call failed");
             return response;
         }
 
-        /// <summary>Repeats a client call, a second apart, until it answers 200; answers that response.</summary>
+        /// <summary>
+        /// Repeats a client call, a second apart, until it answers 200; answers the last response. A poll
+        /// fails at once while the game's own locked request runs (Server.SendMessage), so a failure is
+        /// tried again too.
+        /// </summary>
         public static HTTP.Response CallUntilFound(Action<Action<HTTP.Response>, Action> call, double seconds)
         {
             DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-            HTTP.Response response = Call(call);
-            while (response.status != 200 && DateTime.UtcNow < end)
+            HTTP.Response response = TryCall(call);
+            while ((response == null || response.status != 200) && DateTime.UtcNow < end)
             {
                 TestGame.Wait(1);
-                response = Call(call);
+                response = TryCall(call);
             }
+            Assert.False(response == null, "the call failed");
             return response;
         }
 
