@@ -1108,21 +1108,21 @@ public class Server : PrefabSingleton<Server>
         {
             update.Add("pvp", pvpPoints.ToJson());
         }
-        HTTP.Request request = Post(Protocol.KimuraProtocol.Points(userId, fighterId, teamId), DataForm(update.ToJson()));
+        HTTP.Request request = Post(Protocol.KimuraProtocol.SendPoints(userId, fighterId, teamId), DataForm(update.ToJson()));
 
         StartCoroutine(SendMessage(request, success, fail, true));
     }
 
     public void GetTopFighters(string userId, string fighterId, string teamId, Action<HTTP.Response> success, Action fail)
     {
-        HTTP.Request request = Get(Protocol.KimuraProtocol.Points(userId, fighterId, teamId));
+        HTTP.Request request = Get(Protocol.KimuraProtocol.GetTopFighters(userId, fighterId, teamId));
 
         StartCoroutine(SendMessage(request, success, fail, true));
     }
 
     public void GetTeamsFighters(string userId, string fighterId, string teamId, Action<HTTP.Response> success, Action fail)
     {
-        HTTP.Request request = Get(Protocol.KimuraProtocol.Points(userId, fighterId, teamId), "X-Team", "true");
+        HTTP.Request request = Get(Protocol.KimuraProtocol.GetTeamsFighters(userId, fighterId, teamId), "X-Team", "true");
 
         StartCoroutine(SendMessage(request, success, fail, true));
     }

@@ -308,12 +308,27 @@ namespace Protocol
         #region // POINTS QUERIES //
 
 		/// <summary>
-		/// One path for the fighter's PvP points in its team: a post sends points, a get answers
-		/// the top fighters, or with the X-Team header the team's fighters.
+		/// The fighter's PvP points in its team; posted to, this path sends points.
 		/// </summary>
-		public static string Points(string userId, string fighterId, string teamId)
+		public static string SendPoints(string userId, string fighterId, string teamId)
 		{
 			return Normal + "points/" + userId + Port + fighterId + Port + teamId;
+		}
+
+		/// <summary>
+		/// The same path as SendPoints: a get answers the top fighters.
+		/// </summary>
+		public static string GetTopFighters(string userId, string fighterId, string teamId)
+		{
+			return SendPoints(userId, fighterId, teamId);
+		}
+
+		/// <summary>
+		/// The same path as SendPoints: a get with the X-Team header answers the team's fighters.
+		/// </summary>
+		public static string GetTeamsFighters(string userId, string fighterId, string teamId)
+		{
+			return SendPoints(userId, fighterId, teamId);
 		}
 
         #endregion
