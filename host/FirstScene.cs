@@ -1,8 +1,8 @@
-// The start's scene work, shared by the start (Program) and the tests: makes the game's first scene
-// as the engine does when the game is launched (the singletons that StartHud reaches, the SDK
-// objects that StartHud moves under the singleton parent, and StartHud with its localisation and
-// data read from Resources), tells the engine stand-in what the game's scenes carry, and runs
-// frames in real time.
+// The start's scene work, shared by the start (Program) and the tests: makes the game's first scene,
+// "Start", as the engine does when the game is launched or the scene is loaded (the singletons that
+// StartHud reaches, the SDK objects that StartHud moves under the singleton parent, and StartHud
+// with its localisation and data read from Resources), tells the engine stand-in what the game's
+// scenes carry, and runs frames in real time.
 using System;
 using System.Diagnostics;
 using System.Linq;
@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Threading;
 using LanbeTia.Unity.Mmaf;
 using UnityEngine;
+using SceneManager = UnityEngine.SceneManagement.SceneManager;
 using UnityEngine.UI;
 
 namespace Mmaf.Host
@@ -29,18 +30,38 @@ namespace Mmaf.Host
             get { return SceneController.IsAlive && SceneController.Instance.Hud != null ? SceneController.Instance.Hud : s_Start; }
         }
 
+        /// <summary>The game's first scene, which holds StartHud (AuthenticateHud loads it after the right PIN).</summary>
+        public const string StartScene = "Start";
+
         /// <summary>
-        /// Starts the engine afresh with the first scene, StartHud: the singletons, the SDK objects,
-        /// and StartHud (with the legal text it looks up) on the scene's canvas, its two serialized
-        /// fields filled as the scene would fill them. Sets what the game's scenes carry.
+        /// Starts the engine afresh with the first scene: Start, or the one named (AuthenticateHud,
+        /// in a build kept behind a PIN, where Start comes after it), a blank placeholder. Sets what
+        /// the game's scenes carry, and that loading Start makes its objects again (MakeStart).
+        /// Answers StartHud, if Start was made.
         /// </summary>
-        public static StartHud Build()
+        public static StartHud Build(string firstScene = StartScene)
         {
-            EngineLoop.Reset(nameof(StartHud));
+            EngineLoop.Reset(firstScene);
             Placeholder.SceneContent = SceneContent;
             // A tile panel's pool: clones of its tile. A screen's effect: an animated one.
             Placeholder.Concrete = t => t == typeof(Pool) ? typeof(ClonePool) : t == typeof(UiEffect) ? typeof(AnimationEffect) : null;
+            SceneManager.Contents = scene => scene == StartScene && MakeStart() != null;
 
+            s_Start = null;
+            if (!SceneManager.Contents(firstScene))
+            {
+                Placeholder.Create(firstScene);
+            }
+            return s_Start;
+        }
+
+        /// <summary>
+        /// The objects of the scene Start: the singletons, the SDK objects, and StartHud (with the
+        /// legal text it looks up) on the scene's canvas, its two serialized fields filled as the
+        /// scene would fill them.
+        /// </summary>
+        private static StartHud MakeStart()
+        {
             _ = Game.Instance;
             _ = CameraMan.Instance;
             _ = SceneController.Instance;

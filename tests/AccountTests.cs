@@ -3,6 +3,7 @@
 using System;
 using GooglePlayGames;
 using LanbeTia.Unity.Mmaf;
+using Mmaf.Host;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -166,14 +167,14 @@ namespace Mmaf.Tests
         }
 
         [Fact]
-        public void ThePinScreenTurnsDownAWrongPinAndLetsTheRightOneOnToTheStart()
+        public void ThePinScreenTurnsDownAWrongPinAndTheRightOneStartsTheGame()
         {
             Environment.SetEnvironmentVariable("MMAF_PIN", "2468");
             try
             {
                 // The PIN scene, first in a build that is kept behind a PIN.
-                EngineLoop.Reset("AuthenticateHud");
-                var pin = Placeholder.Create("AuthenticateHud").GetComponent<AuthenticateHud>();
+                FirstScene.Build("AuthenticateHud");
+                var pin = GameObject.Find("AuthenticateHud").GetComponent<AuthenticateHud>();
                 var message = pin.transform.FindComponent<Text>("TxtMessage");
                 TestGame.Wait(0.1);
 
@@ -196,11 +197,14 @@ namespace Mmaf.Tests
                 pin.OnNumberSelected(8);
                 pin.OnBtnConfirm();
                 Assert.True(TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "Start"), "the start did not load: " + message.text);
+                TestGame.Screen<StartHud>();
+                TestGame.Screen<TitleHud>(60);
             }
             finally
             {
                 Environment.SetEnvironmentVariable("MMAF_PIN", null);
             }
+            Assert.Equal("", TestGame.Exceptions);
         }
 
         [Fact]

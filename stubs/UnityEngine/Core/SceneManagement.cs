@@ -1,7 +1,8 @@
 // Engine stand-in (written from the game's calls): UnityEngine.SceneManagement. A scene has no file
 // here: loading one makes a placeholder root named after it (see Placeholder) in a new scene, on the
-// next frame as the engine does (loaded asynchronously, it counts as loaded a frame later). Single
-// mode first destroys the objects of every loaded scene except those kept by DontDestroyOnLoad.
+// next frame as the engine does (loaded asynchronously, it counts as loaded a frame later), unless
+// the host holds the scene (Contents). Single mode first destroys the objects of every loaded scene
+// except those kept by DontDestroyOnLoad.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -64,6 +65,13 @@ namespace UnityEngine.SceneManagement
         static int s_Loading;
 
         static SceneManager() { Reset("Main"); }
+
+        /// <summary>
+        /// Set by the host, as the engine's build settings hold the game's scenes: makes the objects
+        /// of the scene of that name, if the host holds it, and answers whether it did (if not, the
+        /// scene is a blank placeholder).
+        /// </summary>
+        public static Func<string, bool> Contents;
 
         internal static void Reset(string firstScene)
         {
@@ -153,7 +161,7 @@ namespace UnityEngine.SceneManagement
             s_Loading = e.Handle;
             try
             {
-                Placeholder.Create(sceneName);
+                if (Contents == null || !Contents(sceneName)) Placeholder.Create(sceneName);
             }
             finally
             {
