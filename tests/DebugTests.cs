@@ -1,4 +1,7 @@
 // Job 14: the debug menu and the debug screens.
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using LanbeTia.Unity.Mmaf;
 using LanbeTia.Unity.Mmaf.Debugging;
 using Mmaf.Host;
@@ -32,11 +35,12 @@ namespace Mmaf.Tests
                                   + "\"fighters\":[{\"f1\":{\"state\":{\"id\":\"f1\",\"u\":\"seed-user\",\"loc\":\"loc1\",\"di\":[2]},\"team\":{\"id\":\"tm1\"}}}]}";
 
         /// <summary>Opens the debug screen as the menu's Debug Hud window does, then goes back from it to the gym.</summary>
-        private static T OpenAndLeave<T>() where T : HudController
+        private static T OpenAndLeave<T>(Action<T> look = null) where T : HudController
         {
             FirstScene.Screen.GoToDebugHud<T>();
             T screen = TestGame.Screen<T>();
             TestGame.Wait(1);
+            look?.Invoke(screen);
             var bar = screen.GetComponentInChildren<TopBar>();
             Taps.Tap(Taps.Button(bar, "Bar/BtnBack"), bar.OnBtnBack);
             TestGame.Screen<GymHud>();
@@ -48,7 +52,18 @@ namespace Mmaf.Tests
         {
             TestGame.Start(save: Save);
 
-            OpenAndLeave<DebugSkillHud>();
+            // The skill screen opens on the tab None with the fighter's skills of every discipline;
+            // two tabs on (past Basic), Boxing's alone.
+            OpenAndLeave<DebugSkillHud>(hud =>
+            {
+                var list = hud.GetComponentInChildren<DebugSkillPanel>();
+                Func<IEnumerable<string>> shown = () => list.Tiles.Where(t => t.Item != null).Select(t => t.Id).OrderBy(id => id);
+                Assert.Equal(GameState.Fighter.Skills.States.Select(s => s.Id).OrderBy(id => id), shown());
+                var tabs = hud.GetComponentInChildren<FilterPanel>();
+                Taps.Tap(Taps.Button(tabs, "BtnNext"), tabs.OnBtnNext);
+                Taps.Tap(Taps.Button(tabs, "BtnNext"), tabs.OnBtnNext);
+                Assert.True(TestGame.RunUntil(() => shown().SequenceEqual(new[] { "m2" })), "Boxing: " + string.Join(",", shown()));
+            });
             OpenAndLeave<DebugAnimHud>();
             OpenAndLeave<DebugParticleHud>();
             Assert.Equal("", TestGame.Exceptions);

@@ -209,6 +209,15 @@ namespace Mmaf.Tests
             Taps.TapTile(ToProfile().GetComponentInChildren<ButtonTilePanel>().Tiles[0]);
             var deck = TestGame.Screen<DeckHud>();
             List<string> owned = GameState.Fighter.Skills.States.Extract(s => s.Id);
+            // The browser opens on the tab None with the fighter's skills of every discipline;
+            // two tabs on (past Basic), Boxing's alone.
+            var browse = deck.transform.Find("Layers/DeckManagement/Browse/SkillPanel").GetComponent<SkillDeckPanel>();
+            Func<IEnumerable<string>> shown = () => browse.Tiles.Where(t => t.Item != null).Select(t => t.Id).OrderBy(id => id);
+            Assert.True(TestGame.RunUntil(() => shown().SequenceEqual(owned.OrderBy(id => id))), "browsing: " + string.Join(",", shown()));
+            var tabs = deck.GetComponentInChildren<DeckNavigation>().GetComponentInChildren<FilterPanel>();
+            Taps.Tap(Taps.Button(tabs, "BtnNext"), tabs.OnBtnNext);
+            Taps.Tap(Taps.Button(tabs, "BtnNext"), tabs.OnBtnNext);
+            Assert.True(TestGame.RunUntil(() => shown().SequenceEqual(new[] { "m2" })), "Boxing: " + string.Join(",", shown()));
 
             var bar = deck.GetComponentInChildren<TopBar>();
             Taps.Tap(Taps.Button(bar, "Bar/BtnBack"), bar.OnBtnBack);

@@ -75,6 +75,10 @@ namespace LanbeTia.Unity.Mmaf
 
         public List<Skill> GetSkills(Discipline discipline)
         {
+            // None means no discipline filter: every skill.
+            if (discipline == Discipline.None)
+                return m_CloneSkills.Clone();
+
             // Basic means every discipline in the training data plus Basic itself, flattened into
             // one list.
             if (discipline == Discipline.Basic)
@@ -97,6 +101,13 @@ namespace LanbeTia.Unity.Mmaf
                 return m_Disciplines[discipline].Clone();
             }
 
+        }
+
+        public List<Skill> GetSkills(Discipline discipline, Category category)
+        {
+            // Category.None means no category filter.
+            var skills = GetSkills(discipline);
+            return category == Category.None ? skills : skills.FindAll(s => s.Move.Category == category);
         }
 
         public List<Skill> GetSkills(List<string> ids)

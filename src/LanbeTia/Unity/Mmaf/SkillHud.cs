@@ -119,7 +119,7 @@ namespace LanbeTia.Unity.Mmaf
     {
       // Clears the selection so the info panel and card hide while the list changes.
       m_CurrentSkill = null;
-      List<Skill> skills = Singleton<Data>.Instance.Skills.GetSkills(m_Discipline).FindAll(s => s.Move.Category == m_Category);
+      List<Skill> skills = Singleton<Data>.Instance.Skills.GetSkills(m_Discipline, m_Category);
       m_SkillPanel.Populate(skills, direction, callback);
       RefreshFilterPanel();
       RefreshSkillInfo();
