@@ -125,6 +125,7 @@ namespace Mmaf.Tests
             Assert.Equal(20, match.Opponent.MaxHealth);
             Assert.True(TestGame.RunUntil(() => Manager(combat) != null, 30), "the fight did not start");
             Assert.IsType<SparringCombatManager>(Manager(combat));
+            Assert.IsType<HardestAi>(Manager(combat).OpponentAi);
             Assert.True(PlayFight(combat, m_Out), "the fight did not end");
 
             m_Out.WriteLine($"{FirstScene.Screen}: {(match.Result.Winner == match.Player ? "won" : "lost")} by {match.Result.WinMethod}");
@@ -152,6 +153,8 @@ namespace Mmaf.Tests
             Assert.IsType<RewardsHud>(FirstScene.Screen);
             Assert.Equal((match.Player, WinType.TKO), (match.Result.Winner, match.Result.WinMethod));
             Assert.Single(match.Rounds);
+            // The Easiest opponent played cards of its own, chosen through its tuning.
+            Assert.Contains(match.Stamp.Rounds.SelectMany(r => r.Turns).SelectMany(t => t.Results), r => r.OpponentEndSkill != null);
             Assert.Equal("", TestGame.Exceptions);
         }
     }

@@ -111,6 +111,7 @@ namespace Mmaf.Tests
             Assert.Equal(9, GameState.Fighter.Energy.Current);
             Assert.Equal("no4", CombatInfo.Instance.CurrentNode.Id);
             Assert.Equal("fig1", CombatInfo.Instance.Opponent.Id);
+            Assert.Equal(AiType.Medium, CombatInfo.Instance.Match.Difficulty);
 
             Assert.True(CombatTests.PlayFight(combat, m_Out), "the fight did not end");
             Assert.True(CombatInfo.Instance.JustWon);

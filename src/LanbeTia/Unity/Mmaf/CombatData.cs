@@ -35,6 +35,9 @@ namespace LanbeTia.Unity.Mmaf
         [SerializeField]
         private List<ExtraMoveInfo> m_ExtraInfo = null;
 
+        [SerializeField]
+        private List<AiInfo> m_AiInfos = null;
+
         #endregion
 
         #region accessor
@@ -150,6 +153,10 @@ namespace LanbeTia.Unity.Mmaf
 
             // pre bind just for now
             ai.Initialise(fighter);
+
+            // The AI gets the tuning of its type; Rand builds the hardest AI and takes its tuning.
+            AiType tuning = type == AiType.Rand ? AiType.Hardest : type;
+            ai.SetAiInfo(m_AiInfos.Find(i => i.Type == tuning));
 
             // Only thoughtful AIs load style data, and only after Initialise has run. The default
             // style id is ais3.
