@@ -1,6 +1,7 @@
 // Job 12: the options (music, sound, notifications) kept in PlayerPrefs, and the analytics events
 // the game hands to its analytics service.
 using System;
+using System.Linq;
 using GameAnalyticsSDK;
 using LanbeTia.Unity.Mmaf;
 using UnityEngine;
@@ -68,6 +69,28 @@ namespace Mmaf.Tests
             TestGame.Wait(0.1);
             Assert.False(PrefabSingleton<Audio>.Instance.IsMusicMuted());
             Assert.Equal(0, PlayerPrefs.GetInt("musicMuted"));
+            Assert.Equal("", TestGame.Exceptions);
+        }
+
+        [Fact]
+        public void TheCreditsFromTheSideMenuRollToTheirEndAndClose()
+        {
+            // A returning player, today's sponsor reward claimed.
+            GymHud gym = HubPath.ToGym("{\"user\":{\"id\":\"credits-user\",\"username\":\"Roller\",\"active\":\"f1\",\"tutorial\":{\"persistence\":10,\"complete\":true},"
+                                     + "\"sponsors\":{\"i\":\"sp1\",\"c\":{\"sp1\":1}}},\"fighters\":[{\"f1\":{\"state\":{\"id\":\"f1\",\"u\":\"credits-user\",\"loc\":\"loc1\",\"di\":[2]},\"team\":{\"id\":\"tm1\"}}}]}");
+            var topBar = gym.GetComponentInChildren<StandardTopBar>();
+            topBar.OnBtnOptions(HubPath.Tap(topBar));
+            var menu = gym.GetComponentInChildren<SideMenu>();
+            Assert.True(TestGame.RunUntil(() => menu.IsActive && PrefabSingleton<ButtonManager>.Instance.enabled), "no side menu");
+            SideMenuTile credits = menu.GetComponentsInChildren<SideMenuTile>().First(t => t.Item.Btn == SideMenuBtn.Credits);
+            credits.OnTapEnd(HubPath.Tap(credits));
+
+            var dialog = Assert.IsType<CreditsDialog>(Dialogger.Instance.ActiveDialog);
+            RectTransform text = dialog.transform.FindRect("Dialog/Main/Text");
+            Assert.True(TestGame.RunUntil(() => text.childCount > 1), "no credits");
+            float start = text.anchoredPosition.y;
+            Assert.True(TestGame.RunUntil(() => text.anchoredPosition.y > start), "the credits did not roll");
+            Assert.True(TestGame.RunUntil(() => Dialogger.Instance.ActiveDialog == null, 60), "the credits did not end");
             Assert.Equal("", TestGame.Exceptions);
         }
 

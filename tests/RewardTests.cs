@@ -9,7 +9,7 @@ namespace Mmaf.Tests
     public class RewardTests
     {
         // 1250 soft and no hard currency; the story's first nodes are done, which completes the
-        // career quest q1. SPONSORS stands for the sponsor run's state.
+        // career quest que1. SPONSORS stands for the sponsor run's state.
         private const string Save = "{\"user\":{\"id\":\"reward-user\",\"username\":\"Rewarded\",\"active\":\"f1\",\"tutorial\":{\"persistence\":10,\"complete\":true}SPONSORS},"
                                   + "\"fighters\":[{\"f1\":{\"state\":{\"id\":\"f1\",\"u\":\"reward-user\",\"loc\":\"loc1\",\"di\":[2]},\"team\":{\"id\":\"tm1\"},"
                                   + "\"area\":{\"c\":\"no4\",\"p\":{\"0\":[\"1\",\"2\",\"3\"]}}}}]}";
@@ -34,15 +34,22 @@ namespace Mmaf.Tests
             HubPath.CloseDialog();
         }
 
-        [Fact]
-        public void ACompletedQuestGivesItsRewardAndMakesWayForAnother()
+        /// <summary>Opens the gym with the save (null: the one the last run kept) and taps the quests open; answers their tiles.</summary>
+        private static QuestTile[] Quests(string save)
         {
-            GymHud gym = HubPath.ToGym(Save.Replace("SPONSORS", Claimed));
+            GymHud gym = HubPath.ToGym(save);
             gym.OnBtnQuests(HubPath.Tap(gym));
             var quests = Assert.IsType<QuestDialog>(Dialogger.Instance.ActiveDialog);
             QuestTile[] tiles = null;
             Assert.True(TestGame.RunUntil(() => (tiles = quests.GetComponentsInChildren<QuestTile>(true).Where(t => t.Item != null).ToArray()).Length == 3), string.Join(",", quests.GetComponentsInChildren<QuestTile>(true).Select(t => t.Item?.Id + t.name)));
-            Assert.Equal(new[] { "q1:True", "q2:False", "q3:False" }, tiles.Select(t => t.Item.Id + ":" + t.IsComplete));
+            return tiles;
+        }
+
+        [Fact]
+        public void ACompletedQuestGivesItsRewardAndMakesWayForAnotherAndStaysClaimedAfterARestart()
+        {
+            QuestTile[] tiles = Quests(Save.Replace("SPONSORS", Claimed));
+            Assert.Equal(new[] { "que1:True", "que2:False", "que3:False" }, tiles.Select(t => t.Item.Id + ":" + t.IsComplete));
 
             QuestTile open = tiles[1];
             open.OnTapEnd(HubPath.Tap(open));
@@ -54,8 +61,16 @@ namespace Mmaf.Tests
             done.OnTapEnd(HubPath.Tap(done));
             Assert.IsType<RewardDialog>(Dialogger.Instance.ActiveDialog);
             Assert.Equal(1350, GameState.User.Soft.Current);
-            Assert.True(GameState.User.Quests.IsComplete("q1"));
-            Assert.Equal(new[] { "q4", "q2", "q3" }, GameState.User.Quests.Active.Select(q => q.Id));
+            Assert.True(GameState.User.Quests.IsComplete("que1"));
+            Assert.Equal(new[] { "que4", "que2", "que3" }, GameState.User.Quests.Active.Select(q => q.Id));
+            Assert.Equal("", TestGame.Exceptions);
+
+            // The next start finds que1 claimed and lists the same quests.
+            HubPath.CloseDialog();
+            tiles = Quests(null);
+            Assert.True(GameState.User.Quests.IsComplete("que1"));
+            Assert.Equal(new[] { "que4", "que2", "que3" }, tiles.Select(t => t.Item.Id));
+            Assert.Equal(1350, GameState.User.Soft.Current);
             Assert.Equal("", TestGame.Exceptions);
         }
 

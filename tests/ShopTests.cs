@@ -60,7 +60,7 @@ namespace Mmaf.Tests
         }
 
         [Fact]
-        public void ShortOfFundsThePlayerIsSentToBuyCurrencyWhichComesOnlyOncePaid()
+        public void ShortOfFundsThePlayerIsSentToBuyCurrencyWhichComesOnlyOncePaidAndBuysABundleAtItsPrice()
         {
             ShopHud shop = ToShop();
 
@@ -79,6 +79,12 @@ namespace Mmaf.Tests
             TapPack(currency, "cp1");
             Assert.Equal(10, GameState.User.Hard.Current);
             Assert.True(GameState.User.FirstTime.Has(FirstTime.IapBought));
+
+            // Back in the shop, the bundle brb1 costs its 10 hard.
+            HubPath.CloseDialog();
+            Buy(shop, "brb1");
+            Assert.Equal(0, GameState.User.Hard.Current);
+            Assert.Null(Dialogger.Instance.ActiveDialog);
             Assert.Equal("", TestGame.Exceptions);
         }
 

@@ -1,5 +1,7 @@
 // Job 1: the start and loading, with the save kept in PlayerPrefs.
+using System.Collections.Generic;
 using LanbeTia.Unity.Mmaf;
+using UnityEngine;
 using Xunit;
 
 namespace Mmaf.Tests
@@ -11,10 +13,25 @@ namespace Mmaf.Tests
                                   + "\"fighters\":[{\"f1\":{\"state\":{\"id\":\"f1\",\"u\":\"seed-user\",\"loc\":\"loc1\",\"di\":[2]}}}]}";
 
         [Fact]
-        public void StartLoadsTheGameAndOpensTheTitleScreen()
+        public void StartLoadsTheGameAndOpensTheTitleScreenLoggingNoError()
         {
-            TestGame.Start();
+            var errors = new List<string>();
+            Application.LogCallback log = (text, stack, type) =>
+            {
+                if (type == LogType.Error) errors.Add(text);
+            };
+            Application.logMessageReceived += log;
+            try
+            {
+                TestGame.Start();
+                TestGame.Wait(1);
+            }
+            finally
+            {
+                Application.logMessageReceived -= log;
+            }
 
+            Assert.Empty(errors);
             Assert.Equal("", TestGame.Exceptions);
             Assert.NotNull(GameState.User);
             Assert.Equal(1, GameState.User.FirstTime.PlaySessions);

@@ -24,10 +24,10 @@ namespace Mmaf.Tests
             return new Interaction(c.GetComponent<RectTransform>(), c.GetComponent<RectButton>());
         }
 
-        /// <summary>Starts with the save, taps start on the title, picks the fighter and answers the gym.</summary>
+        /// <summary>Starts with the save (null: the one the last run kept), taps start on the title, picks the fighter and answers the gym.</summary>
         public static GymHud ToGym(string save)
         {
-            TitleHud title = TestGame.Start(save: save);
+            TitleHud title = TestGame.Start(fresh: save != null, save: save);
             title.OnBtnStart(Tap(title));
             var panel = TestGame.Screen<FighterManagementHud>().GetComponentInChildren<FighterManagementPanel>();
             panel.OnSelectFighter(Tap(panel));
@@ -95,12 +95,23 @@ namespace Mmaf.Tests
         }
 
         [Fact]
-        public void AFightNodeStartsItsFightForItsCostAndAWinMovesTheStoryOn()
+        public void AGateTappedCompletesAndItsFightNodeStartsItsFightForItsCostAndAWinMovesTheStoryOn()
         {
-            StoryHud story = ToStory(Save);
+            // The fighter stands at the gate no3, whose white belt in boxing it has.
+            StoryHud story = ToStory(Save.Replace("\"c\":\"no4\",\"p\":{\"0\":[\"1\",\"2\",\"3\"]}", "\"c\":\"no3\",\"p\":{\"0\":[\"1\",\"2\"]}"));
 
             Assert.Equal(new[] { "no1", "no2", "no3", "no4", "no5" }, Nodes(story).Select(n => n.Data.Id));
             Assert.Equal(10, GameState.Fighter.Energy.Current);
+
+            GateNodeItem gate = story.GetComponentsInChildren<GateNodeItem>(true).First(n => n.Item != null && n.Item.Id == "no3");
+            gate.OnTapEnd(HubPath.Tap(gate));
+            var overview = Assert.IsType<GateOverviewDialog>(Dialogger.Instance.ActiveDialog);
+            Assert.True(overview.transform.Find("Dialog/Main/Buttons/BtnContinue").gameObject.activeSelf, "the gate is not passed");
+            overview.OnBtnPrimary(HubPath.Tap(overview));
+            Assert.IsType<GateRewardDialog>(Dialogger.Instance.ActiveDialog);
+            HubPath.CloseDialog();
+            Assert.True(GameState.Fighter.Story.IsNodeComplete("no3"));
+            Assert.Equal("no4", GameState.Fighter.Story.Current);
 
             FightNodeItem node = FightNode(story, "no4");
             node.OnTapEnd(HubPath.Tap(node));

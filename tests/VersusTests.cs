@@ -33,13 +33,13 @@ namespace Mmaf.Tests
             return new Player { Id = hex.Substring(0, 24), Name = "V" + hex.Substring(24, 8), FighterId = "f" + hex.Substring(8, 12) };
         }
 
-        /// <summary>A returning player's save: tutorial done, in the gym, with these friends and in this league.</summary>
+        /// <summary>A returning player's save: tutorial (the deck's too) done, in the gym, with these friends and in this league.</summary>
         private static string Save(Player p, string league, Player[] friends)
         {
             var ids = new List<string>();
             Array.ForEach(friends, f => ids.Add("\"" + f.Id + "\""));
             return "{\"user\":{\"id\":\"" + p.Id + "\",\"username\":\"" + p.Name + "\",\"active\":\"" + p.FighterId + "\",\"status\":3,"
-                 + "\"tutorial\":{\"persistence\":10,\"complete\":true},\"friends\":{\"f\":[" + string.Join(",", ids) + "]},\"leaderboard\":{\"l\":\"" + league + "\"}},"
+                 + "\"tutorial\":{\"persistence\":10,\"complete\":true,\"deck\":2},\"friends\":{\"f\":[" + string.Join(",", ids) + "]},\"leaderboard\":{\"l\":\"" + league + "\"}},"
                  + "\"fighters\":[{\"" + p.FighterId + "\":{\"state\":{\"id\":\"" + p.FighterId + "\",\"u\":\"" + p.Id + "\",\"loc\":\"loc1\",\"di\":[2]},\"team\":{\"id\":\"tm1\"}}}]}";
         }
 
@@ -224,7 +224,7 @@ namespace Mmaf.Tests
         }
 
         [Fact]
-        public void AChallengeAcceptedIsFoughtTurnByTurnUntilTheOpponentQuitsAndTheWinIsScored()
+        public void AChallengeAcceptedIsFoughtTurnByTurnUntilTheOpponentQuitsAndTheWinIsScoredAndLevelsTheSkillUsed()
         {
             Player a = NewPlayer(), b = NewPlayer();
             Create(b, "a", a);
@@ -251,20 +251,31 @@ namespace Mmaf.Tests
             versus.OnBtnContinue(null);
             CombatHud combat = TestGame.Screen<CombatHud>(60);
 
-            // One turn: A's hand reaches B, B sends its own; A locks, B reads A's choice and sends
-            // its own (none), and A goes on to the next turn.
+            // Turns, each: A's hand reaches B, B sends its own; A plays boxing's m2 (2 stamina) once
+            // it holds it and can pay, else the rest of its hand so that the hand turns over, and
+            // locks; B reads A's choice and sends its own (none), and A goes on to the next turn.
             Match fight = CombatInfo.Instance.Match;
             Assert.True(TestGame.RunUntil(() => fight.Rounds.Count > 0 && fight.TurnCount > 0, 60), "the first turn did not start");
-            int round = fight.Rounds.Count, turn = fight.TurnCount;
-            HTTP.Response hand = CallUntilFound((ok, fail) => server.PollInit(a.FighterId, match, round, turn, ok, fail), 60);
-            Assert.True(hand.status == 200, "A's hand not sent");
-            Call((ok, fail) => server.PostInit(b.FighterId, match, round, turn, hand.DataAsText.ParseJson()["data"], ok, fail));
-            Assert.True(TestGame.RunUntil(() => combat.GetOpponentSkills().Exists(i => i.Skill != null), 30), "B's hand not shown");
-            combat.OnBtnLock(null);
-            Assert.True(CallUntilFound((ok, fail) => server.PollChosen(a.FighterId, match, round, turn, ok, fail), 30).status == 200, "A's choice not sent");
-            var none = new Dictionary<string, JsonObject> { { "skills", new List<JsonObject>().ToJson() } };
-            Call((ok, fail) => server.PostChosen(b.FighterId, match, round, turn, none.ToJson(), ok, fail));
-            Assert.True(TestGame.RunUntil(() => fight.TurnCount != turn || fight.Rounds.Count != round, 60), "the turn did not end");
+            bool boxed = false;
+            for (int i = 0; i < 8 && !boxed; i++)
+            {
+                int round = fight.Rounds.Count, turn = fight.TurnCount;
+                HTTP.Response hand = CallUntilFound((ok, fail) => server.PollInit(a.FighterId, match, round, turn, ok, fail), 60);
+                Assert.True(hand.status == 200, "A's hand not sent");
+                Call((ok, fail) => server.PostInit(b.FighterId, match, round, turn, hand.DataAsText.ParseJson()["data"], ok, fail));
+                Assert.True(TestGame.RunUntil(() => combat.GetOpponentSkills().Exists(s => s.Skill != null), 30), "B's hand not shown");
+                UnityEngine.Transform lockButton = combat.GetComponentInChildren<CombatLockButton>(true).transform.Find("BtnLock");
+                Assert.True(TestGame.RunUntil(() => lockButton.GetComponent<RectButton>().Interactable, 30), "A's turn did not open");
+                CombatSkillItem m2 = combat.GetPlayerSkills().Find(s => s.Skill.Move.Id == "m2" && fight.Player.Stamina >= s.Skill.Stamina);
+                combat.GetPlayerSkills().FindAll(s => m2 == null || s == m2).ForEach(s => s.OnTapEnd(null));
+                boxed = m2 != null && m2.IsSelected;
+                combat.OnBtnLock(null);
+                Assert.True(CallUntilFound((ok, fail) => server.PollChosen(a.FighterId, match, round, turn, ok, fail), 30).status == 200, "A's choice not sent");
+                var none = new Dictionary<string, JsonObject> { { "skills", new List<JsonObject>().ToJson() } };
+                Call((ok, fail) => server.PostChosen(b.FighterId, match, round, turn, none.ToJson(), ok, fail));
+                Assert.True(TestGame.RunUntil(() => fight.TurnCount != turn || fight.Rounds.Count != round, 60), "the turn did not end");
+            }
+            Assert.True(boxed, "m2 was not played");
 
             // B quits: A's device polls the quit and wins, the result screen opens and A's PvP
             // points for the win reach the server.
@@ -276,6 +287,23 @@ namespace Mmaf.Tests
             JsonObject row = top.Find(f => f["fighterId"].String == a.FighterId);
             Assert.True(row != null, "A's points not sent");
             Assert.Equal(10, row["pvpPoints"].Int);
+
+            // The results are shown one by one, each tapped on: m2, used once, goes up to level 1,
+            // which a dialog tells; then the gym opens again.
+            SkillLevelDialog levelled = null;
+            Assert.True(TestGame.RunUntil(() =>
+            {
+                Dialog dialog = CanvasSingleton<Dialogger>.Instance.ActiveDialog;
+                if ((dialog is RewardDialog || dialog is SkillLevelDialog) && PrefabSingleton<ButtonManager>.Instance.enabled)
+                {
+                    levelled = dialog as SkillLevelDialog ?? levelled;
+                    dialog.OnBtnPrimary(HubPath.Tap(dialog));
+                }
+                return FirstScene.Screen is GymHud;
+            }, 60), "the gym did not open again");
+            Assert.NotNull(levelled);
+            Assert.Equal(1, GameState.Fighter.Skills.GetLevel("m2"));
+            Assert.Equal("", TestGame.Exceptions);
         }
 
         [Fact]

@@ -1,7 +1,8 @@
 // Engine stand-in support: fills an object's serialized fields (public and [SerializeField];
 // nested [Serializable] classes, arrays, lists, enums, numbers, strings, bools) from a JSON object
 // by field name, as the engine's serializer fills an asset from its file. A field typed as an
-// engine Object that holds a string is loaded with Resources.Load from that path. Fields the file
+// engine Object that holds a string is loaded with Resources.Load from that path; in a scene's (or
+// prefab's) file, a string "/path" is its own object at that path under its root. Fields the file
 // leaves out get what the serializer gives: empty strings, arrays and lists, and new nested values.
 using System;
 using System.Collections;
@@ -16,6 +17,9 @@ namespace UnityEngine
     internal static class DataReader
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+        /// <summary>The root of the scene (or prefab) whose file is being read, else null.</summary>
+        internal static Transform Root;
 
         public static void Fill(object target, JsonElement json) => Fill(target, json, 0);
 
@@ -62,7 +66,13 @@ namespace UnityEngine
             if (value.ValueKind == JsonValueKind.Null) return type.IsValueType ? Activator.CreateInstance(type) : null;
             if (typeof(Object).IsAssignableFrom(type))
             {
-                return value.ValueKind == JsonValueKind.String ? Resources.Load(value.GetString(), type) : null;
+                if (value.ValueKind != JsonValueKind.String) return null;
+                string path = value.GetString();
+                if (Root == null || !path.StartsWith("/", StringComparison.Ordinal)) return Resources.Load(path, type);
+                // The scene points the field at one of its own objects, as it can point two at one.
+                Transform t = Placeholder.MakePath(Root, path);
+                if (type == typeof(GameObject)) return t.gameObject;
+                return typeof(Transform).IsAssignableFrom(type) ? t : t.gameObject.GetComponent(type);
             }
             if (type == typeof(string)) return value.ValueKind == JsonValueKind.String ? value.GetString() : value.GetRawText();
             if (type == typeof(bool)) return value.ValueKind == JsonValueKind.True || (value.ValueKind == JsonValueKind.Number && value.GetDouble() != 0);

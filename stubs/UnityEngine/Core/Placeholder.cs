@@ -47,7 +47,8 @@ namespace UnityEngine
         /// OnEnable run at once, Start on the next frame), or, with asset, a prefab asset that gets
         /// no messages until it is instantiated. A scene's objects that the code counts are read
         /// from Resources/Scenes/name.json: { "path/under/root": [ "ComponentClass", ... ] }; an entry
-        /// { "ComponentClass": { "m_Field": value } } also sets the fields the scene sets, and an entry
+        /// { "ComponentClass": { "m_Field": value } } also sets the fields the scene sets (a field that
+        /// points at an object of the scene holds its path from the root: "/path/under/root"), and an entry
         /// "-ComponentClass" says that the object (with what is under it) carries none of that
         /// class. A scene without a file of its own reads the file of the game class it carries
         /// (Scenes/ArenaController.json). A prefab's (or model's) objects that the code looks up by
@@ -78,6 +79,8 @@ namespace UnityEngine
                     // Deepest first, so that a component's Awake finds the components listed below it;
                     // as in a loaded scene, all of them are there before the first Awake.
                     var deferred = s_Deferred = new List<MonoBehaviour>();
+                    Transform outer = DataReader.Root;
+                    DataReader.Root = go.m_Transform;
                     foreach (System.Text.Json.JsonProperty entry in doc.RootElement.EnumerateObject().OrderByDescending(e => e.Name.Split('/').Length))
                     {
                         GameObject child = MakePath(go.m_Transform, entry.Name).m_GameObject;
@@ -104,6 +107,7 @@ namespace UnityEngine
                         }
                     }
                     s_Deferred = null;
+                    DataReader.Root = outer;
                     foreach (MonoBehaviour mb in deferred)
                     {
                         if (!mb.m_Destroyed && mb.m_GameObject.activeInHierarchy) EngineLoop.ActivateBehaviour(mb);
