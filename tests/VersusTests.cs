@@ -290,19 +290,19 @@ namespace Mmaf.Tests
 
             // The results are shown one by one, each tapped on: m2, used once, goes up to level 1,
             // which a dialog tells; then the gym opens again.
-            SkillLevelDialog levelled = null;
+            string frame = null;
             Assert.True(TestGame.RunUntil(() =>
             {
                 Dialog dialog = CanvasSingleton<Dialogger>.Instance.ActiveDialog;
                 if ((dialog is RewardDialog || dialog is SkillLevelDialog) && PrefabSingleton<ButtonManager>.Instance.enabled)
                 {
-                    levelled = dialog as SkillLevelDialog ?? levelled;
+                    frame = dialog is SkillLevelDialog ? dialog.GetComponentInChildren<SkillFrame>().transform.FindComponent<UnityEngine.UI.Image>("ImgFrame").sprite.name : frame;
                     dialog.OnBtnPrimary(HubPath.Tap(dialog));
                 }
                 return FirstScene.Screen is GymHud;
             }, 60), "the gym did not open again");
-            Assert.NotNull(levelled);
             Assert.Equal(1, GameState.Fighter.Skills.GetLevel("m2"));
+            Assert.Equal("CardFrame2", frame);
             Assert.Equal("", TestGame.Exceptions);
         }
 

@@ -16,6 +16,9 @@ namespace LanbeTia.Unity.Mmaf
 
         public void Initialise(Skill skill)
         {
+            // The card shows the fighter's level of the skill, as the deck's cards do.
+            skill = Skill.Clone(skill);
+            skill.SetLevel(skill.GetCurrentLevel());
             m_Frame.Initialise(skill);
             SetText("skill-level", skill.Move.Name, skill.Level);
         }
