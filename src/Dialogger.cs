@@ -583,11 +583,11 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 		
 		ShowNewDialog(dialog);
 		
-		// An AutoPlay dialog enters on its first frame, so the spawner's own set-up and handlers
-		// are in place before it opens.
+		// An AutoPlay dialog starts to enter at once; it opens when the enter ends, on a later
+		// frame, so the spawner's own set-up and handlers are in place by then.
 		if(dialog.AutoPlay)
 		{
-			dialog.WaitForFrame(() => dialog.Show(TransitionDirection.Forward));
+			dialog.Show(TransitionDirection.Forward);
 		}
 		
 		return dialog;

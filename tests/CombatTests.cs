@@ -12,8 +12,10 @@ namespace Mmaf.Tests
 {
     public class CombatTests
     {
-        // A user whose tutorial is complete, with one fighter of team tm1.
-        private const string Save = "{\"user\":{\"id\":\"seed-user\",\"username\":\"Seeder\",\"active\":\"f1\",\"tutorial\":{\"persistence\":10,\"complete\":true}},"
+        // A user whose tutorial is complete, with one fighter of team tm1, who has had today's
+        // sponsor reward.
+        private const string Save = "{\"user\":{\"id\":\"seed-user\",\"username\":\"Seeder\",\"active\":\"f1\",\"tutorial\":{\"persistence\":10,\"complete\":true},"
+                                  + "\"sponsors\":{\"i\":\"sp1\",\"c\":{\"sp1\":1}}},"
                                   + "\"fighters\":[{\"f1\":{\"state\":{\"id\":\"f1\",\"u\":\"seed-user\",\"loc\":\"loc1\",\"di\":[2]},\"team\":{\"id\":\"tm1\"}}}]}";
 
         private readonly ITestOutputHelper m_Out;
@@ -44,12 +46,14 @@ namespace Mmaf.Tests
         }
 
         /// <summary>
-        /// Plays the fight on the open combat screen until the game leaves it, closing the dialogs
-        /// (the tutorial's) a second after they open.
+        /// Plays on as a player does until done: a second after a dialog opens (a second of
+        /// unscaled time, as the tutorial's dialogs stop the game's time), once its button takes
+        /// taps, taps it on (a tutorial text's close, an exp dialog's skip, the others' primary
+        /// button, which also steps the tutorial's card and collide lessons on), and in a fight
+        /// plays each turn.
         /// </summary>
-        internal static bool PlayFight(CombatHud hud, ITestOutputHelper output, double seconds = 240)
+        internal static bool PlayOn(System.Func<bool> done, double seconds)
         {
-            int last = -1;
             Dialog open = null;
             float openedAt = 0;
             return TestGame.RunUntil(() =>
@@ -58,15 +62,31 @@ namespace Mmaf.Tests
                 if (dialog != open)
                 {
                     open = dialog;
-                    openedAt = Time.time;
+                    openedAt = Time.realtimeSinceStartup;
                 }
-                else if (dialog != null && Time.time - openedAt > 1)
+                else if (dialog != null && Time.realtimeSinceStartup - openedAt > 1)
                 {
-                    RectButton close = dialog.transform.FindComponent<RectButton>("BtnClose");
-                    dialog.OnBtnClose(new Interaction(close.Transform, close));
-                    open = null;
+                    RectButton button = dialog.transform.FindComponent<RectButton>(dialog is TutorialDialog ? "BtnClose" : dialog is ExpDialog ? "BtnSkip" : "Dialog/Main/BtnPrimary");
+                    if (Taps.Hittable(button))
+                    {
+                        var tap = new Interaction(button.Transform, button);
+                        if (dialog is ExpDialog exp) exp.OnBtnSkip(tap);
+                        else if (!(dialog is TutorialDialog)) dialog.OnBtnPrimary(tap);
+                        button.OnTap.End.Invoke(tap);
+                        openedAt = Time.realtimeSinceStartup;
+                    }
                 }
-                PlayTurn(hud);
+                if (FirstScene.Screen is CombatHud hud) PlayTurn(hud);
+                return done();
+            }, seconds);
+        }
+
+        /// <summary>Plays the fight on the open combat screen, as a player does, until the game leaves it.</summary>
+        internal static bool PlayFight(CombatHud hud, ITestOutputHelper output, double seconds = 240)
+        {
+            int last = -1;
+            return PlayOn(() =>
+            {
                 Match m = CombatInfo.Instance.Match;
                 if (m != null && m.Rounds.Count * 100 + m.TurnCount != last)
                 {
@@ -80,10 +100,7 @@ namespace Mmaf.Tests
         [Fact]
         public void APracticeFightFromTheFightMenuIsPlayedToAResult()
         {
-            TitleHud title = TestGame.Start(save: Save);
-            title.OnBtnStart(null);
-            TestGame.Screen<FighterManagementHud>().GetComponentInChildren<FighterManagementPanel>().OnSelectFighter(null);
-            TestGame.Screen<GymHud>();
+            Trainee.ToGym(TestGame.Start(save: Save));
             SceneController.Instance.GetEnvironment<GymController>().FindHotspot(typeof(CombatSelectHud)).OnBtnMarker(null);
             var select = TestGame.Screen<CombatSelectHud>();
             TestGame.RunUntil(() => select.GetComponentInChildren<ButtonTilePanel>().Tiles.Count == 5, 5);
@@ -155,6 +172,10 @@ namespace Mmaf.Tests
             Assert.Single(match.Rounds);
             // The Easiest opponent played cards of its own, chosen through its tuning.
             Assert.Contains(match.Stamp.Rounds.SelectMany(r => r.Turns).SelectMany(t => t.Results), r => r.OpponentEndSkill != null);
+
+            // The rewards tapped through, the tutorial goes back to the gym for its next stage.
+            Assert.True(PlayOn(() => FirstScene.Screen is TutorialGymHud, 60), "the gym did not open again; open: " + FirstScene.Screen);
+            Assert.Equal(TutorialStage.IntroFight, TutorialManager.Instance.GetStage());
             Assert.Equal("", TestGame.Exceptions);
         }
     }

@@ -34,9 +34,15 @@ namespace Mmaf.Tests
                                   + "\"sponsors\":{\"i\":\"sp1\",\"c\":{\"sp1\":1}}},"
                                   + "\"fighters\":[{\"f1\":{\"state\":{\"id\":\"f1\",\"u\":\"seed-user\",\"loc\":\"loc1\",\"di\":[2]},\"team\":{\"id\":\"tm1\"}}}]}";
 
-        /// <summary>Opens the debug screen as the menu's Debug Hud window does, then goes back from it to the gym.</summary>
+        /// <summary>
+        /// Starts with the save and, on the title, opens the debug screen as the menu's Debug Hud
+        /// window does, then goes back from it to the gym. (From the gym the window cannot be
+        /// used: the gym's exit plays its hotspots' transitions after the debug environment has
+        /// taken the gym's place, and they are gone.)
+        /// </summary>
         private static T OpenAndLeave<T>(Action<T> look = null) where T : HudController
         {
+            TestGame.Start(save: Save);
             FirstScene.Screen.GoToDebugHud<T>();
             T screen = TestGame.Screen<T>();
             TestGame.Wait(1);
@@ -44,14 +50,13 @@ namespace Mmaf.Tests
             var bar = screen.GetComponentInChildren<TopBar>();
             Taps.Tap(Taps.Button(bar, "Bar/BtnBack"), bar.OnBtnBack);
             TestGame.Screen<GymHud>();
+            Assert.Equal("", TestGame.Exceptions);
             return screen;
         }
 
         [Fact]
         public void EachDebugScreenOpensAndGoesBackToTheGym()
         {
-            TestGame.Start(save: Save);
-
             // The skill screen opens on the tab None with the fighter's skills of every discipline;
             // two tabs on (past Basic), Boxing's alone.
             OpenAndLeave<DebugSkillHud>(hud =>
@@ -66,7 +71,6 @@ namespace Mmaf.Tests
             });
             OpenAndLeave<DebugAnimHud>();
             OpenAndLeave<DebugParticleHud>();
-            Assert.Equal("", TestGame.Exceptions);
         }
     }
 }

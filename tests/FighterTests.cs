@@ -155,7 +155,9 @@ namespace Mmaf.Tests
             {
                 Taps.Tap(next, hud.OnBtnContinue);
             }
-            Taps.TapTile(hud.GetComponentInChildren<TeamTilePanel>().Tiles[0]);
+            var teams = hud.GetComponentInChildren<TeamTilePanel>();
+            Assert.True(TestGame.RunUntil(() => teams.Tiles.Count > 0), "no teams");
+            Taps.TapTile(teams.Tiles[0]);
             Taps.Tap(next, hud.OnBtnContinue);
             var disciplines = hud.GetComponentInChildren<DisciplineTilePanel>();
             Assert.True(TestGame.RunUntil(() => disciplines.Tiles.Count > 1), "no disciplines");

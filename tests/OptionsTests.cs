@@ -85,7 +85,7 @@ namespace Mmaf.Tests
             SideMenuTile credits = menu.GetComponentsInChildren<SideMenuTile>().First(t => t.Item.Btn == SideMenuBtn.Credits);
             credits.OnTapEnd(HubPath.Tap(credits));
 
-            var dialog = Assert.IsType<CreditsDialog>(Dialogger.Instance.ActiveDialog);
+            var dialog = Taps.Dialog<CreditsDialog>();
             RectTransform text = dialog.transform.FindRect("Dialog/Main/Text");
             Assert.True(TestGame.RunUntil(() => text.childCount > 1), "no credits");
             float start = text.anchoredPosition.y;

@@ -15,15 +15,10 @@ namespace Mmaf.Tests
     /// <summary>What a player does in the training and tutorial screens, shared by their tests.</summary>
     internal static class Trainee
     {
-        /// <summary>Lets the minigame's countdown run out (the engine sends its clip's "Go" mark to its effect) until the game's timer runs.</summary>
+        /// <summary>Lets the minigame's countdown run out (its clip's "Go" mark starts the game's timer).</summary>
         public static void Begin(MinigameHud hud)
         {
-            var countdown = hud.transform.Find("m_FxCountdown").GetComponent<AnimationEffect>();
-            Assert.True(TestGame.RunUntil(() =>
-            {
-                countdown.OnAnimationEvent("Go");
-                return hud.GameTimer != null && hud.GameTimer.IsEnabled;
-            }, 10), "the minigame did not start");
+            Assert.True(TestGame.RunUntil(() => hud.GameTimer != null && hud.GameTimer.IsEnabled, 10), "the minigame did not start");
         }
 
         /// <summary>
@@ -164,6 +159,12 @@ namespace Mmaf.Tests
             Assert.Equal(game.Score, GameState.Fighter.Training.GetHighScore("ms1"));
             Assert.Equal(3, Singleton<TrainingInfo>.Instance.GetStarsAwarded(false));
             Assert.Equal(new[] { "tst2", "tst3" }, tips);
+
+            // The coach's closing words open, and the game leaves the minigame for the rewards.
+            Taps.Dialog<NarrativeDialog>();
+            TestGame.Screen<RewardsHud>(30);
+            Assert.True(game == null, "the minigame was not destroyed");
+            Assert.Equal("", TestGame.Exceptions);
         }
 
         [Fact]

@@ -291,14 +291,10 @@ namespace Mmaf.Tests
             // The results are shown one by one, each tapped on: m2, used once, goes up to level 1,
             // which a dialog tells; then the gym opens again.
             string frame = null;
-            Assert.True(TestGame.RunUntil(() =>
+            Assert.True(CombatTests.PlayOn(() =>
             {
                 Dialog dialog = CanvasSingleton<Dialogger>.Instance.ActiveDialog;
-                if ((dialog is RewardDialog || dialog is SkillLevelDialog) && PrefabSingleton<ButtonManager>.Instance.enabled)
-                {
-                    frame = dialog is SkillLevelDialog ? dialog.GetComponentInChildren<SkillFrame>().transform.FindComponent<UnityEngine.UI.Image>("ImgFrame").sprite.name : frame;
-                    dialog.OnBtnPrimary(HubPath.Tap(dialog));
-                }
+                frame = dialog is SkillLevelDialog ? dialog.GetComponentInChildren<SkillFrame>().transform.FindComponent<UnityEngine.UI.Image>("ImgFrame").sprite.name : frame;
                 return FirstScene.Screen is GymHud;
             }, 60), "the gym did not open again");
             Assert.Equal(1, GameState.Fighter.Skills.GetLevel("m2"));

@@ -1,7 +1,9 @@
 // Engine stand-in: the animation types (Animator and its controllers, state info, AnimationClip,
-// AnimationCurve). Nothing is animated and no controller graph runs: the Animator keeps the
-// parameters the game sets and the state that Play puts it in. Controllers and clips are blank art,
-// so a state has no clip and no length.
+// AnimationEvent, AnimationCurve). Nothing is animated: the Animator keeps the parameters the game
+// sets and the state that Play puts it in. A controller's graph is plain: each of its triggers
+// leads to the state of its name, which the Animator enters at its next update (a later frame, as
+// in the engine). A state's clip is blank (no length, no marks) unless the controller gives it a
+// length and marks (animation events), sent to the object's behaviours as its time passes them.
 using System;
 using System.Collections.Generic;
 
@@ -20,15 +22,36 @@ namespace UnityEngine
 
     public class AnimatorControllerParameter
     {
-        public string name { get; set; }
-        public AnimatorControllerParameterType type { get; set; }
+        public string name;
+        public AnimatorControllerParameterType type;
+    }
+
+    /// <summary>A mark in a clip: at time, the clip calls functionName on the object's behaviours with stringParameter.</summary>
+    public class AnimationEvent
+    {
+        public string functionName;
+        public string stringParameter;
+        public float time;
+    }
+
+    /// <summary>A state of a controller and its clip: the clip's length and marks.</summary>
+    [Serializable]
+    internal class AnimatorState
+    {
+        [SerializeField] internal string m_Name;
+        [SerializeField] internal float m_Length;
+        [SerializeField] internal AnimationEvent[] m_Events = new AnimationEvent[0];
     }
 
     public class RuntimeAnimatorController : Object
     {
         [SerializeField] private AnimatorControllerParameter[] m_Parameters = new AnimatorControllerParameter[0];
+        [SerializeField] private AnimatorState[] m_States = new AnimatorState[0];
 
         internal AnimatorControllerParameter[] Parameters => m_Parameters;
+
+        /// <summary>The state of that name; one the controller says nothing of has a blank clip.</summary>
+        internal AnimatorState State(string name) => Array.Find(m_States, s => s.m_Name == name) ?? new AnimatorState { m_Name = name };
     }
 
     public class AnimatorOverrideController : RuntimeAnimatorController
@@ -45,14 +68,16 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         private readonly string m_Name;
+        private readonly float m_Length;
 
-        internal AnimatorStateInfo(string name)
+        internal AnimatorStateInfo(string name, float length)
         {
             m_Name = name;
+            m_Length = length;
         }
 
-        /// <summary>The state's clip length in seconds; a state's clip is blank art, so 0.</summary>
-        public float length => 0f;
+        /// <summary>The state's clip length in seconds (a blank clip's is 0).</summary>
+        public float length => m_Length;
 
         public bool loop => false;
 
@@ -75,9 +100,14 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
+        /// <summary>The animators with a trigger to take or marks still to send.</summary>
+        static readonly List<Animator> s_Running = new List<Animator>();
+
         private RuntimeAnimatorController m_Controller;
         private Dictionary<string, object> m_Values = new Dictionary<string, object>();
         private Dictionary<int, string> m_States = new Dictionary<int, string>();
+        [NonSerialized] private float m_StateTime;
+        [NonSerialized] private int m_Sent;
 
         public RuntimeAnimatorController runtimeAnimatorController
         {
@@ -98,7 +128,15 @@ namespace UnityEngine
 
         public AnimatorControllerParameter[] parameters => m_Controller != null ? (AnimatorControllerParameter[])m_Controller.Parameters.Clone() : new AnimatorControllerParameter[0];
 
-        public void SetTrigger(string name) => m_Values[name] = true;
+        /// <summary>Sets the trigger; one of the controller's takes the first layer to its state at the next update.</summary>
+        public void SetTrigger(string name)
+        {
+            m_Values[name] = true;
+            if (Trigger(name) != null && !s_Running.Contains(this)) s_Running.Add(this);
+        }
+
+        AnimatorControllerParameter Trigger(string name) => m_Controller == null ? null
+            : Array.Find(m_Controller.Parameters, p => p.type == AnimatorControllerParameterType.Trigger && (name == null ? GetBool(p.name) : p.name == name));
 
         public void ResetTrigger(string name) => m_Values[name] = false;
 
@@ -118,20 +156,21 @@ namespace UnityEngine
 
         public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
 
-        /// <summary>Puts the layer (-1: the first) in the named state.</summary>
+        /// <summary>Puts the layer (-1: the first) in the named state at once; its clip's marks are not sent.</summary>
         public void Play(string stateName, int layer, float normalizedTime)
         {
             m_States[layer < 0 ? 0 : layer] = stateName;
+            if (layer <= 0) m_Sent = int.MaxValue;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             m_States.TryGetValue(layerIndex, out string state);
-            return new AnimatorStateInfo(state);
+            return new AnimatorStateInfo(state, state != null && m_Controller != null ? m_Controller.State(state).m_Length : 0f);
         }
 
-        /// <summary>The state a transition leads to; no transitions run here, so there is none.</summary>
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(null);
+        /// <summary>The state a transition leads to; a trigger's state is entered at once at the update, so there is none.</summary>
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(null, 0f);
 
         public bool IsInTransition(int layerIndex) => false;
 
@@ -141,6 +180,47 @@ namespace UnityEngine
         /// <summary>Evaluates the animator; there is no pose to work out here.</summary>
         public void Update(float deltaTime)
         {
+        }
+
+        /// <summary>
+        /// The engine's update of the animators, once a frame after the coroutines: an enabled one
+        /// takes a trigger set into its state, or plays its state's clip on, sending the marks it passes.
+        /// </summary>
+        internal static void UpdateAll(float deltaTime)
+        {
+            foreach (Animator animator in s_Running.ToArray())
+            {
+                if (IsNull(animator) || animator.m_Controller == null) s_Running.Remove(animator);
+                else if (animator.isActiveAndEnabled && !animator.Advance(animator.updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : deltaTime)) s_Running.Remove(animator);
+            }
+        }
+
+        /// <summary>Forgets the running animators, as the engine does when it starts again.</summary>
+        internal static void Reset() => s_Running.Clear();
+
+        /// <summary>One update; answers whether the state still has marks to send.</summary>
+        bool Advance(float deltaTime)
+        {
+            AnimatorControllerParameter trigger = Trigger(null);
+            if (trigger != null)
+            {
+                m_Values[trigger.name] = false;
+                m_States[0] = trigger.name;
+                m_StateTime = 0f;
+                m_Sent = 0;
+            }
+            else
+            {
+                m_StateTime += deltaTime;
+            }
+            m_States.TryGetValue(0, out string name);
+            AnimationEvent[] events = name == null ? new AnimationEvent[0] : m_Controller.State(name).m_Events;
+            while (m_Sent < events.Length && events[m_Sent].time <= m_StateTime && isActiveAndEnabled)
+            {
+                AnimationEvent mark = events[m_Sent++];
+                foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>()) Messages.Send(mb, mark.functionName, mark.stringParameter);
+            }
+            return m_Sent < events.Length || Trigger(null) != null;
         }
 
         /// <summary>Back to the default state with the parameters at their defaults.</summary>

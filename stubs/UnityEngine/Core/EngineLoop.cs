@@ -1,8 +1,8 @@
 // Engine stand-in: the frame loop that the engine runs. Step(deltaTime) runs one frame in the
 // engine's order: actions posted from other threads, Start (once, before the first Update), Update,
-// coroutines, LateUpdate, deferred Destroy (OnDisable, OnDestroy), coroutines waiting for the end
-// of the frame, then PlayerPrefs written. It also keeps the scene's objects and carries
-// out activation (Awake, OnEnable), deactivation (OnDisable) and destruction.
+// coroutines, the animators, LateUpdate, deferred Destroy (OnDisable, OnDestroy), coroutines
+// waiting for the end of the frame, then PlayerPrefs written. It also keeps the scene's objects and
+// carries out activation (Awake, OnEnable), deactivation (OnDisable) and destruction.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -58,6 +58,7 @@ namespace UnityEngine
                 if (mb.m_Started && mb.m_OnEnableCalled && !mb.m_Destroyed) Messages.Send(mb, "Update");
             }
             RunCoroutines(false);
+            Animator.UpdateAll(Time.deltaTime);
             foreach (MonoBehaviour mb in s_Behaviours.ToArray())
             {
                 if (mb.m_Started && mb.m_OnEnableCalled && !mb.m_Destroyed) Messages.Send(mb, "LateUpdate");
@@ -108,6 +109,7 @@ namespace UnityEngine
             s_Objects.Clear();
             s_Behaviours.Clear();
             s_Coroutines.Clear();
+            Animator.Reset();
             s_DelayedDestroy.Clear();
             s_PendingDestroy.Clear();
             s_Posted = new ConcurrentQueue<Action>();
@@ -193,7 +195,7 @@ namespace UnityEngine
             {
                 foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                 {
-                    if (t != null && Find(go, t) == null) AddComponent(go, t);
+                    if (t != null && Find(go, t) == null) Placeholder.Required(go, AddComponent(go, t));
                 }
             }
             var c = (Component)Activator.CreateInstance(type, true);

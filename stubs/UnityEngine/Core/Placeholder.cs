@@ -8,7 +8,8 @@
 // for each empty Component or GameObject field that the engine would have filled from the scene
 // (named after the field), a blank placeholder for each empty art field (Sprite, Material...; data
 // assets are left to their files), and empty strings, arrays and lists, as the scene's serializer
-// would.
+// would. An Animator that it carries for a component that requires one has the scene's controller,
+// the blank UI controller of Resources/Controllers/Ui.json.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -125,6 +126,17 @@ namespace UnityEngine
             if (s_Deferred == null) return false;
             s_Deferred.Add(mb);
             return true;
+        }
+
+        /// <summary>
+        /// A component added to the object because another requires it. On a scene's object, an
+        /// Animator is there for the component that plays it (AnimationPlayer), and the scene gave
+        /// it a controller: art without a file, so the blank one that has the triggers the game's
+        /// UI plays, each leading to a state of its name with a blank clip.
+        /// </summary>
+        internal static void Required(GameObject go, Component c)
+        {
+            if (go.m_Placeholder && c is Animator animator) animator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Controllers/Ui");
         }
 
         /// <summary>Whether the object is a placeholder (or was made under one, or copied from one).</summary>

@@ -2,7 +2,8 @@
 // read from the folder MMAF_RESOURCES, else Resources/ beside the program. A data asset
 // (ScriptableObject) is filled from path.json; a TextAsset reads path.txt, .json or .bytes; a
 // prefab (GameObject) is a placeholder (see Placeholder); missing art and anything else is a blank
-// placeholder of the asked type named after the path. The same path and type give the same asset.
+// placeholder of the asked type named after the path, filled from path.json where there is one
+// (an animator controller's triggers and states). The same path and type give the same asset.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -73,7 +74,15 @@ namespace UnityEngine
                 }
                 return type == typeof(GameObject) || type == typeof(Object) ? prefab : ((GameObject)prefab).GetComponent(type);
             }
-            return Placeholder(name, type);
+            Object blank = Placeholder(name, type);
+            if (blank != null && File.Exists(file + ".json"))
+            {
+                using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file + ".json")))
+                {
+                    DataReader.Fill(blank, doc.RootElement);
+                }
+            }
+            return blank;
         }
 
         /// <summary>
