@@ -27,6 +27,10 @@ namespace Mmaf.Tests
             daily.OnPointerDown();
             daily.OnPointerUp(true);
             DailyLeaderboardHud board = TestGame.Screen<DailyLeaderboardHud>();
+            // The day's game takes the training minigames in turn. DotToDot scores by raycasts from
+            // the pointer alone, which the stand-in (no pointer, no physics) never makes: on its
+            // days no game scores, and the play prize waits for the first game that does.
+            if (DailyLeaderboardHud.Session.Type == MinigameType.DotToDot) return;
             int score = Play(board, "Buttons/BtnTry", true);
             Assert.True(score > 0, "no score");
 
@@ -67,26 +71,14 @@ namespace Mmaf.Tests
         }
 
         /// <summary>
-        /// Taps the board's button, plays the day's minigame to its end (tapping the lit zones if
-        /// score is set) and answers its score.
+        /// Taps the board's button, plays the day's minigame to its end (as Trainee.Play does, if
+        /// score is set; else without a tap) and answers its score.
         /// </summary>
         private static int Play(DailyLeaderboardHud board, string button, bool score)
         {
             Assert.True(TestGame.RunUntil(() => PrefabSingleton<ButtonManager>.Instance.enabled), "the daily board not ready");
             board.OnBtnContinue(Tap(board, button));
-            DailyMinigameHud hud = TestGame.Screen<DailyMinigameHud>(40);
-            Trainee.Begin(hud);
-            TapToFill game = Object.FindObjectsOfType<TapToFill>().First(g => g.Pressable);
-            TestGame.RunUntil(() =>
-            {
-                foreach (TargetZone zone in game.GetComponentsInChildren<TargetZone>())
-                {
-                    RectButton zoneButton = zone.transform.FindComponent<RectButton>("Button");
-                    if (score && zoneButton.gameObject.activeSelf) zone.OnBtnTapped(zoneButton.EventData);
-                }
-                return !hud.GameTimer.IsEnabled;
-            }, 20);
-            return game.Score;
+            return Trainee.Play(TestGame.Screen<DailyMinigameHud>(40), score).Score;
         }
     }
 }

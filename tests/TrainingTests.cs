@@ -103,6 +103,70 @@ namespace Mmaf.Tests
             return sessions;
         }
 
+        /// <summary>
+        /// Plays the spawned minigame to its end as a player would, tapping when they would see a
+        /// hit: the lit zones (TapToFill), the input button while the slider meets the target
+        /// (SwingBar) or the bar lies in the shown zone (GolfBar), a drag of the token of the
+        /// target's colour (MatchColours). DotToDot's nodes are met by raycasts from the pointer,
+        /// which the stand-in (no pointer, no physics) never makes, so it is left to its timer.
+        /// Answers the game.
+        /// </summary>
+        public static Minigame Play(MinigameHud hud, bool score = true)
+        {
+            Begin(hud);
+            Minigame game = Object.FindObjectsOfType<Minigame>().First(g => g.Pressable);
+            Func<string, RectTransform> rect = path => game.transform.FindComponent<RectTransform>(path);
+            TestGame.RunUntil(() =>
+            {
+                if (score && game.Pressable && hud.GameTimer.IsEnabled)
+                {
+                    if (game is TapToFill)
+                    {
+                        foreach (TargetZone zone in game.GetComponentsInChildren<TargetZone>())
+                        {
+                            RectButton button = zone.transform.FindComponent<RectButton>("Button");
+                            if (button.gameObject.activeSelf) zone.OnBtnTapped(Tap(button));
+                        }
+                    }
+                    else if (game is SwingBar)
+                    {
+                        RectTransform slider = rect("Bar/Slider"), target = rect("Bar/Target");
+                        float y = slider.anchoredPosition.y, h = slider.sizeDelta.y / 2, t = target.anchoredPosition.y, th = target.sizeDelta.y / 2;
+                        if ((y - h > t - th && y - h <= t + th) || (y + h > t - th && y + h <= t + th)) TapInput(hud);
+                    }
+                    else if (game is GolfBar)
+                    {
+                        RectTransform shown = rect("RingRoot/Ring/Accuracy").gameObject.activeSelf ? rect("RingRoot/Ring/Accuracy") : rect("RingRoot/Ring/Power");
+                        float start = shown.Find("Zone").localEulerAngles.z;
+                        float size = (shown.FindComponent<Image>("Zone").fillAmount + shown.FindComponent<Image>("SweetSpot").fillAmount) * 360;
+                        float middle = rect("RingRoot/Ring/SliderRoot/Slider").localEulerAngles.z + 5;
+                        bool accuracy = shown.name == "Accuracy";
+                        if (accuracy ? middle > start - size + 1 && middle < start - 1 : middle > start + 1 && middle < start + size - 1) TapInput(hud);
+                    }
+                    else if (game is MatchColours)
+                    {
+                        Color colour = rect("Target").FindComponent<Image>("ImgBg").color;
+                        Token token = game.GetComponentsInChildren<Token>().FirstOrDefault(k => k.gameObject.activeSelf && k.Image.color == colour);
+                        RectButton drag = token?.transform.FindComponent<RectButton>("BtnDrag");
+                        if (drag != null)
+                        {
+                            var interaction = new Interaction(drag.Transform, drag);
+                            drag.OnDrag.Begin.Invoke(interaction);
+                            drag.OnDrag.Hold.Invoke(interaction);
+                            drag.OnDrag.End.Invoke(interaction);
+                        }
+                    }
+                }
+                return !hud.GameTimer.IsEnabled;
+            }, 20);
+            return game;
+        }
+
+        private static void TapInput(MinigameHud hud)
+        {
+            hud.OnBtnInput(Tap(hud.transform.FindComponent<RectButton>("BtnInput")));
+        }
+
         public static TrainingNodeTile Node(SessionSelectHud sessions, string id)
         {
             return sessions.GetComponentInChildren<TrainingNodePanel>().Tiles.Find(t => t.Id == id);
@@ -119,7 +183,7 @@ namespace Mmaf.Tests
         {
             var tips = new List<string>();
             var sessions = Trainee.ToSessions(Trainee.ToGym(TestGame.Start(save: Trainee.Save(10, true, TutorialDone))), "td1", tips);
-            Assert.Equal(new[] { "ss1", "trw1", "ms1" }, sessions.GetComponentInChildren<TrainingNodePanel>().Tiles.Select(t => t.Id));
+            Assert.Equal(new[] { "ss1", "trw1", "ms1", "ms3", "ms4", "ss3" }, sessions.GetComponentInChildren<TrainingNodePanel>().Tiles.Select(t => t.Id));
 
             Trainee.Tap(Trainee.Node(sessions, "ms1"));
             var overview = TestGame.Screen<SessionOverviewHud>();
