@@ -8,6 +8,7 @@ using Mmaf.Host;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Xunit.Abstractions;
 using Object = UnityEngine.Object;
 
 namespace Mmaf.Tests
@@ -175,6 +176,13 @@ namespace Mmaf.Tests
 
     public class TrainingTests
     {
+        private readonly ITestOutputHelper m_Out;
+
+        public TrainingTests(ITestOutputHelper output)
+        {
+            m_Out = output;
+        }
+
         /// <summary>The tutorial's sparring session and its reward are behind the player.</summary>
         private const string TutorialDone = "{\"ss1\":1,\"trw1\":0}";
 
@@ -229,6 +237,72 @@ namespace Mmaf.Tests
             TestGame.Screen<RewardsHud>(30);
             Assert.True(game == null, "the minigame was not destroyed");
             Assert.Equal("", TestGame.Exceptions);
+        }
+
+        /// <summary>Boxing's and Wrestling's sessions up to the last minigame of each are done, so every minigame is open.</summary>
+        private const string MinigamesOpen = "{\"ss1\":1,\"trw1\":0,\"ms1\":1,\"ms3\":1,\"ms2\":1,\"ss2\":1}";
+
+        /// <summary>
+        /// From the start by taps: the session is played to its end, then the exp dialogs give the
+        /// discipline its session exp for the stars won and the fighter the session's exp (half of
+        /// it without a star), and the game goes back to the session select.
+        /// </summary>
+        private static void PlaySessionToItsEnd(string discipline, string id, string stars, Func<int> play)
+        {
+            // A player past the deck's tutorial, whom a levelled skill does not send to the deck.
+            TitleHud title = TestGame.Start(save: Trainee.Save(10, true, stars).Replace("\"complete\":true", "\"complete\":true,\"deck\":2"));
+            var sessions = Trainee.ToSessions(Trainee.ToGym(title), discipline, new List<string>());
+            var session = (TrainingSession)Singleton<Data>.Instance.Training.GetNode(id);
+            (int level, int exp, int gain) = (GameState.Fighter.State.Level, GameState.Fighter.State.Exp, session.GetPlayerExp());
+            Trainee.Tap(Trainee.Node(sessions, id));
+            TestGame.Screen<SessionOverviewHud>().OnBtnTrain(null);
+
+            int won = play();
+
+            // The results wait on a tap (a skill levelled by the fight); the exp dialogs go on alone.
+            Assert.True(TestGame.RunUntil(() =>
+            {
+                Dialog dialog = Dialogger.Instance.ActiveDialog;
+                if ((dialog is RewardDialog || dialog is SkillLevelDialog) && PrefabSingleton<ButtonManager>.Instance.enabled) dialog.OnBtnPrimary(HubPath.Tap(dialog));
+                return FirstScene.Screen is SessionSelectHud;
+            }, 60), "the session select did not open; open: " + FirstScene.Screen + ", " + Dialogger.Instance.ActiveDialog + "\n" + TestGame.Exceptions);
+            Assert.Equal(session.GetSessionExp(won), GameState.Fighter.Training.GetDisciplineState(session.Discipline.Type).Exp);
+            Assert.Equal((level, exp + (won > 0 ? gain : (gain + 1) / 2)), (GameState.Fighter.State.Level, GameState.Fighter.State.Exp));
+            Assert.Equal("", TestGame.Exceptions);
+        }
+
+        [Theory]
+        [InlineData("td1", "ms1", nameof(TapToFill))]
+        [InlineData("td2", "ms2", nameof(DotToDot))]
+        [InlineData("td1", "ms3", nameof(SwingBar))]
+        [InlineData("td1", "ms4", nameof(GolfBar))]
+        [InlineData("td2", "ms5", nameof(MatchColours))]
+        public void EachKindOfMinigamePlayedToItsEndGivesItsExpAndGoesBackToTheSessions(string discipline, string id, string kind)
+        {
+            PlaySessionToItsEnd(discipline, id, MinigamesOpen, () =>
+            {
+                var hud = TestGame.Screen<TrainingMinigameHud>(40);
+                Minigame game = Trainee.Play(hud);
+                Assert.Equal(kind, game.GetType().Name);
+                int stars = Singleton<TrainingInfo>.Instance.Session.GetStarsAwarded(game.Score);
+                // DotToDot's nodes are met by raycasts alone (see Trainee.Play): no star there.
+                Assert.True(stars > 0 || kind == nameof(DotToDot), kind + " scored " + game.Score);
+                return stars;
+            });
+        }
+
+        [Fact]
+        public void ASparringFightWonGivesItsExpAndGoesBackToTheSessions()
+        {
+            // Boxing's first session, ss1, is fought on offence: the player attacks every turn.
+            PlaySessionToItsEnd("td1", "ss1", "{}", () =>
+            {
+                var combat = TestGame.Screen<CombatHud>(40);
+                Assert.True(CombatTests.PlayFight(combat, m_Out), "the fight did not end");
+                Match match = CombatInfo.Instance.Match;
+                Assert.Equal(match.Player, match.Result.Winner);
+                return Singleton<TrainingInfo>.Instance.GetStarsAwarded(true);
+            });
         }
 
         [Fact]
