@@ -29,10 +29,10 @@ namespace Mmaf.Tests
             DailyLeaderboardHud board = TestGame.Screen<DailyLeaderboardHud>();
             // The day's game takes the training minigames in turn. DotToDot scores by raycasts from
             // the pointer alone, which the stand-in (no pointer, no physics) never makes: on its
-            // days no game scores, and the play prize waits for the first game that does.
-            if (DailyLeaderboardHud.Session.Type == MinigameType.DotToDot) return;
-            int score = Play(board, "Buttons/BtnTry", true);
-            Assert.True(score > 0, "no score");
+            // days the game is played to its end without a point.
+            bool scores = DailyLeaderboardHud.Session.Type != MinigameType.DotToDot;
+            int score = Play(board, "Buttons/BtnTry", scores);
+            Assert.Equal(scores, score > 0);
 
             // Back on the board: the play prize is given, and the score is posted and shown in the
             // player's own (highlighted) row.
@@ -43,6 +43,12 @@ namespace Mmaf.Tests
             Transform row = null;
             Assert.True(TestGame.RunUntil(() => (row = Row(board, "Selected", a.Name)) != null), "the player's row not shown");
             Assert.Equal(score.ToString("N0"), row.FindComponent<Text>("TxtPoints").text);
+            // Without a point the day has no score yet, and the next game earns the prize again.
+            if (!scores)
+            {
+                Assert.Equal("", TestGame.Exceptions);
+                return;
+            }
             Assert.Equal(score.ToString("N0"), board.transform.FindComponent<Text>("Score/TxtScore").text);
             // The prize of the row's place from the table (rank 1: 10 hard, 2: 5 hard, 3: 500 soft) is shown on it.
             Reward[] prizes = { null, new Reward(RewardType.Hard, 10, string.Empty), new Reward(RewardType.Hard, 5, string.Empty), new Reward(RewardType.Soft, 500, string.Empty) };
