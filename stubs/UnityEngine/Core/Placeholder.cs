@@ -4,7 +4,8 @@
 // under a canvas root), and, for a scene, the objects listed in Resources/Scenes/<scene>.json. On
 // a placeholder object and the objects made under it, a child looked up by name or path
 // (Transform.Find) and a component looked up (GetComponent; GetComponentInChildren, on a child
-// named after its class) are made blank when missing; a component added to it gets a blank child
+// named after its class, with the objects of its own prefab file, Prefabs/<class>.json, if there is
+// one) are made blank when missing; a component added to it gets a blank child
 // for each empty Component or GameObject field that the engine would have filled from the scene
 // (named after the field), a blank placeholder for each empty art field (Sprite, Material...; data
 // assets are left to their files), and empty strings, arrays and lists, as the scene's serializer
@@ -68,9 +69,18 @@ namespace UnityEngine
             string scene = System.IO.Path.Combine(Resources.Root, asset ? "Prefabs" : "Scenes", name + ".json");
             // Scenes that carry the same game class (the arenas) share that class's file.
             if (!asset && type != null && !System.IO.File.Exists(scene)) scene = System.IO.Path.Combine(Resources.Root, "Scenes", type.Name + ".json");
-            if (System.IO.File.Exists(scene))
+            ReadObjects(go, scene);
+            // (unless the file has set it on the root: { "": [ { "ComponentClass": { ... } } ] })
+            if (type != null && !go.m_Components.Exists(type.IsInstanceOfType)) go.AddComponent(type);
+            return go;
+        }
+
+        /// <summary>Makes the objects that a scene's (or prefab's) file lists under its root go, with their components.</summary>
+        static void ReadObjects(GameObject go, string file)
+        {
+            if (System.IO.File.Exists(file))
             {
-                using (var doc = System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(scene)))
+                using (var doc = System.Text.Json.JsonDocument.Parse(System.IO.File.ReadAllText(file)))
                 {
                     // The objects in the file's order first, which is their order among their siblings.
                     foreach (System.Text.Json.JsonProperty entry in doc.RootElement.EnumerateObject())
@@ -79,7 +89,7 @@ namespace UnityEngine
                     }
                     // Deepest first, so that a component's Awake finds the components listed below it;
                     // as in a loaded scene, all of them are there before the first Awake.
-                    var deferred = s_Deferred = new List<MonoBehaviour>();
+                    List<MonoBehaviour> outerDeferred = s_Deferred, deferred = s_Deferred = new List<MonoBehaviour>();
                     Transform outer = DataReader.Root;
                     DataReader.Root = go.m_Transform;
                     foreach (System.Text.Json.JsonProperty entry in doc.RootElement.EnumerateObject().OrderByDescending(e => e.Name.Split('/').Length))
@@ -107,7 +117,7 @@ namespace UnityEngine
                             child.AddComponent(typeof(GameObject).Assembly.GetType("UnityEngine." + c.GetString()) ?? FindGameType(c.GetString()));
                         }
                     }
-                    s_Deferred = null;
+                    s_Deferred = outerDeferred;
                     DataReader.Root = outer;
                     foreach (MonoBehaviour mb in deferred)
                     {
@@ -115,9 +125,6 @@ namespace UnityEngine
                     }
                 }
             }
-            // (unless the file has set it on the root: { "": [ { "ComponentClass": { ... } } ] })
-            if (type != null && !go.m_Components.Exists(type.IsInstanceOfType)) go.AddComponent(type);
-            return go;
         }
 
         /// <summary>Whether the behaviour, added while a scene's listed components are made, waits for them all before its Awake.</summary>
@@ -187,7 +194,10 @@ namespace UnityEngine
             if (type.IsAbstract && Concrete != null) type = Concrete(type) ?? type;
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface) return null;
             if (typeof(Transform).IsAssignableFrom(type)) return AddMissing(go, type);
-            return MakeChild(go.m_Transform, type.Name).m_GameObject.AddComponent(type);
+            // A game class's own prefab placed in the scene brings its objects: Prefabs/<class>.json.
+            GameObject child = MakeChild(go.m_Transform, type.Name).m_GameObject;
+            ReadObjects(child, System.IO.Path.Combine(Resources.Root, "Prefabs", type.Name + ".json"));
+            return child.m_Components.Find(type.IsInstanceOfType) ?? child.AddComponent(type);
         }
 
         /// <summary>Finds or makes blank each part of the path under t.</summary>
