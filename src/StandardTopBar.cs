@@ -187,7 +187,7 @@ public class StandardTopBar : TopBar
 
     public void OnBtnOptions(Interaction eventData)
     {
-        if (!m_SideMenuEnabled) return;
+        if (OnTutorialOptions() || !m_SideMenuEnabled) return;
 
         // Input is blocked for the whole toggle animation and only turned back on in the
         // completion callback.

@@ -129,7 +129,7 @@ public class TopBar : HudPanel
     }
 
     /// <summary>
-    ///     Toggle the back button during the tutorial; there it opens the tutorial options
+    ///     Toggle the back button during the tutorial
     /// </summary>
     /// <param name="state">TRUE to show the back button</param>
     public void ToggleTutorialBtnBack(bool state)
@@ -139,8 +139,8 @@ public class TopBar : HudPanel
     }
 
     /// <summary>
-    ///     Switch to tutorial mode: the currency buttons and the side menu are off and back opens
-    ///     the tutorial options
+    ///     Switch to tutorial mode: the currency buttons and the side menu are off and the options
+    ///     button opens the tutorial options
     /// </summary>
     public void EnableTutorialMode()
     {
@@ -283,12 +283,19 @@ public class TopBar : HudPanel
         };
     }
 
+    /// <summary>
+    ///     In tutorial mode, open the tutorial options (in place of the side menu)
+    /// </summary>
+    /// <returns>TRUE if it did</returns>
+    protected bool OnTutorialOptions()
+    {
+        if (m_TutorialMode) TutorialOptions();
+        return m_TutorialMode;
+    }
+
     public void OnBtnBack(Interaction eventData)
     {
-        if (m_TutorialMode)
-            TutorialOptions();
-        else
-            GoBack();
+        GoBack();
     }
 
     #endregion

@@ -11,12 +11,17 @@ namespace Mmaf.Tests
 {
     public class OptionsTests
     {
-        /// <summary>Opens the options as a new player does: the top bar's back button while making the first fighter.</summary>
-        private static OptionsDialog OpenOptions(TitleHud title)
+        /// <summary>
+        /// Opens the options as a new player does: in the tutorial, the top bar's options button,
+        /// here in the shop (where a start at the tutorial's equipment stage goes) once its words are read.
+        /// </summary>
+        private static OptionsDialog OpenOptions(bool fresh)
         {
+            TitleHud title = TestGame.Start(fresh, Trainee.Save((int)TutorialStage.PurchaseEquipment, false));
             title.OnBtnStart(title.transform.FindComponent<RectButton>("BtnStart").EventData);
-            var topBar = TestGame.Screen<FighterCreationHud>().GetComponentInChildren<TopBar>();
-            topBar.OnBtnBack(null);
+            var topBar = TestGame.Screen<ShopHud>(60).GetComponentInChildren<StandardTopBar>();
+            Taps.CloseTutorialDialog();
+            topBar.OnBtnOptions(HubPath.Tap(topBar));
             var options = (OptionsDialog)CanvasSingleton<Dialogger>.Instance.ActiveDialog;
             TestGame.Wait(0.1);
             return options;
@@ -38,7 +43,7 @@ namespace Mmaf.Tests
         [Fact]
         public void MusicSoundAndNotificationsTurnedOffInTheOptionsStayOffAtTheNextStart()
         {
-            OptionsDialog options = OpenOptions(TestGame.Start());
+            OptionsDialog options = OpenOptions(true);
             Assert.True(Toggle(options, "BtnMusic").Active);
             Assert.True(Toggle(options, "BtnSound").Active);
             Assert.True(Toggle(options, "BtnNotification").Active);
@@ -57,7 +62,7 @@ namespace Mmaf.Tests
             Assert.Equal(new[] { "button:options:Music=0", "button:options:FX=0", "button:options:Notify=0" },
                 GameAnalytics.DesignEvents.GetRange(sent, GameAnalytics.DesignEvents.Count - sent).FindAll(e => e.StartsWith("button:options")));
 
-            options = OpenOptions(TestGame.Start(fresh: false));
+            options = OpenOptions(false);
             Assert.True(PrefabSingleton<Audio>.Instance.IsMusicMuted());
             Assert.True(PrefabSingleton<Audio>.Instance.IsSfxMuted());
             Assert.False(Toggle(options, "BtnMusic").Active);

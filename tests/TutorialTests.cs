@@ -1,54 +1,126 @@
-// Job 13: tutorials and onboarding. A new player's run goes on from the tutorial stage the save
-// holds, through the stage's dialogs and hands; tips and onboarding dialogs come when the code says.
-using System.Collections.Generic;
+// Job 13: tutorials and onboarding. A new player plays the tutorial by taps, where its hands point;
+// a run goes on from the tutorial stage the save holds; tips and onboarding dialogs come when the code says.
+using System.Linq;
 using LanbeTia.Unity.Mmaf;
 using Mmaf.Host;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Mmaf.Tests
 {
     public class TutorialTests
     {
-        /// <summary>Whether a tutorial hand points at the tile's button (the hand tags what it points at).</summary>
-        private static bool Pointed(Component tile)
+        /// <summary>
+        /// Plays on (dialogs tapped on, fights played) until the tutorial shows a hand and takes a
+        /// tap, and answers the hand.
+        /// </summary>
+        private static TutorialHandController ShownHand()
         {
-            return tile.transform.Find("Button").tag == TutorialManager.Tag;
+            TutorialHandController hand = null;
+            Assert.True(CombatTests.PlayOn(() => (hand = Object.FindObjectsOfType<TutorialHandController>().FirstOrDefault()) != null
+                && ButtonManager.Instance.enabled && Dialogger.Instance.ActiveDialog == null, 60),
+                "no hand shown; open: " + FirstScene.Screen + ", " + Dialogger.Instance.ActiveDialog + "\n" + TestGame.Exceptions);
+            return hand;
+        }
+
+        /// <summary>Taps the tile that the tutorial's hand points at, as a player does.</summary>
+        private static void TapPointedTile()
+        {
+            Trainee.Tap(ShownHand().GetComponentInParent<ITile>());
         }
 
         [Fact]
-        public void AfterTheIntroFightTheTutorialLeadsToTheFirstTrainingSession()
+        public void ANewGuestPlaysTheWholeTutorialByTapsAndTheNextStartFindsThem()
         {
-            TestGame.Start(save: Trainee.Save((int)TutorialStage.IntroFight, false)).OnBtnStart(null);
+            // The fighter's look, where the hands point, and the first team.
+            TitleHud title = TestGame.Start();
+            Taps.Tap(Taps.Button(title, "BtnStart"), title.OnBtnStart);
+            var creation = TestGame.Screen<TutorialFighterCreationHud>();
+            RectButton next = Taps.Button(creation, "BtnContinue");
+            for (int i = 0; i < 3; i++)
+            {
+                TapPointedTile();
+                Taps.Tap(next);
+            }
+            Taps.CloseTutorialDialog();
+            Taps.TapTile(creation.GetComponentInChildren<TeamTilePanel>().Tiles[0]);
+            Taps.Tap(next);
 
-            TestGame.Screen<TutorialGymHud>(40);
-            var read = Trainee.ReadTutorialDialogs(2);
-            var choose = TestGame.Screen<TutorialDisciplineHud>();
-            read.AddRange(Trainee.ReadTutorialDialogs(1));
-            choose.OnBtnContinue(null);
-            Assert.Equal(TutorialStage.ChooseDisciplines, TutorialManager.Instance.GetStage());
+            // The intro fight and its rewards; from the gym to the disciplines, both chosen.
+            Assert.True(CombatTests.PlayOn(() => FirstScene.Screen is TutorialDisciplineHud, 400), "open: " + FirstScene.Screen + "\n" + TestGame.Exceptions);
+            var choose = (TutorialDisciplineHud)FirstScene.Screen;
+            Taps.CloseTutorialDialog();
+            choose.GetComponentInChildren<DisciplineTilePanel>().Tiles.ForEach(Taps.TapTile);
+            Taps.Tap(Taps.Button(choose, "BtnContinue"), choose.OnBtnContinue);
 
-            var disciplines = TestGame.Screen<DisciplineSelectHud>();
-            read.AddRange(Trainee.ReadTutorialDialogs(1));
-            var tiles = disciplines.GetComponentInChildren<TrainingDisciplinePanel>().Tiles;
-            Assert.True(Pointed(tiles[0]) && Pointed(tiles[1]), "no hand on the first two disciplines");
-            Trainee.Tap(tiles[0]);
-            Assert.False(Pointed(tiles[0]));
+            // The first discipline, its first session, the sparring fight and the move reward after it.
+            TestGame.Screen<DisciplineSelectHud>();
+            TapPointedTile();
+            TestGame.Screen<SessionSelectHud>();
+            TapPointedTile();
+            var overview = TestGame.Screen<SessionOverviewHud>();
+            Taps.CloseTutorialDialog();
+            Taps.Tap(Taps.Button(overview, "BtnTrain"), overview.OnBtnTrain);
+            TestGame.Screen<CombatHud>(60);
+            Assert.True(CombatTests.PlayOn(() => FirstScene.Screen is SessionSelectHud, 400), "open: " + FirstScene.Screen + "\n" + TestGame.Exceptions);
+            TapPointedTile();
 
-            var sessions = TestGame.Screen<SessionSelectHud>();
-            read.AddRange(Trainee.ReadTutorialDialogs(1));
-            TrainingNodeTile first = sessions.GetComponentInChildren<TrainingNodePanel>().Tiles[0];
-            Assert.Equal("ss1", first.Id);
-            Assert.True(Pointed(first), "no hand on the first session");
-            Trainee.Tap(first);
+            // Back in the gym, the hand leads to the fights, the story and its first fight.
+            Assert.True(CombatTests.PlayOn(() => FirstScene.Screen is TutorialGymHud, 60), "open: " + FirstScene.Screen + "\n" + TestGame.Exceptions);
+            HotspotMarker combat = ShownHand().GetComponentInParent<HotspotMarker>();
+            combat.OnBtnMarker(Trainee.Tap(combat.Button));
+            TestGame.Screen<CombatSelectHud>();
+            TapPointedTile();
+            TestGame.Screen<StoryHud>(60);
+            TapPointedTile();
+            var versus = ShownHand().GetComponentInParent<StoryVersusPanel>();
+            versus.OnBtnContinue(Trainee.Tap(versus.transform.FindComponent<RectButton>("BtnContinue")));
+            TestGame.Screen<CombatHud>(60);
+            Assert.True(CombatTests.PlayOn(() => FirstScene.Screen is StoryHud, 400), "open: " + FirstScene.Screen + "\n" + TestGame.Exceptions);
 
-            TestGame.Screen<SessionOverviewHud>();
-            read.AddRange(Trainee.ReadTutorialDialogs(1));
+            // The chest after it; then back, from the map to the shop, where the hands lead to an item to buy.
+            TapPointedTile();
+            Assert.True(CombatTests.PlayOn(() => TutorialManager.Instance.GetStage() == TutorialStage.CareerReward && Dialogger.Instance.ActiveDialog == null, 60), "stage " + TutorialManager.Instance.GetStage());
+            var bar = FirstScene.Screen.GetComponentInChildren<TopBar>();
+            Taps.Tap(Taps.Button(bar, "Bar/BtnBack"), bar.OnBtnBack);
+            var shop = TestGame.Screen<ShopHud>(60);
+            TapPointedTile();
+            var filters = ShownHand().GetComponentInParent<FilterPanel>();
+            filters.OnBtnNext(Trainee.Tap(filters.transform.FindComponent<RectButton>("BtnNext")));
+            TapPointedTile();
+            Taps.CloseTutorialDialog();
+            var info = shop.GetComponentInChildren<BuyableInfoPanel>();
+            info.OnBtnBuy(HubPath.Tap(info));
+            bar = shop.GetComponentInChildren<TopBar>();
+            Taps.Tap(Taps.Button(bar, "Bar/BtnBack"), bar.OnBtnBack);
 
-            Assert.Equal(new[] { "tue10", "tue11", "tue12", "tue13", "tue14", "tue15" }, read);
-            Assert.Equal(new[] { Discipline.Boxing, Discipline.Wrestling }, GameState.Fighter.Training.GetUnlockedDisciplines());
-            Assert.Equal(TutorialStage.ChooseDisciplines, TutorialManager.Instance.GetStage());
+            // In the gym, the quest that the story fight did is claimed, and the tutorial ends there.
+            var gym = TestGame.Screen<GymHud>(60);
+            Taps.CloseTutorialDialog();
+            gym.OnBtnQuests(HubPath.Tap(gym));
+            var quests = Taps.Dialog<QuestDialog>();
+            Taps.CloseTutorialDialog();
+            QuestTile done = null;
+            Assert.True(TestGame.RunUntil(() => (done = quests.GetComponentsInChildren<QuestTile>(true).FirstOrDefault(t => t.Item != null && t.IsComplete)) != null), "no quest done");
+            done.OnTapEnd(HubPath.Tap(done));
+            var reward = Taps.Dialog<RewardDialog>();
+            reward.OnBtnPrimary(HubPath.Tap(reward));
+            Taps.CloseTutorialDialog();
+
+            Assert.True(TutorialManager.Instance.IsComplete());
+            Assert.Same(gym, FirstScene.Screen);
+            Assert.True(GameState.Fighter.Equipment.Has("eqp5"));
+            Assert.Equal("", TestGame.Exceptions);
+
+            // The next start finds that player past the tutorial, at the fighters.
+            (string user, string fighter) = (GameState.User.Id, GameState.Fighter.Id);
+            TestGame.Wait(1);
+            TestGame.Start(fresh: false).OnBtnStart(null);
+            TestGame.Screen<FighterManagementHud>();
+            Assert.Equal((user, fighter), (GameState.User.Id, GameState.Fighter.Id));
+            Assert.True(TutorialManager.Instance.IsComplete());
         }
 
         [Fact]
