@@ -2,8 +2,8 @@
 // AnimationEvent, AnimationCurve). Nothing is animated: the Animator keeps the parameters the game
 // sets and the state that Play puts it in. A controller's graph is plain: each of its triggers
 // leads to the state of its name, which the Animator enters at its next update (a later frame, as
-// in the engine). A state's clip is blank (no length, no marks) unless the controller gives it a
-// length and marks (animation events), sent to the object's behaviours as its time passes them.
+// in the engine). Clips are blank art, so a state has no length; its clip has no marks (animation
+// events) unless the controller gives it some, sent to the object's behaviours as its time passes them.
 using System;
 using System.Collections.Generic;
 
@@ -34,12 +34,11 @@ namespace UnityEngine
         public float time;
     }
 
-    /// <summary>A state of a controller and its clip: the clip's length and marks.</summary>
+    /// <summary>A state of a controller and its clip's marks.</summary>
     [Serializable]
     internal class AnimatorState
     {
         [SerializeField] internal string m_Name;
-        [SerializeField] internal float m_Length;
         [SerializeField] internal AnimationEvent[] m_Events = new AnimationEvent[0];
     }
 
@@ -68,16 +67,14 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         private readonly string m_Name;
-        private readonly float m_Length;
 
-        internal AnimatorStateInfo(string name, float length)
+        internal AnimatorStateInfo(string name)
         {
             m_Name = name;
-            m_Length = length;
         }
 
-        /// <summary>The state's clip length in seconds (a blank clip's is 0).</summary>
-        public float length => m_Length;
+        /// <summary>The state's clip length in seconds; a state's clip is blank art, so 0.</summary>
+        public float length => 0f;
 
         public bool loop => false;
 
@@ -166,11 +163,11 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             m_States.TryGetValue(layerIndex, out string state);
-            return new AnimatorStateInfo(state, state != null && m_Controller != null ? m_Controller.State(state).m_Length : 0f);
+            return new AnimatorStateInfo(state);
         }
 
         /// <summary>The state a transition leads to; a trigger's state is entered at once at the update, so there is none.</summary>
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(null, 0f);
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(null);
 
         public bool IsInTransition(int layerIndex) => false;
 
