@@ -26,13 +26,13 @@ namespace Mmaf.Tests
         }
 
         /// <summary>
-        /// Plays the player's side as a player would: once the lock button can be pressed, taps
+        /// Plays the player's side as a player would: once the lock button takes taps (no dialog over it), taps
         /// each card in hand (a card the stamina left cannot pay for ignores the tap) and locks.
         /// </summary>
         internal static void PlayTurn(CombatHud hud)
         {
             var lockButton = hud.GetComponentInChildren<CombatLockButton>(true);
-            if (lockButton.gameObject.activeInHierarchy && lockButton.transform.Find("BtnLock").GetComponent<RectButton>().Interactable)
+            if (Taps.Hittable(lockButton.transform.Find("BtnLock").GetComponent<RectButton>()))
             {
                 hud.GetPlayerSkills().ForEach(s => s.OnTapEnd(null));
                 hud.OnBtnLock(null);
