@@ -62,7 +62,7 @@ namespace Mmaf.Tests
             OpenAndLeave<DebugSkillHud>(hud =>
             {
                 var list = hud.GetComponentInChildren<DebugSkillPanel>();
-                Func<IEnumerable<string>> shown = () => list.Tiles.Where(t => t.Item != null).Select(t => t.Id).OrderBy(id => id);
+                Func<IEnumerable<string>> shown = () => list.GameData.Select(d => d.Id).OrderBy(id => id);
                 Assert.Equal(GameState.Fighter.Skills.States.Select(s => s.Id).OrderBy(id => id), shown());
                 var tabs = hud.GetComponentInChildren<FilterPanel>();
                 Taps.Tap(Taps.Button(tabs, "BtnNext"), tabs.OnBtnNext);
