@@ -113,17 +113,17 @@ namespace Mmaf.Tests
                                   + "\"sponsors\":{\"i\":\"sp1\",\"c\":{\"sp1\":1}}},"
                                   + "\"fighters\":[{\"f1\":{\"state\":{\"id\":\"f1\",\"u\":\"seed-user\",\"loc\":\"loc1\",\"di\":[2]},\"team\":{\"id\":\"tm1\"}}}]}";
 
-        private static FighterManagementHud ToManagement()
+        private static FighterManagementHud ToManagement(string save = Save)
         {
-            TitleHud title = TestGame.Start(save: Save);
+            TitleHud title = TestGame.Start(save: save);
             Taps.Tap(Taps.Button(title, "BtnStart"), title.OnBtnStart);
             return TestGame.Screen<FighterManagementHud>();
         }
 
         /// <summary>From the fighters, the fighter is taken to the gym, and from there to their profile.</summary>
-        private static FighterProfileHud ToProfile()
+        private static FighterProfileHud ToProfile(string save = Save)
         {
-            FighterManagementHud management = ToManagement();
+            FighterManagementHud management = ToManagement(save);
             var slot = management.GetComponentInChildren<FighterManagementPanel>();
             Taps.Tap(Taps.Button(slot, "BtnSelect"), slot.OnSelectFighter);
             TestGame.Screen<GymHud>();
@@ -211,16 +211,6 @@ namespace Mmaf.Tests
             Taps.TapTile(ToProfile().GetComponentInChildren<ButtonTilePanel>().Tiles[0]);
             var deck = TestGame.Screen<DeckHud>();
             List<string> owned = GameState.Fighter.Skills.States.Extract(s => s.Id);
-            // The browser opens on the tab None with the fighter's skills of every discipline;
-            // two tabs on (past Basic), Boxing's alone.
-            var browse = deck.transform.Find("Layers/DeckManagement/Browse/SkillPanel").GetComponent<SkillDeckPanel>();
-            Func<IEnumerable<string>> shown = () => browse.Tiles.Where(t => t.Item != null).Select(t => t.Id).OrderBy(id => id);
-            Assert.True(TestGame.RunUntil(() => shown().SequenceEqual(owned.OrderBy(id => id))), "browsing: " + string.Join(",", shown()));
-            var tabs = deck.GetComponentInChildren<DeckNavigation>().GetComponentInChildren<FilterPanel>();
-            Taps.Tap(Taps.Button(tabs, "BtnNext"), tabs.OnBtnNext);
-            Taps.Tap(Taps.Button(tabs, "BtnNext"), tabs.OnBtnNext);
-            Assert.True(TestGame.RunUntil(() => shown().SequenceEqual(new[] { "m2" })), "Boxing: " + string.Join(",", shown()));
-
             var bar = deck.GetComponentInChildren<TopBar>();
             Taps.Tap(Taps.Button(bar, "Bar/BtnBack"), bar.OnBtnBack);
             DialogConfirm ask = Taps.Dialog<DialogConfirm>();
@@ -229,6 +219,56 @@ namespace Mmaf.Tests
 
             DeckState saved = GameState.Fighter.Decks.Active;
             Assert.Equal(owned.OrderBy(id => id), saved.Skills.OrderBy(id => id));
+            Assert.Equal("", TestGame.Exceptions);
+        }
+
+        [Fact]
+        public void AutofillMakesAFullDeckOfEverySkillAtItsTopLevelThatARestartKeeps()
+        {
+            // A fighter of Boxing and Wrestling past the deck's tutorial, with all ten skills at level 3 and a
+            // saved deck of their 40 cards, last skill first, of a user whose id has the server's hex form
+            // (the deck's analytics read its last digit).
+            IEnumerable<string> cards = Enumerable.Range(1, 10).SelectMany(i => Enumerable.Repeat("m" + i, 4));
+            string decks = ",\"deck\":[{\"i\":\"d0\",\"s\":[\"" + string.Join("\",\"", cards.Reverse()) + "\"]}]";
+            string save = Trainee.Save(10, true).Replace("\"complete\":true", "\"complete\":true,\"deck\":2")
+                .Replace("\"team\":", Trainee.AllSkillsAtMax + decks + ",\"team\":").Replace("seed-user", "5eed1d");
+            Taps.TapTile(ToProfile(save).GetComponentInChildren<ButtonTilePanel>().Tiles[0]);
+            var deck = TestGame.Screen<DeckHud>();
+            // The saved deck is full, so it was loaded as it was, not rebuilt by autofill.
+            Assert.Equal(cards.Reverse(), GameState.Fighter.Decks.Active.Skills);
+
+            // Past Boxing and the disciplines that no training unlocks, Wrestling's tab lists its skills.
+            var nav = deck.transform.Find("Layers/DeckManagement/Navigation").GetComponent<DeckNavigation>();
+            var browse = deck.transform.Find("Layers/DeckManagement/Browse/SkillPanel").GetComponent<SkillDeckPanel>();
+            Assert.True(TestGame.RunUntil(() => nav.gameObject.activeInHierarchy), "the deck is not shown");
+            var tabs = nav.GetComponentInChildren<FilterPanel>();
+            UnityEngine.UI.Text tab = tabs.transform.FindComponent<UnityEngine.UI.Text>("TxtTitle");
+            for (int i = 0; i < 10 && tab.text != Discipline.Wrestling.ToLocalisedString(); i++)
+            {
+                Taps.Tap(Taps.Button(tabs, "BtnNext"), tabs.OnBtnNext);
+            }
+            Func<IEnumerable<string>> shown = () => browse.GameData.Select(s => s.Id).OrderBy(id => id);
+            Assert.True(TestGame.RunUntil(() => shown().SequenceEqual(new[] { "m10", "m9" })), tab.text + ": " + string.Join(",", shown()));
+
+            // Cleared, the deck takes its 40 cards again from Autofill, and Save is offered and kept.
+            RectButton keep = Taps.Button(nav, "Bottom/Right/BtnSave");
+            Taps.Tap(Taps.Button(nav, "Bottom/Left/BtnClear"), nav.OnBtnClear);
+            DialogConfirm clear = Taps.Dialog<DialogConfirm>();
+            Taps.Tap(Taps.Button(clear, "Dialog/Main/BtnPrimary"), clear.OnBtnPrimary);
+            Assert.True(TestGame.RunUntil(() => !keep.Interactable), "Save offered for a cleared deck");
+            Taps.Tap(Taps.Button(nav, "Bottom/Left/BtnAutofill"), nav.OnBtnAutofill);
+            DialogConfirm fill = Taps.Dialog<DialogConfirm>();
+            Taps.Tap(Taps.Button(fill, "Dialog/Main/BtnPrimary"), fill.OnBtnPrimary);
+            Taps.Tap(keep, nav.OnBtnSave);
+            var bar = deck.GetComponentInChildren<TopBar>();
+            Taps.Tap(Taps.Button(bar, "Bar/BtnBack"), bar.OnBtnBack);
+            TestGame.Screen<GymHud>();
+            Assert.Equal(cards, GameState.Fighter.Decks.Active.Skills);
+            Assert.Equal("", TestGame.Exceptions);
+
+            // After a restart the deck the player kept is the active one.
+            TestGame.Start(fresh: false);
+            Assert.Equal(cards, GameState.Fighter.Decks.Active.Skills);
             Assert.Equal("", TestGame.Exceptions);
         }
 

@@ -37,6 +37,14 @@ namespace Mmaf.Tests
                  + "\"training\":{\"ver\":3,\"d\":[{\"d\":2,\"b\":1,\"o\":0},{\"d\":6,\"b\":1,\"o\":1}],\"s\":" + stars + "}}}]}";
         }
 
+        /// <summary>
+        /// A fighter's skills key: m1..m10 all learnt at level 3, so 40 cards, a full deck. "b"
+        /// marks the save past the skills' migration, which would clear them. It goes among the
+        /// fighter's keys: Save(...).Replace("\"team\":", AllSkillsAtMax + ",\"team\":").
+        /// </summary>
+        public static readonly string AllSkillsAtMax = "\"skill\":{\"b\":5,\"s\":["
+            + string.Join(",", Enumerable.Range(1, 10).Select(i => "{\"i\":\"m" + i + "\",\"l\":3}")) + "]}";
+
         /// <summary>A tap on the button: its listeners run, as the engine's input would run them.</summary>
         public static Interaction Tap(RectButton button)
         {
