@@ -3,6 +3,7 @@
 // through the game's own client calls (Server), with its own ids.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using GooglePlayGames;
 using LanbeTia.Unity.Json;
 using LanbeTia.Unity.Mmaf;
@@ -25,6 +26,8 @@ namespace Mmaf.Tests
             public string FighterId;
             /// <summary>The fighter as its device sends it into a match.</summary>
             public JsonObject Fighter;
+            /// <summary>More of the fighter's states in its save, each led by a comma.</summary>
+            public string States = "";
         }
 
         public static Player NewPlayer()
@@ -40,7 +43,7 @@ namespace Mmaf.Tests
             Array.ForEach(friends, f => ids.Add("\"" + f.Id + "\""));
             return "{\"user\":{\"id\":\"" + p.Id + "\",\"username\":\"" + p.Name + "\",\"active\":\"" + p.FighterId + "\",\"status\":3,"
                  + "\"tutorial\":{\"persistence\":10,\"complete\":true,\"deck\":2},\"friends\":{\"f\":[" + string.Join(",", ids) + "]},\"leaderboard\":{\"l\":\"" + league + "\"}},"
-                 + "\"fighters\":[{\"" + p.FighterId + "\":{\"state\":{\"id\":\"" + p.FighterId + "\",\"u\":\"" + p.Id + "\",\"loc\":\"loc1\",\"di\":[2]},\"team\":{\"id\":\"tm1\"}}}]}";
+                 + "\"fighters\":[{\"" + p.FighterId + "\":{\"state\":{\"id\":\"" + p.FighterId + "\",\"u\":\"" + p.Id + "\",\"loc\":\"loc1\",\"di\":[2]},\"team\":{\"id\":\"tm1\"}" + p.States + "}}]}";
         }
 
         /// <summary>Starts the player's own device with its save, makes its account and logs in.</summary>
@@ -303,13 +306,22 @@ namespace Mmaf.Tests
         }
 
         [Fact]
-        public void TheLobbyPairsTwoPlayersOfTheSameLeague()
+        public void TheLobbyShowsThePlayersFullDeckByNameAndPairsTwoPlayersOfTheSameLeague()
         {
+            // B's fighter has learned all ten skills to level 3 (4 cards each); its save holds no deck.
             Player a = NewPlayer(), b = NewPlayer();
+            b.States = ",\"skill\":{\"b\":5,\"s\":[" + string.Join(",", Enumerable.Range(1, 10).Select(i => "{\"i\":\"m" + i + "\",\"l\":3}")) + "]}";
             Create(b);
             Hotspot<RankingsHud>(ToGym()).GetComponentInChildren<ProvingGroundsPanel>(true).OnBtnFight(null);
-            TestGame.Screen<LobbyVersusHud>(30);
+            LobbyVersusHud lobby = TestGame.Screen<LobbyVersusHud>(30);
             Assert.True(TestGame.RunUntil(() => Kimura.Instance.Challenge != null && Kimura.Instance.Challenge.CurrentState == ChallengeState.Requesting), "B not waiting");
+
+            // The load's autofill gave B a full deck (no title fits: 4 boxing cards of 40), whose
+            // name B's side of the profile shows.
+            Assert.True(GameState.Fighter.Decks.IsActiveValid(), "B's deck is not full");
+            var style = lobby.GetComponentInChildren<VersusProfilePanel>().transform.FindComponent<UnityEngine.UI.Text>("Player/Info/Style/TxtStyle");
+            Assert.Equal("Custom Deck", style.text);
+            Assert.Equal("", TestGame.Exceptions);
 
             // B waits in the lobby while A joins from the rankings on A's own device.
             Create(a);
