@@ -91,7 +91,7 @@ public class Match
 	
 	/// <summary>
 	/// Type must be set before this call, because it picks between the sparring discipline skills
-	/// and every non-basic learned skill.
+	/// and every non-basic learned skill, which the player fights with unless its deck is full.
 	/// </summary>
 	public void Initialise( FighterProfile player, FighterProfile opponent )
 	{
@@ -124,6 +124,11 @@ public class Match
 			// the shuffled fallback below.
 			skills = pSkills;
 			Player.InitialiseFixed( skills );
+		}
+		else if ( Type != MatchType.Sparring && player.Decks.IsActiveValid() )
+		{
+			// A full deck of the fighter's own is fought with, so its combat managers draw from it.
+			Player.Initialise();
 		}
 		else
 		{

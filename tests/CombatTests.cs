@@ -127,6 +127,31 @@ namespace Mmaf.Tests
         }
 
         [Fact]
+        public void APracticeFightIsFoughtWithTheFightersFortyCardDeck()
+        {
+            // A returning fighter who has learned all ten skills at level 3 (4 cards each); the load's autofill makes them its deck.
+            string skills = string.Join(",", Enumerable.Range(1, 10).Select(i => "{\"i\":\"m" + i + "\",\"l\":3}"));
+            string save = Trainee.Save(10, true).Replace("\"team\":", "\"skill\":{\"s\":[" + skills + "],\"b\":5},\"team\":");
+            var menu = HubPath.ToHotspot<CombatSelectHud>(HubPath.ToGym(save)).GetComponentInChildren<ButtonTilePanel>();
+            Assert.True(TestGame.RunUntil(() => menu.Tiles.Count == 5, 5), "the fight menu is not full");
+            menu.Tiles[3].OnTapEnd(HubPath.Tap(menu.Tiles[3]));
+            var combat = TestGame.Screen<CombatHud>();
+            Match match = CombatInfo.Instance.Match;
+            Assert.True(TestGame.RunUntil(() => Manager(combat)?.OpponentAi != null, 30), "the fight did not start");
+
+            // The player's cards are the active deck: 40, Wrestling's m9 and m10 among them.
+            List<string> deck = match.Player.Deck.Skills.Select(s => s.Id).OrderBy(id => id).ToList();
+            Assert.Equal(GameState.Fighter.Decks.Active.Skills.OrderBy(id => id), deck);
+            Assert.Equal(40, deck.Count);
+            Assert.Equal(8, deck.Count(id => id == "m9" || id == "m10"));
+            Assert.True(PlayFight(combat, m_Out), "the fight did not end");
+
+            Assert.IsType<RewardsHud>(FirstScene.Screen);
+            Assert.NotEqual(WinType.None, match.Result.WinMethod);
+            Assert.Equal("", TestGame.Exceptions);
+        }
+
+        [Fact]
         public void ASparringSessionIsFoughtAgainstItsCoachAndLeavesTheRecordAlone()
         {
             // Wrestling's first session (ms2) is done, so its sparring session (ss2) is open.
