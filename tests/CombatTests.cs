@@ -130,8 +130,7 @@ namespace Mmaf.Tests
         public void APracticeFightIsFoughtWithTheFightersFortyCardDeck()
         {
             // A returning fighter who has learned all ten skills at level 3 (4 cards each); the load's autofill makes them its deck.
-            string skills = string.Join(",", Enumerable.Range(1, 10).Select(i => "{\"i\":\"m" + i + "\",\"l\":3}"));
-            string save = Trainee.Save(10, true).Replace("\"team\":", "\"skill\":{\"s\":[" + skills + "],\"b\":5},\"team\":");
+            string save = Trainee.Save(10, true).Replace("\"team\":", Trainee.AllSkillsAtMax + ",\"team\":");
             var menu = HubPath.ToHotspot<CombatSelectHud>(HubPath.ToGym(save)).GetComponentInChildren<ButtonTilePanel>();
             Assert.True(TestGame.RunUntil(() => menu.Tiles.Count == 5, 5), "the fight menu is not full");
             menu.Tiles[3].OnTapEnd(HubPath.Tap(menu.Tiles[3]));

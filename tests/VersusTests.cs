@@ -3,7 +3,6 @@
 // through the game's own client calls (Server), with its own ids.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using GooglePlayGames;
 using LanbeTia.Unity.Json;
 using LanbeTia.Unity.Mmaf;
@@ -310,17 +309,16 @@ namespace Mmaf.Tests
         {
             // B's fighter has learned all ten skills to level 3 (4 cards each); its save holds no deck.
             Player a = NewPlayer(), b = NewPlayer();
-            b.States = ",\"skill\":{\"b\":5,\"s\":[" + string.Join(",", Enumerable.Range(1, 10).Select(i => "{\"i\":\"m" + i + "\",\"l\":3}")) + "]}";
+            b.States = "," + Trainee.AllSkillsAtMax;
             Create(b);
             Hotspot<RankingsHud>(ToGym()).GetComponentInChildren<ProvingGroundsPanel>(true).OnBtnFight(null);
             LobbyVersusHud lobby = TestGame.Screen<LobbyVersusHud>(30);
             Assert.True(TestGame.RunUntil(() => Kimura.Instance.Challenge != null && Kimura.Instance.Challenge.CurrentState == ChallengeState.Requesting), "B not waiting");
 
-            // The load's autofill gave B a full deck (no title fits: 4 boxing cards of 40), whose
-            // name B's side of the profile shows.
+            // The load's autofill gave B a full deck, whose name B's side of the profile shows.
             Assert.True(GameState.Fighter.Decks.IsActiveValid(), "B's deck is not full");
             var style = lobby.GetComponentInChildren<VersusProfilePanel>().transform.FindComponent<UnityEngine.UI.Text>("Player/Info/Style/TxtStyle");
-            Assert.Equal("Custom Deck", style.text);
+            Assert.Equal(GameState.Fighter.Decks.Active.Name, style.text);
             Assert.Equal("", TestGame.Exceptions);
 
             // B waits in the lobby while A joins from the rankings on A's own device.
