@@ -3,6 +3,7 @@
 using System.Linq;
 using LanbeTia.Unity.Mmaf;
 using Prime31;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Mmaf.Tests
@@ -20,19 +21,26 @@ namespace Mmaf.Tests
             GoogleIAB.TestListProduct(new GoogleSkuInfo { productId = "cp2", title = "Sale", price = "1.99", priceCurrencyCode = "GBP", priceAmountMicros = 1990000 });
         }
 
-        private static ShopHud ToShop()
+        /// <summary>Starts with the save (restart: the one the last run kept) and opens the shop's department.</summary>
+        private static ShopHud ToShop(bool restart = false, string id = "dep1")
         {
-            ShopHud shop = HubPath.ToHotspot<ShopHud>(HubPath.ToGym(Save.Replace("FIRST", "")));
+            ShopHud shop = HubPath.ToHotspot<ShopHud>(HubPath.ToGym(restart ? null : Save.Replace("FIRST", "")));
             HubPath.CloseDialog();
-            TabTile department = shop.GetComponentsInChildren<TabTile>(true).First(t => t.Item != null && t.Item.Id == "dep1");
+            TabTile department = shop.GetComponentsInChildren<TabTile>(true).First(t => t.Item != null && t.Item.Id == id);
             department.OnTapEnd(HubPath.Tap(department));
             return shop;
         }
 
-        private static void Buy(ShopHud shop, string product)
+        private static ShopProductTile Tile(ShopHud shop, string product)
         {
             ShopProductTile tile = null;
             Assert.True(TestGame.RunUntil(() => (tile = shop.GetComponentsInChildren<ShopProductTile>(true).FirstOrDefault(t => t.Item != null && t.Item.Id == product)) != null), product + " is not shown");
+            return tile;
+        }
+
+        private static void Buy(ShopHud shop, string product)
+        {
+            ShopProductTile tile = Tile(shop, product);
             tile.OnTapEnd(HubPath.Tap(tile));
             BuyableInfoPanel info = shop.GetComponentInChildren<BuyableInfoPanel>();
             info.OnBtnBuy(HubPath.Tap(info));
@@ -60,7 +68,7 @@ namespace Mmaf.Tests
         }
 
         [Fact]
-        public void ShortOfFundsThePlayerIsSentToBuyCurrencyWhichComesOnlyOncePaidAndBuysABundleAtItsPrice()
+        public void ShortOfFundsThePlayerIsSentToBuyCurrencyWhichComesOnlyOncePaidAndBuysABundleAtItsPriceWhichTheNextStartFindsOwned()
         {
             ShopHud shop = ToShop();
 
@@ -85,6 +93,15 @@ namespace Mmaf.Tests
             Buy(shop, "brb1");
             Assert.Equal(0, GameState.User.Hard.Current);
             Assert.Null(Dialogger.Instance.ActiveDialog);
+            TestGame.Wait(1);
+            Assert.Equal("", TestGame.Exceptions);
+
+            // After a restart the bundle's variation is owned, not missing, and the shop's owned
+            // department shows it owned.
+            shop = ToShop(restart: true, id: "dep3");
+            Assert.True(GameState.Fighter.Equipment.Has("eqbp1"));
+            Assert.False(GameState.Fighter.Equipment.SerialiseState().Contains("m"));
+            Assert.True(Tile(shop, "brb1").transform.FindComponent<Image>("ImgOwned").gameObject.activeSelf);
             Assert.Equal("", TestGame.Exceptions);
         }
 
