@@ -177,7 +177,7 @@ namespace Mmaf.Tests
         }
 
         [Fact]
-        public void TheTutorialsIntroFightIsWonAgainstTheTeamsIntroCoachWithinTheFirstRound()
+        public void TheTutorialsIntroFightIsWonAgainstTheTeamsIntroCoach()
         {
             TestGame.Start(save: Trainee.Save((int)TutorialStage.CreateFighter, false)).OnBtnStart(null);
             TestGame.Screen<TutorialGymHud>(60);
@@ -192,8 +192,8 @@ namespace Mmaf.Tests
             Assert.True(PlayFight(combat, m_Out), "the fight did not end");
 
             Assert.IsType<RewardsHud>(FirstScene.Screen);
-            Assert.Equal((match.Player, WinType.TKO), (match.Result.Winner, match.Result.WinMethod));
-            Assert.Single(match.Rounds);
+            // Won, by whatever the draws give: the fight has three rounds, and no round is scripted.
+            Assert.Same(match.Player, match.Result.Winner);
             // The Easiest opponent played cards of its own, chosen through its tuning.
             Assert.Contains(match.Stamp.Rounds.SelectMany(r => r.Turns).SelectMany(t => t.Results), r => r.OpponentEndSkill != null);
 

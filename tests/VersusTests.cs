@@ -253,13 +253,16 @@ namespace Mmaf.Tests
             versus.OnBtnContinue(null);
             CombatHud combat = TestGame.Screen<CombatHud>(60);
 
-            // Turns, each: A's hand reaches B, B sends its own; A plays boxing's m2 (2 stamina) once
-            // it holds it and can pay, else the rest of its hand so that the hand turns over, and
-            // locks; B reads A's choice and sends its own (none), and A goes on to the next turn.
+            // Turns, each: A's hand reaches B, B sends its own; A plays the first of its level-0
+            // moves beyond the basic ones that it holds and can pay for (a load gives a fighter
+            // every training discipline's moves: boxing's m2 and wrestling's m9 and m10, each 2
+            // stamina, the torso's cards when it attacks), else nothing, so that no one is hurt
+            // and its stamina builds up, and locks; B reads A's choice and sends its own (none),
+            // and A goes on to the next turn.
             Match fight = CombatInfo.Instance.Match;
             Assert.True(TestGame.RunUntil(() => fight.Rounds.Count > 0 && fight.TurnCount > 0, 60), "the first turn did not start");
-            bool boxed = false;
-            for (int i = 0; i < 8 && !boxed; i++)
+            string used = null;
+            for (int i = 0; i < 8 && used == null; i++)
             {
                 int round = fight.Rounds.Count, turn = fight.TurnCount;
                 HTTP.Response hand = CallUntilFound((ok, fail) => server.PollInit(a.FighterId, match, round, turn, ok, fail), 60);
@@ -268,16 +271,16 @@ namespace Mmaf.Tests
                 Assert.True(TestGame.RunUntil(() => combat.GetOpponentSkills().Exists(s => s.Skill != null), 30), "B's hand not shown");
                 UnityEngine.Transform lockButton = combat.GetComponentInChildren<CombatLockButton>(true).transform.Find("BtnLock");
                 Assert.True(TestGame.RunUntil(() => lockButton.GetComponent<RectButton>().Interactable, 30), "A's turn did not open");
-                CombatSkillItem m2 = combat.GetPlayerSkills().Find(s => s.Skill.Move.Id == "m2" && fight.Player.Stamina >= s.Skill.Stamina);
-                combat.GetPlayerSkills().FindAll(s => m2 == null || s == m2).ForEach(s => s.OnTapEnd(null));
-                boxed = m2 != null && m2.IsSelected;
+                CombatSkillItem move = combat.GetPlayerSkills().Find(s => s.Skill.Move.Discipline != Discipline.Basic && fight.Player.Stamina >= s.Skill.Stamina);
+                move?.OnTapEnd(null);
+                used = move != null && move.IsSelected ? move.Skill.Move.Id : null;
                 combat.OnBtnLock(null);
                 Assert.True(CallUntilFound((ok, fail) => server.PollChosen(a.FighterId, match, round, turn, ok, fail), 30).status == 200, "A's choice not sent");
                 var none = new Dictionary<string, JsonObject> { { "skills", new List<JsonObject>().ToJson() } };
                 Call((ok, fail) => server.PostChosen(b.FighterId, match, round, turn, none.ToJson(), ok, fail));
                 Assert.True(TestGame.RunUntil(() => fight.TurnCount != turn || fight.Rounds.Count != round, 60), "the turn did not end");
             }
-            Assert.True(boxed, "m2 was not played");
+            Assert.True(used != null, "no move was played");
 
             // B quits: A's device polls the quit and wins, the result screen opens and A's PvP
             // points for the win reach the server.
@@ -290,8 +293,8 @@ namespace Mmaf.Tests
             Assert.True(row != null, "A's points not sent");
             Assert.Equal(10, row["pvpPoints"].Int);
 
-            // The results are shown one by one, each tapped on: m2, used once, goes up to level 1,
-            // which a dialog tells; then the gym opens again.
+            // The results are shown one by one, each tapped on: the move, used once, goes up to
+            // level 1, which a dialog tells; then the gym opens again.
             string frame = null;
             Assert.True(CombatTests.PlayOn(() =>
             {
@@ -299,7 +302,7 @@ namespace Mmaf.Tests
                 frame = dialog is SkillLevelDialog ? dialog.GetComponentInChildren<SkillFrame>().transform.FindComponent<UnityEngine.UI.Image>("ImgFrame").sprite.name : frame;
                 return FirstScene.Screen is GymHud;
             }, 60), "the gym did not open again");
-            Assert.Equal(1, GameState.Fighter.Skills.GetLevel("m2"));
+            Assert.Equal(1, GameState.Fighter.Skills.GetLevel(used));
             Assert.Equal("CardFrame2", frame);
             Assert.Equal("", TestGame.Exceptions);
         }
