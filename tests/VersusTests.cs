@@ -93,20 +93,24 @@ namespace Mmaf.Tests
         {
             ToManagement().GetComponentInChildren<FighterManagementPanel>().OnSelectFighter(null);
             GymHud gym = TestGame.Screen<GymHud>();
-            // What the gym offers on arrival (the day's sponsor, its reward) the player takes and closes.
+            // What the gym offers on arrival (the day's sponsor, its reward) the player takes and closes,
+            // each dialog once it has had frames to start (shown before) and takes input.
             DateTime end = DateTime.UtcNow.AddSeconds(20);
             int idle = 0;
+            Dialog shown = null;
             while (idle < 6 && DateTime.UtcNow < end)
             {
                 Dialog dialog = CanvasSingleton<Dialogger>.Instance.ActiveDialog;
-                if (dialog is SponsorDialog && !GameState.User.Sponsors.HasClaimedToday())
+                bool ready = dialog != null && dialog == shown && PrefabSingleton<ButtonManager>.Instance.enabled;
+                if (ready && dialog is SponsorDialog && !GameState.User.Sponsors.HasClaimedToday())
                 {
                     dialog.OnBtnPrimary(Tap(dialog, "BtnPrimary"));
                 }
-                else if (dialog != null)
+                else if (ready)
                 {
                     dialog.OnBtnClose(Tap(dialog, "BtnClose"));
                 }
+                shown = dialog;
                 idle = dialog == null && gym.isActiveAndEnabled && PrefabSingleton<ButtonManager>.Instance.enabled ? idle + 1 : 0;
                 TestGame.Wait(0.5);
             }
