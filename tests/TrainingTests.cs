@@ -300,15 +300,16 @@ namespace Mmaf.Tests
         }
 
         [Fact]
-        public void ASparringFightWonGivesItsExpAndGoesBackToTheSessions()
+        public void ASparringFightFoughtToItsEndGivesItsExpAndGoesBackToTheSessions()
         {
-            // Boxing's first session, ss1, is fought on offence: the player attacks every turn.
+            // Boxing's first session, ss1, is fought as the tutorial's sparring fight: a coin toss
+            // starts each round, the sides take turns to attack, and the draws and the AI's picks
+            // decide the winner. The stars won (none for a loss) set the exp.
             PlaySessionToItsEnd("td1", "ss1", "{}", () =>
             {
                 var combat = TestGame.Screen<CombatHud>(40);
                 Assert.True(CombatTests.PlayFight(combat, m_Out), "the fight did not end");
-                Match match = CombatInfo.Instance.Match;
-                Assert.Equal(match.Player, match.Result.Winner);
+                Assert.NotEqual(WinType.None, CombatInfo.Instance.Match.Result.WinMethod);
                 return Singleton<TrainingInfo>.Instance.GetStarsAwarded(true);
             });
         }
