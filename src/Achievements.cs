@@ -129,8 +129,8 @@ public class AchievementData : ScriptableObject
                 //If the achievement has not been completed then we will send our achievement progress to google.
                 if ( !ach.completed )
                 {
-                    //when percentage is set to 1 from Google Play, this implies that the player has completed the achievement.
-                    if ( ach.percentCompleted == 1 )
+                    //when percentage is set to 100 from Google Play, this implies that the player has completed the achievement.
+                    if ( ach.percentCompleted >= 100 )
                     {
                         Social.ReportProgress( id, 100, success => 
                         {
@@ -146,7 +146,7 @@ public class AchievementData : ScriptableObject
                         if ( double.IsNaN( ach_percent )){ ach_percent = 0; }
 
                         //This generates the progress value that the google play store Achievement would store against this achievement.
-                        double g_progress = ach_percent * challenge.Requirement.Max;
+                        double g_progress = ach_percent / 100.0 * challenge.Requirement.Max;
 
                         //if the persons score is higher than the value stored in the google play store then we should sync the scores.
                         if ( g_progress > test.Progress )
