@@ -21,7 +21,7 @@ public class AnimationPlayer : MonoBehaviour
 
         if(m_Animator.runtimeAnimatorController != null)
         {
-            // Parameters are cached once; SetController does not refresh them.
+            // Parameters are cached here; SetController refreshes them.
             m_Parameters = m_Animator.parameters.ToList();
         }
         else
@@ -93,6 +93,7 @@ public class AnimationPlayer : MonoBehaviour
     public void SetController(RuntimeAnimatorController controller)
     {
         m_Animator.runtimeAnimatorController = controller;
+        m_Parameters = controller != null ? new List<AnimatorControllerParameter>(m_Animator.parameters) : new List<AnimatorControllerParameter>();
     }
     
     public void StopAnimations()
