@@ -78,7 +78,7 @@ public class AuthenticateHud : MonoBehaviour
 	// ----------------------------------------------
 	private IEnumerator DoRequest(string pin)
 	{
-		WWW request = new WWW("http://auth.example/pin.php?pin=" + pin);
+		WWW request = new WWW("https://auth.example/pin.php?pin=" + pin);
 		yield return request;
 
 		// Wait safely
