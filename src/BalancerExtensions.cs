@@ -1,3 +1,4 @@
+using System.Globalization;
 using LanbeTia.Unity.Mmaf;
 
 public static class BalancerExtensions
@@ -17,11 +18,11 @@ public static class BalancerExtensions
             // Every category other than Offence uses the Defense factor.
             if (skill.Move.Category == Category.Offence)
             {
-                weight = skill.Value * double.Parse(info.Damage);
+                weight = skill.Value * double.Parse(info.Damage, CultureInfo.InvariantCulture);
             }
             else
             {
-                weight = skill.Value * double.Parse(info.Defense);
+                weight = skill.Value * double.Parse(info.Defense, CultureInfo.InvariantCulture);
             }
 
             // Aoe check.
@@ -29,12 +30,12 @@ public static class BalancerExtensions
             {
                 // Two or more targets add Target.A; exactly three also add Target.B. Value 10,
                 // Damage "1.5", A "2", B "3" with three targets gives 15 + 2 + 3 = 20.
-                weight += double.Parse(info.Target.A);
+                weight += double.Parse(info.Target.A, CultureInfo.InvariantCulture);
 
                 // Three target check.
                 if (skill.Move.Targets.Count == 3)
                 {
-                    weight += double.Parse(info.Target.B);
+                    weight += double.Parse(info.Target.B, CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -48,8 +49,8 @@ public static class BalancerExtensions
             {
                 // The indexer throws if this secondary type had no JSON entry; both halves are
                 // parsed even when a case uses only one.
-                double divider1 = double.Parse(info.Values[secondary.Attribute].A);
-                double divider2 = double.Parse(info.Values[secondary.Attribute].B);
+                double divider1 = double.Parse(info.Values[secondary.Attribute].A, CultureInfo.InvariantCulture);
+                double divider2 = double.Parse(info.Values[secondary.Attribute].B, CultureInfo.InvariantCulture);
 
                 switch (secondary.Attribute)
                 {
