@@ -18,9 +18,9 @@ public class CoachCommentary
     {
         string text = string.Empty;
 
-        // Only the positive flag is reset here, so after the first call a negative line is never
-        // added again on this instance.
+        // Both flags are reset here, so each call can add one positive and one negative line.
         m_PositiveUsed = false;
+        m_NegativeUsed = false;
 
         var moves = stamp.MovesUsed();
         var damageTaken = stamp.DamageTaken();
