@@ -234,7 +234,7 @@ public class CombatHudEffects : MonoBehaviour
             }
             else if (m_ComboCount[comboId] >= 0)
             {
-                m_ComboCount[comboId] += 1;
+                m_ComboCount[comboId] = Math.Min(m_ComboCount[comboId] + 1, m_ComboImages.Count - 1);
                 var sprite = m_ComboImages[m_ComboCount[comboId]];
                 PlayFxWithSprite(prefab, sprite);
                 return true;
