@@ -98,21 +98,21 @@ public class AiSkillHolder
         m_Results.ForEach(delegate(AiResultHolder r) { r.Evaluate(); });
 
         m_Results.ForEach(delegate(AiResultHolder r) { AvgRemaining += r.AvgRemaining; });
-        // This can divide by zero when there are no results, for example a defence skill with no
-        // opp skills, which gives NaN.
-        AvgRemaining /= m_Results.Count;
+        // When there are no results, for example a defence skill with no opp skills, the averages
+        // stay 0.
+        AvgRemaining /= Math.Max(1, m_Results.Count);
 
         m_Results.ForEach(delegate(AiResultHolder r) { AvgDamage += r.AvgDamage; });
-        AvgDamage /= m_Results.Count;
+        AvgDamage /= Math.Max(1, m_Results.Count);
 
         m_Results.ForEach(delegate(AiResultHolder r) { Wins += r.Wins; });
 
         // Each result adds up to 2 wins, one for the best case and one for the worst. So 3 results
         // with 4 wins gives 4/6 ≈ 0.67.
-        WinChance = Wins/(double) (m_Results.Count*2d);
+        WinChance = Wins/(double) (Math.Max(1, m_Results.Count)*2d);
 
 
-        IsFreeHit = m_Results.Count == 1;
+        IsFreeHit = m_Results.Count == 1 && m_OppSkills.Count == 0;
 
         m_Results.ForEach(delegate(AiResultHolder r)
         {
@@ -153,7 +153,7 @@ public class AiSkillHolder
         double triggered = 0;
         m_Results.ForEach(delegate(AiResultHolder r) { triggered += r.MySecondaryTriggers; });
         // Divides by two cases per result, so the result is a fraction from 0 to 1.
-        SecondaryChance = triggered/(m_Results.Count*2);
+        SecondaryChance = triggered/(Math.Max(1, m_Results.Count)*2);
     }
 
     private int GetAddedSecondaryDamage(Skill skill)
