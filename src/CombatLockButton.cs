@@ -96,9 +96,12 @@ public class CombatLockButton : MonoBehaviour
 			else if( intTime <= 0 )
 				PrefabSingleton<SFXManager>.Instance.StopTimerBeep();
 
-			// Commentary fires at most once per whole second: at 7.6 after 9 it stores 7, and
-			// nothing fires again until below 6.
-			if( turnTime < m_LastTime - 1 )
+			// Commentary fires once per whole second: at 7.6 after 8 it stores 7, and nothing
+			// fires again until below 7.
+			// A new turn's higher time starts the count again.
+			if( turnTime - 1 > m_LastTime )
+				m_LastTime = int.MaxValue;
+			if( turnTime < m_LastTime )
 			{
 				m_LastTime = (int)turnTime;
 				Singleton<CombatInfo>.Instance.Director.Commentary( CommType.TurnTimer, m_LastTime );
