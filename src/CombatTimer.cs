@@ -69,7 +69,7 @@ public class CombatTimer : MonoBehaviour
         double time = RoundTime - (roundTime * m_TimeScale);
         TimeSpan endTime = TimeSpan.FromSeconds(time);
 
-        m_TxtTime.text = endTime.ToString("mm:ss");
+        m_TxtTime.text = endTime.ToString(@"mm\:ss");
 
         // Turns red once the display is inside the last minute and its seconds are within one real
         // turn length.
