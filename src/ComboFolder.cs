@@ -69,6 +69,8 @@ public class ComboFolder : ComboObject
 
     public override void ReturnToPool()
     {
+        ToggleSelected(false);
+
         base.ReturnToPool();
 
         m_FolderPool.Return(gameObject, Item.GetType());
@@ -110,8 +112,8 @@ public class ComboFolder : ComboObject
 
         for (int i = 0; i < m_SubItems.Count; i++)
         {
-            // Each child gets its later siblings as its lower items, so a child folder opening
-            // below moves only those rows.
+            // Each child gets its later siblings and this folder's lower rows as its lower items,
+            // so a child folder opening below moves every row under it.
             m_SubItems[i].LowerItems.Clear();  // Clear previous lower items
 
             for (int j = i + 1; j < m_SubItems.Count; j++)
@@ -119,6 +121,7 @@ public class ComboFolder : ComboObject
                 var lastElement = m_SubItems[j].GetComponent<RectTransform>();
                 m_SubItems[i].LowerItems.Add(lastElement);
             }
+            m_SubItems[i].LowerItems.AddRange(LowerItems);
         }
 
         m_Content.sizeDelta = data.MaxSize;
@@ -147,6 +150,7 @@ public class ComboFolder : ComboObject
     private void DestroyChildren()
     {
         m_SubItems.ForEach(obj => obj.ReturnToPool());
+        m_SubItems.Clear();
 
         for (int i = 0; i < LowerItems.Count; i++)
         {
@@ -155,6 +159,7 @@ public class ComboFolder : ComboObject
 
         // Negative delta shrinks the root by what opening added.
         ResizeRoot(-m_Height);
+        m_Height = 0;
     }
 
     private void ResizeRoot(float deltaHeight)
