@@ -51,8 +51,7 @@ public class CurrencyTile : IconTile<CurrencyProduct>
 
         for (int i = 0; i < m_TxtRewards.Count; i++)
         {
-            // Shows a line only when a reward exists for it, but the line is hidden again at the
-            // end of the same pass.
+            // Shows a line only when a reward exists for it.
             m_TxtRewards[i].SetActive(i < data.Count);
 
             // Get the current reward.
@@ -62,8 +61,6 @@ public class CurrencyTile : IconTile<CurrencyProduct>
                 // "N0" adds group separators and drops decimals.
                 m_TxtRewards[i].text = reward.B.ToString("N0");
             }
-
-            m_TxtRewards[i].SetActive(false);
         }
 
         m_ImgCostIcon.sprite = m_Icons.GetImage(data.Cost.Type);
