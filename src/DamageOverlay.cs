@@ -33,6 +33,8 @@ public class DamageOverlay : MonoBehaviour
 
     public void UpdateOverlay(float alpha)
     {
+        StopAllCoroutines();
+        TweenExtensions.StopTweens<FadeTween>(this);
         m_Alpha = alpha;
         m_Overlay.SetAlpha(alpha);
 
