@@ -329,16 +329,19 @@ public class DeckManagerTest : MonoBehaviour
 		// "Used" shows progress toward the next level's requirement. At level 2 with MaxLevel 5 it
 		// shows UseCount against the requirement of level 3. At MaxLevel - 1 or above it shows
 		// "Max".
-		if( state.Level + 1 < m_Skill.MaxLevel )
+		if( state != null && state.Level + 1 < m_Skill.MaxLevel )
 		{
 			DrawPair( "Used", state.UseCount + " / " + m_Skill.GetLevel( state.Level + 1 ).Requirement );
 		}
-		else
+		else if( state != null )
 		{
 			DrawPair( "Used", "Max" );
 		}
 
-		DrawPair( "Multiplier", m_Skill.GetLevel( state.Level ).Multiplier.ToString() );
+		if( state != null )
+		{
+			DrawPair( "Multiplier", m_Skill.GetLevel( state.Level ).Multiplier.ToString() );
+		}
 		DrawPair( "Perks", "Some perk stuff here" );
 
 		GUILayout.Space( 20f );
@@ -536,6 +539,7 @@ public class DeckManagerTest : MonoBehaviour
 					GameState.Fighter.Decks.Remove( deckStates[ i ] );
 					// Removal shortens deckStates, so iteration stops for this frame rather than
 					// indexing the shifted list.
+					GUILayout.EndHorizontal();
 					break;
 				}
 				
