@@ -31,12 +31,15 @@ public class DeckStateCollection : ISerialisable, IDeserialisable
     #region Methods
 
     /// <summary>
-    /// The id comes from the current count, so after a removal a new deck can repeat an existing
-    /// id, e.g. with d0 and d1, removing d0 then adding gives a second d1.
+    /// The id starts from the current count and skips any id already in use, so it never
+    /// repeats an existing id.
     /// </summary>
     public DeckState AddDeck(DeckState deck)
     {
-        deck.SetId("d" + Decks.Count);
+        int next = Decks.Count;
+        while (Decks.Any(obj => obj.Id == "d" + next))
+            next++;
+        deck.SetId("d" + next);
         Decks.Add(deck);
         Save();
         return deck;
