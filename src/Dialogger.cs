@@ -113,7 +113,7 @@ public partial class Dialogger : PrefabSingleton<Dialogger>
 	#endregion
 	#region Properties
 	
-	public int DialogCount { get { return m_Dialogs.Count + (HasDialog ? 0 : 1); } }
+	public int DialogCount { get { return m_Dialogs.Count + (HasDialog ? 1 : 0); } }
 	public bool HasDialog { get { return m_Current != null; } }
 	public Dialog ActiveDialog { get { return m_Current; } }
 	
