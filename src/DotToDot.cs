@@ -76,6 +76,7 @@ public class DotToDot : Minigame
    /// Guards CreatePattern against re-entry while a pattern is being built.
    /// </summary>
    private bool m_Reseting = false;
+   private bool m_Failed = false;
 
    protected override void Awake()
    {
@@ -219,6 +220,7 @@ public class DotToDot : Minigame
          UpdateGrid();
 
          m_Reseting = false;
+         m_Failed = false;
 
          if ( GameTimer.IsEnabled && !m_HeldDown )
          {
@@ -475,6 +477,7 @@ public class DotToDot : Minigame
       DecreaseMultiplier( Multiplier );
 
       m_CanPress = false;
+      m_Failed = true;
 
       StopAllCoroutines();
 
@@ -615,9 +618,9 @@ public class DotToDot : Minigame
       {
          m_HeldDown = false;
 
-         // Leaving right after the first node quietly restarts the pattern. Leaving partway
+         // Leaving before or right after the first node quietly restarts the pattern. Leaving partway
          // through counts as a fail, and leaving once the pattern is done does nothing.
-         if ( m_CurrentIndex == 1 )
+         if ( m_CurrentIndex <= 1 )
          {
             SoftReset();
          }
@@ -638,7 +641,7 @@ public class DotToDot : Minigame
       }
       else if ( GameTimer.IsEnabled && m_HeldDown )
       {
-         m_CanPress = true;
+         m_CanPress = !m_Failed;
          m_HeldDown = false;
       }
    }
