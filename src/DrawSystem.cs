@@ -166,6 +166,8 @@ public class DrawSystem
         m_Parts = new List<BodyPart>();
         var holder = new SkillListHolder();
         holder.Initialise(m_Primary, m_Secondary, m_Basic);
+        List<Skill> orderedSkills = null;
+        var missingParts = new List<BodyPart>();
         // The holder is rebuilt per call, so a drawn card and, after any takedown, all takedowns
         // are gone for the rest of this hand only.
         for (int i = 0; i < SkillCount - stun; i++)
@@ -181,7 +183,7 @@ public class DrawSystem
                     break;
                 
                 case DrawType.Ordered:
-                    var available = FilterSkills(m_Skills, false);
+                    var available = orderedSkills ?? FilterSkills(m_Skills, false);
                     var hand = GetOrderedHand(available);
 
                     if (hand == null)
@@ -193,13 +195,23 @@ public class DrawSystem
                     {
                         drawnSkill = hand.A;
                         available = hand.B;
+                        orderedSkills = hand.B;
                     }
                     break;
 
                 case DrawType.DisciplineRules:
                     // Indexing needs m_Ignore, which only the two-argument Initialise creates.
                     var ignore = m_Ignore[m_SpecificDiscipline];
-                    m_Parts.Add(GetPart(m_Parts, ignore));
+                    var skipParts = new List<BodyPart>(missingParts);
+                    if (ignore != null)
+                    {
+                        skipParts.AddRange(ignore);
+                    }
+                    if (!HasPartLeft(m_Parts, skipParts))
+                    {
+                        break;
+                    }
+                    m_Parts.Add(GetPart(m_Parts, skipParts));
                     correctList = GetCorrectList(holder, m_Parts.Last(), true);
 
                     var exclude = m_Exclude[m_SpecificDiscipline];
@@ -249,12 +261,13 @@ public class DrawSystem
                         }
                     }
 
-                    // No move fits this part, so the step is retried with the part removed. This
-                    // retry repeats while no legal move exists for any part GetPart can return.
+                    // No move fits this part, so the step is retried with the part removed. A part
+                    // with no moves is not offered again this hand.
                     if (correctList.Count == 0)
                     {
                         Singleton<MMAFAnalytics>.Instance.CardDrawSystem("Missing moves for " + m_Parts.Last() + " in position " +  m_User.Position);
                         i--;
+                        missingParts.Add(m_Parts.Last());
                         m_Parts.Remove(m_Parts[m_Parts.Count - 1]);
                     }
                     else
@@ -499,6 +512,12 @@ public class DrawSystem
             GetPartChance(counts, BodyPart.Leg, weight);
         }
         return weight.GetNext();
+    }
+
+    private bool HasPartLeft(List<BodyPart> parts, List<BodyPart> ignore)
+    {
+        var candidates = new List<BodyPart> { BodyPart.Head, BodyPart.Torso, BodyPart.Leg };
+        return candidates.Exists(p => !ignore.Contains(p) && parts.FindAll(x => x == p).Count < 2);
     }
 
     private void GetPartChance(Dictionary<BodyPart, int> counts, BodyPart target, WeightedRandom<BodyPart> parts)
