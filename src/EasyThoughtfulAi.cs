@@ -97,9 +97,9 @@ public class EasyThoughtfulAi : ThoughtfulAi
 
             if (State == Category.Defence)
             {
-                // The Linked count here is never zero, because an unlinked skill's weight becomes
+                // The Linked count here is taken as at least one, so an unlinked skill's weight becomes
                 // its own weight minus itself, which is 0.
-                linkedWeights = linkedWeights / m_MyHolders[i].Linked.Count - m_MyHolders[i].Weight;
+                linkedWeights = linkedWeights / Mathf.Max(1, m_MyHolders[i].Linked.Count) - m_MyHolders[i].Weight;
             }
 
             m_MyHolders[i].SetChoiceWeight(linkedWeights);
