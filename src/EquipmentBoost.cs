@@ -15,7 +15,7 @@ public class EquipmentBoost
 
 	#region Properties
 
-	public bool IsActive { get { return m_EffectType == BoostType.None; } }
+	public bool IsActive { get { return m_EffectType != BoostType.None; } }
 
 	public float Value { get { return m_EffectValue; } }
 
