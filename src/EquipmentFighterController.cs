@@ -8,7 +8,7 @@ public class EquipmentFighterController : FighterController
 {
     /// <summary>
     /// Preview poses per equipment layer; hands pick randomly between two poses. A layer not listed
-    /// here makes PlayAnimationFor throw a KeyNotFoundException.
+    /// here plays no preview.
     /// </summary>
     private static readonly Dictionary<EquipmentLayer, List<ShopFighterState>> StateMap = new Dictionary<EquipmentLayer, List<ShopFighterState>>()
     {
@@ -42,9 +42,10 @@ public class EquipmentFighterController : FighterController
     {
         // Only starts a preview from the idle state, so repeated try-ons do not cut into a preview
         // that is already playing.
-        if (m_Animator.GetCurrentAnimatorStateInfo(0).IsName("Custom_Idle"))
+        List<ShopFighterState> states;
+        if (m_Animator.GetCurrentAnimatorStateInfo(0).IsName("Custom_Idle") && StateMap.TryGetValue(product.Layer, out states))
         {
-            SetState((int)StateMap[product.Layer].GetRandom());
+            SetState((int)states.GetRandom());
             m_Animator.SetTrigger("Execute");
         }
     }
