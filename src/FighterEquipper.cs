@@ -95,11 +95,11 @@ public class FighterEquipper
         result.ForEach(i => fighter.Inventory.OwnEquipment(i.Id));
 
         // Belt follows the level fraction. For example, level 5 of max 10 with 8 belts gives 0.5 *
-        // 8 = 4. The clamp keeps the result between 1 and the belt count, and the cast uses that
-        // number directly as the enum value.
+        // 8 = 4. The clamp keeps the result between 1 and the last belt value, and the cast uses
+        // that number directly as the enum value.
         var pct = (float)fighter.State.Level / Data.Instance.Fighter.MaxLevel;
         var belts = Utilities.GetCount<DisciplineBelt>();
-        var clamped = UnityEngine.Mathf.Clamp((int)(belts * pct), 1, belts);
+        var clamped = UnityEngine.Mathf.Clamp((int)(belts * pct), 1, belts - 1);
         var belt = (DisciplineBelt)clamped;
         fighter.Customisation.SetBeltColour(belt);
 
@@ -144,6 +144,7 @@ public class FighterEquipper
         if(item != null)
         {
             original.RemoveAll(v => v.Equipment.Layer == item.Equipment.Layer);
+            pool.RemoveAll(v => v.Equipment.Layer == item.Equipment.Layer);
             resultList.Add(item);
         }
     }
