@@ -313,9 +313,9 @@ public class FighterState : ISerialisable, IDeserialisable
 		// The target is kept within 0 and the configured max level before any rewards are looped.
 		level = level.Clamp(0, Data.Instance.Fighter.MaxLevel);
 
-		// Health and stamina rewards are given for every level from the current one up to the
-		// target; a lower target gives nothing back and just sets Level.
-		for (int i = Level; i < level; i++)
+		// Health and stamina rewards are given for every level above the current one up to and
+		// including the target; a lower target gives nothing back and just sets Level.
+		for (int i = Level + 1; i <= level; i++)
 		{
 			FighterLevel info = Data.Instance.Fighter.GetLevelInfo(i);
 			Reward health = info.Rewards.Find(r => r.Type == RewardType.MaxHealth);
