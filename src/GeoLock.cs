@@ -20,7 +20,7 @@ public class GeoLock
 		if ( m_Location == string.Empty )
 			return true;
 
-		return m_Location != location;
+		return m_Location == location;
 	}
 
 	#endregion
