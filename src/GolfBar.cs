@@ -197,9 +197,9 @@ public class GolfBar : Minigame
         int maxScore = m_Session.ScoreIncrement;
         float barPos = CalculateBarAngle(segment.Clockwise, start, sweetEnd);
         // Positive zone length for either fill direction. barDistance is measured from the
-        // opposite edge in each case.
+        // zone start in each case.
         float zoneSize = segment.Clockwise ? start - end : end - start;
-        float barDistance = segment.Clockwise ? start - barPos : end - barPos;
+        float barDistance = segment.Clockwise ? start - barPos : barPos - start;
         float barPercentage = barDistance / zoneSize;
         // Partial score is scaled across the zone. For example, with an increment of 100, a min
         // score of 20 and the bar 40% of the way in, the score is 32.
@@ -416,11 +416,11 @@ public class GolfBar : Minigame
                 SFXManager.Instance.CorrectPattern();
                 IncreaseMultiplier();
 
-                // The comparison ignores the current buff, but the new speed is capped at the max
-                // either way.
+                // The comparison ignores the current buff, and the new speed is capped so it is at
+                // most the max once the buff is removed.
                 if(GetUnbuffedSpeed() < m_BarMaxSpeed)
                 {
-                    m_BarSpeed = Mathf.Min(m_BarSpeed + m_BarIncrement, m_BarMaxSpeed);
+                    m_BarSpeed = Mathf.Min(m_BarSpeed + m_BarIncrement, m_BarMaxSpeed + m_SpeedBuff);
                 }
 
                 // PatternReset runs as a callback when the player animation ends.
