@@ -30,11 +30,11 @@ public class GooglePlayTestTester : MonoBehaviour {
 
 		GooglePlayGames.OurUtils.PlayGamesHelperObject.RunOnGameThread(
 			() => {
-				// The cast assumes activation replaced Social.localUser; only a null user leaves
-				// the panel showing the sign-in button.
+				// The cast assumes activation replaced Social.localUser; a missing or unauthenticated
+				// user leaves the panel showing the sign-in button.
 				PlayGamesLocalUser user = (PlayGamesLocalUser)Social.localUser;
 				Debug.Log("User = " + user);
-				if(user != null) {
+				if(user != null && user.authenticated) {
 					m_SignedIn = true;
 				}
 			}
