@@ -51,8 +51,8 @@ public class GyroCamera : MonoBehaviour
 
     public void Toggle(bool state)
     {
-        // Always disables the component, whatever value state has.
-        enabled = false;
+        // Enables or disables the component to match state.
+        enabled = state;
     }
     #endregion ACTIONS
 
