@@ -796,7 +796,8 @@ public abstract class HudController : MonoBehaviour, ITransitionable
 						ChallengeMessage cancel = new ChallengeMessage(GameState.User.Id, GameState.User.Name, GameState.Fighter.Id, GameState.Fighter.Name, 
 							ChallengeState.Cancelled, challenge.UserId, challenge.FighterId, challenge.SessionId);
 
-						CancelChallenge(cancel, true);
+						m_Message = null;
+						PrefabSingleton<Server>.Instance.PostChallengeCancel(challenge.SessionId, cancel.Serialise(), resp => {}, () => {});
 
 						return;
 					}
