@@ -79,7 +79,7 @@ public class InbetweenRounds : MonoBehaviour, ITransitionable
         {
             // mm/ss
             System.TimeSpan delta = System.TimeSpan.FromSeconds(endTime - Time.time);
-            m_TxtTime.text = delta.ToString("mm:ss");
+            m_TxtTime.text = delta.ToString(@"mm\:ss");
             yield return null;
         }
 
