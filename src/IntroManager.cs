@@ -12,6 +12,7 @@ public class IntroManager : MonoBehaviour
     private CombatFighterManager m_Characters;
     private CombatTypeHandler m_TypeHandler;
     private Transform m_SkipButton;
+    private bool m_MatchStarted;
     #endregion
 
     #region Initialisers
@@ -148,6 +149,10 @@ public class IntroManager : MonoBehaviour
 
     private void TauntRed()
     {
+        if (m_MatchStarted)
+        {
+            return;
+        }
         m_Characters.RingGirl.SetActive(false);
         MonoSingleton<CameraMan>.Instance.PlayPath("TauntRed", 0f, 1f, StartMatch);
     }
@@ -156,6 +161,11 @@ public class IntroManager : MonoBehaviour
     #region Handlers
     private void StartMatch()
     {
+        if (m_MatchStarted)
+        {
+            return;
+        }
+        m_MatchStarted = true;
         HideOverview();
         if (m_Characters.Referee != null)
         {
