@@ -103,7 +103,7 @@ public class ItemEquipper : MonoBehaviour
 		// load when one has to be spawned.
 		if (m_Skeleton == null) {
 			SpawnSkeleton(controller, ()=>{
-				List<BrowseableVariant> visibleItems = GetVisible(state.GetCurrentItems());
+				List<BrowseableVariant> visibleItems = GetVisible(m_State.GetCurrentItems());
 				GroupItems(visibleItems, callback);});
 		} else {
 			List<BrowseableVariant> visibleItems = GetVisible(state.GetCurrentItems());
@@ -339,6 +339,7 @@ public class ItemEquipper : MonoBehaviour
 				callback(model);
 			} else {
 				Debug.LogError("No Model for : " + fileName);
+				callback(null);
 			}
 		}, true);
 	}
@@ -353,7 +354,9 @@ public class ItemEquipper : MonoBehaviour
 #endregion
 
 	private void AddItem(GameObject model, BodyPart part, EquipmentLayer layer) {
-		m_Switcher.AddEquipment(model, part, m_Skeleton.transform, layer);
+		if (model != null) {
+			m_Switcher.AddEquipment(model, part, m_Skeleton.transform, layer);
+		}
 	}
 
 	private List<string> GetMaterialFiles(List<BrowseableVariant> items) {
@@ -548,8 +551,8 @@ public class ItemEquipper : MonoBehaviour
 			// to the "_Tattoo" shader property.
 			Material bodyMat = obj.GetComponentInChildren<SkinnedMeshRenderer>().material;
 			bodyMat.SetTexture("_Tattoo", texture);
-			callback.AttemptInvoke();
 		}
+		callback.AttemptInvoke();
 	}
 
 	private void ApplyMouthguard(Dictionary<BodyPart, List<BrowseableVariant>> items, GameObject head, string headID, string bodyID, Action callback) {
@@ -621,10 +624,10 @@ public class ItemEquipper : MonoBehaviour
 		if (obj != null && material != null) {
 			material.shader = Shader.Find(material.shader.name);
 			obj.GetComponent<SkinnedMeshRenderer>().material = material;
-			callback.AttemptInvoke();
 		} else {
 			Debug.LogError("Something was missing with belts: obj - " + obj + ", material - " + material);
 		}
+		callback.AttemptInvoke();
 	}
 
 	#endregion
