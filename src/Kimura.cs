@@ -105,6 +105,11 @@ public class Kimura : MonoSingleton<Kimura>
                 m_MessageTimer.Update(Time.deltaTime);
             }
         }
+
+        if (m_LoginTimer != null)
+        {
+            m_LoginTimer.Update(Time.deltaTime);
+        }
     }
     #endregion
 
@@ -235,6 +240,7 @@ public class Kimura : MonoSingleton<Kimura>
                         UpdateUser(callback, fail);
                     } else {
                         m_RetryCount = 0;
+                        m_IsUpdating = false;
                         fail.AttemptInvoke();
                     }
                 };
@@ -947,10 +953,16 @@ public class Kimura : MonoSingleton<Kimura>
             JsonObject json = JsonDecoder.Decode(response.Text);
             JsonObject data = json["data"];
 
-            // If the challenge was cleared or moved on while the request was in flight, this only
-            // logs. The next line still dereferences Challenge, so a null here throws.
+            // If the challenge was cleared or moved on while the request was in flight, this logs.
+            // A cleared challenge then goes to fail, since there is no session to accept.
             if ( Challenge == null || ( Challenge.CurrentState != ChallengeState.Request && Challenge.CurrentState != ChallengeState.Requesting && Challenge.CurrentState != ChallengeState.Joining ) )
                 Log(2, "server-accept-challenge-success-cancel");
+
+            if ( Challenge == null )
+            {
+                fail.AttemptInvoke();
+                return;
+            }
 
             Challenge.SetState(ChallengeState.Accepted);
             // The server's player field gives this client's slot in the match. AttackOrder sends
@@ -1778,9 +1790,8 @@ public class Kimura : MonoSingleton<Kimura>
     }
 
     /// <summary>
-    /// Retries with no limit and no delay. Every failure, including a blocked send, calls this
-    /// method again with the same arguments, so with AllowSend false it recurses at once until the
-    /// stack overflows.
+    /// Retries with no limit and no delay. Every failed request calls this method again with the
+    /// same arguments. A blocked send only logs and does not retry.
     /// </summary>
     public void SendFriendRequest(FriendMessage message, Action callback)
     {
@@ -1794,7 +1805,7 @@ public class Kimura : MonoSingleton<Kimura>
         }
         else
         {
-            fail.AttemptInvoke();
+            Log(2, "server-locked");
         }
     }
     public void SentFriendRequest(HTTP.Response response, Action callback, Action fail)
@@ -1828,7 +1839,7 @@ public class Kimura : MonoSingleton<Kimura>
         }
         else
         {
-            fail.AttemptInvoke();
+            Log(2, "server-locked");
         }
     }
     public void SentFriendAccept(HTTP.Response response, Action callback, Action fail)
@@ -1862,7 +1873,7 @@ public class Kimura : MonoSingleton<Kimura>
         }
         else
         {
-            fail.AttemptInvoke();
+            Log(2, "server-locked");
         }
     }
     void SentFriendReject(HTTP.Response response, Action callback, Action fail)
