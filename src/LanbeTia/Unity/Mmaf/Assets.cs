@@ -249,8 +249,15 @@ namespace LanbeTia.Unity.Mmaf
 				{
 					callback.Invoke(operation.asset as T);
 					m_BundlesInUse.Remove(bundlePath);
-					// This clears every in-use entry for the host, not only this bundle.
-					m_BundlesInUseByHost.Remove(host);
+					// This clears only this bundle's in-use entry for the host.
+					if (m_BundlesInUseByHost.ContainsKey(host))
+					{
+						m_BundlesInUseByHost[host].Remove(bundlePath);
+						if (m_BundlesInUseByHost[host].Count == 0)
+						{
+							m_BundlesInUseByHost.Remove(host);
+						}
+					}
 				});
 		}
 	}
