@@ -62,9 +62,10 @@ namespace LanbeTia.Unity.Mmaf
 
     public override void Transition(TransitionType type, TransitionDirection direction, Action callback)
     {
-      base.Transition(type, direction, callback);
-      // The same callback goes to both transitions, so it runs twice.
-      this.m_ProductPanel.Transition(type, direction, callback);
+      // Callback fires once both the base and the product panel transitions finish.
+      Task task = new Task(2, callback);
+      base.Transition(type, direction, new Action(task.Increment));
+      this.m_ProductPanel.Transition(type, direction, new Action(task.Increment));
     }
 
     public virtual void RefreshProductPanel(TransitionDirection direction, Action callback)
