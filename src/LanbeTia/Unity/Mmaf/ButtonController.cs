@@ -64,7 +64,8 @@ namespace LanbeTia.Unity.Mmaf
 		{
 			CheckButtonImpact(tag, (btn, hit) =>
 			{
-				onPressed.AttemptInvoke(btn);
+				if (hit)
+					onPressed.AttemptInvoke(btn);
 				btn.OnPointerUp(hit);
 			});
 
