@@ -54,6 +54,7 @@ namespace LanbeTia.Unity.Mmaf {
 			this.PopulatePanel(this.m_BottomsPanel, EquipmentLayer.LegInner, direction, task.Increment);
 			EquippableVariant top = this.m_State.GetCurrentItem(EquipmentLayer.TorsoInner);
 			this.m_InfoPanel.Initialise(top, ProductViewMode.Both);
+			this.m_CurrentPanel = this.m_TopsPanel;
 			this.m_Fighter.ResetAnimation();
 		}
 		
