@@ -279,6 +279,7 @@ namespace LanbeTia.Unity.Mmaf
                 switch (offense.Move.Position)
                 {
                     case CagePosition.None:
+                    case CagePosition.Standing:
                         RotateFighter(m_StartRotation);
                         break;
                     case CagePosition.DropDown:
