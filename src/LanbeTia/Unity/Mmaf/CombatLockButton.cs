@@ -142,9 +142,15 @@ namespace LanbeTia.Unity.Mmaf
                     PrefabSingleton<SFXManager>.Instance.StopTimerBeep();
                 }
                 
+                // A new turn's higher time starts the count again.
+                if (turnTime - 1 > m_LastTime)
+                {
+                    m_LastTime = int.MaxValue;
+                }
+
                 // This fires once for each whole second that passes. With m_LastTime at 8, a value
-                // of 6.9 sets it to 6 and fires, and 6.5 does not fire again.
-                if (turnTime < m_LastTime - 1)
+                // of 7.9 sets it to 7 and fires, and 7.5 does not fire again.
+                if (turnTime < m_LastTime)
                 {
                     m_LastTime = (int)turnTime;
                     CombatInfo.Instance.Director.Commentary(CommType.TurnTimer, m_LastTime);
