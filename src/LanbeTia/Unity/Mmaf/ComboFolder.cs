@@ -68,6 +68,7 @@ namespace LanbeTia.Unity.Mmaf
 
 		public override void ReturnToPool ()
 		{
+			ToggleSelected (false);
 			base.ReturnToPool ();
 			m_FolderPool.Return (gameObject, Item.GetType());
 		}
@@ -104,13 +105,16 @@ namespace LanbeTia.Unity.Mmaf
 				LowerItems [i].TranslateRect (0, -m_Height);
 			}
 
-			// Each child's lower rows are its later siblings only. When a nested folder opens, it
-			// pushes those siblings down, and the root total grows by its height.
+			// Each child's lower rows are its later siblings plus this folder's own lower rows. When
+			// a nested folder opens, it pushes those rows down, and the root total grows by its height.
 			for (int i = 0; i < m_SubItems.Count; i++) {
 				m_SubItems [i].LowerItems.Clear ();
 				for (int j = i + 1; j < m_SubItems.Count; j++) {
 					var ctMove = m_SubItems [j].GetComponent<RectTransform> ();
 					m_SubItems [i].LowerItems.Add (ctMove);
+				}
+				for (int k = 0; k < LowerItems.Count; k++) {
+					m_SubItems [i].LowerItems.Add (LowerItems [k]);
 				}
 			}
 
@@ -133,6 +137,7 @@ namespace LanbeTia.Unity.Mmaf
 		private void DestroyChildren()
 		{
 			m_SubItems.ForEach (obj => obj.ReturnToPool ());
+			m_SubItems.Clear ();
 
 
 			for (int i = 0; i < LowerItems.Count; i++) {
@@ -140,6 +145,7 @@ namespace LanbeTia.Unity.Mmaf
 			}
 
 			ResizeRoot (-m_Height);
+			m_Height = 0;
 		}
 
 		/// <summary>
