@@ -198,11 +198,11 @@ namespace LanbeTia.Unity.Mmaf
             currency.Remove(tutorialHard);
 
             if (PrefabSingleton<TutorialManager>.Instance.GetStage() == TutorialStage.CareerReward &&
-                type == CurrencyType.Soft)
+                type == CurrencyType.Soft && tutorialHard != null)
             {
-                // During CareerReward on the Soft tab, the tutorial pack replaces the first pack
-                // instead of being inserted. This assumes the list is non-empty.
-                currency[0] = tutorialHard;
+                // During CareerReward on the Soft tab, the tutorial pack is inserted ahead of the
+                // other packs.
+                currency.Insert(0, tutorialHard);
             }
 
             SwitchPanel(m_Panels[type], currency);
@@ -223,8 +223,8 @@ namespace LanbeTia.Unity.Mmaf
             var salesViewed = stock.GetSalePacks(true);
             if (salesViewed.Count > 0 && salesViewed[0].SalePriority == 1)
             {
-                // The viewed sale overwrites the first bundle, so the list keeps its length.
-                bundles[0] = salesViewed[0];
+                // The viewed sale is inserted ahead of the other bundles.
+                bundles.Insert(0, salesViewed[0]);
             }
 
             SwitchPanel(m_TilePanel, bundles);
