@@ -345,7 +345,10 @@ namespace LanbeTia.Unity.Mmaf
                 {
                     // Prizes are fetched only when none are cached.
                     if(m_Prizes == null || m_Prizes.Count == 0)
+                    {
+                        m_IsLeaving = false;
                         GetPrizes(callback);
+                    }
                     else
                         callback.AttemptInvoke();
                 }
