@@ -56,8 +56,11 @@ namespace LanbeTia.Unity.Mmaf.Debugging
                     DrawString("Did you win? ", (match.Result.Winner == match.Player).ToString());
 
                     DrawInt("Player's Win Streak", state.WinStreak);
-                    // Reads the opponent's ranking without the IsValid checks used just above.
-                    DrawInt("Opponent's Win Streak", match.Opponent.Profile.User.Leaderboard.WinStreak);
+                    // Reads the opponent's ranking only when it passes the IsValid checks used just above.
+                    if (IsValid(match.Opponent))
+                    {
+                        DrawInt("Opponent's Win Streak", match.Opponent.Profile.User.Leaderboard.WinStreak);
+                    }
                     // Past rounds count 8 turns each, up to 10; two finished rounds and 3 turns
                     // give 19.
                     DrawInt("Turns", Mathf.Clamp(match.Rounds.Count - 1, 0, 10) * 8 + match.TurnCount);
