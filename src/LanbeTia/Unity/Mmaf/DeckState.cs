@@ -41,6 +41,7 @@ namespace LanbeTia.Unity.Mmaf
             {
                 Id = deck.Id,
                 Name = deck.Name,
+                m_TitleId = deck.m_TitleId,
                 m_Skills = deck.m_Skills.Clone()
             };
         }
