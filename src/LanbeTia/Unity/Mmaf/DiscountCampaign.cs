@@ -38,8 +38,8 @@ namespace LanbeTia.Unity.Mmaf
 
         public override void Deserialise(LanbeTia.Unity.Json.JsonObject json) {
             base.Deserialise(json);
-            // Read as an integer, so a fractional value in the JSON does not survive here.
-            json.Try("percent", obj => m_Percent = obj.ParseInt());
+            // Read as a float, so a fractional value in the JSON survives here.
+            json.Try("percent", obj => m_Percent = obj.ParseFloat(0));
         }
     }
 }
