@@ -34,6 +34,7 @@ namespace LanbeTia.Unity.Mmaf
         int m_PatternIndex;
         public bool m_HeldDown;
         bool m_Reseting;
+        bool m_Failed;
         float m_TimeTracker;
 
         protected override void Awake()
@@ -183,6 +184,7 @@ namespace LanbeTia.Unity.Mmaf
 
                 // Allow pressing.
                 m_Reseting = false;
+                m_Failed = false;
                 // Pressing resumes only when the timer is running and no drag is still held from
                 // the previous pattern.
                 if (m_Hud.GameTimer.IsEnabled && !m_HeldDown)
@@ -484,6 +486,7 @@ namespace LanbeTia.Unity.Mmaf
             // Subtracts the full current multiplier.
             DecreaseMultiplier(Multiplier);
             Pressable = false;
+            m_Failed = true;
             StopAllCoroutines();
             PlayTextFeedback(MinigameSuccess.Fail);
             ResetNodes();
@@ -671,9 +674,9 @@ namespace LanbeTia.Unity.Mmaf
             {
                 m_HeldDown = false;
 
-                // Leaving after only the start node resets quietly; leaving after a completed
-                // pattern does nothing; any other exit fails.
-                if (m_CurrentIndex == 1)
+                // Leaving before or after only the start node resets quietly; leaving after a
+                // completed pattern does nothing; any other exit fails.
+                if (m_CurrentIndex <= 1)
                 {
                     SoftReset();
                 }
@@ -692,7 +695,7 @@ namespace LanbeTia.Unity.Mmaf
             }
             else if (m_Hud.GameTimer.IsEnabled && m_HeldDown)
             {
-                Pressable = true;
+                Pressable = !m_Failed;
                 m_HeldDown = false;
             }
         }
