@@ -133,6 +133,8 @@ namespace LanbeTia.Unity.Mmaf
             // A feint draws from the whole deck, while a real hand skips the burnt cards. The
             // holder works on copies, so removing drawn cards leaves the deck alone.
             holder.Initialise(isFeint ? m_Deck.Skills : GetUnburntCards(), m_Basic);
+            List<Skill> feintOrder = null;
+            List<BodyPart> missed = new List<BodyPart>();
             // Each point of stun costs one card. With stun 1 the hand holds 2 cards, and with stun
             // 3 or more it holds none.
             for (int i = 0; i < SkillCount - stun; i++)
@@ -148,7 +150,7 @@ namespace LanbeTia.Unity.Mmaf
                         break;
 
                     case DrawType.Ordered:
-                        List<Skill> sAvailable = FilterSkills(m_OrderedSkills, false);
+                        List<Skill> sAvailable = isFeint && feintOrder != null ? feintOrder : FilterSkills(m_OrderedSkills, false);
                         Tuple<Skill, List<Skill>> k = GetOrderedHand(sAvailable);
                         // An empty ordered list gives a null card, which is logged and skipped, so
                         // the hand comes out short.
@@ -162,6 +164,7 @@ namespace LanbeTia.Unity.Mmaf
                             skill = k.A;
                             sAvailable = k.B;
                         }
+                        feintOrder = sAvailable;
                         break;
 
                     case DrawType.DisciplineRules:
@@ -209,13 +212,16 @@ namespace LanbeTia.Unity.Mmaf
                             }
                         }
                         // When nothing fits, the loop index and the chosen part are rolled back so
-                        // the draw is tried again. If no part ever has a move, this loop never
-                        // ends.
+                        // the draw is tried again. Once every part that can still be drawn has come
+                        // up empty, the card is skipped and the hand comes out short.
                         if (available.Count == 0)
                         {
                             Singleton<MMAFAnalytics>.Instance.CardDrawSystem("Missing moves for " + m_Parts.Last() + " in position " + m_User.Position);
-                            i--;
+                            if (!missed.Contains(m_Parts.Last()))
+                                missed.Add(m_Parts.Last());
                             m_Parts.Remove(m_Parts[m_Parts.Count - 1]);
+                            if (HasUntriedPart(m_Parts, ignore, missed))
+                                i--;
                         }
                         else
                         {
@@ -355,24 +361,24 @@ namespace LanbeTia.Unity.Mmaf
             WeightedRandom<Skill> weighted = new WeightedRandom<Skill>();
             for (int j = 0; j < skills.Count; j++)
             {
-                // Base weight is three times the stamina, so a 4-stamina move weighs 12. Only the
-                // first skill in the list is checked for the takedown or standup bonus of 500,
-                // because the flag clears after one skill.
+                // Base weight is three times the stamina, so a 4-stamina move weighs 12. Every
+                // skill in the list is checked for the takedown or standup bonus of 500, and the
+                // flags clear once the list is weighed.
                 int weight = skills[j].Stamina * 3;
                 if (m_NeedsTakedown)
                 {
                     if (skills[j].HasSecondary(SecondaryType.Takedown))
                         weight += 500;
-                    m_NeedsTakedown = false;
                 }
                 else if (m_NeedsStandup)
                 {
                     if (skills[j].HasSecondary(SecondaryType.Standup))
                         weight += 500;
-                    m_NeedsStandup = false;
                 }
                 weighted.Add(skills[j], weight);
             }
+            m_NeedsTakedown = false;
+            m_NeedsStandup = false;
             return weighted;
         }
 
@@ -417,8 +423,8 @@ namespace LanbeTia.Unity.Mmaf
 
         private List<Skill> GetRandPart(List<Skill> skills, List<Skill> basic)
         {
-            // The array is new, so it holds only the enum's default value, and the part picked
-            // here is always that value.
+            // GetRandom leaves out the values given, here the default None, so the part is head,
+            // torso or leg at random.
             BodyPart part = Utilities.GetRandom(new BodyPart[1]);
             List<Skill> newList = skills.FindAll(s => s.Move.HasTarget(part));
             if (newList.Count == 0)
@@ -437,6 +443,25 @@ namespace LanbeTia.Unity.Mmaf
                 parts.Add(target, 2.5);
             else if (counts[target] == 0)
                 parts.Add(target, 100.0);
+        }
+
+        private bool HasUntriedPart(List<BodyPart> parts, List<BodyPart> ignore, List<BodyPart> tried)
+        {
+            BodyPart[] all = { BodyPart.Head, BodyPart.Torso, BodyPart.Leg };
+            for (int i = 0; i < all.Length; i++)
+            {
+                if ((ignore != null && ignore.Contains(all[i])) || tried.Contains(all[i]))
+                    continue;
+                int used = 0;
+                for (int p = 0; p < parts.Count; p++)
+                {
+                    if (parts[p] == all[i])
+                        used++;
+                }
+                if (used < 2)
+                    return true;
+            }
+            return false;
         }
     }
 }
