@@ -205,7 +205,7 @@ namespace LanbeTia.Unity.Mmaf
 						if (particle != null)
 						{
 							bool worldspace = true;
-							if (type != ParticleType.DefenseLarge && type != ParticleType.DefenseSmall && type == ParticleType.Evade && type != ParticleType.Takedown && type != ParticleType.Submission)
+							if (type != ParticleType.DefenseLarge && type != ParticleType.DefenseSmall && type != ParticleType.Evade && type != ParticleType.Takedown && type != ParticleType.Submission)
 							{
 								worldspace = false;
 							}
