@@ -112,9 +112,9 @@ namespace LanbeTia.Unity.Mmaf
         {
             bool hasFreeEnergy = GameState.User.FirstTime.Has(FirstTime.FreeEnergy);
 
-            // The free-refill threshold here is energy above 3, which is not the same as the
-            // FreeEnergyLimit of 2 used for the label in Update.
-            if (hasFreeEnergy || GameState.Fighter.Energy.Current > 3) 
+            // The free-refill threshold here is the same FreeEnergyLimit used for the label in
+            // Update.
+            if (hasFreeEnergy || GameState.Fighter.Energy.Current >= FreeEnergyLimit) 
             {
                 RefillEnergy(GetCurrentEnergyCost());
             }
