@@ -39,9 +39,8 @@ namespace LanbeTia.Unity.Mmaf
             {
                 UnityEngine.Debug.LogErrorFormat("Missing content ids on: {0}.\n{1}", m_Id, missing.Stringify(s => s, ", "));
             }
-            // A missing id is logged above, but the indexer here still throws on it, so any
-            // missing id stops linking.
-            m_Contents = m_ContentIds.Extract(id => equipment[id].GetVariant(id));
+            // A missing id is logged above and skipped here, so the remaining contents still link.
+            m_Contents = m_ContentIds.FindAll(id => equipment.ContainsKey(id)).Extract(id => equipment[id].GetVariant(id));
             // Each content variation keeps a reference back to this bundle.
             m_Contents.ForEach(v => v.Variation.LinkBundle(this));
 
