@@ -48,13 +48,14 @@ namespace LanbeTia.Unity.Mmaf
 
         /// <summary>
         /// Plays only from Custom_Idle so a showcase doesn't cut into another one. A layer missing
-        /// from StateMap throws KeyNotFoundException.
+        /// from StateMap plays nothing.
         /// </summary>
         public void PlayAnimationFor(EquipmentProduct product)
         {
-            if (m_Animator.GetCurrentAnimatorStateInfo(0).IsName("Custom_Idle"))
+            List<ShopFighterState> states;
+            if (m_Animator.GetCurrentAnimatorStateInfo(0).IsName("Custom_Idle") && StateMap.TryGetValue(product.Layer, out states))
             {
-                SetState((int)StateMap[product.Layer].GetRandom());
+                SetState((int)states.GetRandom());
                 m_Animator.SetTrigger("Execute");
             }
         }
