@@ -26,7 +26,9 @@ namespace LanbeTia.Unity.Mmaf
         private void OnMugshotReady(string fighterId)
         {
             // An id with no matching tile makes Find return nothing here.
-            Find(fighterId).ReloadMugshot();
+            var tile = Find(fighterId);
+            if (tile != null)
+                tile.ReloadMugshot();
         }
     }
 }
