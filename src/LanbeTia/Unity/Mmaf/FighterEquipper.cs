@@ -66,8 +66,8 @@ namespace LanbeTia.Unity.Mmaf
 				int numItems = Utilities.GetRandom(0, kvp.Value);
 				for(int i = 0; i < numItems; i ++)
 				{
-					// Each pick removes its layer from allItems but not from inPart, so a later
-					// pick in the same part may repeat a layer.
+					// Each pick removes its layer from allItems and from inPart, so a later pick in
+					// the same part takes another layer.
 					TryEquipFromPool(inPart, equipmentList, allItems);
 				}
 			}
@@ -123,8 +123,8 @@ namespace LanbeTia.Unity.Mmaf
 			float percToMaxEnum = fighterLevel / fighterMaxLevel;
 			float numBelts = Utilities.GetCount<DisciplineBelt>();
 
-			// Clamped to at least 1, so belt value 0 is never chosen, and at most the belt count.
-			int beltIndex = (int)Mathf.Clamp((int)(numBelts * percToMaxEnum), 1f, numBelts);
+			// Clamped to at least 1, so belt value 0 is never chosen, and at most the last belt value.
+			int beltIndex = (int)Mathf.Clamp((int)(numBelts * percToMaxEnum), 1f, numBelts - 1f);
 			fighter.Customisation.SetBeltColour((DisciplineBelt) beltIndex);
 			
 			// Grab random body and head
@@ -140,8 +140,10 @@ namespace LanbeTia.Unity.Mmaf
 
 		public static void RemoveOtherTeams(Team team, List<EquippableVariant> items)
 		{
-			// Filters a projected list of products, not the variants passed in.
-			RemoveOtherTeams(team, items.Extract(v => v.Product));
+			// Filters a projected list of products, then drops the variants whose product was removed.
+			var products = items.Extract(v => v.Product);
+			RemoveOtherTeams(team, products);
+			items.RemoveAll(v => !products.Contains(v.Product));
 		}
 
 		public static void RemoveOtherTeams<T>(Team team, List<T> items) where T : BrowseableProduct
@@ -166,6 +168,7 @@ namespace LanbeTia.Unity.Mmaf
 			{
 				// remove old of same layer
 				original.RemoveAll(v => v.Layer == item.Layer);
+				pool.RemoveAll(v => v.Layer == item.Layer);
 				resultList.Add(item);
 			}
 		}
