@@ -532,9 +532,9 @@ namespace LanbeTia.Unity.Mmaf
             // The target is clamped to the data's max level. Lowering the level does not undo
             // rewards already given.
             level = level.Clamp(0, Singleton<Data>.Instance.Fighter.MaxLevel);
-            // Rewards are applied from the current level up to, but not including, the target.
-            // Each later reward overwrites the previous max.
-            for (int i = Level; i < level; i++)
+            // Rewards are applied for each level above the current one, up to and including the
+            // target. Each later reward overwrites the previous max.
+            for (int i = Level + 1; i <= level; i++)
             {
                 FighterLevel info = Singleton<Data>.Instance.Fighter.GetLevelInfo(i);
                 Reward stamina = info.Rewards.Find(r => r.Type == RewardType.MaxStamina);
