@@ -41,6 +41,8 @@ namespace LanbeTia.Unity.Mmaf
 
 		private Sprite m_OriginalAvatar;
 
+		private string m_AvatarFighterId;
+
 		#endregion
 
 		#region Methods
@@ -153,6 +155,7 @@ namespace LanbeTia.Unity.Mmaf
 			// Facebook and platform friends use their own picture when one came with the data;
 			// everyone else, or a missing picture, falls back to the fighter mugshot.
 			m_ImgSpinner.SetActive(false);
+			m_AvatarFighterId = data.FighterId;
 			if (data.Type == FriendType.Facebook || data.Type == FriendType.Platform)
 			{
 				if (data.Image != null)
@@ -199,16 +202,23 @@ namespace LanbeTia.Unity.Mmaf
 
 				PrefabSingleton<Screenshotter>.Instance.LoadMugshot(data.FighterId, (sprite) =>
 				{
+					bool isCurrent = m_AvatarFighterId == data.FighterId;
 					if (sprite == null)
 					{
-						m_ImgIcon.sprite = m_OriginalAvatar;
+						if (isCurrent)
+						{
+							m_ImgIcon.sprite = m_OriginalAvatar;
+						}
 					}
 					else
 					{
 						// Reported before display so the panel caches it under the sprite name for
 						// other tiles.
 						MugshotLoaded.AttemptInvoke(sprite);
-						m_ImgIcon.sprite = sprite;
+						if (isCurrent)
+						{
+							m_ImgIcon.sprite = sprite;
+						}
 					}
 				});
 			}
