@@ -201,7 +201,7 @@ namespace LanbeTia.Unity.Mmaf
             float postAngle = (segment.Clockwise) ? (start - end) : (end - start);
             // Share of the zone between the edge and the judged angle; for a clockwise zone from
             // 60 to 40 judged at 50 it is 10/20 = 0.5.
-            float dropOffAngle = (segment.Clockwise) ? (start - barCheckAngle) : (end - barCheckAngle);
+            float dropOffAngle = (segment.Clockwise) ? (start - barCheckAngle) : (barCheckAngle - start);
             float angleRatio = dropOffAngle / postAngle;
             // The reduced score scales only the part above the minimum score; with score 100,
             // minimum 20 and ratio 0.5 it gives 40.
@@ -357,7 +357,7 @@ namespace LanbeTia.Unity.Mmaf
                         // not block it.
                         if (GetUnbuffedSpeed() < m_BarMaxSpeed)
                         {
-                            m_BarSpeed = Mathf.Min(m_BarSpeed + m_BarIncrement, m_BarMaxSpeed);
+                            m_BarSpeed = Mathf.Min(m_BarSpeed + m_BarIncrement, m_BarMaxSpeed + m_SpeedBuff);
                         }
                         // PatternReset runs after the player animation, restoring alphas and
                         // starting the next pass.
