@@ -38,7 +38,7 @@ namespace LanbeTia.Unity.Mmaf
 
       public void Toggle(bool state)
       {
-         enabled  = false;
+         enabled  = state;
       }
 
       Quaternion ClampRotation(Quaternion current, Quaternion target, float speed)
