@@ -107,9 +107,9 @@ namespace LanbeTia.Unity.Mmaf
 						totalValue += holder.Linked[b].Skill.Value;
 						chooseWeight += holder.Weight - holder.Linked[b].Weight;
 					}
-					// With no linked skills this divides by zero in double arithmetic, giving NaN,
-					// and that NaN then carries through the whole choice weight.
-					var average = totalValue / (double)holder.Linked.Count;
+					// With no linked skills the average is taken as zero, so the choice weight
+					// stays a number.
+					var average = holder.Linked.Count > 0 ? totalValue / (double)holder.Linked.Count : 0;
 					chooseWeight += holder.Skill.Value - average;
 					if(holder.Linked.Count > 1)
 					{
