@@ -902,9 +902,7 @@ namespace LanbeTia.Unity.Mmaf
                                                                                   challenge.FighterId,
                                                                                   challenge.SessionId);
 
-                                MonoSingleton<Kimura>.Instance.CancelChallenge(rejection, () => { },
-                                                                               () => { },
-                                                                               () => { });
+                                CanvasSingleton<Server>.Instance.PostChallengeCancel(challenge.SessionId, rejection.Serialise(), r => { }, () => { });
 
                                 return;
                             }
@@ -939,8 +937,8 @@ namespace LanbeTia.Unity.Mmaf
                         // we're waiting to fight but our opponent has cancelled. This basically can't happen during a fight
                         if (dialog == null)
                         {
-                            if (MonoSingleton<Kimura>.Instance.Challenge == null ||
-                                MonoSingleton<Kimura>.Instance.Challenge.SessionId != challenge.SessionId)
+                            if (MonoSingleton<Kimura>.Instance.Challenge != null &&
+                                MonoSingleton<Kimura>.Instance.Challenge.SessionId == challenge.SessionId)
                             {
                                 if (challenge.MessageState == ChallengeState.Reject)
                                 {
