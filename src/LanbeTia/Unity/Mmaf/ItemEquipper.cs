@@ -400,7 +400,10 @@ namespace LanbeTia.Unity.Mmaf
                     callback.Invoke(model);
                 }
                 else
+                {
                     Debug.LogError("No Model for : " + fileName);
+                    callback.Invoke(null);
+                }
             }, true);
         }
 
@@ -416,7 +419,8 @@ namespace LanbeTia.Unity.Mmaf
 
         private void AddItem(GameObject model, BodyPart part, EquipmentLayer layer)
         {
-            m_Switcher.AddEquipment(model, part, m_SkeletonRoot.transform, m_Skeleton, layer);
+            if(model != null)
+                m_Switcher.AddEquipment(model, part, m_SkeletonRoot.transform, m_Skeleton, layer);
         }
 
         private List<string> GetMaterialFiles(List<EquippableVariant> items)
@@ -637,6 +641,12 @@ namespace LanbeTia.Unity.Mmaf
                 {
                     SpawnMaterial(tattoos[j].Id + "_" + m_State.Body.Id, tattoos[j].Id, delegate(Material arg)
                     {
+                        if(arg == null)
+                        {
+                            callback.AttemptInvoke();
+                            return;
+                        }
+
                         string headSkin = GetHeadSkin(items[BodyPart.Head]);
                         Texture tattooTexture = arg.mainTexture;
                         AssignTattoo(m_Switcher.Equipped[BodyPart.Head].Find(obj => obj.name == headSkin), tattooTexture, callback);
@@ -653,9 +663,9 @@ namespace LanbeTia.Unity.Mmaf
                 Material material = obj.GetComponentInChildren<SkinnedMeshRenderer>().material;
                 // "_Tattoo" must be a texture property of the skin material's shader.
                 material.SetTexture("_Tattoo", texture);
-
-                callback.AttemptInvoke();
             }
+
+            callback.AttemptInvoke();
         }
 
         private void ApplyMouthguard(Dictionary<BodyPart, List<EquippableVariant>> items, GameObject head, string headID, string bodyID, Action callback)
@@ -752,10 +762,11 @@ namespace LanbeTia.Unity.Mmaf
             {
                 material.shader = Shader.Find(material.shader.name);
                 obj.GetComponent<SkinnedMeshRenderer>().material = material;
-                callback.AttemptInvoke();
             }
             else
                 Debug.LogError("Something was missing with belts: obj - " + obj + ", material - " + material);
+
+            callback.AttemptInvoke();
         }
 
         private string GetHeadSkin(List<EquippableVariant> items)
