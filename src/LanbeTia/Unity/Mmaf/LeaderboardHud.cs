@@ -99,9 +99,12 @@ namespace LanbeTia.Unity.Mmaf
 			var task = new Task(4, callback);
 			base.Transition(type, direction, task.Increment);
 
-			m_FighterPanel.Transition(type, direction, task.Increment);
-			m_TeamPanel.Transition(type, direction, task.Increment);
-			m_TabPanel.Transition(type, direction, task.Increment);
+			if (direction != TransitionDirection.Forward)
+			{
+				m_FighterPanel.Transition(type, direction, task.Increment);
+				m_TeamPanel.Transition(type, direction, task.Increment);
+				m_TabPanel.Transition(type, direction, task.Increment);
+			}
 
 			// When entering the screen we only want to allow the base HUD to setup the screen
 			// we do not want the data panel panels to animate in at the same time
