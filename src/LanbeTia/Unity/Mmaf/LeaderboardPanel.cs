@@ -227,10 +227,12 @@ namespace LanbeTia.Unity.Mmaf
                             // prize is shown.
                             CurrencyListSprites.ClearIndices();
 
-                            m_Reward.SetActive(true);
-
                             var currency = reward.Prizes.Find(p => p.Reward.IsCurrency());
-                            m_Reward.Initialise(currency.Reward, player.PercentRank, false);
+                            if (currency != null)
+                            {
+                                m_Reward.SetActive(true);
+                                m_Reward.Initialise(currency.Reward, player.PercentRank, false);
+                            }
                         }
                     }
                 }, task.Increment);
