@@ -339,11 +339,11 @@ namespace LanbeTia.Unity.Mmaf {
                 string location = MonoSingleton<SceneController>.Instance.Hud.GetType().Name;
 		        string flowType = isBundle ? "bundle" : "cash";
 
-                // The cast to int truncates any MicroPrice above int.MaxValue.
-                int gaPrice = (int)prod.MicroPrice;
+                // MicroPrice is kept at full range until it has been scaled down.
+                double microPrice = (double)prod.MicroPrice;
                 // Integer division by 10000 drops the remainder: a MicroPrice of 4990000 gives
                 // 499.
-                gaPrice = (int)((double)gaPrice / 10000d);
+                int gaPrice = (int)(microPrice / 10000d);
                 GameAnalytics.NewBusinessEventGooglePlay(prod.CurrencyCode, gaPrice, flowType, prod.ProductId, location, purchase.Receipt, purchase.Signature);
                 
                 // Dividing again by 100 gives major units for Adjust: 499 becomes 4.99.
