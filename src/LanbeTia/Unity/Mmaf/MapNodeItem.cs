@@ -63,6 +63,10 @@ namespace LanbeTia.Unity.Mmaf
                    ToggleSelected(selected && !complete);
                 });
             }
+            else
+            {
+                m_IsSelected = data.Id == GameState.Fighter.Story.Current && !complete;
+            }
         }
 
         public override void ToggleSelected(bool state)
