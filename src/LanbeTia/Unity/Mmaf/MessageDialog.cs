@@ -82,7 +82,7 @@ namespace LanbeTia.Unity.Mmaf
             }
 
             // Re-read after claiming; AddRange and Reverse then change this list in place, and it
-            // is the fighter's own list, not a copy.
+            // is a copy of the fighter's list, not the list itself.
             m_Messages = GameState.Fighter.Messages.Messages;
             m_Messages.AddRange(GameState.User.Messages.Messages);
             // Reversed so the newest messages come first, assuming both source lists store the
