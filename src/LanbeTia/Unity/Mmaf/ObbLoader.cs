@@ -31,6 +31,7 @@ namespace LanbeTia.Unity.Mmaf
 
             if (!paused && m_WaitingForResume)
             {
+                m_WaitingForResume = false;
                 OnComplete();
             }
         }
@@ -109,6 +110,7 @@ namespace LanbeTia.Unity.Mmaf
                 {
                     // The downloaded bytes are written to the exact path the file check looks for,
                     // so the next launch skips the download.
+                    Directory.CreateDirectory(m_ObbRootPath);
                     File.WriteAllBytes(m_ObbFilePath, www.bytes);
                     LoadObbFromStorage();
                 }
