@@ -53,9 +53,9 @@ namespace LanbeTia.Unity.Mmaf
 				
 				if(secondary.Attribute != SecondaryType.None)
 				{
-					// Combo offences reinitialise only when CurrentIndex is at or past the target
-					// count.
-					if(secondary.Attribute != SecondaryType.Combo || CurrentIndex >= Targets.Count)
+					// Combo offences reinitialise only when CurrentIndex is at the last
+					// target.
+					if(secondary.Attribute != SecondaryType.Combo || CurrentIndex + 1 >= Targets.Count)
 					{
 						offenseItem.Initialise(offenseSkill);
 						// Critical and combo secondaries are excluded from the short perk effect
