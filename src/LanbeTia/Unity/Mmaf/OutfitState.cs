@@ -30,6 +30,7 @@ namespace LanbeTia.Unity.Mmaf
             // The map is copied, so equipping on the copy leaves the source outfit alone.
             m_Equipment = state.m_Equipment.Clone<EquipmentLayer, EquippableVariant>();
             m_Id = state.Id;
+            UpdateDeserialisedIds();
         }
 
         public bool Matches(OutfitState state)
@@ -101,14 +102,19 @@ namespace LanbeTia.Unity.Mmaf
 
         public void Clear()
         {
-            // Throws when either Hands or LegInner is empty. The id list is not refreshed here.
-            var hands = m_Equipment[EquipmentLayer.Hands];
-            var shorts = m_Equipment[EquipmentLayer.LegInner];
-            m_Equipment = new Dictionary<EquipmentLayer, EquippableVariant>
+            // Keeps the Hands and LegInner items when present, then refreshes the id list.
+            var hands = GetItem(EquipmentLayer.Hands);
+            var shorts = GetItem(EquipmentLayer.LegInner);
+            m_Equipment = new Dictionary<EquipmentLayer, EquippableVariant>();
+            if (shorts != null)
             {
-                {EquipmentLayer.LegInner, shorts },
-                {EquipmentLayer.Hands, hands }
-            };
+                m_Equipment.Add(EquipmentLayer.LegInner, shorts);
+            }
+            if (hands != null)
+            {
+                m_Equipment.Add(EquipmentLayer.Hands, hands);
+            }
+            UpdateDeserialisedIds();
         }
 
 		private void UpdateDeserialisedIds()
