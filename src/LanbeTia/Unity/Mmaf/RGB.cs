@@ -22,12 +22,12 @@ namespace LanbeTia.Unity.Mmaf
 			var bChar = Mathf.Clamp(colour.b, 0f, 1f)*255.0f;
 			var aChar = Mathf.Clamp(colour.a, 0f, 1f)*255.0f;
 
-			// The high digit is floored and the low digit rounded, e.g. 0.5 gives 127.5,
-			// floor(127.5/16) = 7 and round(127.5) % 16 = 0, so "70".
-			var r1 = ToHex(Mathf.FloorToInt(rChar/16f)); var r2 = ToHex(Mathf.RoundToInt(rChar)%16);
-			var g1 = ToHex(Mathf.FloorToInt(gChar/16f)); var g2 = ToHex(Mathf.RoundToInt(gChar)%16);
-			var b1 = ToHex(Mathf.FloorToInt(bChar/16f)); var b2 = ToHex(Mathf.RoundToInt(bChar)%16);
-			var a1 = ToHex(Mathf.FloorToInt(aChar/16f)); var a2 = ToHex(Mathf.RoundToInt(aChar)%16);
+			// Each channel is rounded once and then split into two digits, e.g. 0.5 gives 127.5,
+			// round(127.5) = 128, so "80".
+			var r1 = ToHex(Mathf.RoundToInt(rChar)/16); var r2 = ToHex(Mathf.RoundToInt(rChar)%16);
+			var g1 = ToHex(Mathf.RoundToInt(gChar)/16); var g2 = ToHex(Mathf.RoundToInt(gChar)%16);
+			var b1 = ToHex(Mathf.RoundToInt(bChar)/16); var b2 = ToHex(Mathf.RoundToInt(bChar)%16);
+			var a1 = ToHex(Mathf.RoundToInt(aChar)/16); var a2 = ToHex(Mathf.RoundToInt(aChar)%16);
 
 			return "#" + r1 + r2 + g1 + g2 + b1 + b2 + a1 + a2;
 		}
@@ -155,8 +155,8 @@ namespace LanbeTia.Unity.Mmaf
 			{ TokenColour.Red, Normalise(152, 2, 2) },
 			{ TokenColour.Yellow, Normalise(216, 153, 0) },
 			{ TokenColour.Green, Normalise(26, 110, 22) },
-			{ TokenColour.LightGrey, Normalise(33, 33, 33) },
-			{ TokenColour.DarkGrey, Normalise(132, 132, 132) }
+			{ TokenColour.LightGrey, Normalise(132, 132, 132) },
+			{ TokenColour.DarkGrey, Normalise(33, 33, 33) }
 		};
 
 		private static readonly Dictionary<Colour, Color> RgbColours = new Dictionary<Colour, Color>
