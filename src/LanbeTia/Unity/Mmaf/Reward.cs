@@ -242,7 +242,8 @@ namespace LanbeTia.Unity.Mmaf
         }
 
         /// <summary>
-        /// A user-level reward is recorded once in the user inventory and applied to every fighter.
+        /// A user-level reward is recorded once in the user inventory and applied to every fighter;
+        /// currency goes to the user's wallet once.
         /// If the given fighter is not among the user's fighters, only that fighter gets it and
         /// nothing is recorded.
         /// </summary>
@@ -258,9 +259,16 @@ namespace LanbeTia.Unity.Mmaf
                 {
                     user.Inventory.Add(m_Id);
                     var fighters = user.Fighters;
-                    for (int i = 0; i < fighters.Count; i++)
+                    if (IsCurrency())
                     {
-                        AwardItem(user, fighters[i]);
+                        AwardItem(user, fighter);
+                    }
+                    else
+                    {
+                        for (int i = 0; i < fighters.Count; i++)
+                        {
+                            AwardItem(user, fighters[i]);
+                        }
                     }
                 }
             }
@@ -339,8 +347,7 @@ namespace LanbeTia.Unity.Mmaf
         }
 
         /// <summary>
-        /// Applies the effect to a single fighter. Currency goes to the user's wallet, so a
-        /// user-level currency reward is added once per fighter.
+        /// Applies the effect to a single fighter. Currency goes to the user's wallet.
         /// </summary>
         private void AwardItem(UserProfile user, FighterProfile fighter)
         {
