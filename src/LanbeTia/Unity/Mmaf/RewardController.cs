@@ -11,6 +11,7 @@ namespace LanbeTia.Unity.Mmaf {
         private bool m_Loaded;
         private bool m_IsWinner;
         private bool m_WinSet;
+        private int m_Cycle;
 
         protected override AnimatorType ForcedAnimator {
             get { return AnimatorType.Rewards; }
@@ -30,6 +31,7 @@ namespace LanbeTia.Unity.Mmaf {
             if (!m_Loaded && m_Animator != null && m_Animator.runtimeAnimatorController != null) {
                 m_Loaded = true;
                 if (m_IsWinner && m_WinSet) {
+                    m_Cycle++;
                     Loop();
                 }
             }
@@ -45,6 +47,7 @@ namespace LanbeTia.Unity.Mmaf {
 
         private void Loop() {
             ApplyState();
+            int cycle = m_Cycle;
 
             // Waits for the current clip, scaled by Threshold, then half a second more, then picks
             // the next state and repeats.
@@ -53,7 +56,9 @@ namespace LanbeTia.Unity.Mmaf {
                     () => this.WaitFor(
                         0.5f,
                         () => {
-                            Loop();
+                            if (cycle == m_Cycle) {
+                                Loop();
+                            }
                         }
                         ),
                     Threshold
@@ -65,18 +70,9 @@ namespace LanbeTia.Unity.Mmaf {
             m_IsWinner = state;
             m_WinSet = true;
 
-            ApplyState();
-
-            // Calls itself again after each clip, so one call keeps choosing new states until the
-            // coroutines are stopped.
-            StartCoroutine(
-                OnAnimationFinished(
-                    () => {
-                        SetWinner(state);
-                    },
-                    Threshold
-                    )
-                );
+            // Starts a new Loop cycle; any earlier cycle ends after its current clip.
+            m_Cycle++;
+            Loop();
         }
 
         private IEnumerator OnAnimationFinished(Action callback, float modifier = 1) {
