@@ -117,7 +117,7 @@ namespace LanbeTia.Unity.Mmaf
 				// Streaks below 2 give nothing and are capped at 5, so each streak bonus is 0 to
 				// 25.
 				int winStreakBonus = (playerIsWinner ? greaterWinStreak : enemyWinStreak) * WinStreakPoints; //0-25
-				int lessWinStreakBonus = enemyWinStreak * WinStreakPoints; //0-25
+				int lessWinStreakBonus = (playerIsWinner ? enemyWinStreak : greaterWinStreak) * WinStreakPoints; //0-25
 
 				// Counts 8 turns for each completed round plus the turns of the current one. For
 				// example, 3 rounds ending on turn 4 gives 20.
