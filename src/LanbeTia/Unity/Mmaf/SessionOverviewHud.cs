@@ -214,9 +214,9 @@ namespace LanbeTia.Unity.Mmaf
                 {
                     var children = minigameRoot.GetChildren();
                     // The first child not named "Player" is treated as the opponent; if there is
-                    // none, opponent is null here.
+                    // none, the coach is shown as the right fighter.
                     var opponent = children.Find(t => t.name != "Player");
-                    return opponent.name;
+                    return opponent != null ? opponent.name : "Opponent";
                 }
             }
             return string.Empty;
