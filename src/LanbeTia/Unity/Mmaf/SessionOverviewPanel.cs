@@ -74,6 +74,7 @@ namespace LanbeTia.Unity.Mmaf
             else
             {
                 // Every other session type shows Info, then its objectives, then Time.
+                m_TxtTitle.text = string.Empty;
                 AddObjective().Initialise(session, SessionOverviewType.Info);
                 AddSessionObjectives(session.Objectives);
                 AddObjective().Initialise(session, SessionOverviewType.Time);
