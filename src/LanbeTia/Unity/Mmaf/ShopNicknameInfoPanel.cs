@@ -68,7 +68,7 @@ namespace LanbeTia.Unity.Mmaf {
                 string currentNickname = GameState.Fighter.Nickname.CurrentId;
                 bool equipped = currentNickname == nickname.Id;
 
-                m_RectLocked.SetActive(false);
+                m_RectLocked.SetActive(nickname.IsLocked());
                 m_BtnEquip.SetActive(nickname.IsOwned() && !equipped);
                 // Buy is offered only for nicknames that are neither owned nor locked; equip only
                 // for owned ones not already equipped.
