@@ -100,9 +100,8 @@ namespace LanbeTia.Unity.Mmaf
 
     public override void Transition(TransitionType type, TransitionDirection direction, System.Action callback)
     {
-      // Five parts are counted, but only four call back. Forward transitions add two increments by
-      // hand, so the callback fires as soon as the first two finish.
-      Task task = new Task(5, callback);
+      // Five parts call back. Forward transitions add two increments by hand, so they count seven.
+      Task task = new Task(direction == TransitionDirection.Forward ? 7 : 5, callback);
       base.Transition(type, direction, task.Increment);
       m_FilterPanel.Transition(type, direction, task.Increment);
       m_SkillPanel.Transition(type, direction, task.Increment);
