@@ -199,6 +199,10 @@ namespace LanbeTia.Unity.Mmaf
 			}, delegate
 			{
 				Debug.LogError("Fail Init");
+				if (this.m_Type == PollType.Init)
+				{
+					this.ChangePollType(PollType.Init);
+				}
 			});
 		}
 
@@ -263,6 +267,10 @@ namespace LanbeTia.Unity.Mmaf
 			}, delegate
 			{
 				Debug.LogError("Fail Init");
+				if (this.m_Type == PollType.Chosen)
+				{
+					this.ChangePollType(PollType.Chosen);
+				}
 			});
 		}
 
