@@ -79,7 +79,7 @@ namespace LanbeTia.Unity.Mmaf {
                 // Takes the first sponsor for this discipline; any later sponsors for the same
                 // discipline are only reached by the random pick.
                 var candidate = options.Find(s => s.Discipline == disciplines[i]);
-                if (!sponsorState.HasStarted(candidate.Id)) {
+                if (candidate != null && !sponsorState.HasStarted(candidate.Id)) {
                     return candidate;
                 }
                 else {
