@@ -208,6 +208,7 @@ namespace LanbeTia.Unity.Mmaf
 
             // Campaigns
             m_Campaigns = Prefs.GetDiscounts();
+            OnCampaignsUpdated();
         }
 
         /// <summary>
