@@ -209,6 +209,10 @@ namespace LanbeTia.Unity.Mmaf
 					// otherwise it is tried at once.
 					dialog.Closed += AttemptAddCurrentChampion;
 				}
+				else
+				{
+					AttemptAddCurrentChampion();
+				}
 			}
 			else
 			{
