@@ -22,6 +22,7 @@ namespace LanbeTia.Unity.Mmaf {
         private bool m_IsActive;
 
         private OnOffToggle m_OnOffToggle;
+        private bool m_FromTap;
 
         public ToggleSet ToggleSet { get { return m_Set; } }
         public bool Active { get { return m_IsActive; } }
@@ -46,9 +47,9 @@ namespace LanbeTia.Unity.Mmaf {
         public void SetToggle(bool state, bool fireEvent = true) {
 
             //Notify set
-            if(m_Set != null) {
-                // The requested state is ignored here; the set derives it from the interaction,
-                // whether it ended on the button, so calls without a tap use the last EventData.
+            if(m_Set != null && m_FromTap) {
+                // For taps the requested state is ignored here; the set derives it from the interaction,
+                // whether it ended on the button. Calls without a tap keep the requested state.
                 state = m_Set.NotifyToggleState(this, this.EventData);
             }
 
@@ -69,7 +70,12 @@ namespace LanbeTia.Unity.Mmaf {
         }
 
         private void OnTapEnd(Interaction eventData) {
-            SetToggle(!m_IsActive);
+            m_FromTap = true;
+            try {
+                SetToggle(!m_IsActive);
+            } finally {
+                m_FromTap = false;
+            }
         }
     }
 }

@@ -37,6 +37,7 @@ namespace LanbeTia.Unity.Mmaf {
         public void ResetSelection() {
             if(!m_AllowSwitchOff) {
                 m_Default.SetToggle(true, false);
+                ActiveToggle = m_Default;
             }
         }
 
