@@ -71,7 +71,7 @@ namespace LanbeTia.Unity.Mmaf {
                 ActiveToggle = btn;
 
 
-                if(was != null) {
+                if(was != null && was != btn) {
                     was.SetToggle(false);
                 }
             }
