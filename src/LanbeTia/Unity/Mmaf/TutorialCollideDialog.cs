@@ -249,10 +249,10 @@ namespace LanbeTia.Unity.Mmaf
         /// </summary>
         private void OnDefenceBroken()
         {
-            // Completes after the defence text exits and the "DefenceBreak" animation ends. The
-            // nested waits below run alongside these, and about two seconds after they start they
-            // also increment this task.
-            Task task = new Task(2, OnDefenceDestroyed);
+            // Completes after the defence text exits, the "DefenceBreak" animation ends and the
+            // nested waits finish. The nested waits below run alongside these, and about two
+            // seconds after they start they also increment this task.
+            Task task = new Task(3, OnDefenceDestroyed);
             m_FxTextDefence.Transition(TransitionType.Exit, TransitionDirection.Forward, task.Increment);
             m_Animation.Play("DefenceBreak", task.Increment);
             // A new highlight is spawned for the offence value change, since the earlier one was
