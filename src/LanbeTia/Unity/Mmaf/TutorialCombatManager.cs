@@ -169,6 +169,7 @@ namespace LanbeTia.Unity.Mmaf
 					{
 						this.m_Hud.HighlightOpponentSkill(j, true);
 						this.m_RightTurn.AddItem(list[i].Stamina);
+						break;
 					}
 				}
 			}
