@@ -58,10 +58,26 @@ namespace LanbeTia.Unity.Mmaf
             if (overrideButton != null)
             {
                 // Add the override at the beginning of the list
-                m_Buttons.RemoveAt(0);
+                if (m_Buttons.Count > 0)
+                {
+                    RectButton old = m_Buttons[0];
+                    old.tag = "Untagged";
+                    old.OnTap.End.RemoveListener(OnBtnEvent);
+                    old.OnDrag.Begin.RemoveListener(OnBtnEvent);
+                    m_Buttons.RemoveAt(0);
+                }
                 m_Buttons.Insert(0, overrideButton);
-                // Remove the old first button name and add new button
-                AddButton(m_Data.ButtonPaths[0]);
+                // Tag the new button and register its listener as AddButton does
+                PrefabSingleton<ButtonManager>.Instance.SetCurrentTag("Tutorial");
+                overrideButton.SetTag("Tutorial");
+                if (m_Data.Type == TutorialHandType.Swipe || m_Data.Type == TutorialHandType.DragDrop)
+                {
+                    overrideButton.OnDrag.Begin.AddListener(OnBtnEvent);
+                }
+                else if (m_Data.ButtonPaths.Count == 0 || !IsPathOptions(m_Data.ButtonPaths[0]))
+                {
+                    overrideButton.OnTap.End.AddListener(OnBtnEvent);
+                }
             }
 
             if (m_Buttons.Count > 0)
