@@ -385,12 +385,12 @@ namespace LanbeTia.Unity.Mmaf
 			int val = defaultValue;
 			if(!string.IsNullOrEmpty(json.String))
 			{
-				// TryParse sets val to 0 on failure, so the final return gives 0 here rather than
-				// defaultValue.
+				// TryParse sets val to 0 on failure, so val is restored to defaultValue afterwards.
 				if(int.TryParse(json.String, out val))
 				{
 					return val;
 				}
+				val = defaultValue;
 			}
 			else if(json.Kind == JObjectKind.Number)
 			{
@@ -409,11 +409,12 @@ namespace LanbeTia.Unity.Mmaf
 			float val = defaultValue;
 			if(!string.IsNullOrEmpty(json.String))
 			{
-				// As in ParseInt, a failed parse leaves val at 0, not defaultValue.
+				// As in ParseInt, a failed parse sets val to 0, so val is restored to defaultValue.
 				if(float.TryParse(json.String, out val))
 				{
 					return val;
 				}
+				val = defaultValue;
 			}
 			else if(json.Kind == JObjectKind.Number)
 			{
