@@ -274,6 +274,7 @@ namespace LanbeTia.Unity.Mmaf {
 			while (text.Length >= 16300) {
 				int chunkLength = MathsExtensions.Min(16300, text.Length);
 				int newLineChar = text.LastIndexOf('\n', chunkLength);
+				if (newLineChar < 0) break;
 				textChunks.Add(text.Substring(0, newLineChar));
 				text = text.Remove(0, newLineChar + 1);
 			}
