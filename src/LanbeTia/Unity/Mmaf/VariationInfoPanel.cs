@@ -53,7 +53,7 @@ namespace LanbeTia.Unity.Mmaf {
 
         public override void Transition(TransitionType type, TransitionDirection direction, System.Action callback) {
             base.Transition(type, direction, callback);
-            m_ColourPanel.Transition(type, direction, callback);
+            m_ColourPanel.Transition(type, direction, null);
         }
 
         protected virtual void RefreshDisplay() {
