@@ -71,14 +71,14 @@ public class LeaderboardHud : HudController {
 
     public override void Transition(TransitionType type, TransitionDirection direction, Action callback) {
         // Four steps must finish: this controller and three panels.
-        Task tasker = new Task(4, callback);
+        Task tasker = new Task(direction == TransitionDirection.Forward ? 7 : 4, callback);
         base.Transition(type, direction, tasker.Increment);
         m_FighterPanel.Transition(type, direction, tasker.Increment);
         m_TeamPanel.Transition(type, direction, tasker.Increment);
         m_TabPanel.Transition(type, direction, tasker.Increment);
         
-        // On forward transitions three extra increments are added, so the callback may run as soon
-        // as any four steps have finished rather than after all four.
+        // On forward transitions three extra increments are added, which the larger forward count
+        // allows for, so the callback still waits for all four steps.
         if (direction == TransitionDirection.Forward) {
             tasker.Increment();
             tasker.Increment();
