@@ -94,8 +94,8 @@ public class League : GameData {
 
     /// <summary>
     /// Gathers the tournaments by walking LinkedTournaments depth first from the start.
-    /// AddTournament skips tournaments already in the list, but the walk itself still recurses, so
-    /// a cycle in the links never ends.
+    /// AddTournament skips tournaments already in the list, and the walk does not revisit them, so
+    /// a cycle in the links ends.
     /// </summary>
     public void GetTournaments (List<Tournament> tournaments) {
 
@@ -118,7 +118,7 @@ public class League : GameData {
 
             var linked = tournaments.FindById(tournament.LinkedTournaments[i]);
 
-            if (linked != null) {
+            if (linked != null && !Tournaments.Contains(linked)) {
                 AddTournament(linked);
                 FindTournament(tournaments, linked);
             }
