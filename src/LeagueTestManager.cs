@@ -211,6 +211,9 @@ public class LeagueTestManager : MonoBehaviour
 			{
 				GameState.Fighter.Leagues.ClearTournament();
 			}
+
+			GUILayout.EndHorizontal();
+			return;
 		}
 
 		if(m_Info.HasWildCards)
