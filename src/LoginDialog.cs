@@ -51,7 +51,7 @@ public class LoginDialog : Dialog
 
         m_CreateState = m_Transform.FindComponent<LoginCreatePanel>("Creating");
         m_CreateState.OnAttemptLogin = Login;
-        m_CreateState.OnFail = () => SetState(LoginDialog.State.Question, m_QuestionState.ChosenQuestion);
+        m_CreateState.OnFail = () => SetState(LoginDialog.State.Question, m_CurrentState == LoginDialog.State.Merge ? m_QuestionState.ChosenQuestion : string.Empty);
     }
 
     protected override void Start()
