@@ -111,22 +111,25 @@ public class LoginStatePanel : MonoBehaviour
 
     private void HandleUserAuthentication(bool success)
     {
-        if (this == null)
+        // Social.localUser and UI objects must be touched on Unity's main thread.
+        PlayGamesHelperObject.RunOnGameThread(() =>
         {
-            return;
-        }
+            if (this == null)
+            {
+                return;
+            }
 
-        if (success)
-        {
-            // Social.localUser and UI objects must be touched on Unity's main thread.
-            PlayGamesHelperObject.RunOnGameThread(LoginUser);
-        }
-        else
-        {
-            ToggleActive(true);
-            m_TxtFail.SetActive(true);
-            m_TxtFail.text = "Unable to Sign in. Please try again.";
-        }
+            if (success)
+            {
+                LoginUser();
+            }
+            else
+            {
+                ToggleActive(true);
+                m_TxtFail.SetActive(true);
+                m_TxtFail.text = "Unable to Sign in. Please try again.";
+            }
+        });
     }
 
     private void LoginUser()
