@@ -12,6 +12,6 @@ public class MessageTilePanel : TilePanel<MessageTile>
     protected override void InitialiseTile(MessageTile tile, IGameData data, Rect pos)
     {
         base.InitialiseTile(tile, data, pos);
-        tile.SetOnDelete(Deleted);
+        tile.SetOnDelete(t => Deleted(t));
     }
 }
