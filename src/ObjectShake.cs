@@ -12,10 +12,11 @@ public class ObjectShake : MonoBehaviour
     /// </summary>
     private float m_Magnitude;
     /// <summary>
-    /// Rest position, captured in Awake and again at each StartShake. Every shake returns here when
+    /// Rest position, captured in Awake and again at each StartShake made while no shake is running. Every shake returns here when
     /// it ends.
     /// </summary>
     private Vector3 m_OrignalPos;
+    private bool m_Shaking;
     private float m_Duration;
     private float m_Speed;
 
@@ -46,15 +47,15 @@ public class ObjectShake : MonoBehaviour
     /// <param name="magnitude">The intensity of the shaking.</param>
     public void StartShake(float magnitude, Type type)
     {
-        // Calling this mid-shake captures the displaced position as the new rest point.
-        m_OrignalPos = transform.localPosition;
+        // Calling this mid-shake keeps the current rest point.
+        if (!m_Shaking) m_OrignalPos = transform.localPosition;
         m_Magnitude = magnitude;
         Shake(type);
     }
 
     public void StartShake(float magnitude, Type type, Vector3 direction)
     {
-        m_OrignalPos = transform.localPosition;
+        if (!m_Shaking) m_OrignalPos = transform.localPosition;
         m_Magnitude = magnitude;
         Shake(type);
     }
@@ -64,7 +65,7 @@ public class ObjectShake : MonoBehaviour
     /// </summary>
     public void StartShake(float magnitude, Type type, float duration, float speed)
     {
-        m_OrignalPos = transform.localPosition;
+        if (!m_Shaking) m_OrignalPos = transform.localPosition;
         m_Magnitude = magnitude;
         m_Duration = duration;
         m_Speed = speed;
@@ -76,6 +77,7 @@ public class ObjectShake : MonoBehaviour
     /// </summary>
     private void Shake(Type type)
     {
+        m_Shaking = true;
         // Coroutines are started by name so StopCoroutine with the same name can cancel a running
         // shake of that type. Shakes of different types are not stopped and can overlap.
         switch (type)
@@ -133,6 +135,7 @@ public class ObjectShake : MonoBehaviour
 
         // Snaps back so the last frame's offset is not left behind.
         transform.localPosition = m_OrignalPos;
+        m_Shaking = false;
     }
 
 
@@ -162,11 +165,13 @@ public class ObjectShake : MonoBehaviour
         }
 
         transform.localPosition = m_OrignalPos;
+        m_Shaking = false;
     }
 
     private IEnumerator DirectionalShake()
     {
         yield return null;
+        m_Shaking = false;
         
         transform.localPosition = m_OrignalPos;
     }
@@ -201,6 +206,7 @@ public class ObjectShake : MonoBehaviour
         }
 
         transform.localPosition = m_OrignalPos;
+        m_Shaking = false;
     }
 
     private IEnumerator ScaleUp(Vector3 scale)
