@@ -70,9 +70,9 @@ public class OffenceHolder
 			SecondaryEffect effect = this.CurrentResult.Offense().Secondary;
 			if(effect.Attribute != SecondaryType.None)
 			{
-				// A combo card is only redrawn once CurrentIndex reaches the target count, so a
+				// A combo card is only redrawn once CurrentIndex reaches the last target, so a
 				// combo keeps its face until its last hit; every other perk redraws at once.
-				if((effect.Attribute != SecondaryType.Combo) || ((effect.Attribute == SecondaryType.Combo) && (this.CurrentIndex >= this.Targets.Count)))
+				if((effect.Attribute != SecondaryType.Combo) || ((effect.Attribute == SecondaryType.Combo) && (this.CurrentIndex + 1 >= this.Targets.Count)))
 				{
 					offense.Initialise(newMove, null);
 					// Critical and combo perks get no short perk flash here; only other active
