@@ -65,13 +65,13 @@ public class OnboardingState : ISerialisable, IDeserialisable {
         if (json.Contains("removed")) {
             m_RemovedEventIds = json["removed"].ToListString();
         }
-        // IsComplete is not saved and stays false after loading until IncreaseCount reaches the
-        // limit again.
+        // IsComplete is not saved; it is recomputed from the loaded count and area.
         if (json.Contains("count")) {
             m_Count = json["count"].Int;
         }
         if (json.Contains("area")) {
             Area = json["area"].String.ParseEnum<TutorialArea>();
         }
+        IsComplete = m_Count > 0 && m_Count >= TutorialState.OnboardingMaxCounts[Area];
     }
 }
