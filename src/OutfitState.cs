@@ -31,13 +31,14 @@ public class OutfitState : GameData, ISerialisable, IDeserialisable
 
     /// <summary>
     /// Only equipment and id are copied. The name keeps its default, and the id list is rebuilt
-    /// from the copied equipment only on the next equip or unequip.
+    /// from the copied equipment.
     /// </summary>
     public OutfitState(OutfitState state)
         : this()
     {
         m_Equipment = state.m_Equipment.Clone();
         m_Id = state.Id;
+        UpdateDeserialisedIds();
     }
 
     #endregion // Constructor
@@ -107,19 +108,24 @@ public class OutfitState : GameData, ISerialisable, IDeserialisable
     }
 
     /// <summary>
-    /// Keeps only the hands and inner leg items. Both layers must be present or the lookups throw.
-    /// The id list is not rebuilt here.
+    /// Keeps only the hands and inner leg items, those that are present.
+    /// The id list is rebuilt here.
     /// </summary>
     public void Clear()
     {
-        var hand = m_Equipment[EquipmentLayer.Hands];
-        var kit = m_Equipment[EquipmentLayer.LegInner];
+        var hand = GetItem(EquipmentLayer.Hands);
+        var kit = GetItem(EquipmentLayer.LegInner);
 
-        m_Equipment = new Dictionary<EquipmentLayer, BrowseableVariant>()
+        m_Equipment = new Dictionary<EquipmentLayer, BrowseableVariant>();
+        if (kit != null)
         {
-            {EquipmentLayer.LegInner, kit},
-            {EquipmentLayer.Hands, hand}
-        };
+            m_Equipment.Add(EquipmentLayer.LegInner, kit);
+        }
+        if (hand != null)
+        {
+            m_Equipment.Add(EquipmentLayer.Hands, hand);
+        }
+        UpdateDeserialisedIds();
     }
 
     #endregion // Methods
@@ -173,11 +179,13 @@ public class OutfitState : GameData, ISerialisable, IDeserialisable
 
     public static OutfitState Clone(OutfitState state)
     {
-        return new OutfitState()
+        var clone = new OutfitState()
         {
             m_Equipment = state.m_Equipment.Clone(),
             m_Name = "Current"
         };
+        clone.UpdateDeserialisedIds();
+        return clone;
     }
 
     public static OutfitState Empty(int count)
