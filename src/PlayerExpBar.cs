@@ -52,7 +52,7 @@ public class PlayerExpBar : MonoBehaviour, IExpBar
             int prevFighterLvl = m_Level.Level;
             m_State.AddExp(exp);
             UpdateLevelInfo();
-            int levelAfterAdd  = m_Level.Level;
+            int levelAfterAdd  = m_State.Level + 1;
 
             // l is the level after adding; i runs from the previous level up to l - 1.
             for (int l = levelAfterAdd, i = prevFighterLvl; i < l; ++i)
