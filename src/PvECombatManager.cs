@@ -165,6 +165,7 @@ public class PvECombatManager : CombatManager
                 {
                     m_Hud.HighlightOpponentSkill(j, true);
                     m_RightTurn.AddItem(moveSkills[i].Stamina);
+                    break;
                 }
             }
         }
