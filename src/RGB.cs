@@ -91,8 +91,8 @@ public class RGB
             {TokenColour.Red,       Normalise(152,        2,        2,   255)},
             {TokenColour.Yellow,    Normalise(216,      153,        0,   255)},
             {TokenColour.Green,     Normalise( 26,      110,       22,   255)},
-            {TokenColour.LightGrey, Normalise( 33,       33,       33,   255)},
-            {TokenColour.DarkGrey,  Normalise(132,      132,      132,   255)},
+            {TokenColour.LightGrey, Normalise(132,      132,      132,   255)},
+            {TokenColour.DarkGrey,  Normalise( 33,       33,       33,   255)},
         };
 
         RgbColours = new Dictionary<Colour, Color>()
