@@ -158,6 +158,7 @@ public class AiBestResult : AiResult
         if (m_Remaining > 0)
         {
             m_IWon = true;
+            m_DamageDealt = m_Remaining + value - m_Skill.Value;
         }
 
         // With nothing to oppose it the attack lands in full: no remainder, damage equals value,
