@@ -178,8 +178,9 @@ public class Reward : GameData
             case RewardType.Move:
                 return GetReward<Skill>().Move.Name;
             case RewardType.Trophy:
-                // GetReward returns null for Trophy, so reading .Name here throws.
-                return GetReward<Trophy>().Name;
+                // GetReward returns null for Trophy, so the summary falls back to empty.
+                var trophy = GetReward<Trophy>();
+                return trophy != null ? trophy.Name : string.Empty;
             case RewardType.Equipment:
                 return GetReward<BrowseableVariant>().Product.Name;
             case RewardType.Area:
