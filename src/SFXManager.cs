@@ -280,7 +280,7 @@ public class SFXManager : PrefabSingleton<SFXManager>
     {
         // Resets the flag so the next TimerBeep can start the loop again.
         m_AllowBeep = true;
-        Audio.Instance.DeleteSound(Audio.Type.SFX, "LockCountdown_5sec_001");
+        Audio.Instance.DeleteSound(Audio.Type.SFX, "lockcountdown_5sec_001");
     }
 
     public void PlayButtonSfx(ButtonSfx type)
