@@ -26,7 +26,7 @@ public class SceneCam : MonoBehaviour, ILateUpdate
 
         m_Gyro = GetComponentInChildren<GyroCamera>();
         m_Camera = GetComponentInChildren<Camera>();
-        m_Gyro.enabled = false;
+        if (m_Gyro != null) m_Gyro.enabled = false;
         ToggleAnimating(false);
     }
 
@@ -77,6 +77,8 @@ public class SceneCam : MonoBehaviour, ILateUpdate
         base.transform.Create<MoveTween>(time, EaseType.QuadIn).Initialise(endPos, MoveType.World);
         transform.Create<RotateTween>(time, delegate
         {
+            m_Position = endPos;
+            m_LookAt = endLookAt;
             // The callback runs before control returns to LateUpdate, and it must not be null.
             callback();
             ToggleAnimating(false);
