@@ -52,7 +52,7 @@ public static class ScrollUtility
         if (!pos.x.IsInRange(min.x, 0))
             scale.x = ComputeScale(pos.x, min.x, max.x, overflow.x);
 
-        if (!pos.y.IsInRange(min.y, 0))
+        if (!pos.y.IsInRange(min.y, max.y))
             scale.y = ComputeScale(pos.y, min.y, max.y, overflow.y);
 
         return scale;
