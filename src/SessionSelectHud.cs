@@ -70,6 +70,11 @@ public class SessionSelectHud : HudController
 
             PrefabSingleton<Dialogger>.Instance.OnboardingEvent(TutorialArea.SessionSelect);
 
+            if (enableInput)
+            {
+                MonoSingleton<ButtonManager>.Instance.ToggleInput(true);
+            }
+
             AttemptInvoke(callback);
         });
 
