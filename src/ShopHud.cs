@@ -300,7 +300,7 @@ public class ShopHud : PanelController
 			else if(bundle != null)
 			{
 				// Forced layers cannot be left empty, so the saved item for that layer is put back
-				// before the unequip call.
+				// instead of unequipping it.
 				CustomiseState customisation = GameState.Fighter.Customisation;
 				foreach(BrowseableVariant bundleVariant in bundle.Contents)
 				{
@@ -309,7 +309,10 @@ public class ShopHud : PanelController
 					{
 						m_State.EquipItem(customisation.GetCurrentItem(layer));
 					}
+					else
+					{
                     m_State.UnequipItem(bundleVariant.Equipment.Layer);
+					}
                 }
 			}
 		}
