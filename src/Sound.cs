@@ -148,7 +148,7 @@ public class Sound : MonoBehaviour
     {
         float startTime = Time.time;
         float endTime = startTime + speed;
-        float startVolume = Volume;
+        float startVolume = m_Source.volume;
         float currentVolume = startVolume;
 
         // A speed of 0 or less skips the loop and never sets the end volume, but the callback
