@@ -179,6 +179,10 @@ public class SpectateCombatManager : CombatManager
 			}
 		}, () => {
 			Debug.LogError("Fail Init");
+			if (m_Type == PollType.Init)
+			{
+				ChangePollType(PollType.Init);
+			}
 		});
 	}
 
@@ -244,6 +248,10 @@ public class SpectateCombatManager : CombatManager
 			CheckLocks();
 		}, () => {
 			Debug.LogError("Fail Init");
+			if (m_Type == PollType.Chosen)
+			{
+				ChangePollType(PollType.Chosen);
+			}
 		});
 	}
 
