@@ -103,7 +103,7 @@ public class SponsorData : ScriptableObject
 	/// </summary>
 	public Sponsor GetNewSponsor ()
 	{
-		var active = GetSponsors ( GameState.Fighter.Sponsors.Active );
+		var active = GetActive ();
 		var stateIds = GameState.Fighter.Sponsors.GetActiveAndRecentIds ();
 
 		var level = GameState.Fighter.State.Level;
