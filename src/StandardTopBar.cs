@@ -151,7 +151,7 @@ public class StandardTopBar : TopBar
     public override bool OnGoBack()
     {
         // Escape from friend list
-        if (m_FriendPanel.IsActive)
+        if (m_FriendPanel != null && m_FriendPanel.IsActive)
         {
             m_FriendPanel.OnBtnBack(null);
             return true;
