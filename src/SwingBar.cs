@@ -144,7 +144,7 @@ public class SwingBar : Minigame
         var size = sinFloat;
         // Amplitude is half the bar minus the full slider height, e.g. bar 400 and slider 40 gives
         // a swing of plus or minus 160.
-        size *= m_BarSize - m_Slider.sizeDelta.y;
+        size *= m_BarSize - m_Slider.sizeDelta.y * m_Slider.localScale.y;
 
         var pos = m_Slider.anchoredPosition;
         pos.y = size;
@@ -213,7 +213,7 @@ public class SwingBar : Minigame
             var targetMax = m_Target.anchoredPosition.y + halfTargetHeight;
             var targetMin = m_Target.anchoredPosition.y - halfTargetHeight;
 
-            var halfSliderHeight = m_Slider.sizeDelta.y * 0.5f;
+            var halfSliderHeight = m_Slider.sizeDelta.y * m_Slider.localScale.y * 0.5f;
 
             var sliderMax = m_Slider.anchoredPosition.y + halfSliderHeight;
             var sliderMin = m_Slider.anchoredPosition.y - halfSliderHeight;
