@@ -29,8 +29,8 @@ public class TapToFill : Minigame
 
         m_Targets = transform.FindComponents<TargetZone>("Targets");
 
-        // Handlers are attached here and TimerComplete again in Initialise, so each Initialise
-        // adds one more timeout call.
+        // Handlers are attached here; Initialise reattaches TimerComplete, so only one timeout
+        // call stays attached.
         m_Targets.ForEach(t => t.TimerComplete += OnZoneTimerComplete);
         m_Targets.ForEach(t => t.Tapped += OnTargetTap);
     }
@@ -40,6 +40,7 @@ public class TapToFill : Minigame
         base.Initialise(hud, session);
 
         m_Targets.ForEach(t => t.Initialise(m_ZoneTime));
+        m_Targets.ForEach(t => t.TimerComplete -= OnZoneTimerComplete);
         m_Targets.ForEach(t => t.TimerComplete += OnZoneTimerComplete);
 
         m_GoalTaps = m_MinTaps;
