@@ -447,9 +447,9 @@ public abstract class TilePanel<T> : HudPanel where T : MonoBehaviour, ITile
         {
             // Instant and silent transition.
             var cgroup = m_ContentInfo.GetComponent<CanvasGroup>();
-            // Without an animator, the info content is left visible after an exit and hidden after
+            // Without an animator, the info content is hidden after an exit and visible after
             // an enter.
-            cgroup.alpha = type == TransitionType.Exit ? 1f : 0f;
+            cgroup.alpha = type == TransitionType.Exit ? 0f : 1f;
             callback.AttemptInvoke();
         }
         else
