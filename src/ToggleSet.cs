@@ -92,6 +92,10 @@ public class ToggleSet : MonoBehaviour
 				old.SetToggle(false);
 			}
 		}
+		else if(ActiveToggle == btn)
+		{
+			ActiveToggle = null;
+		}
 		
 		return onButton;
 	}
