@@ -264,6 +264,9 @@ public class TutorialCombatManager : CombatManager
 					case TutorialEffect.None:
 						dialog.SetButtonTags();
 						break;
+					case TutorialEffect.Cards:
+						ChainEffect(TutorialCardFx.Standard, false);
+						break;
 					case TutorialEffect.Secondaries:
 						ChainEffect(TutorialCardFx.Perk, false);
 						break;
@@ -631,11 +634,12 @@ public class TutorialCombatManager : CombatManager
 			for (int s = 0; s < available.Count; s++)
 			{
 				// Compares by reference, so only the exact skill objects in the HUD match. A pick
-				// can match and highlight more than one unselected card with the same skill.
+				// highlights only the first unselected card with the same skill.
 				if ((object)skills[i] == (object)available[s].Skill && !available[s].IsSelected)
 				{
 					m_Hud.HighlightOpponentSkill(s, true);
 					m_RightTurn.AddItem(skills[i].Stamina);
+					break;
 				}
 			}
 		}
