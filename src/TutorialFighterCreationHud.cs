@@ -36,7 +36,7 @@ public class TutorialFighterCreationHud : FighterCreationHud
 		m_BtnContinue.OnTap.End.AddListener(OnBtnContinue);
 		m_BtnSpinner.OnTap.Begin.AddListener(OnFighterTap);
 		m_BtnSpinner.OnDrag.Hold.AddListener(OnFighterDrag);
-		m_BtnFinish.OnTap.End.AddListener(base.OnBtnFinish);
+		m_BtnFinish.OnTap.End.AddListener(OnBtnFinish);
 	}
 
 	protected override void Start()
