@@ -128,8 +128,9 @@ public class UsernameStatePanel : MonoBehaviour
             
             m_FoundQuestion = string.Empty;
             
-            // The check sends the untrimmed Username, not the trimmed text that was validated.
-            MonoSingleton<Kimura>.Instance.CheckUsername(Username,
+            // The check sends the trimmed text that was validated.
+            string username = Username.Trim();
+            MonoSingleton<Kimura>.Instance.CheckUsername(username,
                 delegate (string question, string id)
                 {
                     if (this != null)
@@ -143,7 +144,7 @@ public class UsernameStatePanel : MonoBehaviour
                         m_Attempting.SetActive(false);
                         m_Found.SetActive(true);
 
-                        m_TxtUsername.text = "The Username:\n" + Username;
+                        m_TxtUsername.text = "The Username:\n" + username;
                     }
 
                 }, delegate ()
