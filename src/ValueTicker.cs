@@ -30,6 +30,7 @@ public class ValueTicker : MonoBehaviour
 
         // The Text must hold an integer at Awake, or Int32.Parse throws.
         m_Current = Int32.Parse(m_Text.text);
+        m_Goal = m_Current;
     }
 
     public void ChangeValue(int goal, bool instant = false)
@@ -41,6 +42,7 @@ public class ValueTicker : MonoBehaviour
             if(m_Current != m_Goal)
             {
                 m_Current = m_Goal;
+                m_Text.text = m_Current.ToString();
             }
             
             StopAllCoroutines();
