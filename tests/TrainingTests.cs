@@ -300,6 +300,24 @@ namespace Mmaf.Tests
         }
 
         [Fact]
+        public void LeavingTheDotToDotPlayAreaBeforeTheFirstDotIsNoFail()
+        {
+            var sessions = Trainee.ToSessions(Trainee.ToGym(TestGame.Start(save: Trainee.Save(10, true, MinigamesOpen))), "td2", new List<string>());
+            Trainee.Tap(Trainee.Node(sessions, "ms2"));
+            TestGame.Screen<SessionOverviewHud>().OnBtnTrain(null);
+            var hud = TestGame.Screen<TrainingMinigameHud>(40);
+            Trainee.Begin(hud);
+            DotToDot game = Object.FindObjectsOfType<DotToDot>().First(g => g.Pressable);
+
+            // A touch lands in the play area and lifts before it reaches the first dot: the
+            // pattern waits for the next touch, with no fail holding the input back.
+            game.OnBtnPlayAreaEnter(null);
+            game.OnBtnPlayAreaExit(null);
+            Assert.True(game.Pressable, "the touch failed the pattern");
+            Assert.Equal("", TestGame.Exceptions);
+        }
+
+        [Fact]
         public void ASparringFightFoughtToItsEndGivesItsExpAndGoesBackToTheSessions()
         {
             // Boxing's first session, ss1, is fought as the tutorial's sparring fight: a coin toss
