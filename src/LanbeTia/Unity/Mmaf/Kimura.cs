@@ -1373,9 +1373,15 @@ namespace LanbeTia.Unity.Mmaf
         JsonObject jsonObject = response.DataAsText.ParseJson();
         JsonObject json = jsonObject["data"];
         // An accept that arrives when the challenge is gone or in an unexpected state is logged. A
-        // session id mismatch is logged too. The state is still set to Accepted in both cases.
+        // session id mismatch is logged too. A challenge that is gone goes to fail; otherwise the
+        // state is still set to Accepted.
         if (this.Challenge == null || this.Challenge.CurrentState != ChallengeState.Request && this.Challenge.CurrentState != ChallengeState.Requesting && this.Challenge.CurrentState != ChallengeState.Joining)
           this.Log(2, "server-accept-challenge-success-cancel", true, true, true);
+        if (this.Challenge == null)
+        {
+          fail.AttemptInvoke();
+          return;
+        }
         this.Challenge.SetState(ChallengeState.Accepted);
         // The player index from the reply decides which side this client is in the match.
         this.Challenge.SetIndex(json["player"].Int);
