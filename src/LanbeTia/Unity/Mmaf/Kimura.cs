@@ -2315,7 +2315,7 @@ namespace LanbeTia.Unity.Mmaf
     public void SendFriendAccept(FriendMessage message, Action callback)
     {
       // Accept and reject retry on failure by calling themselves again with no limit or delay.
-      // While sending is blocked this recurses at once.
+      // While sending is blocked they only log and do not retry.
       Action fail = (Action) (() => this.SendFriendAccept(message, callback));
       if (Kimura.AllowSend)
       {
@@ -2326,7 +2326,7 @@ namespace LanbeTia.Unity.Mmaf
         CanvasSingleton<Server>.Instance.PostFriendAccept(message.FriendId, message.Serialise(), (Action<HTTPResponse>) (resp => this.SentFriendAccept(resp, callback, failAction)), failAction);
       }
       else
-        fail.AttemptInvoke();
+        this.Log(2, "server-locked", true, true, true);
     }
 
     public void SentFriendAccept(HTTPResponse response, Action callback, Action fail)
@@ -2355,7 +2355,7 @@ namespace LanbeTia.Unity.Mmaf
         CanvasSingleton<Server>.Instance.PostFriendReject(message.FriendId, message.Serialise(), (Action<HTTPResponse>) (resp => this.SentFriendReject(resp, callback, failAction)), failAction);
       }
       else
-        fail.AttemptInvoke();
+        this.Log(2, "server-locked", true, true, true);
     }
 
     private void SentFriendReject(HTTPResponse response, Action callback, Action fail)
