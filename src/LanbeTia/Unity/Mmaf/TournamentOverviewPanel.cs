@@ -104,10 +104,10 @@ namespace LanbeTia.Unity.Mmaf
                 // Calc inverted index and get reward for that rank
                 int invertedIndex = m_Rewards.Count - i;
                 TournamentReward tReward = tournament.GetReward(invertedIndex);
-                // Only the first currency prize of each tier is shown; a tier with none, or a
-                // place with no tier, throws here.
+                // Only the first currency prize of each tier is shown, and a tier with none is
+                // left as it is; a place with no tier throws here.
                 Prize prize = tReward.Prizes.Find(p => p.Reward.IsCurrency());
-                m_Rewards[i].Initialise(prize.Reward, invertedIndex, true);
+                if (prize != null) { m_Rewards[i].Initialise(prize.Reward, invertedIndex, true); }
             }
 
             // Set the tournament's name 
