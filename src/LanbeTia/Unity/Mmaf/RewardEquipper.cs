@@ -255,6 +255,12 @@ namespace LanbeTia.Unity.Mmaf
 
 			SpawnModel( modelBundle, modelName, m_SkinColour, materialName, model =>
 			{
+				if ( model == null )
+				{
+					callback.AttemptInvoke();
+					return;
+				}
+
 				// The callback runs only after two signals: the tattoo step, and the head-material
 				// step. Each branch below sends exactly one of them.
 				Task task = new Task( 2, () =>
@@ -301,7 +307,7 @@ namespace LanbeTia.Unity.Mmaf
 			{
 				// The black backface inner shell is added for every part except the head, unless
 				// the head material name contains the item id.
-				if ( m_BodyPart != BodyPart.Head || materialName.Contains( m_Item.Id ) )
+				if ( model != null && ( m_BodyPart != BodyPart.Head || materialName.Contains( m_Item.Id ) ) )
 				{
 					SpawnInsideModel( model );
 				}
@@ -318,7 +324,10 @@ namespace LanbeTia.Unity.Mmaf
 			string materialName = GetEquipmentMaterialName();
 			SpawnModel( modelSuffix, modelName, m_Item.Id, materialName, model =>
 			{
-				AddToSwitcher( model );
+				if ( model != null )
+				{
+					AddToSwitcher( model );
+				}
 				callback.AttemptInvoke();
 			} );
 		}
@@ -356,9 +365,10 @@ namespace LanbeTia.Unity.Mmaf
 				}
 				else
 				{
-					// When the model is missing the callback never runs, so the build chain stops
-					// here.
+					// When the model is missing the callback gets null, so the build chain still
+					// finishes without it.
 					UnityEngine.Debug.LogError( "No Model for : " + modelName );
+					callback.AttemptInvoke( null );
 				}
 			}, true );
 		}
