@@ -40,7 +40,7 @@ namespace LanbeTia.Unity.Mmaf {
 			if (!pos.x.IsInRange(min.x, 0)) {
 				scale.x = ComputeScale(pos.x, min.x, max.x, overflow.x);
 			}
-			if (!pos.y.IsInRange(min.y, 0)) {
+			if (!pos.y.IsInRange(min.y, max.y)) {
 				scale.y = ComputeScale(pos.y, min.y, max.y, overflow.y);
 			}
 			return scale;
