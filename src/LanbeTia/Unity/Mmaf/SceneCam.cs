@@ -69,6 +69,8 @@ namespace LanbeTia.Unity.Mmaf
 
          transform.Create <RotateTween> (time, () => 
          {
+            m_Position = endPos;
+            m_LookAt = endLookAt;
             callback.Invoke();
 
             // Animation ends only after the callback, and callback is invoked directly, so it must
