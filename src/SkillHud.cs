@@ -132,10 +132,9 @@ public class SkillHud : HudController
   }
   public override void Transition(TransitionType type, TransitionDirection direction, Action callback)
   {
-    // Five counts, but only four components report. On a forward transition the two extra
-    // increments push it past five, so the callback fires as soon as the four finish, or even
-    // before them.
-    var task = new Task(5, callback);
+    // Five components report; a forward transition adds two increments by hand, so it counts
+    // seven.
+    var task = new Task(direction == TransitionDirection.Forward ? 7 : 5, callback);
     base.Transition(type, direction, task.Increment);
 
     m_FilterPanel.Transition(type, direction, task.Increment);
