@@ -74,5 +74,16 @@ namespace Mmaf.Tests
             Assert.DoesNotContain(1, picks);
             Assert.All(picks, p => Assert.InRange(p, 0, 3));
         }
+
+        [Fact]
+        public void AnAttackThatBeatsABlockIsWorthWhatGetsPastIt()
+        {
+            TestGame.Start(save: Save);
+            // An attack of 12 against a block of 2: at best it wins and deals 10.
+            var best = new AiBestResult(Skill.Clone(Data.Instance.Skills.GetSkill("m3")), new List<Skill> { Skill.Clone(Data.Instance.Skills.GetSkill("m6")) });
+            best.Evaluate();
+            Assert.True(best.Won);
+            Assert.Equal(10, best.Damage);
+        }
     }
 }
