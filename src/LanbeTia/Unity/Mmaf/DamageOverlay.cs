@@ -21,6 +21,8 @@ namespace LanbeTia.Unity.Mmaf
 		}
 		public void UpdateOverlay(float alpha)
 		{
+			StopAllCoroutines();
+			this.StopTweens<FadeTween>();
 			m_Alpha = alpha;
 			m_Overlay.SetAlpha(alpha);
 
