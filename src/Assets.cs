@@ -227,7 +227,12 @@ public class Assets : MonoSingleton<Assets>
 	        callback(_.asset as T);
 
 			m_BundlesInUse.Remove(bundleName);
-			m_BundlesInUseByHost.Remove(host);
+			if (m_BundlesInUseByHost.ContainsKey(host))
+			{
+				m_BundlesInUseByHost[host].Remove(bundleName);
+				if (m_BundlesInUseByHost[host].Count == 0)
+					m_BundlesInUseByHost.Remove(host);
+			}
 	    });
 	}
 
