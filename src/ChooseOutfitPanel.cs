@@ -43,6 +43,7 @@ public class ChooseOutfitPanel : FighterCreationPanel
         // Switch the info panel to reflect the current selection.
         BrowseableVariant current = m_State.GetCurrentItem(EquipmentLayer.TorsoInner);
         m_InfoPanel.Initialise(current, ProductViewMode.Both);
+        m_CurrentPanel = m_TopsPanel;
 
         m_Fighter.ResetAnimation();     
     }
@@ -92,7 +93,7 @@ public class ChooseOutfitPanel : FighterCreationPanel
 
     private void OnColourSelected(BrowseableVariant variant, System.Action callback)
     {
-        // Applies to the last used panel, which is bottoms before any pick.
+        // Applies to the last used panel, which is tops before any pick.
         OnEquipmentSelected(variant.Product, m_CurrentPanel, callback, variant.Variation);
     }
 
