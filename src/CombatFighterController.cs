@@ -205,7 +205,7 @@ public class CombatFighterController : FighterController
             // Unlike PerformMove, this switches the avatar immediately and maps position 1 to the
             // fighter's own avatar.
             SetAvatar(pos <= 1 ? MyAvatar : AverageAvatar, true);
-            if (pos == 0)
+            if (pos <= 1)
             {
                 RotateFighter(m_StartRotation);
             }
