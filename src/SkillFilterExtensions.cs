@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using System.Linq;
 using LanbeTia.Unity.Mmaf;
@@ -185,7 +186,7 @@ public static class SkillFilterExtensions
     }
     /// <summary>
     /// Balancer values are stored as strings and parsed on every call. A malformed value makes
-    /// double.Parse throw, and parsing follows the current culture.
+    /// double.Parse throw.
     /// </summary>
     public static double CalculateWeight(this Skill skill, BalancerInfo info, bool includeBase = true, bool includeSecondary = true)
     {
@@ -194,19 +195,19 @@ public static class SkillFilterExtensions
         if (includeBase)
         {
             if (skill.Move.Category == Category.Offence)
-                weight = skill.Value * double.Parse(info.Damage);
+                weight = skill.Value * double.Parse(info.Damage, CultureInfo.InvariantCulture);
             else
-                weight = skill.Value * double.Parse(info.Defense);
+                weight = skill.Value * double.Parse(info.Defense, CultureInfo.InvariantCulture);
 
             // Multi-target moves add bonus A at two targets and A plus B at three. For example,
             // Value 10, Damage "2", A "1" and B "0.5" on a three-target offence move gives 20 + 1
             // + 0.5 = 21.5.
             if (skill.Move.Targets.Count >= 2)
             {
-                weight += double.Parse(info.Target.A);
+                weight += double.Parse(info.Target.A, CultureInfo.InvariantCulture);
 
                 if (skill.Move.Targets.Count == 3)
-                    weight += double.Parse(info.Target.B);
+                    weight += double.Parse(info.Target.B, CultureInfo.InvariantCulture);
             }
         }
         if (includeSecondary)
@@ -217,8 +218,8 @@ public static class SkillFilterExtensions
             {
                 // Info.Values must hold an entry for every non-None attribute used here, or the
                 // indexer throws before the switch runs.
-                var value_a = double.Parse(info.Values[effect.Attribute].A);
-                var value_b = double.Parse(info.Values[effect.Attribute].B);
+                var value_a = double.Parse(info.Values[effect.Attribute].A, CultureInfo.InvariantCulture);
+                var value_b = double.Parse(info.Values[effect.Attribute].B, CultureInfo.InvariantCulture);
 
                 switch (effect.Attribute)
                 {
