@@ -150,6 +150,11 @@ namespace Mmaf.Tests
             Assert.NotSame(currency, Dialogger.Instance.ActiveDialog);
             HubPath.CloseDialog();
 
+            // The Real tab leads with the sale bundle that is not bought yet.
+            TabTile real = currency.GetComponentsInChildren<TabTile>(true).First(t => t.Item != null && t.Item.Id == "real");
+            real.OnTapEnd(HubPath.Tap(real));
+            Assert.True(TestGame.RunUntil(() => currency.GetComponentsInChildren<CurrencyTile>(true).Any(t => t.Item != null && t.Item.Id == "cp2")), "cp2 is not shown");
+
             Assert.Equal(0, GameState.User.Hard.Current);
             Assert.Equal("", TestGame.Exceptions);
         }
