@@ -13,14 +13,14 @@ namespace LanbeTia.Unity.Mmaf
 				          };
 
 		/// <summary>
-		/// Each tile stores the delegate value Deleted holds at this moment. Reassigning Deleted
-		/// later does not reach tiles already initialised.
+		/// Each tile calls Deleted as it is when the tile is deleted, so a listener added later
+		/// still hears it.
 		/// </summary>
 		protected override void InitialiseTile(MessageTile tile, IGameData data, Rect pos, int index)
 		{
 			base.InitialiseTile(tile, data, pos, index);
 
-			tile.SetOnDelete(Deleted);
+			tile.SetOnDelete(t => Deleted(t));
 		}
 	}
 }
