@@ -283,6 +283,7 @@ namespace LanbeTia.Unity.Mmaf
 					{
 						m_Hud.HighlightOpponentSkill(j, true);
 						m_RightTurn.AddItem(toSelect[i].Stamina);
+						break;
 					}
 				}
 			}
