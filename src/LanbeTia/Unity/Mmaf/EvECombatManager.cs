@@ -142,6 +142,7 @@ namespace LanbeTia.Unity.Mmaf
 					{
 						m_Hud.HighlightOpponentSkill(j, true);
 						m_RightTurn.AddItem(toSelect[i].Stamina);
+						break;
 					}
 				}
 			}
@@ -167,6 +168,7 @@ namespace LanbeTia.Unity.Mmaf
 					{
 						m_Hud.HighlightPlayerSkill(j);
 						m_LeftTurn.AddItem(toSelectPlayer[i].Stamina);
+						break;
 					}
 				}
 			}
