@@ -87,6 +87,7 @@ public class EvECombatManager : CombatManager {
 				if(skillsR[i] == hudHandR[j].Skill && !hudHandR[j].IsSelected) {
 					m_Hud.HighlightOpponentSkill(j, true);
 					m_RightTurn.AddItem(skillsR[i].Stamina);
+					break;
 				}
 			}
 		}
@@ -102,6 +103,7 @@ public class EvECombatManager : CombatManager {
 				if(skillsL[i] == hudHandL[j].Skill && !hudHandL[j].IsSelected) {
 					m_Hud.HighlightPlayerSkill(j);
 					m_LeftTurn.AddItem(skillsL[i].Stamina);
+					break;
 				}
 			}
 		}
