@@ -64,6 +64,10 @@ namespace Mmaf.Tests
             Assert.Equal(950, GameState.User.Soft.Current);
             Assert.True(GameState.Fighter.Equipment.Has("eqp5"));
             Assert.Null(Dialogger.Instance.ActiveDialog);
+            var bar = shop.GetComponentInChildren<TopBar>();
+            Taps.Tap(Taps.Button(bar, "Bar/BtnBack"), bar.OnBtnBack);
+            TestGame.Screen<GymHud>();
+            Assert.Equal("eqp5", GameState.Fighter.Customisation.GetCurrentItem(EquipmentLayer.Hands).Id);
             Assert.Equal("", TestGame.Exceptions);
         }
 
