@@ -635,6 +635,7 @@ namespace LanbeTia.Unity.Mmaf
                             Log(1,"Selected opp skill = " + items[j].Skill.Move.Id);
                             m_Hud.HighlightOpponentSkill(j,false);
                             m_RightTurn.AddItem(m_OpponentChosen[i].Stamina);
+                            break;
                         }
                     }
                 }
