@@ -337,7 +337,7 @@ namespace LanbeTia.Unity.Mmaf
 			{
 				return;
 			}
-			// Each chosen skill marks every matching unselected HUD card and adds its stamina to
+			// Each chosen skill marks the first matching unselected HUD card and adds its stamina to
 			// that side's turn.
 			for (int i = 0; i < chosen.Count; i++)
 			{
@@ -356,6 +356,7 @@ namespace LanbeTia.Unity.Mmaf
 							this.m_Hud.HighlightOpponentSkill(j, true);
 							this.m_RightTurn.AddItem(chosen[i].Stamina);
 						}
+						break;
 					}
 				}
 			}
