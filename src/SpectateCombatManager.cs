@@ -338,6 +338,7 @@ public class SpectateCombatManager : CombatManager
 						m_Hud.HighlightOpponentSkill(j, true);
 						m_RightTurn.AddItem(chosen[i].Stamina);
 					}
+					break;
 				}
 			}
 		}
