@@ -567,6 +567,7 @@ public class PvPCombatManager : CombatManager
                     Log(1, "Selected opp skill = " + hudSkills[j].Skill.Move.Id);
                     m_Hud.HighlightOpponentSkill(j, false);
                     m_RightTurn.AddItem(m_OpponentChosen[i].Stamina);
+                    break;
                 }
             }
         }
