@@ -73,7 +73,7 @@ public class LoginDialog : Dialog
 
     private void OnCreate()
     {
-        string username = m_UsernameState.Username;
+        string username = m_UsernameState.Username.Trim();
         string question = m_QuestionState.ChosenQuestion;
         string answer = m_QuestionState.Answer.HashToMD5();
         
