@@ -270,6 +270,12 @@ public class RewardEquipper : MonoBehaviour
 
         SpawnModel( applyPartId, modelBundle, m_SkinColour, materialBundle, ( model )=>
         {
+            if( model == null )
+            {
+                callback.AttemptInvoke( );
+                return;
+            }
+
             // Waits on two steps, tattoo and eyes, each of which increments immediately when not
             // needed, before the part is registered.
             Task task = new Task( 2, ( ) =>
@@ -319,7 +325,7 @@ public class RewardEquipper : MonoBehaviour
         LoadModel( modelName, modelBundle, ( model ) =>
         {
             // Load Inside material
-            if( m_BodyPart != BodyPart.Head )
+            if( model != null && m_BodyPart != BodyPart.Head )
             {
                 SpawnInsideModel( model );
             }
@@ -375,13 +381,14 @@ public class RewardEquipper : MonoBehaviour
             if( loaded != null )
             {
                 // Applied to the loaded source asset, not the clone handed to the callback. If the
-                // load fails the callback is never called, so the build chain stops there.
+                // load fails the callback gets null, so the build chain still finishes.
                 loaded.hideFlags = HideFlags.HideAndDontSave;
                 callback.AttemptInvoke( Utilities.Clone( loaded ) );
             }
             else
             {
                 Debug.LogError( "No Model for : " + modelName );
+                callback.AttemptInvoke( null );
             }
         }, true );
     }
@@ -453,8 +460,11 @@ public class RewardEquipper : MonoBehaviour
 
     private void AddToSwitcher( GameObject model )
     {
-        model.SetLayerRecursively( gameObject.layer );
-        m_Switcher.AddEquipment( model, m_BodyPart, m_Skeleton.transform );
+        if( model != null )
+        {
+            model.SetLayerRecursively( gameObject.layer );
+            m_Switcher.AddEquipment( model, m_BodyPart, m_Skeleton.transform );
+        }
     }
 
     private BodyPart GetBodyPart( )
