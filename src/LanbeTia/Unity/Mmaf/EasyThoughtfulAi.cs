@@ -42,7 +42,7 @@ namespace LanbeTia.Unity.Mmaf
             {
                 double weightSum = 0;
                 // With no linked moves, the skill's own weight is its choice weight. In defence it
-                // is then divided by zero links, which gives infinity or NaN.
+                // takes the link count as one, so the score is its weight less itself, 0.
                 if (m_MyHolders[i].Linked.Count == 0)
                     weightSum = m_MyHolders[i].Weight;
 
@@ -57,7 +57,7 @@ namespace LanbeTia.Unity.Mmaf
                         weightSum += m_MyHolders[i].Linked[j].Weight;
                 }
                 if (State == Category.Defence)
-                    weightSum = weightSum / m_MyHolders[i].Linked.Count - m_MyHolders[i].Weight;
+                    weightSum = weightSum / Mathf.Max(1, m_MyHolders[i].Linked.Count) - m_MyHolders[i].Weight;
                 m_MyHolders[i].SetChoiceWeight(weightSum);
             }
             if (Utilities.GetRandomBool())
