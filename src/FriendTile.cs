@@ -26,6 +26,7 @@ public class FriendTile : Tile<FriendTileInfo> {
     private float           m_StatusWidth;
     private Sprite          m_OriginalAvatar;
     private Image           m_ImgAvatar;
+    private string          m_AvatarFighterId;
 
     #endregion
 
@@ -81,13 +82,14 @@ public class FriendTile : Tile<FriendTileInfo> {
 
             // The portrait is only reloaded when the current sprite's name differs from the
             // fighter id, so recycled tiles showing the same fighter skip the load.
+            m_AvatarFighterId = data.FighterId;
             if (m_ImgAvatar.sprite.name != data.FighterId) {
                 if (data.FacebookId == string.Empty) {
                     // Friends without a Facebook id get a rendered mugshot; a null sprite falls
                     // back to the portrait captured in Awake.
                     PrefabSingleton<Screenshotter>.Instance.LoadMugshot(
                         data.FighterId,
-                        (Sprite sprite) => m_ImgAvatar.sprite = sprite ?? m_OriginalAvatar
+                        (Sprite sprite) => { if (m_AvatarFighterId == data.FighterId) m_ImgAvatar.sprite = sprite ?? m_OriginalAvatar; }
                     );
                 } else {
                     // For Facebook friends the graph result is only logged and the portrait is
