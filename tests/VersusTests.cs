@@ -312,6 +312,40 @@ namespace Mmaf.Tests
         }
 
         [Fact]
+        public void ALateAcceptOfAnEarlierChallengeIsCancelledAndTheChallengeWaitingStaysOpen()
+        {
+            Player a = NewPlayer(), b = NewPlayer(), c = NewPlayer();
+            Create(b, "a", a);
+            Create(c);
+            Create(a, "a", b);
+            Server server = CanvasSingleton<Server>.Instance;
+            Func<Player, int> open = p => Call((ok, fail) => server.GetAllUnfinishedMatches(p.Id, ok, fail)).DataAsText.ParseJson()["data"].Count;
+
+            // A's earlier challenge to C still waits when A challenges B from the friends list.
+            var earlier = new ChallengeMessage(a.Id, a.Name, a.FighterId, string.Empty, ChallengeState.Request, c.Id, c.FighterId);
+            string old = Call((ok, fail) => server.PostChallenge(earlier.Serialise(), ok, fail)).DataAsText.ParseJson()["data"]["_id"].String;
+            FriendPanel panel = OpenFriends(ToGym(), FriendPanel.State.Friends);
+            Tiles(panel).Find(t => t.Item.UserId == b.Id).OnTapEnd(null);
+            var friend = (DialogFriend)CanvasSingleton<Dialogger>.Instance.ActiveDialog;
+            friend.OnBtnFight(Tap(friend, "BtnFight"));
+            Assert.True(TestGame.RunUntil(() => Kimura.Instance.Challenge != null && !string.IsNullOrEmpty(Kimura.Instance.Challenge.SessionId)), "challenge not sent");
+            string waiting = Kimura.Instance.Challenge.SessionId;
+
+            // C accepts the earlier one: A's device cancels that one and goes on waiting for B.
+            var accept = new ChallengeMessage(c.Id, c.Name, c.FighterId, string.Empty, ChallengeState.Accept, a.Id, a.FighterId, old);
+            Call((ok, fail) => server.PostChallengeAccept(old, accept.Serialise(), c.Fighter, ok, fail));
+            DateTime end = DateTime.UtcNow.AddSeconds(20);
+            while (open(c) > 0 && DateTime.UtcNow < end)
+            {
+                TestGame.Wait(1);
+            }
+            Assert.Equal(0, open(c));
+            Assert.Equal(1, open(b));
+            Assert.Equal(waiting, Kimura.Instance.Challenge.SessionId);
+            Assert.Equal("", TestGame.Exceptions);
+        }
+
+        [Fact]
         public void TheLobbyShowsThePlayersFullDeckByNameAndPairsTwoPlayersOfTheSameLeague()
         {
             // B's fighter has learned all ten skills to level 3 (4 cards each); its save holds no deck.
