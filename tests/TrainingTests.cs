@@ -318,6 +318,43 @@ namespace Mmaf.Tests
         }
 
         [Fact]
+        public void AGolfBarPowerTapNearTheSweetSpotScoresMostOfAFullHit()
+        {
+            // The accuracy zone is hit; the power zone (counter-clockwise, its sweet spot past its
+            // end) only in its last part, before the sweet spot: each such hit scores, per
+            // multiplier, at least half of the 8 between the minimum score (2) and a full hit (10).
+            var late = new List<float>();
+            PlaySessionToItsEnd("td1", "ms4", MinigamesOpen, () =>
+            {
+                var hud = TestGame.Screen<TrainingMinigameHud>(40);
+                Trainee.Begin(hud);
+                GolfBar game = Object.FindObjectsOfType<GolfBar>().First(g => g.Pressable);
+                Func<string, RectTransform> rect = path => game.transform.FindComponent<RectTransform>(path);
+                TestGame.RunUntil(() =>
+                {
+                    if (game.Pressable && hud.GameTimer.IsEnabled)
+                    {
+                        bool accuracy = rect("RingRoot/Ring/Accuracy").gameObject.activeSelf;
+                        RectTransform shown = rect(accuracy ? "RingRoot/Ring/Accuracy" : "RingRoot/Ring/Power");
+                        float start = shown.Find("Zone").localEulerAngles.z, zone = shown.FindComponent<Image>("Zone").fillAmount * 360;
+                        float middle = rect("RingRoot/Ring/SliderRoot/Slider").localEulerAngles.z + 5;
+                        if (accuracy ? middle > start - zone + 1 && middle < start - 1 : middle > start + 0.6f * zone && middle < start + zone - 1)
+                        {
+                            (int score, int multiplier) = (game.Score, game.Multiplier);
+                            hud.OnBtnInput(Trainee.Tap(hud.transform.FindComponent<RectButton>("BtnInput")));
+                            if (!accuracy) late.Add((game.Score - score) / (float)multiplier);
+                        }
+                    }
+                    return !hud.GameTimer.IsEnabled;
+                }, 20);
+                return Singleton<TrainingInfo>.Instance.Session.GetStarsAwarded(game.Score);
+            });
+
+            Assert.NotEmpty(late);
+            Assert.All(late, s => Assert.InRange(s, 4, 8));
+        }
+
+        [Fact]
         public void ASparringFightFoughtToItsEndGivesItsExpAndGoesBackToTheSessions()
         {
             // Boxing's first session, ss1, is fought as the tutorial's sparring fight: a coin toss
