@@ -450,15 +450,15 @@ namespace LanbeTia.Unity.Mmaf
       else if (response.StatusCode.ToEnum<StatusCode>() == StatusCode.Conflict)
       {
         this.Log(1, "server-login-success", true, true, true);
-        JsonObject jsonObject1 = response.DataAsText.ParseJson();
-        JsonObject jsonObject2 = jsonObject1["data"];
-        string String = jsonObject2["_id"].String;
+        JsonObject jsonObject = response.DataAsText.ParseJson();
+        JsonObject json = jsonObject["data"];
+        string id = json["_id"].String;
         // The question stays empty when the account has none, and the id comes second in the
         // callback.
         string question = string.Empty;
-        if (jsonObject2.Contains("question"))
-          question = jsonObject2["question"].String;
-        found.Invoke(question, String);
+        if (json.Contains("question"))
+          question = json["question"].String;
+        found.Invoke(question, id);
       }
       else
       {
@@ -502,9 +502,9 @@ namespace LanbeTia.Unity.Mmaf
       }
       else if (response.StatusCode.ToEnum<StatusCode>() == StatusCode.Conflict)
       {
-        JsonObject jsonObject1 = response.DataAsText.ParseJson();
-        JsonObject jsonObject2 = jsonObject1["data"];
-        this.Log(0, "A user with these details already exists with the username : " + jsonObject2["username"].String);
+        JsonObject jsonObject = response.DataAsText.ParseJson();
+        JsonObject json = jsonObject["data"];
+        this.Log(0, "A user with these details already exists with the username : " + json["username"].String);
         GameState.User.Network.SetState(AccountState.Guest);
         GameState.User.SetName("Guest", false);
         GameState.User.Email = string.Empty;
@@ -603,9 +603,9 @@ namespace LanbeTia.Unity.Mmaf
       if (response.StatusCode.ToEnum<StatusCode>() == StatusCode.Ok)
       {
         this.Log(0, "server-get-user-success", true, true, true);
-        JsonObject jsonObject1 = response.DataAsText.ParseJson();
-        JsonObject jsonObject2 = jsonObject1["data"];
-        UserProfile target = GameState.DeserialiseUser(jsonObject2);
+        JsonObject jsonObject = response.DataAsText.ParseJson();
+        JsonObject json = jsonObject["data"];
+        UserProfile target = GameState.DeserialiseUser(json);
         // The downloaded profile keeps the local account state and tokens, since the user data
         // reply does not replace them, and is checked for being logged in with them.
         NetworkState network = GameState.User.Network;
@@ -1322,13 +1322,13 @@ namespace LanbeTia.Unity.Mmaf
       {
         this.Log(0, "server-sent-challenge-success", true, true, true);
         JsonObject jsonObject = response.DataAsText.ParseJson();
-        string String = jsonObject["data"]["_id"].String;
+        string sessionId = jsonObject["data"]["_id"].String;
         // The handler is created only after the server assigns a session id. It starts in the
         // Requesting state.
         if (this.Challenge == null)
           this.Challenge = new ChallengeMessageHandler();
         this.Challenge.SetState(ChallengeState.Requesting);
-        this.Challenge.SetSession(String);
+        this.Challenge.SetSession(sessionId);
         callback.AttemptInvoke();
       }
       else if (response.StatusCode.ToEnum<StatusCode>() == StatusCode.Conflict)
@@ -1600,17 +1600,17 @@ namespace LanbeTia.Unity.Mmaf
         if (!json.Contains("android"))
           return;
         this.m_CheckedVersion = true;
-        string String = json["android"].String;
-        this.Log(0, "My version Android " + (object) versionInt + " : Server " + (object) String.GetVersionInt(), true, true, false);
-        int versionInt1 = String.GetVersionInt();
-        Game.ServerVersion = String;
-        Game.ServerVersionInt = versionInt1;
+        string serverVersion = json["android"].String;
+        this.Log(0, "My version Android " + (object) versionInt + " : Server " + (object) serverVersion.GetVersionInt(), true, true, false);
+        int serverVersionInt = serverVersion.GetVersionInt();
+        Game.ServerVersion = serverVersion;
+        Game.ServerVersionInt = serverVersionInt;
         // A server version notice is queued only when the local version number is strictly lower.
         // An equal or newer build adds nothing.
-        if (versionInt >= versionInt1)
+        if (versionInt >= serverVersionInt)
           return;
         ServerMessage serverMessage = new ServerMessage(ServerMessageType.ServerVersion);
-        serverMessage.DefaultValue = String;
+        serverMessage.DefaultValue = serverVersion;
         this.MessageStack.Add(serverMessage);
       }
     }
@@ -2487,15 +2487,15 @@ namespace LanbeTia.Unity.Mmaf
         {
             this.Log(0, "server-lobby-joined", true, true, true);
             JsonObject jsonObject = response.DataAsText.ParseJson();
-            string String = jsonObject["data"]["_id"].String;
+            string lobbyId = jsonObject["data"]["_id"].String;
             if (this.Challenge == null)
                 this.Challenge = new ChallengeMessageHandler();
             // Joining a lobby creates a challenge handler in the Requesting state. Polling fills
             // in the session, index and opponent when a match is found.
             this.Challenge.SetState(ChallengeState.Requesting);
             // botTime comes from the server and is passed on to the caller with the lobby id.
-            int Int = jsonObject["data"]["botTime"].Int;
-            callback.AttemptInvoke(String, Int);
+            int botTime = jsonObject["data"]["botTime"].Int;
+            callback.AttemptInvoke(lobbyId, botTime);
         }
         else if (response.StatusCode.ToEnum<StatusCode>() == StatusCode.Conflict)
         {
@@ -2539,17 +2539,17 @@ namespace LanbeTia.Unity.Mmaf
           if (jsonObject.Contains("data"))
           {
             JsonObject json = jsonObject["data"];
-            int Int = json["fighter"]["pvpIdx"].Int;
-            string String1 = json["fighter"]["matchId"].String;
-            string String2 = json["fighter"]["ownerName"].String;
+            int playerIndex = json["fighter"]["pvpIdx"].Int;
+            string matchId = json["fighter"]["matchId"].String;
+            string ownerName = json["fighter"]["ownerName"].String;
             FighterProfile fighter = json["fighter"].To<FighterProfile>();
             fighter.Customisation.OnDeserialised((UserProfile) null, fighter);
             // A real opponent sets this client's index, the match session and a Joining message
             // addressed to the local user.
-            this.Challenge.SetIndex(Int);
-            this.Challenge.SetSession(String1);
-            this.Challenge.SetMessage(new ChallengeMessage(fighter.State.UserId, string.Empty, fighter.Id, fighter.Name, ChallengeState.Joining, GameState.User.Id, GameState.Fighter.Id, String1));
-            callback.AttemptInvoke(fighter, String2);
+            this.Challenge.SetIndex(playerIndex);
+            this.Challenge.SetSession(matchId);
+            this.Challenge.SetMessage(new ChallengeMessage(fighter.State.UserId, string.Empty, fighter.Id, fighter.Name, ChallengeState.Joining, GameState.User.Id, GameState.Fighter.Id, matchId));
+            callback.AttemptInvoke(fighter, ownerName);
           }
         }
         else
@@ -2567,10 +2567,10 @@ namespace LanbeTia.Unity.Mmaf
           if (jsonObject.Contains("data"))
           {
             JsonObject json = jsonObject["data"];
-            string String = json["fighter"]["ownerName"].String;
+            string ownerName = json["fighter"]["ownerName"].String;
             FighterProfile fighter = json["fighter"].To<FighterProfile>();
             fighter.Customisation.OnDeserialised((UserProfile) null, fighter);
-            bot.AttemptInvoke(fighter, String);
+            bot.AttemptInvoke(fighter, ownerName);
           }
         }
         else
