@@ -1596,11 +1596,10 @@ namespace LanbeTia.Unity.Mmaf
         if (this.m_CheckedVersion)
           return;
         int versionInt = Game.VersionInt;
-        JsonObject json = jsonObject;
-        if (!json.Contains("android"))
+        if (!jsonObject.Contains("android"))
           return;
         this.m_CheckedVersion = true;
-        string serverVersion = json["android"].String;
+        string serverVersion = jsonObject["android"].String;
         this.Log(0, "My version Android " + (object) versionInt + " : Server " + (object) serverVersion.GetVersionInt(), true, true, false);
         int serverVersionInt = serverVersion.GetVersionInt();
         Game.ServerVersion = serverVersion;
