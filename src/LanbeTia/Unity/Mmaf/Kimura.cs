@@ -291,7 +291,7 @@ namespace LanbeTia.Unity.Mmaf
       }
       else
       {
-        this.Log(2, "server-switch-fighter-fail", true, true, true, (object) response.DataAsText);
+        this.Log(2, "server-switch-fighter-fail", true, true, true, response.DataAsText);
         fail.AttemptInvoke();
       }
     }
@@ -667,7 +667,7 @@ namespace LanbeTia.Unity.Mmaf
         if (Kimura.AllowSend)
         {
             this.Log(0, "Posting Leaderboard score...", true, true, false);
-            Debug.LogWarning("Posting Leaderboard Score: " + (object)score);
+            Debug.LogWarning("Posting Leaderboard Score: " + score);
             CanvasSingleton<Server>.Instance.PostLeaderboardScore(user.Id, user.Name, user.Leaderboard.LeagueId, user.Leaderboard.Rank, score, false, (Action<HTTPResponse>)(resp => this.OnPostedLeaderboardScore(resp, user, (Action)null, onFail)), onFail);
         }
         else
@@ -730,7 +730,7 @@ namespace LanbeTia.Unity.Mmaf
           {
             LeaderboardUser user1 = obj.To<LeaderboardUser>();
             user.Leaderboard.UpdateUser(user1);
-            this.Log(1, "Total Leaderboard score: " + (object) user1.Points, true, false, false);
+            this.Log(1, "Total Leaderboard score: " + user1.Points, true, false, false);
           }));
           callback.AttemptInvoke();
         }
@@ -999,7 +999,7 @@ namespace LanbeTia.Unity.Mmaf
       if (Kimura.AllowSend)
       {
         this.Log(0, "Posting Tournament score...", true, true, false);
-        Debug.LogWarning((object) ("Posting Tournament Score: " + (object) score));
+        Debug.LogWarning((object) ("Posting Tournament Score: " + score));
         TournamentState state = GameState.User.Tournaments.GetState(id);
         // Tournament scores use the leaderboard endpoint with the tournament join id in place of
         // the league id.
@@ -1036,7 +1036,7 @@ namespace LanbeTia.Unity.Mmaf
           {
             LeaderboardUser user = obj.To<LeaderboardUser>();
             state.UpdateUser(user);
-            Debug.LogWarning((object) ("Total Tournament score: " + (object) user.Points));
+            Debug.LogWarning((object) ("Total Tournament score: " + user.Points));
           }));
           callback.AttemptInvoke();
         }
@@ -1280,7 +1280,7 @@ namespace LanbeTia.Unity.Mmaf
       }
       else
       {
-        string reason = string.Concat((object) response.StatusCode, (object) " ", (object) response.DataAsText);
+        string reason = string.Concat(response.StatusCode, " ", response.DataAsText);
         this.Log(2, reason, true, true, false);
         failure.AttemptInvoke(reason);
       }
@@ -1292,7 +1292,7 @@ namespace LanbeTia.Unity.Mmaf
     /// </summary>
     private void OnFail(string area, Action callback)
     {
-      this.Log(2, "server-hard-fail", true, true, true, (object) area);
+      this.Log(2, "server-hard-fail", true, true, true, area);
       callback.AttemptInvoke();
     }
 
@@ -1564,7 +1564,7 @@ namespace LanbeTia.Unity.Mmaf
         dialog.ForceText("This account is logged in on multiple devices at the same time. This device will now be logged out.");
         Action action = (Action) (() =>
         {
-          Debug.Log((object) ("User OnLogout = " + (object) UnityEngine.Social.localUser));
+          Debug.Log((object) ("User OnLogout = " + UnityEngine.Social.localUser));
           if (UnityEngine.Social.localUser != null)
             PlayGamesPlatform.Instance.SignOut();
           MonoSingleton<SceneController>.Instance.Hud.OnLogoutSuccessful();
@@ -1600,7 +1600,7 @@ namespace LanbeTia.Unity.Mmaf
           return;
         this.m_CheckedVersion = true;
         string serverVersion = jsonObject["android"].String;
-        this.Log(0, "My version Android " + (object) versionInt + " : Server " + (object) serverVersion.GetVersionInt(), true, true, false);
+        this.Log(0, "My version Android " + versionInt + " : Server " + serverVersion.GetVersionInt(), true, true, false);
         int serverVersionInt = serverVersion.GetVersionInt();
         Game.ServerVersion = serverVersion;
         Game.ServerVersionInt = serverVersionInt;
@@ -1630,7 +1630,7 @@ namespace LanbeTia.Unity.Mmaf
       {
         MessageState brokenReward = MessageFactory.BrokenReward(data);
         GameState.User.Messages.AddMessage(brokenReward, true);
-        Debug.LogError((object) ("Message is not valid : " + GameState.User.Id + " - " + (object) data));
+        Debug.LogError((object) ("Message is not valid : " + GameState.User.Id + " - " + data));
       }
     }
 
@@ -1825,7 +1825,7 @@ namespace LanbeTia.Unity.Mmaf
       }
       else
       {
-        this.Log(2, string.Concat((object) response.StatusCode, (object) response.DataAsText), true, true, false);
+        this.Log(2, string.Concat(response.StatusCode, response.DataAsText), true, true, false);
         fail.AttemptInvoke();
       }
     }
@@ -1880,7 +1880,7 @@ namespace LanbeTia.Unity.Mmaf
       }
       else
       {
-        this.Log(2, string.Concat((object) response.StatusCode, (object) response.DataAsText), true, true, false);
+        this.Log(2, string.Concat(response.StatusCode, response.DataAsText), true, true, false);
         fail.AttemptInvoke();
       }
     }
@@ -1913,7 +1913,7 @@ namespace LanbeTia.Unity.Mmaf
       }
       else
       {
-        this.Log(2, string.Concat((object) response.StatusCode, (object) response.DataAsText), true, true, false);
+        this.Log(2, string.Concat(response.StatusCode, response.DataAsText), true, true, false);
         fail.AttemptInvoke();
       }
     }
@@ -1970,7 +1970,7 @@ namespace LanbeTia.Unity.Mmaf
       }
       else
       {
-        this.Log(2, string.Concat((object) response.StatusCode, (object) response.DataAsText), true, true, false);
+        this.Log(2, string.Concat(response.StatusCode, response.DataAsText), true, true, false);
         fail.AttemptInvoke();
       }
     }
@@ -2004,7 +2004,7 @@ namespace LanbeTia.Unity.Mmaf
       }
       else
       {
-        this.Log(2, string.Concat((object) response.StatusCode, (object) response.DataAsText), true, true, false);
+        this.Log(2, string.Concat(response.StatusCode, response.DataAsText), true, true, false);
         fail.AttemptInvoke();
       }
     }
@@ -2029,7 +2029,7 @@ namespace LanbeTia.Unity.Mmaf
         {
           // The opponent's result is the "success" flag posted by PostKoas.
           bool boolean = json["success"].Boolean;
-          this.Log(1, "Poll KHAOS result = " + (object) boolean, true, true, false);
+          this.Log(1, "Poll KHAOS result = " + boolean, true, true, false);
           callback.Invoke(boolean);
         }
         else
@@ -2042,7 +2042,7 @@ namespace LanbeTia.Unity.Mmaf
       }
       else
       {
-        this.Log(2, string.Concat((object) response.StatusCode, (object) response.DataAsText), true, true, false);
+        this.Log(2, string.Concat(response.StatusCode, response.DataAsText), true, true, false);
         fail.AttemptInvoke();
       }
     }
@@ -2102,7 +2102,7 @@ namespace LanbeTia.Unity.Mmaf
       }
       else
       {
-        this.Log(2, string.Concat((object) response.StatusCode, (object) response.DataAsText), true, true, false);
+        this.Log(2, string.Concat(response.StatusCode, response.DataAsText), true, true, false);
         fail.AttemptInvoke();
       }
     }
@@ -2128,12 +2128,12 @@ namespace LanbeTia.Unity.Mmaf
       }
       else if (response.StatusCode.ToEnum<StatusCode>() == StatusCode.BadRequest)
       {
-        this.Log(2, string.Concat((object) response.StatusCode, (object) response.DataAsText), true, true, false);
+        this.Log(2, string.Concat(response.StatusCode, response.DataAsText), true, true, false);
         matchMissing.AttemptInvoke();
       }
       else
       {
-        this.Log(2, string.Concat((object) response.StatusCode, (object) response.DataAsText), true, true, false);
+        this.Log(2, string.Concat(response.StatusCode, response.DataAsText), true, true, false);
         fail.AttemptInvoke();
       }
     }
@@ -2185,12 +2185,12 @@ namespace LanbeTia.Unity.Mmaf
       }
       else if (response.StatusCode.ToEnum<StatusCode>() == StatusCode.NotFound)
       {
-        this.Log(1, string.Concat((object) response.StatusCode, (object) " ", (object) response.DataAsText), true, true, true);
+        this.Log(1, string.Concat(response.StatusCode, " ", response.DataAsText), true, true, true);
         notFound.AttemptInvoke();
       }
       else
       {
-        this.Log(2, string.Concat((object) response.StatusCode, (object) " ", (object) response.DataAsText), true, true, true);
+        this.Log(2, string.Concat(response.StatusCode, " ", response.DataAsText), true, true, true);
         fail.AttemptInvoke();
       }
     }
@@ -2231,7 +2231,7 @@ namespace LanbeTia.Unity.Mmaf
       }
       else
       {
-        this.Log(2, string.Concat((object) response.StatusCode, (object) " ", (object) response.DataAsText), true, true, true);
+        this.Log(2, string.Concat(response.StatusCode, " ", response.DataAsText), true, true, true);
         fail.AttemptInvoke();
       }
     }
@@ -2273,12 +2273,12 @@ namespace LanbeTia.Unity.Mmaf
       }
       else if (response.StatusCode.ToEnum<StatusCode>() == StatusCode.NotFound)
       {
-        this.Log(1, string.Concat((object) response.StatusCode, (object) " ", (object) response.DataAsText), true, true, true);
+        this.Log(1, string.Concat(response.StatusCode, " ", response.DataAsText), true, true, true);
         none.AttemptInvoke();
       }
       else
       {
-        this.Log(2, string.Concat((object) response.StatusCode, (object) " ", (object) response.DataAsText), true, true, true);
+        this.Log(2, string.Concat(response.StatusCode, " ", response.DataAsText), true, true, true);
         fail.AttemptInvoke();
       }
     }
@@ -2390,7 +2390,7 @@ namespace LanbeTia.Unity.Mmaf
       }
       else
       {
-        this.Log(2, string.Concat((object) response.StatusCode, (object) " ", (object) response.DataAsText), true, true, true);
+        this.Log(2, string.Concat(response.StatusCode, " ", response.DataAsText), true, true, true);
         fail.AttemptInvoke();
       }
     }
@@ -2419,7 +2419,7 @@ namespace LanbeTia.Unity.Mmaf
       }
       else
       {
-        this.Log(2, string.Concat((object) response.StatusCode, (object) " ", (object) response.DataAsText), true, true, false);
+        this.Log(2, string.Concat(response.StatusCode, " ", response.DataAsText), true, true, false);
         fail.AttemptInvoke();
       }
     }
