@@ -1587,9 +1587,9 @@ namespace LanbeTia.Unity.Mmaf
         // remainder, so 1500 becomes 1 second and any value under 1000 becomes 0.
         int messageTime = jsonObject["intervalMessaging"].Int / 1000;
         if ((double) Kimura.MessagePollTime != (double) messageTime)
-          Kimura.MessagePollTime = (float) messageTime;
-        Kimura.FightPollTime = (float) (jsonObject["interFight"].Int / 1000);
-        Kimura.FriendPollTime = (float) (jsonObject["intervalFriend"].Int / 1000);
+          Kimura.MessagePollTime = messageTime;
+        Kimura.FightPollTime = jsonObject["interFight"].Int / 1000;
+        Kimura.FriendPollTime = jsonObject["intervalFriend"].Int / 1000;
 
         // The version comparison runs at most once per instance. The flag is set only once an
         // "android" entry is seen, so replies without one keep the check open.
