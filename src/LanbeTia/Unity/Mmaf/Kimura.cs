@@ -190,7 +190,7 @@ namespace LanbeTia.Unity.Mmaf
           // AllowSave is set to false here and nothing in this class sets it back.
           GameState.User.Network.AllowSave = false;
           this.m_IsUpdating = true;
-          Action f = (Action) (() =>
+          Action f = () =>
           {
             // A transport failure resends up to three times, so a save makes up to four attempts
             // before fail runs. The counter is cleared on exhaustion and on any HTTP reply.
@@ -208,9 +208,9 @@ namespace LanbeTia.Unity.Mmaf
               this.m_RetryCount = 0;
               fail.AttemptInvoke();
             }
-          });
+          };
           JsonObject json = MonoSingleton<GameState>.Instance.Serialise();
-          CanvasSingleton<Server>.Instance.UpdateUserData(GameState.User.Id, json, (Action<HTTPResponse>) (resp => this.UpdatedUser(resp, callback, fail)), f);
+          CanvasSingleton<Server>.Instance.UpdateUserData(GameState.User.Id, json, resp => this.UpdatedUser(resp, callback, fail), f);
         }
         else
         {
@@ -229,7 +229,7 @@ namespace LanbeTia.Unity.Mmaf
     {
       JsonObject json = GameState.SerialiseUser(user);
       // Bot saves ignore every reply and failure.
-      CanvasSingleton<Server>.Instance.UpdateUserData(user.Id, json, (Action<HTTPResponse>) (resp => {}), (Action) (() => {}));
+      CanvasSingleton<Server>.Instance.UpdateUserData(user.Id, json, resp => {}, () => {});
     }
 
     private void UpdatedUser(HTTPResponse response, Action callback, Action fail)
@@ -276,7 +276,7 @@ namespace LanbeTia.Unity.Mmaf
         // the old fighter.
         this.LeaveLobby(GameState.User.Id, (Action) null, (Action) null);
         this.Log(0, "server-switching-fighter", true, true, true);
-        CanvasSingleton<Server>.Instance.SwitchFighter(GameState.User.Id, fighter.Id, (Action<HTTPResponse>) (resp => this.SwitchedFighter(resp, callback, fail)), fail);
+        CanvasSingleton<Server>.Instance.SwitchFighter(GameState.User.Id, fighter.Id, resp => this.SwitchedFighter(resp, callback, fail), fail);
       }
       else
         callback.AttemptInvoke();
@@ -301,7 +301,7 @@ namespace LanbeTia.Unity.Mmaf
       if (Kimura.Allow)
       {
         this.Log(0, "server-logging-in", true, true, true);
-        CanvasSingleton<Server>.Instance.Login(email, password, (Action<HTTPResponse>) (resp => this.LoggedIn(resp, callback, notFound, fail)), fail);
+        CanvasSingleton<Server>.Instance.Login(email, password, resp => this.LoggedIn(resp, callback, notFound, fail), fail);
       }
       else
       {
@@ -350,7 +350,7 @@ namespace LanbeTia.Unity.Mmaf
             {
                 AccountMergeDialog accountMergeDialog = CanvasSingleton<Dialogger>.Instance.AccountMerge();
                 accountMergeDialog.SetTitle("login-check");
-                accountMergeDialog.Initialise(downloaded, new Action<Action>(this.OnLoginChecked), callback);
+                accountMergeDialog.Initialise(downloaded, this.OnLoginChecked, callback);
             }
             else
             {
@@ -359,11 +359,11 @@ namespace LanbeTia.Unity.Mmaf
             }
         }
         else
-            this.LoginWarning((Action)(() =>
+            this.LoginWarning(() =>
             {
                 MonoSingleton<GameState>.Instance.SetUser(downloaded);
                 this.OnLoginChecked(callback);
-            }), close);
+            }, close);
     }
 
     private void LoginWarning(Action accept, Action close)
@@ -375,21 +375,21 @@ namespace LanbeTia.Unity.Mmaf
         DialogConfirm dialog = CanvasSingleton<Dialogger>.Instance.Confirm();
         dialog.SetTitle("login-warning");
         dialog.SetText("login-warning");
-        dialog.BtnPrimary += (Action) (() =>
+        dialog.BtnPrimary += () =>
         {
           dialog.Close();
           accept.AttemptInvoke();
-        });
-        dialog.BtnSecondary += (Action) (() =>
+        };
+        dialog.BtnSecondary += () =>
         {
           dialog.Close();
           close.AttemptInvoke();
-        });
-        dialog.BtnClose += (Action) (() =>
+        };
+        dialog.BtnClose += () =>
         {
           dialog.Close();
           close.AttemptInvoke();
-        });
+        };
       }
       else
         accept.AttemptInvoke();
@@ -426,7 +426,7 @@ namespace LanbeTia.Unity.Mmaf
       if (Kimura.Allow)
       {
         this.Log(0, "server-logging-in", true, true, true);
-        CanvasSingleton<Server>.Instance.CheckUsername(username, (Action<HTTPResponse>) (resp => this.CheckedUsername(resp, callback, notFound, fail)), fail);
+        CanvasSingleton<Server>.Instance.CheckUsername(username, resp => this.CheckedUsername(resp, callback, notFound, fail), fail);
       }
       else
       {
@@ -482,7 +482,7 @@ namespace LanbeTia.Unity.Mmaf
         GameState.User.SetName(username, false);
         GameState.User.Email = email;
         JsonObject json = MonoSingleton<GameState>.Instance.Serialise();
-        CanvasSingleton<Server>.Instance.CreateAccount(json, username, email, password, question, answer, (Action<HTTPResponse>) (resp => this.CreatedAccount(resp, callback, fail)), fail, false);
+        CanvasSingleton<Server>.Instance.CreateAccount(json, username, email, password, question, answer, resp => this.CreatedAccount(resp, callback, fail), fail, false);
       }
       else
         fail.AttemptInvoke();
@@ -525,7 +525,7 @@ namespace LanbeTia.Unity.Mmaf
       if (Kimura.Allow)
       {
         this.Log(0, "server-signing-up", true, true, true);
-        CanvasSingleton<Server>.Instance.MergeAccount(id, password, answer, (Action<HTTPResponse>) (resp => this.MergedAccount(resp, callback, fail)), fail);
+        CanvasSingleton<Server>.Instance.MergeAccount(id, password, answer, resp => this.MergedAccount(resp, callback, fail), fail);
       }
       else
         fail.AttemptInvoke();
@@ -557,11 +557,11 @@ namespace LanbeTia.Unity.Mmaf
       if (Kimura.AllowSend)
       {
         this.Log(0, "server-logging-out", true, true, true);
-        Action failAction = (Action) (() =>
+        Action failAction = () =>
         {
           this.OnFail("LOG OUT", fail);
-        });
-        CanvasSingleton<Server>.Instance.Logout(userId, (Action<HTTPResponse>) (resp => this.LoggedOut(resp, callback, failAction)), failAction);
+        };
+        CanvasSingleton<Server>.Instance.Logout(userId, resp => this.LoggedOut(resp, callback, failAction), failAction);
       }
       else
         callback.AttemptInvoke();
@@ -588,11 +588,11 @@ namespace LanbeTia.Unity.Mmaf
       if (Kimura.AllowSend)
       {
         this.Log(0, "server-get-user-data", true, true, true);
-        Action failAction = (Action) (() =>
+        Action failAction = () =>
         {
           this.OnFail("GET USER", fail);
-        });
-        CanvasSingleton<Server>.Instance.GetUserData(GameState.User.Id, (Action<HTTPResponse>) (resp => this.GottenUserSelf(resp, callback, failAction)), failAction);
+        };
+        CanvasSingleton<Server>.Instance.GetUserData(GameState.User.Id, resp => this.GottenUserSelf(resp, callback, failAction), failAction);
       }
       else
         callback.AttemptInvoke();
@@ -624,11 +624,11 @@ namespace LanbeTia.Unity.Mmaf
 
     public void GetLeaderboardFriendInfos(string userId, List<string> friendIds, Action<JsonObject> callback, Action notFound, Action fail)
     {
-      Action action = (Action) (() =>
+      Action action = () =>
       {
         this.Log(2, "Failed to get Leaderboard friend infos", true, true, false);
         fail.AttemptInvoke();
-      });
+      };
       if (Kimura.AllowSend)
       {
         this.Log(0, "Getting Leaderboard friend infos...", true, true, false);
@@ -641,7 +641,7 @@ namespace LanbeTia.Unity.Mmaf
           if (index < friendIds.Count - 1)
             stringBuilder.Append(",");
         }
-        CanvasSingleton<Server>.Instance.GetLeaderboardFriendInfos(userId, stringBuilder.ToString(), (Action<HTTPResponse>) (resp => this.OnGottenFriendInfo(resp, callback, notFound, fail)), fail);
+        CanvasSingleton<Server>.Instance.GetLeaderboardFriendInfos(userId, stringBuilder.ToString(), resp => this.OnGottenFriendInfo(resp, callback, notFound, fail), fail);
       }
       else
         action.AttemptInvoke();
@@ -649,26 +649,26 @@ namespace LanbeTia.Unity.Mmaf
 
     public void ForceLeaderboardScore(UserProfile user, int score, Action callback, Action fail)
     {
-      Action onFail = (Action) (() =>
+      Action onFail = () =>
       {
         this.Log(2, "Failed to post Leaderboard score", true, true, false);
         fail.AttemptInvoke();
-      });
+      };
       this.Log(0, "Posting Leaderboard score...", true, true, false);
-      CanvasSingleton<Server>.Instance.PostLeaderboardScore(user.Id, user.Name, user.Leaderboard.LeagueId, user.Leaderboard.Rank, score, true, (Action<HTTPResponse>) (resp => this.OnPostedLeaderboardScore(resp, user, callback, onFail)), onFail);
+      CanvasSingleton<Server>.Instance.PostLeaderboardScore(user.Id, user.Name, user.Leaderboard.LeagueId, user.Leaderboard.Rank, score, true, resp => this.OnPostedLeaderboardScore(resp, user, callback, onFail), onFail);
     }
 
     public void PostLeaderboardScore(UserProfile user, int score)
     {
-        Action onFail = (Action)(() =>
+        Action onFail = () =>
         {
             this.Log(2, "Failed to post Leaderboard score", true, true, false);
-        });
+        };
         if (Kimura.AllowSend)
         {
             this.Log(0, "Posting Leaderboard score...", true, true, false);
             Debug.LogWarning("Posting Leaderboard Score: " + score);
-            CanvasSingleton<Server>.Instance.PostLeaderboardScore(user.Id, user.Name, user.Leaderboard.LeagueId, user.Leaderboard.Rank, score, false, (Action<HTTPResponse>)(resp => this.OnPostedLeaderboardScore(resp, user, (Action)null, onFail)), onFail);
+            CanvasSingleton<Server>.Instance.PostLeaderboardScore(user.Id, user.Name, user.Leaderboard.LeagueId, user.Leaderboard.Rank, score, false, resp => this.OnPostedLeaderboardScore(resp, user, (Action)null, onFail), onFail);
         }
         else
             onFail.AttemptInvoke();
@@ -688,11 +688,11 @@ namespace LanbeTia.Unity.Mmaf
       if (Kimura.AllowSend)
       {
         this.Log(0, "server-send-points", true, true, false);
-        CanvasSingleton<Server>.Instance.SendPoints(GameState.User.Id, GameState.Fighter.Id, GameState.Fighter.Team.CurrentTeam.Id, pvpPoints, (Action<HTTPResponse>) (resp => this.SentPoints(resp, pvpPoints)), (Action) (() =>
+        CanvasSingleton<Server>.Instance.SendPoints(GameState.User.Id, GameState.Fighter.Id, GameState.Fighter.Team.CurrentTeam.Id, pvpPoints, resp => this.SentPoints(resp, pvpPoints), () =>
         {
           this.Log(2, "Failed to send points", true, true, false);
           this.SendPoints(pvpPoints);
-        }));
+        });
       }
       else
         this.Log(2, "server-locked", true, true, false);
@@ -722,16 +722,16 @@ namespace LanbeTia.Unity.Mmaf
         if (jsonObject.Contains("data"))
         {
           JsonObject source = jsonObject["data"];
-          source.Try("league", (Action<JsonObject>) (obj =>
+          source.Try("league", obj =>
           {
             user.Leaderboard.SetLeague(obj.String);
-          }));
-          source.Try("me", (Action<JsonObject>) (obj =>
+          });
+          source.Try("me", obj =>
           {
             LeaderboardUser user1 = obj.To<LeaderboardUser>();
             user.Leaderboard.UpdateUser(user1);
             this.Log(1, "Total Leaderboard score: " + user1.Points, true, false, false);
-          }));
+          });
           callback.AttemptInvoke();
         }
       }
@@ -741,15 +741,15 @@ namespace LanbeTia.Unity.Mmaf
 
     public void GetLeaderboardUsers(GetLeaderboardHandler callback, Action fail)
     {
-      Action onFail = (Action) (() =>
+      Action onFail = () =>
       {
         this.Log(2, "Failed to get Leaderboard users", true, true, false);
         fail.AttemptInvoke();
-      });
+      };
       if (Kimura.AllowSend)
       {
         this.Log(0, "Getting Leaderboard users...", true, true, false);
-        CanvasSingleton<Server>.Instance.GetLeaderboardUsers(GameState.User.Id, GameState.User.Name, GameState.User.Leaderboard.LeagueId, (Action<HTTPResponse>) (resp => this.OnGottenLeaderboardUsers(resp, callback, onFail)), onFail);
+        CanvasSingleton<Server>.Instance.GetLeaderboardUsers(GameState.User.Id, GameState.User.Name, GameState.User.Leaderboard.LeagueId, resp => this.OnGottenLeaderboardUsers(resp, callback, onFail), onFail);
       }
       else
         onFail.AttemptInvoke();
@@ -773,17 +773,17 @@ namespace LanbeTia.Unity.Mmaf
 
     public void GetLeaderboardFriends(GetLeaderboardHandler callback, Action fail)
     {
-      Action onFail = (Action) (() =>
+      Action onFail = () =>
       {
         this.Log(2, "Failed to get Leaderboard friends", true, true, false);
         fail.AttemptInvoke();
-      });
+      };
       if (Kimura.AllowSend)
       {
         List<string> stringList = GameState.User.Friends.Get(FriendList.Friend);
         this.Log(0, "Getting Leaderboard friends...", true, true, false);
         StringBuilder strFriendStrings = new StringBuilder();
-        this.GetLeaderboardFriendInfos(GameState.User.Id, stringList, (Action<JsonObject>) (data =>
+        this.GetLeaderboardFriendInfos(GameState.User.Id, stringList, data =>
         {
           // The reply is either a single object, when there is one friend, or an array. Both paths
           // write "id.username" entries and skip the current user.
@@ -830,8 +830,8 @@ namespace LanbeTia.Unity.Mmaf
           // request is never empty.
           if (string.IsNullOrEmpty(strFriends))
             strFriends = "48454c5048454c5048454c50.foreverAlone";
-          CanvasSingleton<Server>.Instance.GetLeaderboardFriends(GameState.User.Id, GameState.User.Name, GameState.User.Leaderboard.LeagueId, strFriends, (Action<HTTPResponse>) (resp => this.OnGottenLeaderboardUsers(resp, callback, onFail)), onFail);
-        }), onFail, onFail);
+          CanvasSingleton<Server>.Instance.GetLeaderboardFriends(GameState.User.Id, GameState.User.Name, GameState.User.Leaderboard.LeagueId, strFriends, resp => this.OnGottenLeaderboardUsers(resp, callback, onFail), onFail);
+        }, onFail, onFail);
       }
       else
         onFail.AttemptInvoke();
@@ -839,15 +839,15 @@ namespace LanbeTia.Unity.Mmaf
 
     public void GetLeaderboardLeagues(Action<List<LeaderboardLeague>> callback, Action fail)
     {
-      Action onFail = (Action) (() =>
+      Action onFail = () =>
       {
         this.Log(2, "Failed to get Leaderboard leagues", true, true, false);
         fail.AttemptInvoke();
-      });
+      };
       if (Kimura.AllowSend)
       {
         this.Log(0, "Getting Leaderboard Leagues...", true, true, false);
-        CanvasSingleton<Server>.Instance.GetLeaderboardLeagues((Action<HTTPResponse>) (resp => this.OnGottenLeaderboardLeagues(resp, callback, onFail)), onFail);
+        CanvasSingleton<Server>.Instance.GetLeaderboardLeagues(resp => this.OnGottenLeaderboardLeagues(resp, callback, onFail), onFail);
       }
       else
         onFail.AttemptInvoke();
@@ -869,27 +869,27 @@ namespace LanbeTia.Unity.Mmaf
     public void GetLeaderboardUserInfo(string id, Action<ChallengeableUser> callback, Action fail)
     {
       if (Kimura.AllowSend)
-        CanvasSingleton<Server>.Instance.GetFriendInfo(id, (Action<HTTPResponse>) (userResp => this.OnGottenFriendInfo(userResp, (Action<JsonObject>) (userJson =>
+        CanvasSingleton<Server>.Instance.GetFriendInfo(id, userResp => this.OnGottenFriendInfo(userResp, userJson =>
         {
           ChallengeableUser user1 = userJson.To<ChallengeableUser>();
           callback.AttemptInvoke(user1);
-        }), fail, fail)), fail);
+        }, fail, fail), fail);
       else
         fail.AttemptInvoke();
     }
 
     public void GetRandomAccount(Action<ChallengeableUser> callback, Action fail)
     {
-      Action onFail = (Action) (() =>
+      Action onFail = () =>
       {
         this.Log(2, "Failed to post Leaderboard score", true, true, false);
         fail.AttemptInvoke();
-      });
+      };
       if (Kimura.AllowSend)
       {
         this.Log(0, "Posting Leaderboard score...", true, true, false);
         string leagueId = GameState.User.Leaderboard.LeagueId;
-        CanvasSingleton<Server>.Instance.GetRandomAccount(leagueId, (Action<HTTPResponse>) (resp => this.OnGottenRandomFriend(resp, callback, onFail)), onFail);
+        CanvasSingleton<Server>.Instance.GetRandomAccount(leagueId, resp => this.OnGottenRandomFriend(resp, callback, onFail), onFail);
       }
       else
         onFail.AttemptInvoke();
@@ -912,15 +912,15 @@ namespace LanbeTia.Unity.Mmaf
 
     public void GetTournaments(Action<List<Tournament>> callback, Action fail)
     {
-      Action onFail = (Action) (() =>
+      Action onFail = () =>
       {
         this.Log(2, "Failed to get Tournament info", true, true, false);
         fail.AttemptInvoke();
-      });
+      };
       if (Kimura.AllowSend)
       {
         this.Log(0, "Getting Tournament info...", true, true, false);
-        CanvasSingleton<Server>.Instance.GetTournaments((Action<HTTPResponse>) (resp => this.OnGottenTournaments(resp, callback, onFail)), onFail);
+        CanvasSingleton<Server>.Instance.GetTournaments(resp => this.OnGottenTournaments(resp, callback, onFail), onFail);
       }
       else
         onFail.AttemptInvoke();
@@ -958,15 +958,15 @@ namespace LanbeTia.Unity.Mmaf
 
     public void JoinTournament(Tournament tournament, Action callback, Action fail)
     {
-      Action onFail = (Action) (() =>
+      Action onFail = () =>
       {
         this.Log(2, "Failed to join Tournament", true, true, false);
         fail.AttemptInvoke();
-      });
+      };
       if (Kimura.AllowSend)
       {
         this.Log(0, "Joining Tournament...", true, true, false);
-        CanvasSingleton<Server>.Instance.JoinTournament(GameState.User.Id, GameState.User.Name, tournament.TournamentId, (Action<HTTPResponse>) (resp => this.JoinedTournament(resp, tournament, callback, onFail)), onFail);
+        CanvasSingleton<Server>.Instance.JoinTournament(GameState.User.Id, GameState.User.Name, tournament.TournamentId, resp => this.JoinedTournament(resp, tournament, callback, onFail), onFail);
       }
       else
         onFail.AttemptInvoke();
@@ -991,11 +991,11 @@ namespace LanbeTia.Unity.Mmaf
 
     public void PostTournamentScore(string id, int score, Action callback, Action fail)
     {
-      Action onFail = (Action) (() =>
+      Action onFail = () =>
       {
         this.Log(2, "Failed to post Tournament score", true, true, false);
         fail.AttemptInvoke();
-      });
+      };
       if (Kimura.AllowSend)
       {
         this.Log(0, "Posting Tournament score...", true, true, false);
@@ -1003,7 +1003,7 @@ namespace LanbeTia.Unity.Mmaf
         TournamentState state = GameState.User.Tournaments.GetState(id);
         // Tournament scores use the leaderboard endpoint with the tournament join id in place of
         // the league id.
-        CanvasSingleton<Server>.Instance.PostLeaderboardScore(GameState.User.Id, GameState.User.Name, state.JoinId, state.Rank, score, false, (Action<HTTPResponse>) (resp => this.OnPostedTournamentScore(resp, state, callback, onFail)), onFail);
+        CanvasSingleton<Server>.Instance.PostLeaderboardScore(GameState.User.Id, GameState.User.Name, state.JoinId, state.Rank, score, false, resp => this.OnPostedTournamentScore(resp, state, callback, onFail), onFail);
       }
       else
         onFail.AttemptInvoke();
@@ -1011,16 +1011,16 @@ namespace LanbeTia.Unity.Mmaf
 
     public void ForceTournamentScore(string id, UserProfile user, int score, Action callback, Action fail)
     {
-      Action onFail = (Action) (() =>
+      Action onFail = () =>
       {
         this.Log(2, "Failed to post Tournament score", true, true, false);
         fail.AttemptInvoke();
-      });
+      };
       this.Log(0, "Posting Tournament score...", true, true, false);
       TournamentState state = GameState.User.Tournaments.GetState(id);
       // A forced post always sends rank 0 and passes null as the callback, so only failures reach
       // the caller.
-      CanvasSingleton<Server>.Instance.PostLeaderboardScore(user.Id, user.Name, state.JoinId, 0, score, true, (Action<HTTPResponse>) (resp => this.OnPostedTournamentScore(resp, state, (Action) null, onFail)), onFail);
+      CanvasSingleton<Server>.Instance.PostLeaderboardScore(user.Id, user.Name, state.JoinId, 0, score, true, resp => this.OnPostedTournamentScore(resp, state, (Action) null, onFail), onFail);
     }
 
     private void OnPostedTournamentScore(HTTPResponse response, TournamentState state, Action callback, Action fail)
@@ -1032,12 +1032,12 @@ namespace LanbeTia.Unity.Mmaf
         if (jsonObject.Contains("data"))
         {
           JsonObject source = jsonObject["data"];
-          source.Try("me", (Action<JsonObject>) (obj =>
+          source.Try("me", obj =>
           {
             LeaderboardUser user = obj.To<LeaderboardUser>();
             state.UpdateUser(user);
             Debug.LogWarning((object) ("Total Tournament score: " + user.Points));
-          }));
+          });
           callback.AttemptInvoke();
         }
       }
@@ -1047,16 +1047,16 @@ namespace LanbeTia.Unity.Mmaf
 
     public void GetTournamentUsers(string id, GetLeaderboardHandler callback, Action fail)
     {
-      Action onFail = (Action) (() =>
+      Action onFail = () =>
       {
         this.Log(2, "Failed to get Tournament users", true, true, false);
         fail.AttemptInvoke();
-      });
+      };
       if (Kimura.AllowSend)
       {
         this.Log(0, "Getting Tournament users...", true, true, false);
         TournamentState state = GameState.User.Tournaments.GetState(id);
-        CanvasSingleton<Server>.Instance.GetLeaderboardUsers(GameState.User.Id, GameState.User.Name, state.JoinId, (Action<HTTPResponse>) (resp => this.OnGottenTournamentUsers(resp, state, callback, onFail)), onFail);
+        CanvasSingleton<Server>.Instance.GetLeaderboardUsers(GameState.User.Id, GameState.User.Name, state.JoinId, resp => this.OnGottenTournamentUsers(resp, state, callback, onFail), onFail);
       }
       else
         onFail.AttemptInvoke();
@@ -1080,15 +1080,15 @@ namespace LanbeTia.Unity.Mmaf
 
     public void PostMinigameScore(MinigameType type, int score, Action callback, Action fail)
     {
-      Action onFail = (Action) (() =>
+      Action onFail = () =>
       {
         this.Log(2, "Failed to Post Score", false, true, false);
         fail.AttemptInvoke();
-      });
+      };
       if (Kimura.AllowSend)
       {
         this.Log(0, "Posting Score", false, true, false);
-        CanvasSingleton<Server>.Instance.PostMinigameScore(GameState.User.Id, (int) type, GameState.User.Name, score, (Action<HTTPResponse>) (resp => this.OnPostedMinigameScore(resp, callback, onFail)), onFail);
+        CanvasSingleton<Server>.Instance.PostMinigameScore(GameState.User.Id, (int) type, GameState.User.Name, score, resp => this.OnPostedMinigameScore(resp, callback, onFail), onFail);
       }
       else
         onFail.AttemptInvoke();
@@ -1112,15 +1112,15 @@ namespace LanbeTia.Unity.Mmaf
 
     public void GetMinigameLeaderboard(MinigameType type, Action<List<MinigameRankInfo>> callback, Action fail)
     {
-      Action onFail = (Action) (() =>
+      Action onFail = () =>
       {
         this.Log(2, "Failed to Get leaderboard", false, true, false);
         fail.AttemptInvoke();
-      });
+      };
       if (Kimura.AllowSend)
       {
         this.Log(0, "Retrieving Scores", false, true, false);
-        CanvasSingleton<Server>.Instance.GetMinigameLeaderboard(GameState.User.Id, (int) type, (Action<HTTPResponse>) (resp => this.OnGottenMinigameLeaderboard(resp, callback, onFail)), onFail);
+        CanvasSingleton<Server>.Instance.GetMinigameLeaderboard(GameState.User.Id, (int) type, resp => this.OnGottenMinigameLeaderboard(resp, callback, onFail), onFail);
       }
       else
         onFail.AttemptInvoke();
@@ -1148,15 +1148,15 @@ namespace LanbeTia.Unity.Mmaf
 
     public void GetMinigamePrizes(Action<JsonObject> callback, Action fail)
     {
-      Action onFail = (Action) (() =>
+      Action onFail = () =>
       {
         this.Log(2, "Failed to Get leaderboard prize", false, true, false);
         fail.AttemptInvoke();
-      });
+      };
       if (Kimura.AllowSend)
       {
         this.Log(0, "Retrieving Scores", false, true, false);
-        CanvasSingleton<Server>.Instance.GetMinigamePrizes((Action<HTTPResponse>) (resp => this.OnGotMinigamePrizes(resp, callback, onFail)), onFail);
+        CanvasSingleton<Server>.Instance.GetMinigamePrizes(resp => this.OnGotMinigamePrizes(resp, callback, onFail), onFail);
       }
       else
         Debug.Log((object) "Not allowed");
@@ -1184,11 +1184,11 @@ namespace LanbeTia.Unity.Mmaf
       if (Kimura.AllowSend)
       {
         this.Log(0, "Retrieving top fighter data.", true, true, true);
-        CanvasSingleton<Server>.Instance.GetTopFighters(GameState.User.Id, GameState.Fighter.Id, GameState.Fighter.Team.CurrentTeam.Id, (Action<HTTPResponse>) (resp => this.GotPointsData(resp, "server-get-top-fighters", callback, fail)), (Action) (() =>
+        CanvasSingleton<Server>.Instance.GetTopFighters(GameState.User.Id, GameState.Fighter.Id, GameState.Fighter.Team.CurrentTeam.Id, resp => this.GotPointsData(resp, "server-get-top-fighters", callback, fail), () =>
         {
           this.Log(2, "server-unreachable", true, true, true);
           fail.AttemptInvoke();
-        }));
+        });
       }
       else
       {
@@ -1205,11 +1205,11 @@ namespace LanbeTia.Unity.Mmaf
       if (Kimura.AllowSend)
       {
         this.Log(0, "server-get-team-fighters", true, true, true);
-        CanvasSingleton<Server>.Instance.GetTeamsFighters(GameState.User.Id, GameState.Fighter.Id, GameState.Fighter.Team.CurrentTeam.Id, (Action<HTTPResponse>) (resp => this.GotPointsData(resp, "server-get-team-fighters", callback, fail)), (Action) (() =>
+        CanvasSingleton<Server>.Instance.GetTeamsFighters(GameState.User.Id, GameState.Fighter.Id, GameState.Fighter.Team.CurrentTeam.Id, resp => this.GotPointsData(resp, "server-get-team-fighters", callback, fail), () =>
         {
           this.Log(2, "server-unreachable", true, true, true);
           fail.AttemptInvoke();
-        }));
+        });
       }
       else
       {
@@ -1226,11 +1226,11 @@ namespace LanbeTia.Unity.Mmaf
       if (Kimura.AllowSend)
       {
         this.Log(0, "server-get-teamboard", true, true, true);
-        CanvasSingleton<Server>.Instance.GetTeamBoard((Action<HTTPResponse>) (resp => this.GotPointsData(resp, "server-get-teamboard", callback, fail)), (Action) (() =>
+        CanvasSingleton<Server>.Instance.GetTeamBoard(resp => this.GotPointsData(resp, "server-get-teamboard", callback, fail), () =>
         {
           this.Log(2, "server-unreachable", true, true, true);
           fail.AttemptInvoke();
-        }));
+        });
       }
       else
       {
@@ -1265,7 +1265,7 @@ namespace LanbeTia.Unity.Mmaf
     public void GetLeaderboardFighter(string userId, string fighterId, Action<JsonObject> success, Action<string> failure)
     {
       if (Kimura.AllowSend)
-        CanvasSingleton<Server>.Instance.GetLeaderboardFighter(userId, fighterId, (Action<HTTPResponse>) (resp => this.GotLeaderboardFighter(resp, success, failure)), (Action) (() => failure.AttemptInvoke(Kimura.Message)));
+        CanvasSingleton<Server>.Instance.GetLeaderboardFighter(userId, fighterId, resp => this.GotLeaderboardFighter(resp, success, failure), () => failure.AttemptInvoke(Kimura.Message));
       else
         failure.AttemptInvoke(Kimura.Message);
     }
@@ -1303,11 +1303,11 @@ namespace LanbeTia.Unity.Mmaf
         // Only one challenge may be active. A new one fails while a handler exists.
         if (this.Challenge == null)
         {
-          Action failAction = (Action) (() =>
+          Action failAction = () =>
           {
             this.OnFail("POST CHALLENGE", fail);
-          });
-          CanvasSingleton<Server>.Instance.PostChallenge(message.Serialise(), (Action<HTTPResponse>) (resp => this.SentChallenge(resp, callback, fail)), failAction);
+          };
+          CanvasSingleton<Server>.Instance.PostChallenge(message.Serialise(), resp => this.SentChallenge(resp, callback, fail), failAction);
         }
         else
           fail.AttemptInvoke();
@@ -1349,11 +1349,11 @@ namespace LanbeTia.Unity.Mmaf
         {
             if (this.Challenge != null)
             {
-                Action failAction = (Action)(() =>
+                Action failAction = () =>
                 {
                     this.OnFail("POST CHALLENGE ACCEPT", fail);
-                });
-                CanvasSingleton<Server>.Instance.PostChallengeAccept(this.Challenge.SessionId, message.Serialise(), GameState.Fighter.MatchSerialise(), (Action<HTTPResponse>)(resp => this.AcceptedChallenge(resp, callback, fail)), failAction);
+                };
+                CanvasSingleton<Server>.Instance.PostChallengeAccept(this.Challenge.SessionId, message.Serialise(), GameState.Fighter.MatchSerialise(), resp => this.AcceptedChallenge(resp, callback, fail), failAction);
             }
             else
             {
@@ -1404,11 +1404,11 @@ namespace LanbeTia.Unity.Mmaf
       {
         if (this.Challenge != null)
         {
-          Action failAction = (Action) (() =>
+          Action failAction = () =>
           {
             this.OnFail("POST CHALLENGE REJECT", fail);
-          });
-          CanvasSingleton<Server>.Instance.PostChallengeReject(this.Challenge.SessionId, message.Serialise(), (Action<HTTPResponse>) (resp => this.RejectedChallenge(resp, callback, fail)), failAction);
+          };
+          CanvasSingleton<Server>.Instance.PostChallengeReject(this.Challenge.SessionId, message.Serialise(), resp => this.RejectedChallenge(resp, callback, fail), failAction);
         }
         else
         {
@@ -1441,11 +1441,11 @@ namespace LanbeTia.Unity.Mmaf
       {
         if (this.Challenge != null)
         {
-          Action failAction = (Action) (() =>
+          Action failAction = () =>
           {
             this.OnFail("POST CHALLENGE CANCEL", fail);
-          });
-          CanvasSingleton<Server>.Instance.PostChallengeCancel(this.Challenge.SessionId, message.Serialise(), (Action<HTTPResponse>) (resp => this.CancelledChallenge(resp, callback, fail)), failAction);
+          };
+          CanvasSingleton<Server>.Instance.PostChallengeCancel(this.Challenge.SessionId, message.Serialise(), resp => this.CancelledChallenge(resp, callback, fail), failAction);
         }
         else
         {
@@ -1475,12 +1475,12 @@ namespace LanbeTia.Unity.Mmaf
     {
       if (!Kimura.AllowSend)
         return;
-      Action failAction = (Action) (() =>
+      Action failAction = () =>
       {
         this.OnFail("POST CHALLENGE JOIN", fail);
-      });
+      };
       // Join shares the accept handler because both replies carry the same data.
-      CanvasSingleton<Server>.Instance.PostChallengeJoin(this.Challenge.SessionId, message.Serialise(), GameState.Fighter.MatchSerialise(), (Action<HTTPResponse>) (resp => this.AcceptedChallenge(resp, callback, fail)), failAction);
+      CanvasSingleton<Server>.Instance.PostChallengeJoin(this.Challenge.SessionId, message.Serialise(), GameState.Fighter.MatchSerialise(), resp => this.AcceptedChallenge(resp, callback, fail), failAction);
     }
 
     private void BeginMessages()
@@ -1497,20 +1497,20 @@ namespace LanbeTia.Unity.Mmaf
     /// keeps itself alive until Allow is false, the user is gone or the user is logged out, and
     /// that check is made again before every request.
     /// </summary>
-    private void SendMessage(float delay) => this.WaitFor(delay, (Action) (() =>
+    private void SendMessage(float delay) => this.WaitFor(delay, () =>
     {
       if (!Kimura.Allow || GameState.User == null || !GameState.User.Network.LoggedIn)
         return;
-      CanvasSingleton<Server>.Instance.PollMessage(GameState.User.Id, (Action<HTTPResponse>) (resp =>
+      CanvasSingleton<Server>.Instance.PollMessage(GameState.User.Id, resp =>
       {
         this.PolledMessage(resp);
         this.SendMessage(Kimura.MessagePollTime);
-      }), (Action) (() =>
+      }, () =>
       {
         this.Log(1, "POll MESSAGE FAILED", true, true, false);
         this.SendMessage(Kimura.MessagePollTime);
-      }));
-    }));
+      });
+    });
 
     private void PolledMessage(HTTPResponse response)
     {
@@ -1562,13 +1562,13 @@ namespace LanbeTia.Unity.Mmaf
         Dialog dialog = CanvasSingleton<Dialogger>.Instance.Info();
         dialog.ForceTitle("Login", true);
         dialog.ForceText("This account is logged in on multiple devices at the same time. This device will now be logged out.");
-        Action action = (Action) (() =>
+        Action action = () =>
         {
           Debug.Log((object) ("User OnLogout = " + UnityEngine.Social.localUser));
           if (UnityEngine.Social.localUser != null)
             PlayGamesPlatform.Instance.SignOut();
           MonoSingleton<SceneController>.Instance.Hud.OnLogoutSuccessful();
-        });
+        };
         // Both the primary button and the close button run the same logout action, so the dialog
         // cannot be dismissed without logging out.
         dialog.BtnPrimary += action;
@@ -1639,7 +1639,7 @@ namespace LanbeTia.Unity.Mmaf
       if (!Kimura.AllowSend || user == null)
         fail.AttemptInvoke();
       else
-        CanvasSingleton<Server>.Instance.GetOfflineFighter(user.UserId, user.FighterId, (Action<HTTPResponse>) (r => this.OnGotOfflineFighter(r, user, callback, fail)), fail);
+        CanvasSingleton<Server>.Instance.GetOfflineFighter(user.UserId, user.FighterId, r => this.OnGotOfflineFighter(r, user, callback, fail), fail);
     }
 
     private void OnGotOfflineFighter(HTTPResponse response, ChallengeableUser user, Action<ChallengeableUser> callback, Action fail)
@@ -1649,7 +1649,7 @@ namespace LanbeTia.Unity.Mmaf
         this.Log(0, "server-get-opponent-success", true, true, true);
         // The callback runs only if "data" exists and a fighter was read from it. Otherwise fail
         // runs after the check below.
-        response.DataAsText.ParseJson().Try("data", (Action<JsonObject>) (data =>
+        response.DataAsText.ParseJson().Try("data", data =>
         {
           user.Deserialise(data);
           user.DeserialiseFighter(data);
@@ -1657,7 +1657,7 @@ namespace LanbeTia.Unity.Mmaf
           if (user.Fighter == null)
             return;
           callback.AttemptInvoke(user);
-        }));
+        });
         if (user.Fighter == null)
           fail.AttemptInvoke();
       }
@@ -1672,11 +1672,11 @@ namespace LanbeTia.Unity.Mmaf
     {
       if (Kimura.AllowSend)
       {
-        Action failAction = (Action) (() =>
+        Action failAction = () =>
         {
           this.OnFail("GET OPPONENT", fail);
-        });
-        CanvasSingleton<Server>.Instance.GetFighter(userId, fighterId, (Action<HTTPResponse>) (resp => this.GotOpponent(resp, fighterId, callback, failAction)), failAction);
+        };
+        CanvasSingleton<Server>.Instance.GetFighter(userId, fighterId, resp => this.GotOpponent(resp, fighterId, callback, failAction), failAction);
       }
       else
         fail.AttemptInvoke();
@@ -1749,11 +1749,11 @@ namespace LanbeTia.Unity.Mmaf
         if (this.Challenge != null && this.Challenge.SessionId != string.Empty)
         {
           this.Log(0, "server-poll-match", true, true, true);
-          Action failAction = (Action) (() =>
+          Action failAction = () =>
           {
             this.OnFail("POLL MATCH", fail);
-          });
-          CanvasSingleton<Server>.Instance.PollMatch(this.Challenge.SessionId, GameState.Fighter.Id, (Action<HTTPResponse>) (resp => this.PolledMatch(resp, callback, fail)), failAction);
+          };
+          CanvasSingleton<Server>.Instance.PollMatch(this.Challenge.SessionId, GameState.Fighter.Id, resp => this.PolledMatch(resp, callback, fail), failAction);
         }
         else
         {
@@ -1805,7 +1805,7 @@ namespace LanbeTia.Unity.Mmaf
     public void InitialiseSkills(int roundCount, int turnCount, JsonObject json, Action callback, Action fail)
     {
       if (Kimura.AllowSend)
-        CanvasSingleton<Server>.Instance.PostInit(this.Challenge.Message.OpponentFighterId, this.Challenge.SessionId, roundCount, turnCount, json, (Action<HTTPResponse>) (resp => this.InitialisedSkills(resp, callback, fail)), fail);
+        CanvasSingleton<Server>.Instance.PostInit(this.Challenge.Message.OpponentFighterId, this.Challenge.SessionId, roundCount, turnCount, json, resp => this.InitialisedSkills(resp, callback, fail), fail);
       else
         fail.AttemptInvoke();
     }
@@ -1853,7 +1853,7 @@ namespace LanbeTia.Unity.Mmaf
       Action fail)
     {
       if (Kimura.AllowSend)
-        CanvasSingleton<Server>.Instance.PollInit(fighterId, this.Challenge.SessionId, roundCount, turnCount, (Action<HTTPResponse>) (resp => this.PolledInitialise(resp, callback, fail)), fail);
+        CanvasSingleton<Server>.Instance.PollInit(fighterId, this.Challenge.SessionId, roundCount, turnCount, resp => this.PolledInitialise(resp, callback, fail), fail);
       else
         fail.AttemptInvoke();
     }
@@ -1893,7 +1893,7 @@ namespace LanbeTia.Unity.Mmaf
       Action fail)
     {
       if (Kimura.AllowSend)
-        CanvasSingleton<Server>.Instance.PostChosen(this.Challenge.Message.OpponentFighterId, this.Challenge.SessionId, roundCount, turnCount, json, (Action<HTTPResponse>) (resp => this.PostedChosen(resp, callback, fail)), fail);
+        CanvasSingleton<Server>.Instance.PostChosen(this.Challenge.Message.OpponentFighterId, this.Challenge.SessionId, roundCount, turnCount, json, resp => this.PostedChosen(resp, callback, fail), fail);
       else
         fail.AttemptInvoke();
     }
@@ -1943,7 +1943,7 @@ namespace LanbeTia.Unity.Mmaf
       Action fail)
     {
       if (Kimura.AllowSend)
-        CanvasSingleton<Server>.Instance.PollChosen(fighterId, this.Challenge.SessionId, roundCount, turnCount, (Action<HTTPResponse>) (resp => this.PolledChosen(resp, callback, fail)), fail);
+        CanvasSingleton<Server>.Instance.PollChosen(fighterId, this.Challenge.SessionId, roundCount, turnCount, resp => this.PolledChosen(resp, callback, fail), fail);
       else
         fail.AttemptInvoke();
     }
@@ -1983,7 +1983,7 @@ namespace LanbeTia.Unity.Mmaf
         dictionary.Add("success", result.ToJson());
         // Without a challenge nothing is sent and neither callback runs.
         if (this.Challenge != null)
-          CanvasSingleton<Server>.Instance.PostKoas(resultIndex, round, turn, this.Challenge.Message.OpponentFighterId, this.Challenge.SessionId, dictionary.ToJson(), (Action<HTTPResponse>) (resp => this.PostedKoas(resp, callback, fail)), fail);
+          CanvasSingleton<Server>.Instance.PostKoas(resultIndex, round, turn, this.Challenge.Message.OpponentFighterId, this.Challenge.SessionId, dictionary.ToJson(), resp => this.PostedKoas(resp, callback, fail), fail);
       }
       else
         fail.AttemptInvoke();
@@ -2012,7 +2012,7 @@ namespace LanbeTia.Unity.Mmaf
     public void PollKoas(string fighterId, int resultIndex, int round, int turn, Action<bool> callback, Action fail)
     {
       if (Kimura.AllowSend)
-        CanvasSingleton<Server>.Instance.PollKoas(resultIndex, round, turn, fighterId, this.Challenge.SessionId, (Action<HTTPResponse>) (resp => this.PolledKoas(resp, callback, fail)), fail);
+        CanvasSingleton<Server>.Instance.PollKoas(resultIndex, round, turn, fighterId, this.Challenge.SessionId, resp => this.PolledKoas(resp, callback, fail), fail);
       else
         fail.AttemptInvoke();
     }
@@ -2050,9 +2050,9 @@ namespace LanbeTia.Unity.Mmaf
     public void EndMatch()
     {
       if (Kimura.AllowSend)
-        CanvasSingleton<Server>.Instance.PostEndMatch(this.Challenge.SessionId, new Action<HTTPResponse>(this.EndedMatch), (Action) (() => this.OnFail("END MATCH", (Action) (() => {}))));
+        CanvasSingleton<Server>.Instance.PostEndMatch(this.Challenge.SessionId, this.EndedMatch, () => this.OnFail("END MATCH", () => {}));
       else
-        this.OnFail("END MATCH", (Action) (() => {}));
+        this.OnFail("END MATCH", () => {});
     }
 
     private void EndedMatch(HTTPResponse response) => this.Log(1, "Ended Match", true, true, false);
@@ -2069,14 +2069,14 @@ namespace LanbeTia.Unity.Mmaf
     {
       if (!Kimura.AllowSend)
       {
-        this.OnFail("QUIT MATCH", (Action) (() => {}));
+        this.OnFail("QUIT MATCH", () => {});
       }
       else
       {
         // The quit message is sent from the local user and fighter to the opponent, using the
         // given session.
         ChallengeMessage challengeMessage = new ChallengeMessage(GameState.User.Id, GameState.User.Name, GameState.Fighter.Id, GameState.Fighter.Name, ChallengeState.Quit, userId, fighterId, sessionId);
-        CanvasSingleton<Server>.Instance.QuitMatch(sessionId, challengeMessage.Serialise(), new Action<HTTPResponse>(this.QuittedMatch), (Action) (() => this.OnFail("QUIT MATCH", (Action) (() => {}))));
+        CanvasSingleton<Server>.Instance.QuitMatch(sessionId, challengeMessage.Serialise(), this.QuittedMatch, () => this.OnFail("QUIT MATCH", () => {}));
       }
     }
 
@@ -2085,7 +2085,7 @@ namespace LanbeTia.Unity.Mmaf
     public void SpectateMatch(string matchId, Action<JsonObject> callback, Action fail)
     {
       if (Kimura.AllowSend)
-        CanvasSingleton<Server>.Instance.GetSpectateMatch(matchId, (Action<HTTPResponse>) (resp => this.GottenSpectateMatch(resp, callback, fail)), fail);
+        CanvasSingleton<Server>.Instance.GetSpectateMatch(matchId, resp => this.GottenSpectateMatch(resp, callback, fail), fail);
       else
         fail.AttemptInvoke();
     }
@@ -2111,7 +2111,7 @@ namespace LanbeTia.Unity.Mmaf
     {
       // The attack order is asked for with this client's player index from the challenge.
       if (Kimura.AllowSend)
-        CanvasSingleton<Server>.Instance.PollAttackState(this.Challenge.SessionId, this.Challenge.Index, round, (Action<HTTPResponse>) (resp => this.GotAttackOrder(resp, callback, fail, matchMissing)), fail);
+        CanvasSingleton<Server>.Instance.PollAttackState(this.Challenge.SessionId, this.Challenge.Index, round, resp => this.GotAttackOrder(resp, callback, fail, matchMissing), fail);
       else
         fail.AttemptInvoke();
     }
@@ -2140,11 +2140,11 @@ namespace LanbeTia.Unity.Mmaf
 
     public void GetFriendInfo(string userId, List<string> friendIds, Action<JsonObject> callback, Action notFound, Action fail)
     {
-      Action action = (Action) (() =>
+      Action action = () =>
       {
         this.Log(2, "Failed to get friend infos", true, true, false);
         fail.AttemptInvoke();
-      });
+      };
       if (Kimura.AllowSend)
       {
         this.Log(0, "Getting friend infos...", true, true, false);
@@ -2155,7 +2155,7 @@ namespace LanbeTia.Unity.Mmaf
           if (index < friendIds.Count - 1)
             stringBuilder.Append(",");
         }
-        CanvasSingleton<Server>.Instance.GetFriendInfo(userId, stringBuilder.ToString(), (Action<HTTPResponse>) (resp => this.OnGottenFriendInfo(resp, callback, notFound, fail)), fail);
+        CanvasSingleton<Server>.Instance.GetFriendInfo(userId, stringBuilder.ToString(), resp => this.OnGottenFriendInfo(resp, callback, notFound, fail), fail);
       }
       else
         action.AttemptInvoke();
@@ -2167,7 +2167,7 @@ namespace LanbeTia.Unity.Mmaf
       {
         // An empty id fails without a request.
         if (userId != string.Empty)
-          CanvasSingleton<Server>.Instance.GetFriendInfo(userId, (Action<HTTPResponse>) (resp => this.OnGottenFriendInfo(resp, callback, notFound, fail)), fail);
+          CanvasSingleton<Server>.Instance.GetFriendInfo(userId, resp => this.OnGottenFriendInfo(resp, callback, notFound, fail), fail);
         else
           fail.AttemptInvoke();
       }
@@ -2214,7 +2214,7 @@ namespace LanbeTia.Unity.Mmaf
         }
         if (stringBuilder.Length > 0)
           stringBuilder.Remove(stringBuilder.Length - 1, 1);
-        CanvasSingleton<Server>.Instance.GetFighterInfo(GameState.User.Id, stringList, stringBuilder.ToString(), (Action<HTTPResponse>) (resp => this.GottenFighterInfo(resp, friends, callback, fail)), fail);
+        CanvasSingleton<Server>.Instance.GetFighterInfo(GameState.User.Id, stringList, stringBuilder.ToString(), resp => this.GottenFighterInfo(resp, friends, callback, fail), fail);
       }
       else
         fail.AttemptInvoke();
@@ -2239,18 +2239,18 @@ namespace LanbeTia.Unity.Mmaf
     public void GetUserStory(string id, Action<StoryFriendProfile> callback, Action fail)
     {
       if (Kimura.AllowSend)
-        CanvasSingleton<Server>.Instance.GetFriendInfo(id, (Action<HTTPResponse>) (userResp => this.OnGottenFriendInfo(userResp, (Action<JsonObject>) (userJson =>
+        CanvasSingleton<Server>.Instance.GetFriendInfo(id, userResp => this.OnGottenFriendInfo(userResp, userJson =>
         {
           StoryFriendProfile opp = userJson.To<StoryFriendProfile>();
           // A story profile needs two requests: user info first for the fighter id, then that
           // fighter's story data. Either failure goes to fail.
-          CanvasSingleton<Server>.Instance.GetFighterStory(id, opp.FighterId, (Action<HTTPResponse>) (fighterResp => this.OnGottenFriendInfo(fighterResp, (Action<JsonObject>) (fighterJson =>
+          CanvasSingleton<Server>.Instance.GetFighterStory(id, opp.FighterId, fighterResp => this.OnGottenFriendInfo(fighterResp, fighterJson =>
           {
             opp.DeserialiseFighter(fighterJson);
             opp.OnDeserialised();
             callback.AttemptInvoke(opp);
-          }), fail, fail)), fail);
-        }), fail, fail)), fail);
+          }, fail, fail), fail);
+        }, fail, fail), fail);
       else
         fail.AttemptInvoke();
     }
@@ -2258,7 +2258,7 @@ namespace LanbeTia.Unity.Mmaf
     public void SearchUsers(string search, Action<JsonObject> callback, Action fail, Action none)
     {
       if (Kimura.AllowSend)
-        CanvasSingleton<Server>.Instance.SearchUsers(GameState.User.Id, search, (Action<HTTPResponse>) (resp => this.SearchedFighters(resp, callback, fail, none)), fail);
+        CanvasSingleton<Server>.Instance.SearchUsers(GameState.User.Id, search, resp => this.SearchedFighters(resp, callback, fail, none), fail);
       else
         fail.AttemptInvoke();
     }
@@ -2287,11 +2287,11 @@ namespace LanbeTia.Unity.Mmaf
     {
         if (Kimura.AllowSend)
         {
-            Action failAction = (Action)(() =>
+            Action failAction = () =>
             {
                 this.OnFail("POST FRIEND REQUEST", fail);
-            });
-            CanvasSingleton<Server>.Instance.PostFriendRequest(message.FriendId, message.Serialise(), (Action<HTTPResponse>)(resp => this.SentFriendRequest(resp, callback, failAction)), failAction);
+            };
+            CanvasSingleton<Server>.Instance.PostFriendRequest(message.FriendId, message.Serialise(), resp => this.SentFriendRequest(resp, callback, failAction), failAction);
         }
         else
             fail.AttemptInvoke();
@@ -2315,14 +2315,14 @@ namespace LanbeTia.Unity.Mmaf
     {
       // Accept and reject retry on failure by calling themselves again with no limit or delay.
       // While sending is blocked they only log and do not retry.
-      Action fail = (Action) (() => this.SendFriendAccept(message, callback));
+      Action fail = () => this.SendFriendAccept(message, callback);
       if (Kimura.AllowSend)
       {
-        Action failAction = (Action) (() =>
+        Action failAction = () =>
         {
           this.OnFail("POST FRIEND ACCEPT", fail);
-        });
-        CanvasSingleton<Server>.Instance.PostFriendAccept(message.FriendId, message.Serialise(), (Action<HTTPResponse>) (resp => this.SentFriendAccept(resp, callback, failAction)), failAction);
+        };
+        CanvasSingleton<Server>.Instance.PostFriendAccept(message.FriendId, message.Serialise(), resp => this.SentFriendAccept(resp, callback, failAction), failAction);
       }
       else
         this.Log(2, "server-locked", true, true, true);
@@ -2344,14 +2344,14 @@ namespace LanbeTia.Unity.Mmaf
 
     public void SendFriendReject(FriendMessage message, Action callback)
     {
-      Action fail = (Action) (() => this.SendFriendReject(message, callback));
+      Action fail = () => this.SendFriendReject(message, callback);
       if (Kimura.AllowSend)
       {
-        Action failAction = (Action) (() =>
+        Action failAction = () =>
         {
           this.OnFail("POST FRIEND REJECT", fail);
-        });
-        CanvasSingleton<Server>.Instance.PostFriendReject(message.FriendId, message.Serialise(), (Action<HTTPResponse>) (resp => this.SentFriendReject(resp, callback, failAction)), failAction);
+        };
+        CanvasSingleton<Server>.Instance.PostFriendReject(message.FriendId, message.Serialise(), resp => this.SentFriendReject(resp, callback, failAction), failAction);
       }
       else
         this.Log(2, "server-locked", true, true, true);
@@ -2374,7 +2374,7 @@ namespace LanbeTia.Unity.Mmaf
     public void SearchUsersPlatform(string platform, List<string> fbIds, Action<JsonObject> callback, Action fail)
     {
       if (Kimura.AllowSend)
-        CanvasSingleton<Server>.Instance.SearchUsersPlatform(platform, fbIds, (Action<HTTPResponse>) (resp => this.SearchedUsersPlatform(resp, callback, fail)), fail);
+        CanvasSingleton<Server>.Instance.SearchUsersPlatform(platform, fbIds, resp => this.SearchedUsersPlatform(resp, callback, fail), fail);
       else
         fail.AttemptInvoke();
     }
@@ -2401,7 +2401,7 @@ namespace LanbeTia.Unity.Mmaf
       // gate.
       if (Kimura.Allow && GameState.User != null && GameState.User.Network.State == AccountState.Active)
       {
-        CanvasSingleton<Server>.Instance.AddSocial(GameState.User.Id, platform, socialId, (Action<HTTPResponse>) (resp => this.AddedSocial(resp, callback, fail)), fail);
+        CanvasSingleton<Server>.Instance.AddSocial(GameState.User.Id, platform, socialId, resp => this.AddedSocial(resp, callback, fail), fail);
       }
       else
       {
@@ -2429,12 +2429,12 @@ namespace LanbeTia.Unity.Mmaf
       if (Kimura.AllowSend)
       {
         this.Log(0, "server-lobby-joining", true, true, true);
-        Action failAction = (Action) (() =>
+        Action failAction = () =>
         {
           this.OnFail("JOIN LOBBY", fail);
-        });
+        };
         TournamentState state = GameState.User.Tournaments.GetState(id);
-        CanvasSingleton<Server>.Instance.JoinLobby(GameState.User.Id, GameState.Fighter.Id, state.JoinId, (Action<HTTPResponse>) (resp => this.JoinedLobby(resp, callback, fail)), failAction);
+        CanvasSingleton<Server>.Instance.JoinLobby(GameState.User.Id, GameState.Fighter.Id, state.JoinId, resp => this.JoinedLobby(resp, callback, fail), failAction);
       }
       else
       {
@@ -2448,12 +2448,12 @@ namespace LanbeTia.Unity.Mmaf
       if (Kimura.AllowSend)
       {
         this.Log(0, "server-lobby-joining", true, true, true);
-        Action failAction = (Action) (() =>
+        Action failAction = () =>
         {
           this.OnFail("JOIN LOBBY", fail);
-        });
+        };
         string leagueId = GameState.User.Leaderboard.LeagueId;
-        CanvasSingleton<Server>.Instance.JoinLobby(GameState.User.Id, GameState.Fighter.Id, leagueId, (Action<HTTPResponse>) (resp => this.JoinedLobby(resp, callback, fail)), failAction);
+        CanvasSingleton<Server>.Instance.JoinLobby(GameState.User.Id, GameState.Fighter.Id, leagueId, resp => this.JoinedLobby(resp, callback, fail), failAction);
       }
       else
       {
@@ -2467,11 +2467,11 @@ namespace LanbeTia.Unity.Mmaf
       if (Kimura.AllowSend)
       {
         this.Log(0, "server-lobby-joining", true, true, true);
-        Action failAction = (Action) (() =>
+        Action failAction = () =>
         {
           this.OnFail("JOIN LOBBY", fail);
-        });
-        CanvasSingleton<Server>.Instance.JoinLobby(GameState.User.Id, GameState.Fighter.Id, "lobby", (Action<HTTPResponse>) (resp => this.JoinedLobby(resp, callback, fail)), failAction);
+        };
+        CanvasSingleton<Server>.Instance.JoinLobby(GameState.User.Id, GameState.Fighter.Id, "lobby", resp => this.JoinedLobby(resp, callback, fail), failAction);
       }
       else
       {
@@ -2513,12 +2513,12 @@ namespace LanbeTia.Unity.Mmaf
       if (Kimura.AllowSend)
       {
         this.Log(0, "server-poll-match", true, true, true);
-        Action failAction = (Action) (() =>
+        Action failAction = () =>
         {
           this.OnFail("POLL LOBBY", fail);
-        });
+        };
         // The elapsed time is sent with each poll.
-        CanvasSingleton<Server>.Instance.PollLobby(id, time.ToString(), (Action<HTTPResponse>) (resp => this.PolledLobby(resp, id, callback, fail, bot)), failAction);
+        CanvasSingleton<Server>.Instance.PollLobby(id, time.ToString(), resp => this.PolledLobby(resp, id, callback, fail, bot), failAction);
       }
       else
       {
@@ -2598,12 +2598,12 @@ namespace LanbeTia.Unity.Mmaf
         // always ends the caller's wait.
         fail = fail ?? callback;
         this.Log(0, "server-lobby-leaving", true, true, true);
-        Action failAction = (Action) (() =>
+        Action failAction = () =>
         {
           this.OnFail("Leave LOBBY", fail);
-        });
+        };
         // The lobby id is not used: the request leaves every lobby the user is in.
-        CanvasSingleton<Server>.Instance.LeaveAllLobbies(GameState.User.Id, (Action<HTTPResponse>) (resp => this.LeftLobby(resp, callback, fail)), failAction);
+        CanvasSingleton<Server>.Instance.LeaveAllLobbies(GameState.User.Id, resp => this.LeftLobby(resp, callback, fail), failAction);
       }
       else
         callback.AttemptInvoke();
@@ -2637,21 +2637,21 @@ namespace LanbeTia.Unity.Mmaf
       string str = PlayerPrefs.GetString("MatchId");
       if (!(str != string.Empty))
         return;
-      CanvasSingleton<Server>.Instance.ForceQuitMatch(str, (Action<HTTPResponse>) (arg => {}), (Action) (() => {}));
+      CanvasSingleton<Server>.Instance.ForceQuitMatch(str, arg => {}, () => {});
       PlayerPrefs.DeleteKey("MatchId");
     }
 
     public void GetDay(Action<int, int> callback, Action fail)
     {
-      Action onFail = (Action) (() =>
+      Action onFail = () =>
       {
         this.Log(2, "server-get-day-fail", true, true, true);
         fail.AttemptInvoke();
-      });
+      };
       if (Kimura.Allow)
       {
         this.Log(0, "server-get-day", true, true, true);
-        CanvasSingleton<Server>.Instance.GetDay((Action<HTTPResponse>) (resp => this.GottenDay(resp, callback, onFail)), onFail);
+        CanvasSingleton<Server>.Instance.GetDay(resp => this.GottenDay(resp, callback, onFail), onFail);
       }
       else
         onFail.AttemptInvoke();
@@ -2668,14 +2668,14 @@ namespace LanbeTia.Unity.Mmaf
         {
           JsonObject jsonObject = response.DataAsText.ParseJson();
           JsonObject json = jsonObject["data"];
-          json.Try("day", (Action<JsonObject>) (obj =>
+          json.Try("day", obj =>
           {
             day = obj.Int;
-          }));
-          json.Try("micro", (Action<JsonObject>) (obj =>
+          });
+          json.Try("micro", obj =>
           {
             seconds = obj.Int;
-          }));
+          });
         }
         else
           this.Log(2, "Date was not valid", true, true, false);
@@ -2688,15 +2688,15 @@ namespace LanbeTia.Unity.Mmaf
 
     public void GetConfig(Action callback, Action fail)
     {
-      Action onFail = (Action) (() =>
+      Action onFail = () =>
       {
         this.Log(2, "Unable to retrieve Server Config", false, false, false);
         fail.AttemptInvoke();
-      });
+      };
       if (Kimura.AllowSend)
       {
         this.Log(0, "Retrieving server config", false, false, false);
-        CanvasSingleton<Server>.Instance.GetConfig((Action<HTTPResponse>) (resp => this.GottenConfig(resp, callback, onFail)), onFail);
+        CanvasSingleton<Server>.Instance.GetConfig(resp => this.GottenConfig(resp, callback, onFail), onFail);
       }
       else
         onFail.AttemptInvoke();
@@ -2745,15 +2745,15 @@ namespace LanbeTia.Unity.Mmaf
 
     public void GetRandomNames(int amount, Action<List<string>> callback, Action fail)
     {
-      Action onFail = (Action) (() =>
+      Action onFail = () =>
       {
         this.Log(2, "Unable to retrieve Random names", false, false, false);
         fail.AttemptInvoke();
-      });
+      };
       if (Kimura.AllowSend)
       {
         this.Log(0, "Getting random Players", false, false, false);
-        CanvasSingleton<Server>.Instance.GetRandomNames(amount.ToString(), (Action<HTTPResponse>) (resp => this.GottenRandomNames(resp, callback, onFail)), onFail);
+        CanvasSingleton<Server>.Instance.GetRandomNames(amount.ToString(), resp => this.GottenRandomNames(resp, callback, onFail), onFail);
       }
       else
         onFail.AttemptInvoke();
@@ -2781,22 +2781,22 @@ namespace LanbeTia.Unity.Mmaf
     {
       if (!Kimura.Allow)
         return;
-      CanvasSingleton<Server>.Instance.PostMessage(recipient, message.Serialise(), (Action<HTTPResponse>) (resp => {}), (Action) (() => {}));
+      CanvasSingleton<Server>.Instance.PostMessage(recipient, message.Serialise(), resp => {}, () => {});
     }
 
     public void GetServerCampaign(string campaignId, Action<JsonObject> callback, Action fail, Action hardFail)
     {
-      Action action = (Action) (() =>
+      Action action = () =>
       {
         this.Log(2, "Unable to retrieve Server Campaign", false, false, false);
         hardFail.AttemptInvoke();
-      });
+      };
       if (Kimura.AllowSend)
       {
         this.Log(0, "Retrieving server campaign", false, false, false);
         // A transport failure goes to hardFail, while a non-200 reply goes to fail, so callers can
         // tell the two apart.
-        CanvasSingleton<Server>.Instance.GetServerCampaigns(GameState.User.Id, campaignId, (Action<HTTPResponse>) (resp => this.GottenCampaign(resp, callback, fail)), action);
+        CanvasSingleton<Server>.Instance.GetServerCampaigns(GameState.User.Id, campaignId, resp => this.GottenCampaign(resp, callback, fail), action);
       }
       else
         hardFail.AttemptInvoke();
@@ -2817,15 +2817,15 @@ namespace LanbeTia.Unity.Mmaf
 
     public void Overtake(StoryFriendProfile friend, Action callback, Action fail)
     {
-      Action action = (Action) (() =>
+      Action action = () =>
       {
         this.Log(2, "Unable to overtake", false, false, false);
         fail.AttemptInvoke();
-      });
+      };
       if (Kimura.AllowSend)
       {
         this.Log(0, "overtaking", false, false, false);
-        CanvasSingleton<Server>.Instance.Overtake(GameState.User.Id, GameState.User.Name, friend.UserId, friend.Username, (Action<HTTPResponse>) (resp => this.Overtaken(resp, callback, fail)), action);
+        CanvasSingleton<Server>.Instance.Overtake(GameState.User.Id, GameState.User.Name, friend.UserId, friend.Username, resp => this.Overtaken(resp, callback, fail), action);
       }
       else
         action.AttemptInvoke();
@@ -2847,7 +2847,7 @@ namespace LanbeTia.Unity.Mmaf
       if (Kimura.AllowSend)
       {
         this.Log(0, "Quitting Matches", false, false, false);
-        CanvasSingleton<Server>.Instance.GetAllUnfinishedMatches(GameState.User.Id, (Action<HTTPResponse>) (resp => this.QuittedAllMatches(resp, callback, fail)), fail);
+        CanvasSingleton<Server>.Instance.GetAllUnfinishedMatches(GameState.User.Id, resp => this.QuittedAllMatches(resp, callback, fail), fail);
       }
       else
         fail.AttemptInvoke();
