@@ -42,8 +42,8 @@ namespace LanbeTia.Unity.Mmaf
       List<SkillState> levelled = GameState.Fighter.Skills.GetLevelled();
       // Change flags are cleared here, so a later visit to this screen will not list the same
       // skills again.
-      levelled.ForEach((Action<SkillState>) (s => s.ToggleChanged(false)));
-      List<string> ids = levelled.Extract<SkillState, string>((Func<SkillState, string>) (s => s.Id));
+      levelled.ForEach(s => s.ToggleChanged(false));
+      List<string> ids = levelled.Extract<SkillState, string>(s => s.Id);
       this.m_LevelledSkills = Singleton<Data>.Instance.Skills.GetSkills(ids);
       this.m_Rewards = new List<Reward>();
       if (!Singleton<TrainingInfo>.Instance.InTraining)
@@ -55,9 +55,9 @@ namespace LanbeTia.Unity.Mmaf
       }
       // Rewards already owned are dropped before the split, so neither the currency nor the
       // non-currency list shows them.
-      this.m_Rewards = this.m_Rewards.FindAll((Predicate<Reward>) (r => !r.IsOwned()));
-      this.m_CurrencyRewards = this.m_Rewards.FindAll((Predicate<Reward>) (r => r.Type == RewardType.Hard || r.Type == RewardType.Soft));
-      this.m_NonCurrencyRewards = this.m_Rewards.FindAll((Predicate<Reward>) (r => r.Type != RewardType.Hard && r.Type != RewardType.Soft));
+      this.m_Rewards = this.m_Rewards.FindAll(r => !r.IsOwned());
+      this.m_CurrencyRewards = this.m_Rewards.FindAll(r => r.Type == RewardType.Hard || r.Type == RewardType.Soft);
+      this.m_NonCurrencyRewards = this.m_Rewards.FindAll(r => r.Type != RewardType.Hard && r.Type != RewardType.Soft);
       // Captured now because the leaderboard state can change later; it decides between the
       // proving dialog and the points dialog.
       this.m_WasProving = GameState.User.Leaderboard.IsProving;
@@ -70,7 +70,7 @@ namespace LanbeTia.Unity.Mmaf
       Match match = Singleton<CombatInfo>.Instance.Match;
       if (match != null)
       {
-        List<Reward> softs = this.m_Rewards.FindAll((Predicate<Reward>)(r => r.Type == RewardType.Soft));
+        List<Reward> softs = this.m_Rewards.FindAll(r => r.Type == RewardType.Soft);
         // Only soft-currency rewards count as earnings for analytics; hard currency is excluded.
         int totalEarnings = softs.Sum<Reward>((Func<Reward, int>)(r => r.GetInt()));
         Singleton<MMAFAnalytics>.Instance.FightEnd(match, totalEarnings);
@@ -84,7 +84,7 @@ namespace LanbeTia.Unity.Mmaf
       {
         this.BeginScreen(true, (Action) null);
         // Unhooks the back button so the dialog chain cannot be escaped partway.
-        PrefabSingleton<ButtonManager>.Instance.BackButton -= new Action(this.OnBtnEscape);
+        PrefabSingleton<ButtonManager>.Instance.BackButton -= this.OnBtnEscape;
         this.ShowLeaderboardPoints();
       }
     }
@@ -105,8 +105,8 @@ namespace LanbeTia.Unity.Mmaf
       if (!Singleton<TrainingInfo>.Instance.Session.IsGatekeeper)
       {
         if (previous != null)
-          training.Opened += new Action(previous.Close);
-        training.Complete += (Action) (() => this.SpawnPlayerExp((Dialog) training));
+          training.Opened += previous.Close;
+        training.Complete += () => this.SpawnPlayerExp((Dialog) training);
       }
       else
       {
@@ -119,9 +119,9 @@ namespace LanbeTia.Unity.Mmaf
     private void SpawnPlayerExp(Dialog previous = null)
     {
       PlayerExpDialog player = CanvasSingleton<Dialogger>.Instance.PlayerExp();
-      player.Complete += (Action) (() => this.OnExpComplete((ExpDialog) player));
+      player.Complete += () => this.OnExpComplete((ExpDialog) player);
       if (previous != null)
-        player.Opened += new Action(previous.Close);
+        player.Opened += previous.Close;
     }
 
     private void OnExpComplete(ExpDialog expDialog)
@@ -130,10 +130,10 @@ namespace LanbeTia.Unity.Mmaf
       List<int> pendingLevels = GameState.Fighter.State.GetPendingLevels();
       // Each pending level contributes its level-up rewards, all awarded here before any reward
       // dialog is shown.
-      List<List<Reward>> rewardLists = pendingLevels.Extract<int, List<Reward>>((Func<int, List<Reward>>) (l => data.GetLevelInfo(l).Rewards));
+      List<List<Reward>> rewardLists = pendingLevels.Extract<int, List<Reward>>(l => data.GetLevelInfo(l).Rewards);
       List<Reward> rewardsToGive = rewardLists.Flatten<Reward>();
-      rewardsToGive.ForEach((Action<Reward>) (r => r.Award()));
-      List<Reward> energies = this.m_Rewards.FindAll((Predicate<Reward>) (r => r.Type == RewardType.Energy));
+      rewardsToGive.ForEach(r => r.Award());
+      List<Reward> energies = this.m_Rewards.FindAll(r => r.Type == RewardType.Energy);
       // Only the first energy reward is reported; any extra energy entries are removed from
       // m_Rewards, but m_NonCurrencyRewards was built in Awake and still holds them.
       if (energies.Count > 0)
@@ -153,8 +153,8 @@ namespace LanbeTia.Unity.Mmaf
       {
         RewardDialog rewardDialog = CanvasSingleton<Dialogger>.Instance.Reward();
         rewardDialog.Initialise(this.m_NonCurrencyRewards[i]);
-        rewardDialog.Opened += new Action(previous.Close);
-        rewardDialog.BtnPrimary += (Action) (() => this.ShowNonCurrencyReward(i + 1, (Dialog) rewardDialog));
+        rewardDialog.Opened += previous.Close;
+        rewardDialog.BtnPrimary += () => this.ShowNonCurrencyReward(i + 1, (Dialog) rewardDialog);
       }
       else
         this.ShowLevelledSkills(0, previous);
@@ -170,8 +170,8 @@ namespace LanbeTia.Unity.Mmaf
       {
         RewardDialog rewardDialog = CanvasSingleton<Dialogger>.Instance.Reward();
         rewardDialog.Initialise(this.m_CurrencyRewards[i]);
-        rewardDialog.Opened += new Action(previous.Close);
-        rewardDialog.BtnPrimary += (Action) (() => this.ShowCurrencyReward(i + 1, (Dialog) rewardDialog));
+        rewardDialog.Opened += previous.Close;
+        rewardDialog.BtnPrimary += () => this.ShowCurrencyReward(i + 1, (Dialog) rewardDialog);
       }
       else
         this.OnComplete(previous);
@@ -187,14 +187,14 @@ namespace LanbeTia.Unity.Mmaf
         Quest quest = Singleton<Data>.Instance.Quests.GetQuest(firstCompleted.Id);
         RewardDialog rewardDialog = CanvasSingleton<Dialogger>.Instance.Reward();
         rewardDialog.Initialise(quest);
-        rewardDialog.Opened += new Action(previous.Close);
-        rewardDialog.BtnPrimary += (Action) (() => this.ShowCompletedQuests((Dialog) rewardDialog));
+        rewardDialog.Opened += previous.Close;
+        rewardDialog.BtnPrimary += () => this.ShowCompletedQuests((Dialog) rewardDialog);
       }
       else if (PrefabSingleton<TutorialManager>.Instance.GetStage() == TutorialStage.TrainingReward)
       {
         Dialog dialog = CanvasSingleton<Dialogger>.Instance.Magazine();
-        dialog.Opened += new Action(previous.Close);
-        dialog.BtnPrimary += (Action) (() => this.OnComplete(dialog));
+        dialog.Opened += previous.Close;
+        dialog.BtnPrimary += () => this.OnComplete(dialog);
       }
       else
         this.ShowCurrencyReward(0, previous);
@@ -206,8 +206,8 @@ namespace LanbeTia.Unity.Mmaf
       {
         SkillLevelDialog skillLevelDialog = CanvasSingleton<Dialogger>.Instance.SkillLevel();
         skillLevelDialog.Initialise(this.m_LevelledSkills[i]);
-        skillLevelDialog.Opened += new Action(previous.Close);
-        skillLevelDialog.BtnPrimary += (Action) (() => this.ShowLevelledSkills(i + 1, (Dialog) skillLevelDialog));
+        skillLevelDialog.Opened += previous.Close;
+        skillLevelDialog.BtnPrimary += () => this.ShowLevelledSkills(i + 1, (Dialog) skillLevelDialog);
       }
       else
         this.ShowCompletedQuests(previous);
@@ -221,13 +221,13 @@ namespace LanbeTia.Unity.Mmaf
         if (this.m_WasProving)
         {
           RankingProvingDialog rankingProvingDialog = CanvasSingleton<Dialogger>.Instance.RankingProving();
-          rankingProvingDialog.BtnPrimary += (Action) (() => this.OnLeaderboardPointsShown((Dialog) rankingProvingDialog));
+          rankingProvingDialog.BtnPrimary += () => this.OnLeaderboardPointsShown((Dialog) rankingProvingDialog);
         }
         else
         {
           RankingPointsDialog rankingPointsDialog = CanvasSingleton<Dialogger>.Instance.RankingPoints();
           rankingPointsDialog.Initialise(Singleton<CombatInfo>.Instance.JustWon);
-          rankingPointsDialog.BtnPrimary += (Action) (() => this.OnLeaderboardPointsShown((Dialog) rankingPointsDialog));
+          rankingPointsDialog.BtnPrimary += () => this.OnLeaderboardPointsShown((Dialog) rankingPointsDialog);
           // The pending and old scores are reset once the points dialog has been created, so the
           // next fight starts from zero.
           RewardFormula.PendingScore = 0;
@@ -271,29 +271,29 @@ namespace LanbeTia.Unity.Mmaf
         MonoSingleton<SceneController>.Instance.SetLastPath<RewardsHud>();
         PrefabSingleton<TutorialManager>.Instance.SetStage(TutorialStage.IntroFight);
         lastDialog.Close();
-        lastDialog.Closed += (Action) (() => this.ToScreen<TutorialGymHud>(true, TransitionDirection.Forward));
+        lastDialog.Closed += () => this.ToScreen<TutorialGymHud>(true, TransitionDirection.Forward);
       }
       else if (this.m_LevelledSkills.Count > 0 && !isDeckComplete)
       {
-        this.SpawnDeckSpecial((Action) (() =>
+        this.SpawnDeckSpecial(() =>
         {
           if (Singleton<TrainingInfo>.Instance.InTraining)
           {
             lastDialog.Close();
-            lastDialog.Closed += (Action)(() => this.ToScreen<DeckHud>(true, TransitionDirection.Forward));
+            lastDialog.Closed += () => this.ToScreen<DeckHud>(true, TransitionDirection.Forward);
           }
           else
             this.SwitchEnvironment<DeckHud>("GymEnvironment", (bool)lastDialog, (Dialog)null);
-        }));
+        });
       }
       else if (Singleton<TrainingInfo>.Instance.InTraining)
       {
         lastDialog.Close();
-        lastDialog.Closed += (Action) (() =>
+        lastDialog.Closed += () =>
         {
           this.ToScreen<SessionSelectHud>(false, TransitionDirection.Forward);
           MonoSingleton<SceneController>.Instance.SetLastPath<SessionSelectHud>();
-        });
+        };
       }
       else if (Singleton<CombatInfo>.Instance.InStory)
       {
@@ -326,13 +326,13 @@ namespace LanbeTia.Unity.Mmaf
 
     private void SwitchEnvironment<T>(string environment, bool doCamera, Dialog lastDialog = null) where T : HudController
     {
-      this.ToEnvironment(environment, TransitionDirection.Forward, (Action)(() =>
+      this.ToEnvironment(environment, TransitionDirection.Forward, () =>
       {
         // Fires OnClosed only after the environment transition, and only if a dialog was given.
         if (lastDialog != null)
           lastDialog.OnClosed();
         this.ToScreen<T>(doCamera, TransitionDirection.Forward);
-      }), true);
+      }, true);
     }
   }
 }
