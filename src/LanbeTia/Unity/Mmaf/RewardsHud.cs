@@ -82,7 +82,7 @@ namespace LanbeTia.Unity.Mmaf
       }
       else
       {
-        this.BeginScreen(true, (Action) null);
+        this.BeginScreen(true, null);
         // Unhooks the back button so the dialog chain cannot be escaped partway.
         PrefabSingleton<ButtonManager>.Instance.BackButton -= this.OnBtnEscape;
         this.ShowLeaderboardPoints();
@@ -94,7 +94,7 @@ namespace LanbeTia.Unity.Mmaf
       base.ToScreen(screen, camera, direction);
       GameState.User.SetStatus(PlayerStatus.InGym, false);
       GameState.SaveToCache(false);
-      GameState.SaveToServer((Action) null);
+      GameState.SaveToServer(null);
     }
 
     private void SpawnTrainingExp(Dialog previous = null)
