@@ -23,7 +23,7 @@ namespace LanbeTia.Unity.Mmaf
     {
       base.Awake();
       this.m_FilterPanel = this.GetComponentInChildren<FilterPanel>();
-      this.m_FilterPanel.Selected += new Action<GameData>(this.OnFilterSelected);
+      this.m_FilterPanel.Selected += this.OnFilterSelected;
     }
 
     public void Initialise(Department department, SubDepartment subDepartment = null)
@@ -50,7 +50,7 @@ namespace LanbeTia.Unity.Mmaf
     protected override List<EquippableProduct> GetProducts()
     {
       List<BrowseableProduct> products = this.m_SubDepartment.GetProducts(this.m_ViewMode, ShopSort.PriceAscending);
-      return products.Extract<BrowseableProduct, EquippableProduct>((Func<BrowseableProduct, EquippableProduct>) (p => p as EquippableProduct));
+      return products.Extract<BrowseableProduct, EquippableProduct>(p => p as EquippableProduct);
     }
 
     public override void RefreshHighlighted(List<EquippableProduct> equipped)
@@ -64,13 +64,13 @@ namespace LanbeTia.Unity.Mmaf
       // A new filter clears the current variant but leaves the equipped state alone.
       this.m_CurrentVariant = (EquippableVariant) null;
       PrefabSingleton<ButtonManager>.Instance.ToggleInput(false);
-      this.RefreshProductPanel(TransitionDirection.None, (Action) (() =>
+      this.RefreshProductPanel(TransitionDirection.None, () =>
       {
         PrefabSingleton<ButtonManager>.Instance.ToggleInput(true);
         TutorialManager tutorial = PrefabSingleton<TutorialManager>.Instance;
         if (tutorial.GetStage() == TutorialStage.CareerReward)
           tutorial.Hand("hand17");
-      }));
+      });
     }
   }
 }
