@@ -15,7 +15,7 @@ namespace LanbeTia.Unity.Mmaf
 
     public event Action<NicknameProduct> NicknamePurchase = (Action<NicknameProduct>)(arg => {});
 
-    public event Action<NicknameProduct> NicknameEquipped = (Action<NicknameProduct>)(arg => {});
+    public event Action<NicknameProduct> NicknameEquipped = arg => {};
 
     protected override void Awake()
     {
@@ -24,9 +24,9 @@ namespace LanbeTia.Unity.Mmaf
       this.m_NicknamePanel = this.GetComponentInChildren<NicknameTilePanel>();
       this.m_FilterPanel = this.GetComponentInChildren<FilterPanel>();
       this.m_InfoPanel.PurchaseNickname += new Action<NicknameProduct>(this.OnPurchaseNickname);
-      this.m_InfoPanel.EquipNickname += new Action<NicknameProduct>(this.OnEquipNickname);
-      this.m_NicknamePanel.Selected += new Action<NicknameTile>(this.OnNicknameSelected);
-      this.m_FilterPanel.Selected += new Action<GameData>(this.OnFilterSelected);
+      this.m_InfoPanel.EquipNickname += this.OnEquipNickname;
+      this.m_NicknamePanel.Selected += this.OnNicknameSelected;
+      this.m_FilterPanel.Selected += this.OnFilterSelected;
     }
 
     public override void Show(TransitionDirection direction, Action callback)
@@ -34,22 +34,22 @@ namespace LanbeTia.Unity.Mmaf
       // Callback fires once all three parts finish: the base show, the filter panel, and the tile
       // population.
       Task task = new Task(3, callback);
-      base.Show(direction, new Action(task.Increment));
-      Department department = Singleton<Data>.Instance.Stock.GetDepartments().Find((Predicate<Department>) (d => !d.IsEquipment));
+      base.Show(direction, task.Increment);
+      Department department = Singleton<Data>.Instance.Stock.GetDepartments().Find(d => !d.IsEquipment);
       // Always opens on the first sub-department; this throws if the department has no children.
       this.m_SubDepartment = department.Children[0];
       this.m_SelectedNickname = (NicknameProduct) null;
       this.m_FilterPanel.Initialise<SubDepartment>(department.Children, (string) null);
-      this.m_FilterPanel.Show(direction, new Action(task.Increment));
-      this.RefreshNicknamePanel(direction, new Action(task.Increment));
+      this.m_FilterPanel.Show(direction, task.Increment);
+      this.RefreshNicknamePanel(direction, task.Increment);
     }
 
     public override void Transition(TransitionType type, TransitionDirection direction, Action callback)
     {
       Task task = new Task(3, callback);
-      base.Transition(type, direction, (Action) (() => task.Increment()));
-      this.m_FilterPanel.Transition(type, direction, new Action(task.Increment));
-      this.m_NicknamePanel.Transition(type, direction, new Action(task.Increment));
+      base.Transition(type, direction, () => task.Increment());
+      this.m_FilterPanel.Transition(type, direction, task.Increment);
+      this.m_NicknamePanel.Transition(type, direction, task.Increment);
     }
 
     public void EquipNickname(NicknameProduct nickname)
@@ -71,7 +71,7 @@ namespace LanbeTia.Unity.Mmaf
     private void RefreshNicknamePanel(TransitionDirection direction, Action callback)
     {
       List<BrowseableProduct> products = this.m_SubDepartment.GetProducts(ProductViewMode.Both, ShopSort.Nicknames);
-      List<NicknameProduct> nicknameProductList = products.Extract<BrowseableProduct, NicknameProduct>((Func<BrowseableProduct, NicknameProduct>) (p => p as NicknameProduct));
+      List<NicknameProduct> nicknameProductList = products.Extract<BrowseableProduct, NicknameProduct>(p => p as NicknameProduct);
       // Expects an equipped nickname to exist in stock; otherwise the Id access below throws.
       NicknameProduct nicknameInUse = BrowseNicknamePanel.GetCurrentlyEquippedNickname();
       this.m_NicknamePanel.Populate<NicknameProduct>(nicknameProductList, direction, callback);
@@ -125,7 +125,7 @@ namespace LanbeTia.Unity.Mmaf
       this.m_SelectedNickname = (NicknameProduct) null;
       // Input stays off until repopulation finishes, so taps cannot reach half-built tiles.
       PrefabSingleton<ButtonManager>.Instance.ToggleInput(false);
-      this.RefreshNicknamePanel(TransitionDirection.None, (Action) (() => PrefabSingleton<ButtonManager>.Instance.ToggleInput(true)));
+      this.RefreshNicknamePanel(TransitionDirection.None, () => PrefabSingleton<ButtonManager>.Instance.ToggleInput(true));
     }
 
     private static NicknameProduct GetCurrentlyEquippedNickname()
