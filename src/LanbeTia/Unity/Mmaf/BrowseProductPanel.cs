@@ -19,7 +19,7 @@ namespace LanbeTia.Unity.Mmaf
     /// <summary>
     /// Both events start with empty handlers, so they can be raised without a null check.
     /// </summary>
-    public event VariantCallbackHandler VariantEquipped = (VariantCallbackHandler) ((arg0, arg1) => {});
+    public event VariantCallbackHandler VariantEquipped = (arg0, arg1) => {};
 
     public event VariantHandler VariantPurchase = (VariantHandler) (arg => {});
 
@@ -31,9 +31,9 @@ namespace LanbeTia.Unity.Mmaf
     {
       base.Awake();
       this.m_ProductPanel = this.GetComponentInChildren<ShopProductPanel>();
-      this.m_ProductPanel.Selected += new Action<ShopProductTile>(this.OnProductSelected);
+      this.m_ProductPanel.Selected += this.OnProductSelected;
       this.m_InfoPanel = this.GetComponentInChildren<BuyableInfoPanel>();
-      this.m_InfoPanel.VariantSelected += new VariantCallbackHandler(this.OnVariantSelected);
+      this.m_InfoPanel.VariantSelected += this.OnVariantSelected;
       this.m_InfoPanel.Purchase += (Action<EquippableVariant>) (v => VariantPurchase(v));
     }
 
@@ -55,24 +55,24 @@ namespace LanbeTia.Unity.Mmaf
     {
       // Callback fires once both the base show and the product repopulation finish.
       Task task = new Task(2, callback);
-      base.Show(direction, new Action(task.Increment));
+      base.Show(direction, task.Increment);
       this.SetCurrentVariant((EquippableVariant) null);
-      this.RefreshProductPanel(direction, new Action(task.Increment));
+      this.RefreshProductPanel(direction, task.Increment);
     }
 
     public override void Transition(TransitionType type, TransitionDirection direction, Action callback)
     {
       // Callback fires once both the base and the product panel transitions finish.
       Task task = new Task(2, callback);
-      base.Transition(type, direction, new Action(task.Increment));
-      this.m_ProductPanel.Transition(type, direction, new Action(task.Increment));
+      base.Transition(type, direction, task.Increment);
+      this.m_ProductPanel.Transition(type, direction, task.Increment);
     }
 
     public virtual void RefreshProductPanel(TransitionDirection direction, Action callback)
     {
       this.m_ProductPanel.Populate<EquippableProduct>(this.GetProducts(), direction, callback);
       // Highlights come from the state's current items, not from the filtered product list.
-      List<EquippableProduct> products = this.m_State.GetCurrentItems().Extract<EquippableVariant, EquippableProduct>((Func<EquippableVariant, EquippableProduct>) (v => v.Product));
+      List<EquippableProduct> products = this.m_State.GetCurrentItems().Extract<EquippableVariant, EquippableProduct>(v => v.Product);
       this.RefreshHighlighted(products);
       this.RefreshProductInfo();
     }
@@ -99,13 +99,13 @@ namespace LanbeTia.Unity.Mmaf
         this.m_CurrentVariant = (EquippableVariant) null;
         this.RefreshProductInfo();
         PrefabSingleton<ButtonManager>.Instance.ToggleInput(false);
-        this.UnequipItem(tile.Item, (Action) (() => PrefabSingleton<ButtonManager>.Instance.ToggleInput(true)));
+        this.UnequipItem(tile.Item, () => PrefabSingleton<ButtonManager>.Instance.ToggleInput(true));
       }
       else if (!tile.Item.IsLocked())
       {
         EquippableVariant selectedVariant = this.GetSelectedVariant(tile.Item);
         PrefabSingleton<ButtonManager>.Instance.ToggleInput(false);
-        this.OnVariantSelected(selectedVariant, (Action) (() =>
+        this.OnVariantSelected(selectedVariant, () =>
         {
           PrefabSingleton<ButtonManager>.Instance.ToggleInput(true);
 
@@ -116,7 +116,7 @@ namespace LanbeTia.Unity.Mmaf
             Singleton<MMAFAnalytics>.Instance.Tutorial("storeItemSelect:complete");
             tutorial.Event(false);
           }
-        }));
+        });
       }
       else
       {
