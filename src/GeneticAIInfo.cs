@@ -5,7 +5,6 @@ using LanbeTia.Unity.Json;
 using LanbeTia.Unity.Mmaf;
 using UnityEngine;
 using UnityEngine.UI;
-using Random = LanbeTia.Unity.Mmaf.Utilities;
 // ReSharper disable MemberCanBePrivate.Global
 // ReSharper disable InconsistentNaming
 // ReSharper disable UnusedMember.Global
@@ -397,51 +396,51 @@ public class GeneticAiInfo : IDeserialisable
         var result = new GeneticAiInfo();
         // Marks the result with AiType.Rand instead of the default type.
         result.m_Params[TypeKey] = AiType.Rand;
-        result.m_Params[RandomKey] = Random.GetRandom(0, 5);
-        result.m_Params[PickKey] = Random.GetRandom(0, 5);
+        result.m_Params[RandomKey] = Utilities.GetRandom(0, 5);
+        result.m_Params[PickKey] = Utilities.GetRandom(0, 5);
         // The weight ranges are tied to MutateRate, not to a separate constant.
-        result.m_Params[BluffBaseKey] = Random.GetRandom(0, MutateRate);
-        result.m_Params[BluffMaxDamKey] = Random.GetRandom(0, 10);
-        result.m_Params[BluffMaxDamWeightKey] = Random.GetRandom(0, MutateRate);
-        result.m_Params[StaminaBoundaryKey] = Random.GetRandom(0, 10);
-        result.m_Params[StaminaBoundaryWeightKey] = Random.GetRandom(0, MutateRate);
-        result.m_Params[OpponentMaxDamKey] = Random.GetRandom(0, 10);
-        result.m_Params[OpponentMaxDamWeightKey] = Random.GetRandom(0, MutateRate);
-        result.m_Params[DefStamUpperKey] = Random.GetRandom(0, 10);
+        result.m_Params[BluffBaseKey] = Utilities.GetRandom(0, MutateRate);
+        result.m_Params[BluffMaxDamKey] = Utilities.GetRandom(0, 10);
+        result.m_Params[BluffMaxDamWeightKey] = Utilities.GetRandom(0, MutateRate);
+        result.m_Params[StaminaBoundaryKey] = Utilities.GetRandom(0, 10);
+        result.m_Params[StaminaBoundaryWeightKey] = Utilities.GetRandom(0, MutateRate);
+        result.m_Params[OpponentMaxDamKey] = Utilities.GetRandom(0, 10);
+        result.m_Params[OpponentMaxDamWeightKey] = Utilities.GetRandom(0, MutateRate);
+        result.m_Params[DefStamUpperKey] = Utilities.GetRandom(0, 10);
         // The upper bound must be drawn before this line, because the lower bound is drawn up to
         // it. Reordering these lines would bound the lower value by the default of 9.
-        result.m_Params[DefStamLowerKey] = Random.GetRandom(0, result.DefenseStaminaUpper);
-        result.m_Params[OffStamUpperKey] = Random.GetRandom(0, 10);
+        result.m_Params[DefStamLowerKey] = Utilities.GetRandom(0, result.DefenseStaminaUpper);
+        result.m_Params[OffStamUpperKey] = Utilities.GetRandom(0, 10);
         // Same ordering rule as the defense pair: the offense upper bound is drawn first.
-        result.m_Params[OffStamLowerKey] = Random.GetRandom(0, result.OffenseStaminaUpper);
-        result.m_Params[AllStamKey] = Random.GetRandom(0f, 10f);
-        result.m_Params[SomeStamKey] = Random.GetRandom(0f, 10f);
-        result.m_Params[LittleStamKey] = Random.GetRandom(0f, 10f);
-        result.m_Params[SecondaryStaminaKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[SecondaryOverloadLevelKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[SecondaryOverloadKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[SecondaryCriticalKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[SecondaryComboKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[SecondaryFeintKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[OffenseKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[DefenseKey] = Random.GetRandom(0f, 5f);
+        result.m_Params[OffStamLowerKey] = Utilities.GetRandom(0, result.OffenseStaminaUpper);
+        result.m_Params[AllStamKey] = Utilities.GetRandom(0f, 10f);
+        result.m_Params[SomeStamKey] = Utilities.GetRandom(0f, 10f);
+        result.m_Params[LittleStamKey] = Utilities.GetRandom(0f, 10f);
+        result.m_Params[SecondaryStaminaKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[SecondaryOverloadLevelKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[SecondaryOverloadKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[SecondaryCriticalKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[SecondaryComboKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[SecondaryFeintKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[OffenseKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[DefenseKey] = Utilities.GetRandom(0f, 5f);
         // This is the only modifier drawn from a negative range, matching its negative default of
         // -8.
-        result.m_Params[DefenseNoOffenseKey] = Random.GetRandom(-16f, 0f);
-        result.m_Params[SecondaryCounterEvadeKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[SecondaryCounterCounterKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[SecondaryCounterHardenKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[SecondaryCounterStunKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[SecondaryCounterSubmissionKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[SecondaryCounterTakedownKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[SecondaryOppCriticalKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[SecondaryOppEvadeKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[SecondaryOppComboKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[SecondaryOppCounterKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[SecondaryOppHardenKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[SecondaryOppStunKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[SecondaryOppSubmissionKey] = Random.GetRandom(0f, 5f);
-        result.m_Params[SecondaryOppTakedownKey] = Random.GetRandom(0f, 5f);
+        result.m_Params[DefenseNoOffenseKey] = Utilities.GetRandom(-16f, 0f);
+        result.m_Params[SecondaryCounterEvadeKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[SecondaryCounterCounterKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[SecondaryCounterHardenKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[SecondaryCounterStunKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[SecondaryCounterSubmissionKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[SecondaryCounterTakedownKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[SecondaryOppCriticalKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[SecondaryOppEvadeKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[SecondaryOppComboKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[SecondaryOppCounterKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[SecondaryOppHardenKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[SecondaryOppStunKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[SecondaryOppSubmissionKey] = Utilities.GetRandom(0f, 5f);
+        result.m_Params[SecondaryOppTakedownKey] = Utilities.GetRandom(0f, 5f);
 
         return result;
     }
@@ -470,7 +469,7 @@ public class GeneticAiInfo : IDeserialisable
         var newDict = new Dictionary<string, object>(m_Params);
         foreach (string key in m_Params.Keys)
         {
-            if (Random.GetRandom(0, 100) <= CrossRate)
+            if (Utilities.GetRandom(0, 100) <= CrossRate)
             {
                 // Takes a reference, so a priority list taken here is shared with the other
                 // parent.
@@ -494,7 +493,7 @@ public class GeneticAiInfo : IDeserialisable
         var rand = CreateRandom();
         foreach (string key in m_Params.Keys)
         {
-            if (Random.GetRandom(0, 100) <= MutateRate)
+            if (Utilities.GetRandom(0, 100) <= MutateRate)
             {
                 // A stamina lower bound can be mutated without its upper bound, so the pair can
                 // end up with lower above upper.

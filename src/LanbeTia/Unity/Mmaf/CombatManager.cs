@@ -18,7 +18,7 @@ namespace LanbeTia.Unity.Mmaf
         private const int OffenseStamina = 5;
         private const int DefenseStamina = 7;
         private const int SpecialOffenseStamina = 1;
-        private const int SpecialDefenseStamaina = 1;
+        private const int SpecialDefenseStamina = 1;
         
         protected TurnTracker m_RightTurn;
         protected TurnTracker m_LeftTurn;
@@ -549,12 +549,12 @@ namespace LanbeTia.Unity.Mmaf
                     else if (m_PlayerAi.State == Category.Offence)
                     {
                         playerStamina = SpecialOffenseStamina;
-                        opponentStamina = SpecialDefenseStamaina;
+                        opponentStamina = SpecialDefenseStamina;
                     }
                     else
                     {
                         playerStamina = SpecialOffenseStamina;
-                        opponentStamina = SpecialDefenseStamaina;
+                        opponentStamina = SpecialDefenseStamina;
                     }
                 }
                 else if (info.PlayerStartStamina > 0 && info.OpponentStartStamina > 0) //resume training

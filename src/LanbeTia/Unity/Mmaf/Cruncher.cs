@@ -284,10 +284,10 @@ namespace LanbeTia.Unity.Mmaf
         private static CruncherResult GetResult()
         {
             // Our result to be returned
-            CruncherResult result3 = new CruncherResult();
+            CruncherResult result = new CruncherResult();
             // The result has its own copy of who is attacking, so CruncherResult accessors can
             // work without _Holder.
-            result3.PlayerIsOffence = _Holder.PlayerIsOffence;
+            result.PlayerIsOffence = _Holder.PlayerIsOffence;
 
             // The skill being used to attack
             SortedSkill offenceSkill = _Holder.GetFirstOffense();
@@ -297,11 +297,11 @@ namespace LanbeTia.Unity.Mmaf
 
             // Secondaries are reset before the start skills are copied into the result.
             ResetSecondaries(offenceSkill, defenceSkill);
-            AddSkillsToResult(result3, offenceSkill, defenceSkill, true);
+            AddSkillsToResult(result, offenceSkill, defenceSkill, true);
 
             // Setup result details
-            ResultEffects player = _Holder.PlayerIsOffence ? result3.PlayerEffects : result3.OpponentEffects;
-            ResultEffects opponent = _Holder.PlayerIsOffence ? result3.OpponentEffects : result3.PlayerEffects;
+            ResultEffects player = _Holder.PlayerIsOffence ? result.PlayerEffects : result.OpponentEffects;
+            ResultEffects opponent = _Holder.PlayerIsOffence ? result.OpponentEffects : result.PlayerEffects;
 
             // Apply before action secondaries
             ApplySecondary(offenceSkill, player, opponent);
@@ -326,7 +326,7 @@ namespace LanbeTia.Unity.Mmaf
             // Run secondaries on skills if a defence
             if (defenceSkill != null && offenceSkill != null)
             {
-                ApplyDefenseSecondary(result3, offenceSkill, defenceSkill, player, opponent);
+                ApplyDefenseSecondary(result, offenceSkill, defenceSkill, player, opponent);
 
                 // Prevent attack from being used if the defence skill has evade active
                 if (!defenceSkill.Item.Skill.HasActiveSecondary(SecondaryType.Evade))
@@ -397,11 +397,11 @@ namespace LanbeTia.Unity.Mmaf
                             {
                                 // Counter damage, taken from Secondary.Value1, goes on the offence
                                 // side's own effects.
-                                _Holder.AddTargetDamage(offenceSkill.Item.Skill, (int)defenceSkill.Item.Skill.Secondary.Value1, result3.PlayerEffects);
+                                _Holder.AddTargetDamage(offenceSkill.Item.Skill, (int)defenceSkill.Item.Skill.Secondary.Value1, result.PlayerEffects);
                             }
                             else
                             {
-                                _Holder.AddTargetDamage(offenceSkill.Item.Skill, (int)defenceSkill.Item.Skill.Secondary.Value1, result3.OpponentEffects);
+                                _Holder.AddTargetDamage(offenceSkill.Item.Skill, (int)defenceSkill.Item.Skill.Secondary.Value1, result.OpponentEffects);
                             }
                         }
                         else
@@ -425,21 +425,21 @@ namespace LanbeTia.Unity.Mmaf
                     // With no defence skill, the defender takes the full damage and the offence
                     // secondaries take effect. offenceSkill is not null here, because the loop
                     // runs only while a skill remains.
-                    result3.PlayerDamage = damageTaken;
-                    ApplyOffenceSecondary(offenceSkill.Item.Skill, result3.OpponentEffects, result3.PlayerEffects, damageTaken);
-                    _Holder.AddTargetDamage(offenceSkill.Item.Skill, damageTaken, result3.PlayerEffects);
+                    result.PlayerDamage = damageTaken;
+                    ApplyOffenceSecondary(offenceSkill.Item.Skill, result.OpponentEffects, result.PlayerEffects, damageTaken);
+                    _Holder.AddTargetDamage(offenceSkill.Item.Skill, damageTaken, result.PlayerEffects);
                 }
                 else
                 {
-                    result3.OpponentDamage = damageTaken;
-                    ApplyOffenceSecondary(offenceSkill.Item.Skill, result3.PlayerEffects, result3.OpponentEffects, damageTaken);
-                    _Holder.AddTargetDamage(offenceSkill.Item.Skill, damageTaken, result3.OpponentEffects);
+                    result.OpponentDamage = damageTaken;
+                    ApplyOffenceSecondary(offenceSkill.Item.Skill, result.PlayerEffects, result.OpponentEffects, damageTaken);
+                    _Holder.AddTargetDamage(offenceSkill.Item.Skill, damageTaken, result.OpponentEffects);
                 }
             }
 
-            result3.Reduction = damageTaken;
-            AddSkillsToResult(result3, offenceSkill, defenceSkill, false);
-            return result3;
+            result.Reduction = damageTaken;
+            AddSkillsToResult(result, offenceSkill, defenceSkill, false);
+            return result;
         }
 
         // Add the skills to the given result

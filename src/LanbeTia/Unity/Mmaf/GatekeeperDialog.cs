@@ -46,35 +46,34 @@ namespace LanbeTia.Unity.Mmaf
 		public void Initialise(SparringSession session, int levelRequired, bool lockedByLevel)
 		{
 			TrainingRank rank = session.Rank;
-			string starsAchieved = rank.StarsRequired.ToString("N0");
-			string str = rank.GetStarsAchieved().ToString("N0");
-			this.m_TxtProgressStars.LocaliseText("dialog-gate-progress", new object[] { str, starsAchieved });
-			this.m_TxtSummaryStars.LocaliseText("dialog-locked-gatekeeper-stars", new object[] { starsAchieved });
+			string starsRequired = rank.StarsRequired.ToString("N0");
+			string starsAchieved = rank.GetStarsAchieved().ToString("N0");
+			this.m_TxtProgressStars.LocaliseText("dialog-gate-progress", new object[] { starsAchieved, starsRequired });
+			this.m_TxtSummaryStars.LocaliseText("dialog-locked-gatekeeper-stars", new object[] { starsRequired });
 			this.m_TxtSummaryLevel.LocaliseText("dialog-locked-gatekeeper-level", new object[] { levelRequired.ToString("N0") });
 			DisciplineBelt belt = rank.Belt;
 			this.m_ImgStarsBg.sprite = this.m_GradientImages.GetImage(belt);
-			bool flag = rank.IsGatekeeperLockedByStars();
-			this.m_ImgCompleteLeft.SetActive<Image>(!flag);
+			bool lockedByStars = rank.IsGatekeeperLockedByStars();
+			this.m_ImgCompleteLeft.SetActive<Image>(!lockedByStars);
 			this.m_ImgCompleteRight.SetActive<Image>(!lockedByLevel);
 			NarrativeDialog narrative = CanvasSingleton<Dialogger>.Instance.Narrative();
-			// flag1 means locked by level only, flag2 by stars only, flag3 by both.
-			bool flag1 = (!lockedByLevel ? false : !flag);
-			bool flag2 = (lockedByLevel ? false : flag);
-			bool flag3 = (!lockedByLevel ? false : flag);
-			string str1 = "locked-gatekeeper-narrative-";
-			if (flag3)
+			bool lockedByLevelOnly = (!lockedByLevel ? false : !lockedByStars);
+			bool lockedByStarsOnly = (lockedByLevel ? false : lockedByStars);
+			bool lockedByBoth = (!lockedByLevel ? false : lockedByStars);
+			string narrativeKey = "locked-gatekeeper-narrative-";
+			if (lockedByBoth)
 			{
-				str1 = string.Concat(str1, "both");
+				narrativeKey = string.Concat(narrativeKey, "both");
 			}
-			else if (flag2)
+			else if (lockedByStarsOnly)
 			{
-				str1 = string.Concat(str1, "stars");
+				narrativeKey = string.Concat(narrativeKey, "stars");
 			}
-			else if (flag1)
+			else if (lockedByLevelOnly)
 			{
-				str1 = string.Concat(str1, "level");
+				narrativeKey = string.Concat(narrativeKey, "level");
 			}
-			narrative.InitialiseCoach(str1, null, false);
+			narrative.InitialiseCoach(narrativeKey, null, false);
 			// Closing the narrative also closes this dialog.
 			narrative.Closing += new Action(this.Close);
 		}

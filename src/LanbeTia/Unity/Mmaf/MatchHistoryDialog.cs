@@ -113,19 +113,19 @@ namespace LanbeTia.Unity.Mmaf
         protected void StartSpectate(JsonObject json, string sessionId)
         {
             Debug.LogWarning("Data : " + json[0].ToString());
-            FighterProfile box1 = json[0].To<FighterProfile>();
-            FighterProfile box2 = json[1].To<FighterProfile>();
+            FighterProfile player = json[0].To<FighterProfile>();
+            FighterProfile opponent = json[1].To<FighterProfile>();
             var index = json[0]["playeridx"].Int;
             // A fresh handler replaces any current challenge, so spectating drops the previous
             // challenge state.
             MonoSingleton<Kimura>.Instance.Challenge = new ChallengeMessageHandler();
-            MonoSingleton<Kimura>.Instance.Challenge.SetMessage(new ChallengeMessage(box2.Id, box2.State.UserId, box2.Id, box2.Name,
-                                            ChallengeState.Accepted, box1.Id, box1.Id, sessionId));
+            MonoSingleton<Kimura>.Instance.Challenge.SetMessage(new ChallengeMessage(opponent.Id, opponent.State.UserId, opponent.Id, opponent.Name,
+                                            ChallengeState.Accepted, player.Id, player.Id, sessionId));
             MonoSingleton<Kimura>.Instance.Challenge.SetState(ChallengeState.Accepted);
             MonoSingleton<Kimura>.Instance.Challenge.SetSession(sessionId);
             MonoSingleton<Kimura>.Instance.Challenge.SetIndex(index);
-            Singleton<CombatInfo>.Instance.Player = box1;
-            Singleton<CombatInfo>.Instance.Opponent = box2;
+            Singleton<CombatInfo>.Instance.Player = player;
+            Singleton<CombatInfo>.Instance.Opponent = opponent;
             Singleton<CombatInfo>.Instance.StartSpectatorGame();
             // Set after StartSpectatorGame, from the challenge that was just configured.
             Singleton<CombatInfo>.Instance.ArenaType = MonoSingleton<Kimura>.Instance.Challenge.GetArenaType();

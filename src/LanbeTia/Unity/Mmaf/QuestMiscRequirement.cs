@@ -139,14 +139,14 @@ namespace LanbeTia.Unity.Mmaf
 							// Counts distinct offence moves from the MoveCount keys, not how often
 							// they were used.
 							var moves = tracker.Stamp.MoveCount.Keys;
-							int count2 = 0;
+							int offenceMoves = 0;
 							foreach(var move in moves)
 							{
 								if(move.Move.Category == Category.Offence)
-									count2++;
+									offenceMoves++;
 							}
 							
-							if(count2 != this.m_Attacks)
+							if(offenceMoves != this.m_Attacks)
 								success = false;
 							
 							// Adds 1 only if every check so far has passed.

@@ -137,11 +137,11 @@ namespace LanbeTia.Unity.Mmaf
                     case QuestTaskType.ItemsOwned:
                         // Like Belt and TrainingStars, this reads current fighter state and passes
                         // true as the third argument.
-                        var count2 = GameState.Fighter.Equipment.Count;
-                        return new RequirementStatus(true, count2, true);
+                        var itemsOwned = GameState.Fighter.Equipment.Count;
+                        return new RequirementStatus(true, itemsOwned, true);
                     case QuestTaskType.TrainingStars:
-                        var count3 = GameState.Fighter.Training.GetStarCounts(3);
-                        return new RequirementStatus(true, count3, true);
+                        var threeStarCount = GameState.Fighter.Training.GetStarCounts(3);
+                        return new RequirementStatus(true, threeStarCount, true);
                 }
             }
             // Reached for non-QuestTracker input and for task types without a case above.

@@ -105,8 +105,8 @@ namespace LanbeTia.Unity.Mmaf
 				if(m_Discipline)
 				{
 					// Compares the most disciplines unlocked by one fighter with Max.
-					var count2 = GameState.User.Fighters.Extract(f => f.Training.GetUnlockedDisciplines().Count);
-					var highest = count2.Highest();
+					var unlockedCounts = GameState.User.Fighters.Extract(f => f.Training.GetUnlockedDisciplines().Count);
+					var highest = unlockedCounts.Highest();
 					if(highest < this.Max)
 						success = false;
 					

@@ -82,8 +82,8 @@ namespace LanbeTia.Unity.Mmaf
         {
             if (m_Attribute == SecondaryType.Takedown || m_Attribute == SecondaryType.Transition || m_Attribute == SecondaryType.Standup)
             {
-                string string1 = ((CagePosition)(int)m_Value1).ToLocalisedString();
-                return new Tuple<object, object>(string1, m_Value2);
+                string position = ((CagePosition)(int)m_Value1).ToLocalisedString();
+                return new Tuple<object, object>(position, m_Value2);
             }
             if (m_Attribute == SecondaryType.Sweep)
             {
