@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using LanbeTia.Unity.Json;
-using Observable = System.Collections.Generic.Dictionary<string, LanbeTia.Unity.Json.JsonObject>;
 
 namespace LanbeTia.Unity.Mmaf
 {
@@ -114,7 +113,7 @@ namespace LanbeTia.Unity.Mmaf
 
         public override JsonObject SerialiseState()
         {
-            var json = new Observable();
+            var json = new Dictionary<string, JsonObject>();
 
             // Empty lists are left out of the save.
             if (m_Requests.Count > 0)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using LanbeTia.Unity.Json;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
-using Observable = System.Collections.Generic.Dictionary<string, LanbeTia.Unity.Json.JsonObject>;
 
 namespace LanbeTia.Unity.Mmaf
 {
@@ -134,7 +133,7 @@ namespace LanbeTia.Unity.Mmaf
 
         public override JsonObject SerialiseState()
         {
-            var json = new Observable() 
+            var json = new Dictionary<string, JsonObject>() 
             {
                 { "s", ((int)State).ToJson() },
             };

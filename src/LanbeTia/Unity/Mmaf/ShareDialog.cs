@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Dbg = System.Diagnostics.Debug;
 
 namespace LanbeTia.Unity.Mmaf
 {

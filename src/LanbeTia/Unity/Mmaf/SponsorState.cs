@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using LanbeTia.Unity.Json;
-using Observable = System.Collections.Generic.Dictionary<string, LanbeTia.Unity.Json.JsonObject>;
 
 namespace LanbeTia.Unity.Mmaf
 {
@@ -188,7 +187,7 @@ namespace LanbeTia.Unity.Mmaf
 
         public override JsonObject SerialiseState()
         {
-            return new Observable()
+            return new Dictionary<string, JsonObject>()
             {
                 {"i", CurrentSponsorId.ToJson() },
                 {"d", CurrentDay.ToJson() },

@@ -1,7 +1,6 @@
 using UnityEngine.UI;
 using System.Collections.Generic;
 using UnityEngine;
-using Dbg = System.Diagnostics.Debug;
 
 namespace LanbeTia.Unity.Mmaf
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LanbeTia.Unity.Json;
 using UnityEngine;
-using Observable = System.Collections.Generic.Dictionary<string, LanbeTia.Unity.Json.JsonObject>;
 
 namespace LanbeTia.Unity.Mmaf
 {
@@ -91,7 +90,7 @@ namespace LanbeTia.Unity.Mmaf
         public override JsonObject SerialiseState()
         {
             // Score, rank and end time are stored as strings, then parsed back on load.
-            return new Observable()
+            return new Dictionary<string, JsonObject>()
             {
                 { "u", UniqueId.ToJson() },
                 { "n", TournamentId.ToJson() },

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MonoUtil = UnityEngine.Object;
 
 namespace LanbeTia.Unity.Mmaf.Debugging
 {
