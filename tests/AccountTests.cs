@@ -1,4 +1,4 @@
-// Job 2: the title screen's login, the account created and merged, and the client's calls to the
+// The title screen's login, the account created and merged, and the client's calls to the
 // server (Kimura) reaching its callbacks with what was sent.
 using System;
 using GooglePlayGames;
@@ -196,7 +196,7 @@ namespace Mmaf.Tests
                 pin.OnBtnBackspace();
                 pin.OnNumberSelected(8);
                 pin.OnBtnConfirm();
-                Assert.True(TestGame.RunUntil(() => SceneManager.GetActiveScene().name == "Start"), "the start did not load: " + message.text);
+                Assert.True(TestGame.RunUntil(() => SceneManager.GetActiveScene().name == FirstScene.StartScene), "the start did not load: " + message.text);
                 TestGame.Screen<StartHud>();
                 TestGame.Screen<TitleHud>(60);
             }

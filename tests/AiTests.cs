@@ -1,4 +1,4 @@
-// Job 6: the rules of combat that the fights rest on, on the game's own classes with the game's
+// The rules of combat that the fights rest on, on the game's own classes with the game's
 // data loaded by the start: the cards a side draws and burns, and the computer's choice of cards.
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Job 6: combat (PvE, sparring, tutorial fights) as the game sets each fight up, with the AI
+// Combat (PvE, sparring, tutorial fights) as the game sets each fight up, with the AI
 // choosing the opponent's cards, through to the result screen.
 using System.Collections.Generic;
 using System.Linq;

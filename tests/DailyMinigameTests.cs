@@ -1,4 +1,4 @@
-// Jobs 5 and 11: the daily minigame and its prizes. From the gym's daily challenge, the player
+// The daily minigame and its prizes. From the gym's daily challenge, the player
 // plays the day's minigame to its end; the score is posted and shown on the day's board, and the
 // first game of the day earns the play prize of the server's prize table (rank 0: 50 soft).
 // The prize table is the server stand-in's stubs/GameServer/MinigamePrizes.json.

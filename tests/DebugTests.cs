@@ -1,4 +1,4 @@
-// Job 14: the debug menu and the debug screens.
+// The debug menu and the debug screens.
 using System;
 using System.Collections.Generic;
 using System.Linq;

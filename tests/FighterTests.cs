@@ -1,4 +1,4 @@
-// Jobs 3 and 4: fighter creation and presets; fighter management, profile, skills, deck, team.
+// Fighter creation and presets; fighter management, profile, skills, deck, team.
 using System;
 using System.Collections.Generic;
 using System.Linq;

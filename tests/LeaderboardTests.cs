@@ -1,4 +1,4 @@
-// Job 9: leaderboards and rankings. Scores are posted by the players' own devices, as the game posts
+// Leaderboards and rankings. Scores are posted by the players' own devices, as the game posts
 // them, and the boards are read on another device through the screens that show them.
 using System.Collections.Generic;
 using LanbeTia.Unity.Mmaf;

@@ -1,4 +1,4 @@
-// Job 12: the options (music, sound, notifications) kept in PlayerPrefs, and the analytics events
+// The options (music, sound, notifications) kept in PlayerPrefs, and the analytics events
 // the game hands to its analytics service.
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Job 11: rewards, quests, sponsors and daily prizes, met in the gym as a player meets them.
+// Rewards, quests, sponsors and daily prizes, met in the gym as a player meets them.
 using System;
 using System.Linq;
 using LanbeTia.Unity.Mmaf;

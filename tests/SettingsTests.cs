@@ -1,4 +1,4 @@
-// Job 12: the settings dialog that the side menu opens after the tutorial, and the logout from it.
+// The settings dialog that the side menu opens after the tutorial, and the logout from it.
 using System.Linq;
 using GooglePlayGames;
 using LanbeTia.Unity.Json;

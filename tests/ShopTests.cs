@@ -1,4 +1,4 @@
-// Job 10: the shop, currency, billing, sale packs, offer wall and video ads, reached from the gym.
+// The shop, currency, billing, sale packs, offer wall and video ads, reached from the gym.
 // The store stand-in lists the game's packs; only a test's own call lets a purchase be paid.
 using System.Linq;
 using LanbeTia.Unity.Mmaf;

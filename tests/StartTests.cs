@@ -1,4 +1,4 @@
-// Job 1: the start and loading, with the save kept in PlayerPrefs.
+// The start and loading, with the save kept in PlayerPrefs.
 using System.Collections.Generic;
 using LanbeTia.Unity.Mmaf;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Job 8: the story map and story fights, reached as a player reaches them: title, fighter, gym,
+// The story map and story fights, reached as a player reaches them: title, fighter, gym,
 // combat select, story.
 using System.Collections.Generic;
 using System.Linq;

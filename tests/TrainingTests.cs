@@ -1,4 +1,4 @@
-// Job 5: training sessions and minigames. A player with a fighter goes from the gym to a
+// Training sessions and minigames. A player with a fighter goes from the gym to a
 // discipline and a session, spends the session's energy and plays its minigame.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Job 13: tutorials and onboarding. A new player plays the tutorial by taps, where its hands point;
+// Tutorials and onboarding. A new player plays the tutorial by taps, where its hands point;
 // a run goes on from the tutorial stage the save holds; tips and onboarding dialogs come when the code says.
 using System.Linq;
 using LanbeTia.Unity.Mmaf;

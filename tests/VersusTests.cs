@@ -1,4 +1,4 @@
-// Job 7: PvP, friends, challenges, lobby and messages between two players. Each player's account is
+// PvP, friends, challenges, lobby and messages between two players. Each player's account is
 // made and logged in on the game as its own device would; the device not running takes its part
 // through the game's own client calls (Server), with its own ids.
 using System;

@@ -15,11 +15,11 @@ namespace LanbeTia.Unity.Mmaf
 		/// </summary>
 		public static int EC = 15;
 		public static double ECD = 0.25;
-		public static int LimCns = 3;
-		public static int LimEng = 3;
-		public static int NotificationTime = 11;
-		public static double WinMultiplier = 1.0;
-		public static double LossMultiplier = 1.0;
+		public static int LimCns = DefaultCns;
+		public static int LimEng = DefaultEng;
+		public static int NotificationTime = DefaultTime;
+		public static double WinMultiplier = DefaultWin;
+		public static double LossMultiplier = DefaultLoss;
 
 		public static void SaveToPrefs()
 		{

@@ -288,7 +288,7 @@ namespace LanbeTia.Unity.Mmaf
         /// </summary>
         protected override void AlphaIn()
         {
-            // 1875 : Had some issue with a pattern finishing when timer runs out
+            // Had some issue with a pattern finishing when timer runs out
             if (m_Hud.GameTimer.GetTimeLeft() > 1f)
             {
                 m_RotateActive = true;

@@ -49,8 +49,8 @@ namespace LanbeTia.Unity.Mmaf.Debugging
             // Content height is line count times line height plus border, so the scroll range
             // covers the whole text.
             int lineCount   = m_JsonString.CountOccurences("\n") + 1;
-            // 720 minus the 260 offset leaves 460 for the visible area.
-            float textHeight = 720.0f - yPos;
+            // The target height (720) minus the 260 offset leaves 460 for the visible area.
+            float textHeight = Game.TargetHeight - yPos;
             
             // This Rect determines the width and height of the scrolling area
             var contentRect = new Rect(0f, 0f, 900, lineCount * style.lineHeight + style.border.vertical);

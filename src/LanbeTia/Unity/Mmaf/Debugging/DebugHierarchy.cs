@@ -102,7 +102,7 @@ namespace LanbeTia.Unity.Mmaf.Debugging
             // Two extra rows of padding; each row is line height plus 8.
             float totalHeight = (curCount + 2) * (style.lineHeight + 8) + style.border.vertical;
             var contentRect  = new Rect(0f, 0f, 900, totalHeight);
-            var scrollViewRect = new Rect(0, yPos, contentRect.width, 720.0f - yPos);
+            var scrollViewRect = new Rect(0, yPos, contentRect.width, Game.TargetHeight - yPos);
             m_ScrollPos = GUI.BeginScrollView(scrollViewRect, m_ScrollPos, contentRect);
 
             GUILayout.BeginArea(contentRect);
