@@ -797,7 +797,7 @@ public abstract class HudController : MonoBehaviour, ITransitionable
 							ChallengeState.Cancelled, challenge.UserId, challenge.FighterId, challenge.SessionId);
 
 						m_Message = null;
-						PrefabSingleton<Server>.Instance.PostChallengeCancel(challenge.SessionId, cancel.Serialise(), resp => {}, () => {});
+						MonoSingleton<Kimura>.Instance.CancelChallenge(cancel, ()=>{}, ()=>{}, ()=>{});
 
 						return;
 					}

@@ -1033,7 +1033,7 @@ public class Kimura : MonoSingleton<Kimura>
             {
                 Action failAction = delegate { OnFail("POST CHALLENGE CANCEL", fail); };
 
-                PrefabSingleton<Server>.Instance.PostChallengeCancel(Challenge.SessionId, message.Serialise(),
+                PrefabSingleton<Server>.Instance.PostChallengeCancel(message.SessionId, message.Serialise(),
                     resp => CancelledChallenge(resp, callback, fail), failAction);
             }
             else

@@ -902,7 +902,9 @@ namespace LanbeTia.Unity.Mmaf
                                                                                   challenge.FighterId,
                                                                                   challenge.SessionId);
 
-                                CanvasSingleton<Server>.Instance.PostChallengeCancel(challenge.SessionId, rejection.Serialise(), r => { }, () => { });
+                                MonoSingleton<Kimura>.Instance.CancelChallenge(rejection, () => { },
+                                                                               () => { },
+                                                                               () => { });
 
                                 return;
                             }

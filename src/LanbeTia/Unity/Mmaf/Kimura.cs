@@ -1445,7 +1445,7 @@ namespace LanbeTia.Unity.Mmaf
           {
             this.OnFail("POST CHALLENGE CANCEL", fail);
           };
-          CanvasSingleton<Server>.Instance.PostChallengeCancel(this.Challenge.SessionId, message.Serialise(), resp => this.CancelledChallenge(resp, callback, fail), failAction);
+          CanvasSingleton<Server>.Instance.PostChallengeCancel(message.SessionId, message.Serialise(), resp => this.CancelledChallenge(resp, callback, fail), failAction);
         }
         else
         {
