@@ -76,6 +76,32 @@ namespace Mmaf.Tests
         }
 
         [Fact]
+        public void AnAttackIntoABiggerBlockLeavesThePlayersHealthAsItWas()
+        {
+            TestGame.Start(save: Save);
+            List<Skill> Cards(params string[] ids) => ids.Select(id => Skill.Clone(Data.Instance.Skills.GetSkill(id))).ToList();
+            // The computer (3 stamina) attacks with 5, 10 and 12 into blocks of 12 and 1 from a
+            // player left with 4 health: the 5 into the 12 takes nothing, and the player still at
+            // 4 is finished by the first card that gets past what is left of the blocks, the 10.
+            var fighter = new Fighter(GameState.Fighter);
+            fighter.Initialise(new List<Skill>());
+            var computer = (CalculatingAi)Data.Instance.Combat.CreateComputerAi(AiType.Calculating, fighter);
+            computer.Fighter.SetStamina(3);
+            computer.SetState(Category.Offence);
+            computer.SetSkills(Cards("m1", "m5", "m3"));
+            CombatAi player = Side(10);
+            player.Fighter.SetHealth(4);
+            player.SetState(Category.Defence);
+            List<Skill> blocks = Cards("m6", "m7");
+            blocks[0].ChangeValueModifier(10);
+            player.SetSkills(blocks);
+            computer.SetOpponent(player);
+            player.SetOpponent(computer);
+
+            Assert.Equal(new[] { "m1", "m5" }, computer.ChooseMoves().Select(s => s.Id));
+        }
+
+        [Fact]
         public void AnAttackThatBeatsABlockIsWorthWhatGetsPastIt()
         {
             TestGame.Start(save: Save);

@@ -623,9 +623,9 @@ namespace LanbeTia.Unity.Mmaf
 
                 }
 
-                // Opponent health drops by our value minus the blocking card's value, clamped at
-                // zero; 5 against a block of 2 takes 3.
-                m_OpponentHealth = Mathf.Max(m_OpponentHealth - (mySkill.Value - oppHealth), 0);
+                // Opponent health drops by what our value gets past the blocking card's value,
+                // never negative, clamped at zero; 5 against a block of 2 takes 3, against 7 none.
+                m_OpponentHealth = Mathf.Max(m_OpponentHealth - Mathf.Max(mySkill.Value - oppHealth, 0), 0);
 
             }
             else if (State == Category.Defence)
