@@ -55,8 +55,8 @@ abstract public class AiResult
     }
 
     /// <summary>
-    /// Returns the extra damage from a Critical or Combo secondary and marks it triggered; with
-    /// Combo Value1 as a multiplier, a value of 3 and Value1 of 2 adds 6.
+    /// Returns the extra damage from a Critical or Combo secondary, marking it triggered when the
+    /// card is our own; with Combo Value1 as a multiplier, a value of 3 and Value1 of 2 adds 6.
     /// </summary>
     protected int GetAddedSecondaryDamage(Skill skill)
     {
@@ -64,12 +64,18 @@ abstract public class AiResult
         {
             case SecondaryType.Critical:
                 {
-                    m_MySecondary.Trigger();
+                    if (skill == m_Skill)
+                    {
+                        m_MySecondary.Trigger();
+                    }
                     return (int)skill.Secondary.Value2;
                 }
             case SecondaryType.Combo:
                 {
-                    m_MySecondary.Trigger();
+                    if (skill == m_Skill)
+                    {
+                        m_MySecondary.Trigger();
+                    }
                     return skill.Value * (int)skill.Secondary.Value1;
                 }
             default:
@@ -184,8 +190,8 @@ public class AiBestResult : AiResult
 
         for (int i = 0; i < m_OppSkill.Count; i++)
         {
-            // Opposing attacks add their Critical or Combo bonus, and those bonuses also mark this
-            // pair as triggered.
+            // Opposing attacks add their Critical or Combo bonus; their secondary is not ours, so
+            // it leaves this pair untriggered.
             int value = m_OppSkill[i].Value + GetAddedSecondaryDamage(m_OppSkill[i]);
             m_Remaining -= value;
         }
