@@ -285,24 +285,6 @@ namespace LanbeTia.Unity.Mmaf
                         }
                     }
 
-                    // This block repeats the previous one, so the blocked amount is added twice.
-                    if (m_DefendSecondary != SecondaryType.None)
-                    {
-                        if (player.StatsBySecondaries.ExistsInStats(SecondaryInfoType.DamageBlocked, m_DefendSecondary) == true)
-                        {
-                            amount += player.StatsBySecondaries.GetStat(SecondaryInfoType.DamageBlocked, m_DefendSecondary);
-
-                            if (player.StatsBySecondaries.GetStat(SecondaryInfoType.DamageBlocked, m_DefendSecondary) == 0)
-                            {
-                                completed = false;
-                            }
-                        }
-                        else
-                        {
-                            completed = false;
-                        }
-                    }
-
                     // A list containing None accepts any location; an empty list rejects every
                     // location.
                     if (m_Location.Contains(GameLocation.None) == false)
