@@ -223,9 +223,7 @@ namespace LanbeTia.Unity.Mmaf
                                     {
                                         amount += player.StatsBySecondaries.GetStat(SecondaryInfoType.SecondaryTriggered, m_PerformSecondary);
 
-                                        // Compared against the running amount, which already
-                                        // includes values added by earlier conditions.
-                                        if (amount < Max)
+                                        if (player.StatsBySecondaries.GetStat(SecondaryInfoType.SecondaryTriggered, m_PerformSecondary) < Max)
                                         {
                                             completed = false;
                                         }
@@ -257,11 +255,10 @@ namespace LanbeTia.Unity.Mmaf
                         }
                         else
                         {
-                            // The highest single-turn count must equal Max exactly, not just reach
-                            // it.
+                            // The highest single-turn count must reach Max.
                             amount += player.StatsBySecondaries.GetHighestStat(SecondaryInfoType.SecondaryTriggered, m_PerformSecondary);
 
-                            if (amount != Max)
+                            if (player.StatsBySecondaries.GetHighestStat(SecondaryInfoType.SecondaryTriggered, m_PerformSecondary) < Max)
                             {
                                 completed = false;
                             }
