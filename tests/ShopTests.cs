@@ -72,6 +72,24 @@ namespace Mmaf.Tests
         }
 
         [Fact]
+        public void ARunningDiscountTheGameKeptTakesItsShareOffThePriceAndAnEndedOneNothing()
+        {
+            // The store's discounts as the game keeps them: half off sub-department sd1 (which
+            // holds brp5) running till tomorrow, and a fifth off it that ended yesterday.
+            TestGame.Start(save: Save.Replace("FIRST", ""));
+            UnityEngine.PlayerPrefs.SetString("campaigns", "[{\"type\":5,\"value\":\"sd1\",\"end\":\"" + System.DateTime.Now.AddDays(1) + "\",\"percent\":0.5},"
+                                                         + "{\"type\":5,\"value\":\"sd1\",\"end\":\"" + System.DateTime.Now.AddDays(-1) + "\",\"percent\":0.2}]");
+            UnityEngine.PlayerPrefs.Save();
+            ShopHud shop = ToShop(restart: true);
+
+            Buy(shop, "brp5");
+
+            Assert.Equal(1100, GameState.User.Soft.Current);
+            Assert.True(GameState.Fighter.Equipment.Has("eqp5"));
+            Assert.Equal("", TestGame.Exceptions);
+        }
+
+        [Fact]
         public void ShortOfFundsThePlayerIsSentToBuyCurrencyWhichComesOnlyOncePaidAndBuysABundleAtItsPriceWhichTheNextStartFindsOwned()
         {
             ShopHud shop = ToShop();

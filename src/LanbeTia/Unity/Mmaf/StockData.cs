@@ -404,8 +404,8 @@ namespace LanbeTia.Unity.Mmaf
 
         private void OnCampaignsUpdated()
         {
-            // Remove active campaigns and identical campaigns
-            m_Campaigns.RemoveAll(c => c.IsActive);
+            // Remove ended campaigns and identical campaigns
+            m_Campaigns.RemoveAll(c => !c.IsActive);
             // Keeps the first campaign for each hash, so of two identical campaigns the one added
             // earlier wins.
             m_Campaigns = m_Campaigns.GroupBy(c => c.GetHash()).Select(g => g.First()).ToList();
