@@ -39,7 +39,7 @@ namespace LanbeTia.Unity.Mmaf
                 if (i < data.Count)
                 {
                     // Ranks start at 1; rank 0 is the reward for playing.
-                    Reward reward = FindReward(prizes, i + 1); 
+                    Reward reward = FindReward(prizes, data[i].Rank); 
                     m_Tiles[i].Initialise(data[i], reward);
                     lastY = m_Tiles[i].SetPosition(lastY);
                 }
