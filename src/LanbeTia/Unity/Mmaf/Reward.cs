@@ -211,7 +211,7 @@ namespace LanbeTia.Unity.Mmaf
                 case RewardType.Energy:
                     return false;
                 case RewardType.MaxEnergy:
-                    return profile.Energy.Current >= m_IntValue;
+                    return profile.Energy.Max >= m_IntValue;
                 case RewardType.MaxHealth:
                     return profile.State.TotalHealth >= m_IntValue;
                 case RewardType.MaxStamina:
