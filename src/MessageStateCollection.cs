@@ -248,6 +248,8 @@ public class MessageStateCollection : ISerialisable, IDeserialisable
 				return MessageFactory.Cheat();
 		case MessageAreaType.Discipline:
 			return MessageFactory.DisciplineUnlock();
+		case MessageAreaType.Reward:
+			return MessageFactory.Reward(original.Items[0], original.Status);
 		}
 
 		return null;
