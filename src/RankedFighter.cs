@@ -40,6 +40,7 @@ public class RankedFighter : ISerialisable, IDeserialisable, IGameData {
         Dictionary<string, JsonObject> json = new Dictionary<string, JsonObject>();
 
         json.Add        ("user-id",      UserId        .ToJson());
+        json.Add        ("fighter-id",   FighterId     .ToJson());
         json.Add        ("user-name",    Username      .ToJson());
         json.Add        ("online",       IsOnline      .ToJson());
         json.Add        ("points",       Points        .ToJson());
@@ -50,6 +51,7 @@ public class RankedFighter : ISerialisable, IDeserialisable, IGameData {
 
     public void Deserialise(JsonObject json) {       
         UserId      = json["user-id"]   .String;
+        json.Try("fighter-id", obj => FighterId = obj.String);
         Username    = json["user-name"] .String;
         IsOnline    = json["online"]    .Boolean;
         Points      = json["points"]    .Int;

@@ -56,14 +56,15 @@ namespace LanbeTia.Unity.Mmaf
 		#region Custom Serialisation
 
 		/// <summary>
-		/// Only user and ranking fields are written; profile and fighter id are not, so they are
-		/// lost on a round trip.
+		/// Only user, fighter id and ranking fields are written; the profile is not, so it is lost
+		/// on a round trip. Data written without a fighter id loads with none.
 		/// </summary>
 		public JsonObject Serialise()
 		{
 			var dict = new JsonDictionary
 			{
 				{"user-id", UserId.ToJson()},
+				{"fighter-id", FighterId.ToJson()},
 				{"user-name", Username.ToJson()},
 				{"online", IsOnline.ToJson()},
 				{"points", Points.ToJson()},
@@ -76,6 +77,7 @@ namespace LanbeTia.Unity.Mmaf
 		public void Deserialise(JsonObject json)
 		{
 			UserId = json["user-id"].String;
+			json.Try("fighter-id", obj => FighterId = obj.String);
 			Username = json["user-name"].String;
 			IsOnline = json["online"].Boolean;
 			Points = json["points"].Int;
