@@ -37,9 +37,9 @@ public class ComboFolder : ComboObject
 
     public override void Initialise(ComboData data, ObjectPool folders, ObjectPool items)
     {
-        base.Initialise(data, folders, items);
-
         m_SubData = data.SubData;
+
+        base.Initialise(data, folders, items);
     }
 
     public ComboData GetData(string id)

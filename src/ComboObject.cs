@@ -65,11 +65,10 @@ public abstract class ComboObject : MonoBehaviour, IWakeable
         
         m_Button.ResizeToRect();
 
-        // Item is set after ToggleSelected, so a folder opening here uses the Item from its last
-        // use to pick its pool.
-        ToggleSelected(data.Selected);
-
+        // Item is set before ToggleSelected, so a folder opening here picks its pool by this data.
         Item = data;
+
+        ToggleSelected(data.Selected);
     }
 
     public virtual void ReturnToPool()

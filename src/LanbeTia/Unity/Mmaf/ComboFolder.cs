@@ -37,8 +37,8 @@ namespace LanbeTia.Unity.Mmaf
 
 		public override void Initialise(ComboData data, ObjectPool folders, ObjectPool items)
 		{
-			base.Initialise (data, folders, items);
 			m_SubData = data.SubData;
+			base.Initialise (data, folders, items);
 		}
 
 		/// <summary>

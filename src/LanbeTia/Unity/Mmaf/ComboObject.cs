@@ -41,7 +41,7 @@ namespace LanbeTia.Unity.Mmaf
 		}
 
 		/// <summary>
-		/// Sets the selection state from the data before Item is assigned. Opening a folder here
+		/// Sets the selection state from the data after Item is assigned. Opening a folder here
 		/// builds its children at once.
 		/// </summary>
 		public virtual void Initialise(ComboData data, ObjectPool folders, ObjectPool items)
@@ -63,8 +63,8 @@ namespace LanbeTia.Unity.Mmaf
 			}
 
 			m_Button.ResizeToRect ();
-			ToggleSelected(data.Selected);
 			Item = data;
+			ToggleSelected(data.Selected);
 		}
 
 		public virtual void ReturnToPool()
