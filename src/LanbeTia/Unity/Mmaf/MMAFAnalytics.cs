@@ -825,9 +825,7 @@ namespace LanbeTia.Unity.Mmaf {
 		#region reviewed
 		public static void OSRated(bool state) {
 			if(AllowOneSignal) {
-				// The review state is written to the "movesCollected" tag, the same key
-				// OSMoveCount uses, so whichever runs last sets its value.
-				SendOneSignal ("movesCollected", state.ToString());
+				SendOneSignal ("reviewed", state.ToString());
 			}
 		}
 		#endregion reviewed
