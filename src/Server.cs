@@ -337,7 +337,7 @@ public class Server : PrefabSingleton<Server>
             }
             else
             {
-                HandleOutput(request, success, fail, showIcon);
+                HandleOutput(request, success, fail, showIcon, nugget.Locked);
             }
         }
         else
@@ -350,11 +350,15 @@ public class Server : PrefabSingleton<Server>
         }
     }
 
-    private void HandleOutput(HTTP.Request request, Action<HTTP.Response> success, Action fail, bool disableIcon)
+    private void HandleOutput(HTTP.Request request, Action<HTTP.Response> success, Action fail, bool disableIcon, bool unlock)
     {
-        // The lock is cleared on every completion path, before any callback runs. A callback can
-        // therefore start a new locked request straight away.
-        MasterLock = false;
+        // A request that holds the lock clears it on every completion path, before any callback
+        // runs. A callback can therefore start a new locked request straight away. A request that
+        // ignored the lock leaves it to the locked request still on its way.
+        if (unlock)
+        {
+            MasterLock = false;
+        }
 
         if (disableIcon)
         {

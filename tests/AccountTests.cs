@@ -1,12 +1,15 @@
 // The title screen's login, the account created and merged, and the client's calls to the
 // server (Kimura) reaching its callbacks with what was sent.
 using System;
+using System.Net;
+using System.Net.Sockets;
 using GooglePlayGames;
 using LanbeTia.Unity.Mmaf;
 using Mmaf.Host;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Mmaf.Tests.Devices;
 using SceneManager = UnityEngine.SceneManagement.SceneManager;
 
 namespace Mmaf.Tests
@@ -263,6 +266,41 @@ namespace Mmaf.Tests
             Assert.True(TestGame.RunUntil(() => posted || failed != null), "no answer to the score");
             Assert.Null(failed);
             Assert.Equal(25, GameState.User.Leaderboard.Points);
+            Assert.Equal("", TestGame.Exceptions);
+        }
+
+        [Fact]
+        public void ASaveStillOnItsWayKeepsTheServerLockedWhenTheMessagePollComesBack()
+        {
+            Player p = NewPlayer();
+            Create(p);
+            Kimura kimura = MonoSingleton<Kimura>.Instance;
+
+            // The save goes to a server that is slow to answer, and holds the lock while it is out.
+            var slow = new TcpListener(IPAddress.Loopback, 0);
+            slow.Start();
+            string host = Environment.GetEnvironmentVariable("MMAF_HOST");
+            try
+            {
+                Environment.SetEnvironmentVariable("MMAF_HOST", "127.0.0.1:" + ((IPEndPoint)slow.LocalEndpoint).Port);
+                kimura.UpdateUser(null, null);
+                Environment.SetEnvironmentVariable("MMAF_HOST", host);
+
+                // A message posted to the player meanwhile comes back in the background poll; both
+                // calls ignore the lock. A load asked for then is turned down at once, as the save
+                // still holds the lock.
+                kimura.PostMessage(p.Id, new FriendMessage("sender-id", "Sender", p.Id, FriendRequestState.Request));
+                Assert.True(TestGame.RunUntil(() => kimura.MessageStack.Count > 0, 15), "no message polled");
+                string outcome = null;
+                kimura.GetUserSelf(() => outcome = "sent", () => outcome = "turned down");
+                Assert.True(TestGame.RunUntil(() => outcome != null), "no answer to the load");
+                Assert.Equal("turned down", outcome);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MMAF_HOST", host);
+                slow.Stop();
+            }
             Assert.Equal("", TestGame.Exceptions);
         }
 
