@@ -437,24 +437,25 @@ public class Server : PrefabSingleton<Server>
         else if (request.exception is System.TimeoutException)
         {
             // A timeout is reported to analytics with the URL, the local time and the app version.
-            // The player then sees the timeout dialog, and fail is called.
+            // The player then sees the timeout dialog, unless the call runs in the background
+            // without the icon (the reachability probe, the message poll), and fail is called.
             Singleton<MMAFAnalytics>.Instance.ServerTimeout("URL : " + request.uri +
                 " At: " + System.DateTime.Now.ToString() +
                 " on : " + Application.version);
 
-            MonoSingleton<Kimura>.Instance.Log(Kimura.LogType.DIALOG, "server-timeout", true, true, true);
+            MonoSingleton<Kimura>.Instance.Log(disableIcon ? Kimura.LogType.DIALOG : Kimura.LogType.ERROR, "server-timeout", true, true, true);
             fail.AttemptInvoke();
         }
         else
         {
             // Socket exceptions are not written to the error log, but they still show the generic
-            // exception dialog and call fail.
+            // exception dialog (again not for a background call) and call fail.
             if (!(request.exception is System.Net.Sockets.SocketException))
             {
                 UnityEngine.Debug.LogError("Exception : " + request.exception);
             }
 
-            MonoSingleton<Kimura>.Instance.Log(Kimura.LogType.DIALOG, "server-output-exception", true, true, true);
+            MonoSingleton<Kimura>.Instance.Log(disableIcon ? Kimura.LogType.DIALOG : Kimura.LogType.ERROR, "server-output-exception", true, true, true);
             fail.AttemptInvoke();
         }
     }

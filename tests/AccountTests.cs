@@ -270,6 +270,25 @@ namespace Mmaf.Tests
         }
 
         [Fact]
+        public void ADeviceThatGoesOfflineLosesItsConnectionQuietlyAndFindsItAgain()
+        {
+            Player p = NewPlayer();
+            Create(p);
+            Server server = CanvasSingleton<Server>.Instance;
+            Assert.True(server.HasConnection);
+
+            // The network goes: nothing answers. The background poll and the connection check,
+            // with its retries, find no server and show the player no error dialog.
+            GoOffline(16);
+            Assert.Null(CanvasSingleton<Dialogger>.Instance.ActiveDialog);
+
+            // The network is back, and the next check finds it.
+            Assert.True(TestGame.RunUntil(() => server.HasConnection, 20), "the connection was not found again");
+            Assert.Null(CanvasSingleton<Dialogger>.Instance.ActiveDialog);
+            Assert.Equal("", TestGame.Exceptions);
+        }
+
+        [Fact]
         public void ASaveStillOnItsWayKeepsTheServerLockedWhenTheMessagePollComesBack()
         {
             Player p = NewPlayer();

@@ -3,6 +3,8 @@
 // through the game's own client calls (Server), with its own ids.
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
 using GooglePlayGames;
 using LanbeTia.Unity.Json;
 using LanbeTia.Unity.Mmaf;
@@ -176,6 +178,29 @@ namespace Mmaf.Tests
             panel.OnBtnShow(null);
             Assert.True(TestGame.RunUntil(() => panel.IsActive && Tiles(panel).Count > 0, 10), "no " + state + " tiles");
             return panel;
+        }
+
+        /// <summary>
+        /// Takes the network away from the running device (nothing answers at the server's address)
+        /// until the connection check finds it gone, and for that while of the game's time more;
+        /// then it comes back.
+        /// </summary>
+        public static void GoOffline(double seconds)
+        {
+            var gone = new TcpListener(IPAddress.Loopback, 0);
+            gone.Start();
+            gone.Stop();
+            string host = Environment.GetEnvironmentVariable("MMAF_HOST");
+            try
+            {
+                Environment.SetEnvironmentVariable("MMAF_HOST", "127.0.0.1:" + ((IPEndPoint)gone.LocalEndpoint).Port);
+                Assert.True(TestGame.RunUntil(() => !CanvasSingleton<Server>.Instance.HasConnection, 20), "the connection was not found gone");
+                TestGame.Wait(seconds);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("MMAF_HOST", host);
+            }
         }
 
         /// <summary>The friends panel's tiles that show someone.</summary>
