@@ -180,6 +180,17 @@ namespace Mmaf.Tests
             return panel;
         }
 
+        /// <summary>From the gym's friends list, the running player challenges the friend; runs until the server has made the challenge.</summary>
+        public static void ChallengeFromFriends(Player friend)
+        {
+            FriendPanel panel = OpenFriends(ToGym(), FriendPanel.State.Friends);
+            Tiles(panel).Find(t => t.Item.UserId == friend.Id).OnTapEnd(null);
+            var dialog = (DialogFriend)CanvasSingleton<Dialogger>.Instance.ActiveDialog;
+            dialog.OnBtnFight(Tap(dialog, "BtnFight"));
+            Assert.True(TestGame.RunUntil(() => Kimura.Instance.Challenge != null && Kimura.Instance.Challenge.CurrentState == ChallengeState.Requesting
+                && !string.IsNullOrEmpty(Kimura.Instance.Challenge.SessionId)), "challenge not sent");
+        }
+
         /// <summary>
         /// Takes the network away from the running device (nothing answers at the server's address)
         /// until the connection check finds it gone, and for that while of the game's time more;
@@ -262,12 +273,7 @@ namespace Mmaf.Tests
             Create(a, "a", b);
 
             // A challenges B from the friends list.
-            FriendPanel panel = OpenFriends(ToGym(), FriendPanel.State.Friends);
-            Tiles(panel).Find(t => t.Item.UserId == b.Id).OnTapEnd(null);
-            var friend = (DialogFriend)CanvasSingleton<Dialogger>.Instance.ActiveDialog;
-            friend.OnBtnFight(Tap(friend, "BtnFight"));
-            Assert.True(TestGame.RunUntil(() => Kimura.Instance.Challenge != null && Kimura.Instance.Challenge.CurrentState == ChallengeState.Requesting
-                && !string.IsNullOrEmpty(Kimura.Instance.Challenge.SessionId)), "challenge not sent");
+            ChallengeFromFriends(b);
 
             // B's device finds the challenge and accepts it with its fighter.
             Server server = CanvasSingleton<Server>.Instance;
@@ -333,6 +339,34 @@ namespace Mmaf.Tests
             }, 60), "the gym did not open again");
             Assert.Equal(1, GameState.Fighter.Skills.GetLevel(used));
             Assert.Equal("CardFrame2", frame);
+            Assert.Equal("", TestGame.Exceptions);
+        }
+
+        [Fact]
+        public void AnAcceptPolledWhileTheDeviceStillCountsItselfOfflineEndsTheChallengeForThePlayerToClose()
+        {
+            Player a = NewPlayer(), b = NewPlayer();
+            Create(b, "a", a);
+            Create(a, "a", b);
+            ChallengeFromFriends(b);
+            var challenge = (ChallengeDialog)CanvasSingleton<Dialogger>.Instance.ActiveDialog;
+            string match = Kimura.Instance.Challenge.SessionId;
+
+            // A's network goes for as long as the connection check and its retries take to give
+            // up, then comes back; the next check is half a minute away.
+            Server server = CanvasSingleton<Server>.Instance;
+            GoOffline(18);
+
+            // B accepts. A's device polls the accept but cannot join while it counts itself
+            // offline: the challenge ends, and its dialog offers the close button.
+            var accept = new ChallengeMessage(b.Id, b.Name, b.FighterId, string.Empty, ChallengeState.Accept, a.Id, a.FighterId, match);
+            Call((ok, fail) => server.PostChallengeAccept(match, accept.Serialise(), b.Fighter, ok, fail));
+            RectButton primary = challenge.transform.FindComponent<RectButton>("Dialog/Main/BtnPrimary");
+            RectButton close = challenge.transform.FindComponent<RectButton>("Dialog/Main/Title/BtnClose");
+            Assert.True(TestGame.RunUntil(() => !primary.Interactable && close.Interactable, 15), "the challenge did not end");
+            Assert.False(server.HasConnection);
+            challenge.OnBtnClose(close.EventData);
+            Assert.True(TestGame.RunUntil(() => CanvasSingleton<Dialogger>.Instance.ActiveDialog == null), "the challenge dialog did not close");
             Assert.Equal("", TestGame.Exceptions);
         }
 

@@ -1474,7 +1474,10 @@ namespace LanbeTia.Unity.Mmaf
     public void JoinChallenge(ChallengeMessage message, Action callback, Action fail)
     {
       if (!Kimura.AllowSend)
+      {
+        fail.AttemptInvoke();
         return;
+      }
       Action failAction = () =>
       {
         this.OnFail("POST CHALLENGE JOIN", fail);
