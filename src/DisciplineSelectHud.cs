@@ -76,8 +76,8 @@ public class DisciplineSelectHud : HudController
    {
       var discipline = tile.Item;
 
-      // Unknown disciplines are placeholder tiles and ignore taps.
-      if ( discipline.Type == DisciplineType.Unknown )
+      // The None discipline is the placeholder tile and ignores taps.
+      if ( discipline.Type == Discipline.None )
       {
          return;
       }
